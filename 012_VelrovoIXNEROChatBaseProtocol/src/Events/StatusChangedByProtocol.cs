@@ -1,0 +1,9 @@
+using Velrovo.IXNERO.ChatBase.Protocol.Events.EventArgs;
+using Velrovo.IXNERO.Events;
+
+namespace Velrovo.IXNERO.ChatBase.Protocol.Events;
+
+/// <summary>
+/// The event which is published by IProtocol when StatusChanged event is received from the server. 
+/// </summary>
+public class StatusChangedByProtocol : PubSubEvent<StatusChangedByProtocolEventArgs>;

@@ -1,0 +1,12 @@
+using Velrovo.UniConnect.TeamService;
+using System;
+
+namespace Velrovo.Net.Services.TeamServices
+{
+    /// <inheritdoc/>
+    public class DateTimeSource : IDateTimeSource
+    {
+        /// <inheritdoc/>
+        public DateTime Now => DateTime.Now;
+    }
+}

@@ -1,0 +1,68 @@
+using System.Security;
+using System.Xml.Serialization;
+using Velrovo.UniConnect.Crown.ApiObjects;
+using Velrovo.UniConnect.Crown.CommandParams;
+
+namespace Velrovo.UniConnect.Crown.ApiParams
+{
+    /// <summary>
+    /// Command wrapping a person's changes in a contactChange element.
+    /// </summary>
+    public class ContactChangeParam : CommandParam
+    {
+        public long PersonId { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public long? CompanyId { get; set; }
+        public string Division { get; set; }
+        public string Profession { get; set; }
+        public string Position { get; set; }
+        public string Title { get; set; }
+        public string Salutation { get; set; }
+        public GroupIds GroupIds { get; set; }
+        public PersonAddress Address { get; set; }
+        public User User { get; set; }
+
+        /// <summary>
+        /// Free-text fields are escaped with SecurityElement.Escape; numbers and ids are inserted
+        /// as they are. Since PersonId is not nullable, an ID element is always written, even for
+        /// zero.
+        /// </summary>
+        internal override string GetCommandTagsXml() =>
+            NullableStringXml(
+                $@"
+				{NullableStringXml(PersonId, "ID")}
+				{NullableStringXml(SecurityElement.Escape(FirstName), "firstName")}
+				{NullableStringXml(SecurityElement.Escape(LastName), "lastName")}
+				{NullableStringXml(CompanyId, "companyId")}
+				{NullableStringXml(SecurityElement.Escape(Division), "division")}
+				{NullableStringXml(SecurityElement.Escape(Profession), "profession")}
+				{NullableStringXml(SecurityElement.Escape(Position), "position")}
+				{NullableStringXml(SecurityElement.Escape(Title), "title")}
+				{NullableStringXml(SecurityElement.Escape(Salutation), "salutation")}
+				{(Address == null ? "" : GetAddressXml())}
+				{GroupIds?.ToStringXml() ?? ""}",
+                "contactChange");
+
+        /// <summary>
+        /// Called only when Address is not null. Phone, mail and postal code values are not
+        /// escaped, while location, country and street are.
+        /// </summary>
+        private string GetAddressXml() =>
+            NullableStringXml(
+                $@"
+				{NullableStringXml(Address.InternalNumber, "internalNumber")}
+				{NullableStringXml(Address.Phone1, "phone1")}
+				{NullableStringXml(Address.Phone2, "phone2")}
+				{NullableStringXml(Address.Phone3, "phone3")}
+				{NullableStringXml(Address.Mobile1, "mobile1")}
+				{NullableStringXml(Address.Mobile2, "mobile2")}
+				{NullableStringXml(Address.Fax, "fax")}
+				{NullableStringXml(Address.EMail, "email")}
+				{NullableStringXml(SecurityElement.Escape(Address.Location), "location")}
+				{NullableStringXml(SecurityElement.Escape(Address.Country), "country")}
+				{NullableStringXml(Address.PostalCode, "postalCode")}
+				{NullableStringXml(SecurityElement.Escape(Address.StreetAndNumber), "streetAndNumber")}",
+                "personAddress");
+    }
+}
