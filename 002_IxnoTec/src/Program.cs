@@ -32,10 +32,10 @@ namespace IxnoTec
                         return;
                     }
 
-                    // Path.GetTempPath returns a path ending in a backslash, so one is added here
+                    // Path.GetTempPath returns a path ending in a separator, so one is added here
                     // to let the comparison below match.
-                    if (!currentDir.EndsWith("\\"))
-                        currentDir += "\\";
+                    if (!currentDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                        currentDir += Path.DirectorySeparatorChar;
 
                     string tmpFile = "";
                     string tmpFile_2 = "";
@@ -89,7 +89,7 @@ namespace IxnoTec
                 else
                 {
                     // No dir specified. Copy exe to temp and launch it
-                    if (currentDir.TrimEnd('\\') != tempPath.TrimEnd('\\'))
+                    if (currentDir.TrimEnd(Path.DirectorySeparatorChar) != tempPath.TrimEnd(Path.DirectorySeparatorChar))
                     {
                         string source_file = Assembly.GetEntryAssembly().Location;
                         string fileName = Path.GetFileName(source_file);

@@ -119,9 +119,9 @@ namespace HashChecker
                 Console.WriteLine(string.Format("Outputfile is {0}.", outputfile));
                 int count = 0;
 
-                // Ending root with a backslash lets the Replace below leave a relative path, e.g.
+                // Ending root with a separator lets the Replace below leave a relative path, e.g.
                 // root "C:\data\" turns "C:\data\a\b.txt" into "a\b.txt".
-                string root = directory + (directory.EndsWith("\\") ? "" : "\\");
+                string root = directory + (directory.EndsWith(Path.DirectorySeparatorChar.ToString()) ? "" : Path.DirectorySeparatorChar.ToString());
                 using (var md5 = MD5.Create())
                 {
                     StringBuilder sb = new StringBuilder();

@@ -26,7 +26,7 @@ namespace Velrovo.IXNERO.DataLayer
          Validate.IsNotNull(nameof(database), database, nameof(SelectPrimary));
          // Keys must be positive, so zero or a negative id is rejected before any query runs.
          Validate.IsGreaterThanZero(nameof(accountid), accountid, nameof(SelectPrimary));
-         return database.SqlSelect<ACCOUNT>(Where.KeyFields).Execute(new ACCOUNT
+         return database.SqlSelect<ACCOUNT>(Where.Primary).Execute(new ACCOUNT
             {
                ACCOUNTID = accountid
             }, transaction
@@ -35,15 +35,15 @@ namespace Velrovo.IXNERO.DataLayer
 
       /// <summary>
       /// Filters on every argument that is not null, combined with AND. By default only rows with
-      /// VALID = 1 are returned. Pass valid: null to include soft-deleted rows as well.
+      /// VALID = 1 are returned. Pass activeData: null to include soft-deleted rows as well.
       /// </summary>
       public static IEnumerable<ACCOUNT> SelectBy(IDatabase database,
-         int? account_typeid = null, int? provisioningid = null, string alias = null,
+         int? accountTypeId = null, int? provisioningId = null, string alias = null,
          string username = null, string password = null, string server = null, string realm = null, int? port = null,
          int? sslport = null, int? transport_typeid = null, string phonenumber = null,
          string voiceboxnumber = null, int? autoconnect = null,
          int? provisioned = null, string voiceboxdeflect = null, int? defaultout = null, string mobilenumber = null,
-         int? valid = 1,
+         int? activeData = 1,
          IDbTransaction transaction = null
       )
       {
@@ -53,12 +53,12 @@ namespace Velrovo.IXNERO.DataLayer
          // is always appended last, without the suffix.
          StringBuilder whereClause = new StringBuilder();
 
-         if (account_typeid != null)
+         if (accountTypeId != null)
          {
             whereClause.Append($"{nameof(ACCOUNT_TYPEID)} = @{nameof(ACCOUNT_TYPEID)} AND ");
          }
 
-         if (provisioningid != null)
+         if (provisioningId != null)
          {
             whereClause.Append($"{nameof(PROVISIONINGID)} = @{nameof(PROVISIONINGID)} AND ");
          }
@@ -140,7 +140,7 @@ namespace Velrovo.IXNERO.DataLayer
 
          // When valid is null, the clause is left with a trailing " AND " from the last filter. If
          // every argument is null, the clause stays empty.
-         if (valid != null)
+         if (activeData != null)
          {
             whereClause.Append($"{nameof(VALID)} = @{nameof(VALID)}");
          }
@@ -155,10 +155,10 @@ namespace Velrovo.IXNERO.DataLayer
 
          // Every parameter is supplied, with null for the unused ones. Each name must match the
          // "@" + nameof(...) text built above, or its condition loses its value.
-         return database.SqlSelect<ACCOUNT>(Where.Parameterized, whereClause.ToString(),
+         return database.SqlSelect<ACCOUNT>(Where.NoneOrCustom, whereClause.ToString(),
             database.GetParameters(
-               "@ACCOUNT_TYPEID", DbType.Int32, account_typeid,
-               "@PROVISIONINGID", DbType.Int32, provisioningid,
+               "@ACCOUNT_TYPEID", DbType.Int32, accountTypeId,
+               "@PROVISIONINGID", DbType.Int32, provisioningId,
                "@ALIAS", DbType.String, alias,
                "@USERNAME", DbType.String, username,
                "@PASSWORD", DbType.String, password,
@@ -174,12 +174,12 @@ namespace Velrovo.IXNERO.DataLayer
                "@VOICEBOXDEFLECT", DbType.String, voiceboxdeflect,
                "@DEFAULTOUT", DbType.Int32, defaultout,
                "@MOBILENUMBER", DbType.String, mobilenumber,
-               "@VALID", DbType.Int32, valid)
+               "@VALID", DbType.Int32, activeData)
             ).Execute(transaction: transaction).SuccessOrThrow().MappedData<ACCOUNT>();
       }
 
       [DataMap(DbType.Int32)]
-      [DataMapPK(SequenceType = SequenceType.PlatformSequence)]
+      [DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
       public int ACCOUNTID { get; set; }
 
       [DataMap(DbType.Int32)]
@@ -248,7 +248,7 @@ namespace Velrovo.IXNERO.DataLayer
       public QueryResult Update(IDatabase database, IDbTransaction transaction = null)
       {
          Validate.IsNotNull(nameof(database), database, nameof(Update));
-         return database.SqlUpdate<ACCOUNT>(Where.KeyFields)
+         return database.SqlUpdate<ACCOUNT>(Where.Primary)
             .Execute(this, transaction);
       }
 
@@ -258,7 +258,7 @@ namespace Velrovo.IXNERO.DataLayer
       public QueryResult Erase(IDatabase database, IDbTransaction transaction = null)
       {
          Validate.IsNotNull(nameof(database), database, nameof(Erase));
-         return database.SqlDelete<ACCOUNT>(Where.KeyFields)
+         return database.SqlDelete<ACCOUNT>(Where.Primary)
             .Execute(this, transaction);
       }
 
@@ -272,7 +272,7 @@ namespace Velrovo.IXNERO.DataLayer
          // VALID is changed on this object before the query runs, so it stays No even if the
          // update fails.
          VALID = (int)DB.YesNo.No;
-         return database.SqlUpdate<ACCOUNT>(Where.KeyFields)
+         return database.SqlUpdate<ACCOUNT>(Where.Primary)
             .Execute(this, transaction);
       }
 
@@ -283,7 +283,7 @@ namespace Velrovo.IXNERO.DataLayer
       {
          Validate.IsNotNull(nameof(database), database, nameof(Undelete));
          VALID = (int)DB.YesNo.Yes;
-         return database.SqlUpdate<ACCOUNT>(Where.KeyFields)
+         return database.SqlUpdate<ACCOUNT>(Where.Primary)
             .Execute(this, transaction);
       }
    }

@@ -22,7 +22,7 @@ namespace Velrovo.IXNERO.DataLayer
       {
          Validate.IsNotNull(nameof(database), database, nameof(SelectPrimary));
          Validate.IsGreaterThanZero(nameof(account_typeid), account_typeid, nameof(SelectPrimary));
-         return database.SqlSelect<ACCOUNT_TYPE>(Where.KeyFields).Execute(new ACCOUNT_TYPE
+         return database.SqlSelect<ACCOUNT_TYPE>(Where.Primary).Execute(new ACCOUNT_TYPE
          {
             ACCOUNT_TYPEID = account_typeid
          }, transaction).SuccessOrThrow().MappedData<ACCOUNT_TYPE>().FirstOrDefault();
@@ -62,7 +62,7 @@ namespace Velrovo.IXNERO.DataLayer
 
          // Both parameters are always passed, with null for an unused one. Their names must match
          // the clause text.
-         return database.SqlSelect<ACCOUNT_TYPE>(Where.Parameterized, whereClause.ToString(),
+         return database.SqlSelect<ACCOUNT_TYPE>(Where.NoneOrCustom, whereClause.ToString(),
             database.GetParameters(
                "@NAME", DbType.String, name,
                "@VALID", DbType.Int32, valid)
@@ -70,7 +70,7 @@ namespace Velrovo.IXNERO.DataLayer
       }
 
       [DataMap(DbType.Int32)]
-      [DataMapPK(SequenceType = SequenceType.PlatformSequence)]
+      [DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
       public int ACCOUNT_TYPEID { get; set; }
 
       [DataMap(DbType.String)] public string NAME { get; set; } = "";
@@ -94,7 +94,7 @@ namespace Velrovo.IXNERO.DataLayer
       public QueryResult Update(IDatabase database, IDbTransaction transaction = null)
       {
          Validate.IsNotNull(nameof(database), database, nameof(Update));
-         return database.SqlUpdate<ACCOUNT_TYPE>(Where.KeyFields)
+         return database.SqlUpdate<ACCOUNT_TYPE>(Where.Primary)
             .Execute(this, transaction);
       }
 
@@ -104,7 +104,7 @@ namespace Velrovo.IXNERO.DataLayer
       public QueryResult Erase(IDatabase database, IDbTransaction transaction = null)
       {
          Validate.IsNotNull(nameof(database), database, nameof(Erase));
-         return database.SqlDelete<ACCOUNT_TYPE>(Where.KeyFields)
+         return database.SqlDelete<ACCOUNT_TYPE>(Where.Primary)
             .Execute(this, transaction);
       }
 
@@ -116,7 +116,7 @@ namespace Velrovo.IXNERO.DataLayer
       {
          Validate.IsNotNull(nameof(database), database, nameof(Delete));
          VALID = (int)DB.YesNo.No;
-         return database.SqlUpdate<ACCOUNT_TYPE>(Where.KeyFields)
+         return database.SqlUpdate<ACCOUNT_TYPE>(Where.Primary)
             .Execute(this, transaction);
       }
 
@@ -127,7 +127,7 @@ namespace Velrovo.IXNERO.DataLayer
       {
          Validate.IsNotNull(nameof(database), database, nameof(Undelete));
          VALID = (int)DB.YesNo.Yes;
-         return database.SqlUpdate<ACCOUNT_TYPE>(Where.KeyFields)
+         return database.SqlUpdate<ACCOUNT_TYPE>(Where.Primary)
             .Execute(this, transaction);
       }
    }

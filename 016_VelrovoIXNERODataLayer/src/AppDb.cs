@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Velrovo.IXNERO.Resources.Const;
+using static Velrovo.IXNERO.Resources.Const;
 using Velrovo.Platform.Data;
 using Velrovo.Platform.Data.Sqlite;
 using Velrovo.Platform.Toolbox;

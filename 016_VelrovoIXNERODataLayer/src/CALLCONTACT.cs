@@ -22,7 +22,7 @@ namespace Velrovo.IXNERO.DataLayer
          
          // The key travels in the probe object and the empty clause leaves matching to the mapper,
          // so an id with no row yields null instead of throwing.
-         return database.SqlSelect<CALLCONTACT>(Where.AND, "").Execute(new CALLCONTACT {CALLCONTACTID = callcontactid}, transaction).SuccessOrThrow().MappedData<CALLCONTACT>().FirstOrDefault();
+         return database.SqlSelect<CALLCONTACT>(Where.Primary, "").Execute(new CALLCONTACT {CALLCONTACTID = callcontactid}, transaction).SuccessOrThrow().MappedData<CALLCONTACT>().FirstOrDefault();
       }
       
       /// <summary>
@@ -93,10 +93,10 @@ namespace Velrovo.IXNERO.DataLayer
          // match the placeholders above exactly.
          var parameters = database.GetParameters("@CALLHISTORYID", DbType.Int32, callhistoryid, "@PHONENUMBER", DbType.String, phonenumber, "@NAME", DbType.String, name, "@FIRSTNAME", DbType.String, firstname, "@COMPANY", DbType.String, company, "@AVATAR", DbType.Binary, avatar, "@ISINCOMING", DbType.Int32, isincoming, "@CROWNID", DbType.Int64, crownid, "@JID", DbType.String, jid, "@CRMURI", DbType.String, crmuri, "@VALID", DbType.Int32, valid);
          
-         return database.SqlSelect<CALLCONTACT>(Where.WHERE, whereClause.ToString(), parameters).Execute(null, transaction).SuccessOrThrow().MappedData<CALLCONTACT>();
+         return database.SqlSelect<CALLCONTACT>(Where.NoneOrCustom, whereClause.ToString(), parameters).Execute(null, transaction).SuccessOrThrow().MappedData<CALLCONTACT>();
       }
       
-      [DataMap(DbType.Int32), DataMapPK(SequenceType = SequenceType.TABLE_SEQUENCE)]
+      [DataMap(DbType.Int32), DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
       public int CALLCONTACTID { get; set; }
 
       /// <summary>
@@ -155,7 +155,7 @@ namespace Velrovo.IXNERO.DataLayer
       {
          Validate.IsNotNull("database", database, "Update");
 
-         return database.SqlUpdate<CALLCONTACT>(Where.AND).Execute(this, transaction);
+         return database.SqlUpdate<CALLCONTACT>(Where.Primary).Execute(this, transaction);
       }
       
       /// <summary>
@@ -165,7 +165,7 @@ namespace Velrovo.IXNERO.DataLayer
       {
          Validate.IsNotNull("database", database, "Erase");
 
-         return database.SqlDelete<CALLCONTACT>(Where.AND).Execute(this, transaction);
+         return database.SqlDelete<CALLCONTACT>(Where.Primary).Execute(this, transaction);
       }
       
       public QueryResult Delete(IDatabase database, IDbTransaction transaction = null)
@@ -175,7 +175,7 @@ namespace Velrovo.IXNERO.DataLayer
          // VALID is changed on this instance before the update runs, so it stays 0 even if the
          // update fails.
          VALID = 0;
-         return database.SqlUpdate<CALLCONTACT>(Where.AND).Execute(this, transaction);
+         return database.SqlUpdate<CALLCONTACT>(Where.Primary).Execute(this, transaction);
       }
       
       public QueryResult Undelete(IDatabase database, IDbTransaction transaction = null)
@@ -184,7 +184,7 @@ namespace Velrovo.IXNERO.DataLayer
 
          // Like Delete, the flag is set in memory first and is not reverted if the update fails.
          VALID = 1;
-         return database.SqlUpdate<CALLCONTACT>(Where.AND).Execute(this, transaction);
+         return database.SqlUpdate<CALLCONTACT>(Where.Primary).Execute(this, transaction);
       }
    }
 }

@@ -21,7 +21,7 @@ namespace Velrovo.IXNERO.DataLayer
          Validate.IsGreaterThanZero("callhistoryid", callhistoryid, "SelectPrimary");
          
          // Returns null when no row has this id; a failed query throws through SuccessOrThrow.
-         return database.SqlSelect<CALLHISTORY>(Where.AND, "").Execute(new CALLHISTORY {CALLHISTORYID = callhistoryid}, transaction).SuccessOrThrow().MappedData<CALLHISTORY>().FirstOrDefault();
+         return database.SqlSelect<CALLHISTORY>(Where.Primary, "").Execute(new CALLHISTORY {CALLHISTORYID = callhistoryid}, transaction).SuccessOrThrow().MappedData<CALLHISTORY>().FirstOrDefault();
       }
       
       /// <summary>
@@ -91,10 +91,10 @@ namespace Velrovo.IXNERO.DataLayer
          // must match its entry here.
          var parameters = database.GetParameters("@CALLID", DbType.String, callid, "@OTHERCALLIDS", DbType.String, othercallids, "@DURATIONSECONDS", DbType.Int32, durationseconds, "@ENDSTATUS", DbType.String, endstatus, "@ROUTENAME", DbType.String, routename, "@HASNOTES", DbType.Int32, hasnotes, "@DEVICEID", DbType.Int64, deviceid, "@VOICEBOXMESSAGEID", DbType.Int64, voiceboxmessageid, "@VOICEMESSAGEDISKLOCATION", DbType.String, voicemessagedisklocation, "@VOICEMESSAGEPLAYED", DbType.Int32, voicemessageplayed, "@VALID", DbType.Int32, valid);
          
-         return database.SqlSelect<CALLHISTORY>(Where.WHERE, whereClause.ToString(), parameters).Execute(null, transaction).SuccessOrThrow().MappedData<CALLHISTORY>();
+         return database.SqlSelect<CALLHISTORY>(Where.NoneOrCustom, whereClause.ToString(), parameters).Execute(null, transaction).SuccessOrThrow().MappedData<CALLHISTORY>();
       }
       
-      [DataMap(DbType.Int32), DataMapPK(SequenceType = SequenceType.TABLE_SEQUENCE)]
+      [DataMap(DbType.Int32), DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
       public int CALLHISTORYID { get; set; }
 
       [DataMap(DbType.String)]
@@ -165,7 +165,7 @@ namespace Velrovo.IXNERO.DataLayer
       {
          Validate.IsNotNull("database", database, "Update");
 
-         return database.SqlUpdate<CALLHISTORY>(Where.AND).Execute(this, transaction);
+         return database.SqlUpdate<CALLHISTORY>(Where.Primary).Execute(this, transaction);
       }
       
       /// <summary>
@@ -175,7 +175,7 @@ namespace Velrovo.IXNERO.DataLayer
       {
          Validate.IsNotNull("database", database, "Erase");
 
-         return database.SqlDelete<CALLHISTORY>(Where.AND).Execute(this, transaction);
+         return database.SqlDelete<CALLHISTORY>(Where.Primary).Execute(this, transaction);
       }
       
       public QueryResult Delete(IDatabase database, IDbTransaction transaction = null)
@@ -184,7 +184,7 @@ namespace Velrovo.IXNERO.DataLayer
 
          // Changes the instance before writing it, and the change stays even if the update fails.
          VALID = 0;
-         return database.SqlUpdate<CALLHISTORY>(Where.AND).Execute(this, transaction);
+         return database.SqlUpdate<CALLHISTORY>(Where.Primary).Execute(this, transaction);
       }
       
       public QueryResult Undelete(IDatabase database, IDbTransaction transaction = null)
@@ -193,7 +193,7 @@ namespace Velrovo.IXNERO.DataLayer
 
          // Restores the row by writing VALID back as 1 through an ordinary update.
          VALID = 1;
-         return database.SqlUpdate<CALLHISTORY>(Where.AND).Execute(this, transaction);
+         return database.SqlUpdate<CALLHISTORY>(Where.Primary).Execute(this, transaction);
       }
    }
 }

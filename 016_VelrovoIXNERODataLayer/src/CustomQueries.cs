@@ -6,7 +6,7 @@ using Velrovo.Platform.Logging;
 using Velrovo.Platform.Toolbox;
 
 using Velrovo.UniConnect.Logging;
-using Velrovo.IXNERO.Resources.Const;
+using static Velrovo.IXNERO.Resources.Const;
 
 namespace Velrovo.IXNERO.DataLayer
 {
@@ -252,7 +252,7 @@ namespace Velrovo.IXNERO.DataLayer
             return
                 database.SqlSelect<VW_TEAMVIEW>
                 (
-                    Where.AllConditions,
+                    Where.NoneOrCustom,
                     sb.ToString(),
                     database.GetParameters(new object[] {  "@TEAMVIEWID", DbType.Int32, teamviewid 
                                                             , "@ACCOUNTID", DbType.Int32, accountid 

@@ -18,12 +18,12 @@ namespace Velrovo.IXNERO.DataLayer
       /// Filters on the arguments that are not null. Valid defaults to 1, so soft-deleted messages
       /// are hidden unless null is passed.
       /// </summary>
-      public static IEnumerable<DNDMESSAGE> SelectBy (IDatabase database, int? dndmessageid = null, string text = null, int? valid = 1, IDbTransaction transaction = null)
+      public static IEnumerable<DNDMESSAGE> SelectBy (IDatabase database, int? dndMessageId = null, string text = null, int? top = 1, IDbTransaction transaction = null)
       {
          Validate.IsNotNull("database", database, "SelectBy");
          
          StringBuilder whereClause = new StringBuilder();
-         if (dndmessageid.HasValue)
+         if (dndMessageId.HasValue)
          {
             whereClause.Append("DNDMESSAGEID = @DNDMESSAGEID AND ");
          }
@@ -31,7 +31,7 @@ namespace Velrovo.IXNERO.DataLayer
          {
             whereClause.Append("TEXT = @TEXT AND ");
          }
-         if (valid.HasValue)
+         if (top.HasValue)
          {
             whereClause.Append("VALID = @VALID");
          }
@@ -44,12 +44,12 @@ namespace Velrovo.IXNERO.DataLayer
 
          // Every parameter is bound whether or not its test was used; names must match the
          // placeholders.
-         var parameters = database.GetParameters("@DNDMESSAGEID", DbType.Int32, dndmessageid, "@TEXT", DbType.String, text, "@VALID", DbType.Int32, valid);
+         var parameters = database.GetParameters("@DNDMESSAGEID", DbType.Int32, dndMessageId, "@TEXT", DbType.String, text, "@VALID", DbType.Int32, top);
          
-         return database.SqlSelect<DNDMESSAGE>(Where.WHERE, whereClause.ToString(), parameters).Execute(null, transaction).SuccessOrThrow().MappedData<DNDMESSAGE>();
+         return database.SqlSelect<DNDMESSAGE>(Where.NoneOrCustom, whereClause.ToString(), parameters).Execute(null, transaction).SuccessOrThrow().MappedData<DNDMESSAGE>();
       }
       
-      [DataMap(DbType.Int32), DataMapPK(SequenceType = SequenceType.TABLE_SEQUENCE)]
+      [DataMap(DbType.Int32), DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
       public int DNDMESSAGEID { get; set; }
 
       [DataMap(DbType.String)]
@@ -75,7 +75,7 @@ namespace Velrovo.IXNERO.DataLayer
       {
          Validate.IsNotNull("database", database, "Update");
 
-         return database.SqlUpdate<DNDMESSAGE>(Where.AND).Execute(this, transaction);
+         return database.SqlUpdate<DNDMESSAGE>(Where.Primary).Execute(this, transaction);
       }
       
       public QueryResult Erase(IDatabase database, IDbTransaction transaction = null)
@@ -83,7 +83,7 @@ namespace Velrovo.IXNERO.DataLayer
          Validate.IsNotNull("database", database, "Erase");
 
          // Removes the row for good, unlike Delete.
-         return database.SqlDelete<DNDMESSAGE>(Where.AND).Execute(this, transaction);
+         return database.SqlDelete<DNDMESSAGE>(Where.Primary).Execute(this, transaction);
       }
       
       public QueryResult Delete(IDatabase database, IDbTransaction transaction = null)
@@ -93,7 +93,7 @@ namespace Velrovo.IXNERO.DataLayer
          // The flag is set on the instance before the update and is not reverted if the update
          // fails.
          VALID = 0;
-         return database.SqlUpdate<DNDMESSAGE>(Where.AND).Execute(this, transaction);
+         return database.SqlUpdate<DNDMESSAGE>(Where.Primary).Execute(this, transaction);
       }
       
       public QueryResult Undelete(IDatabase database, IDbTransaction transaction = null)
@@ -101,7 +101,7 @@ namespace Velrovo.IXNERO.DataLayer
          Validate.IsNotNull("database", database, "Undelete");
 
          VALID = 1;
-         return database.SqlUpdate<DNDMESSAGE>(Where.AND).Execute(this, transaction);
+         return database.SqlUpdate<DNDMESSAGE>(Where.Primary).Execute(this, transaction);
       }
    }
 }

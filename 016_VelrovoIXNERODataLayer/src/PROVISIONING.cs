@@ -10,7 +10,7 @@ namespace Velrovo.IXNERO.DataLayer
 {
     /// <summary>
     /// Maps this class onto the PROVISIONING table. Each mapped property below is one column, and
-    /// PROVISIONINGID is the key used by every Where.PKOnly statement.
+    /// PROVISIONINGID is the key used by every Where.Primary statement.
     /// </summary>
     [DataMappedClass("PROVISIONING")]
     public class PROVISIONING : IDataHolder
@@ -26,7 +26,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             // The empty extra clause leaves the filter to the key alone, taken from the probe
             // object's PROVISIONINGID.
-            return database.SqlSelect<PROVISIONING>(Where.PKOnly, ""
+            return database.SqlSelect<PROVISIONING>(Where.Primary, ""
             ).Execute(new PROVISIONING()
             {
                 PROVISIONINGID = provisioningid,
@@ -38,7 +38,7 @@ namespace Velrovo.IXNERO.DataLayer
         /// default valid is 1, so soft-deleted rows are left out unless the caller passes null or
         /// 0.
         /// </summary>
-        public static IEnumerable<PROVISIONING> SelectBy(IDatabase database, string uuid = null, string server = null, string lastxml = null, long? checksum = null, string alias = null, string pepper = null, string salt = null, string hotdeskingid = null, int? autoconnect = null, int? personid = null, int? valid = 1, IDbTransaction transaction = null)
+        public static IEnumerable<PROVISIONING> SelectBy(IDatabase database, string uuid = null, string server = null, string lastxml = null, long? checksum = null, string alias = null, string pepper = null, string salt = null, string hotdeskingid = null, int? autoconnect = null, int? personid = null, int? activeData = 1, IDbTransaction transaction = null)
         {
             Validate.IsNotNull(nameof(database), database, nameof(SelectBy));
 
@@ -55,7 +55,7 @@ namespace Velrovo.IXNERO.DataLayer
             if (personid != null) { where.Append("PERSONID = @PERSONID AND "); }
             // VALID is appended last and has no trailing AND, so it must stay the final clause.
             // With uuid "x" and valid 1 the filter is "UUID = @UUID AND VALID = @VALID".
-            if (valid != null) { where.Append("VALID = @VALID"); }
+            if (activeData != null) { where.Append("VALID = @VALID"); }
 
             // When valid is null, the last clause still ends in " AND ", and cutting 5 characters
             // removes it. For example, "UUID = @UUID AND " becomes "UUID = @UUID". With every
@@ -67,7 +67,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlSelect<PROVISIONING>(
-                  Where.AllKeys
+                  Where.NoneOrCustom
                 , where.ToString()
                 , database.GetParameters(
                   "@UUID", DbType.String, uuid
@@ -80,13 +80,13 @@ namespace Velrovo.IXNERO.DataLayer
                 , "@HOTDESKINGID", DbType.String, hotdeskingid
                 , "@AUTOCONNECT", DbType.Int32, autoconnect
                 , "@PERSONID", DbType.Int32, personid
-                , "@VALID", DbType.Int32, valid
+                , "@VALID", DbType.Int32, activeData
                 )
                 ).Execute(transaction:transaction).SuccessOrThrow().MappedData<PROVISIONING>();
         }
 
         [DataMap(DbType.Int32)]
-        [DataMapPK(SequenceType = SequenceType.Table)]
+        [DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
         public int PROVISIONINGID { get; set; }
         [DataMap(DbType.String)]
         public string UUID { get; set; } = "";
@@ -141,7 +141,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlUpdate<PROVISIONING>(
-                  Where.PKOnly
+                  Where.Primary
                 , ""
                 ).Execute(
                     this
@@ -156,7 +156,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlDelete<PROVISIONING>(
-                  Where.PKOnly
+                  Where.Primary
                 , ""
                 ).Execute(
                     this
@@ -175,7 +175,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlUpdate<PROVISIONING>(
-                  Where.PKOnly
+                  Where.Primary
                 , ""
                 ).Execute(
                     this
@@ -194,7 +194,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlUpdate<PROVISIONING>(
-                  Where.PKOnly
+                  Where.Primary
                 , ""
                 ).Execute(
                     this

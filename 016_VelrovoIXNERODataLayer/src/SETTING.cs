@@ -10,7 +10,7 @@ namespace Velrovo.IXNERO.DataLayer
 {
     /// <summary>
     /// Maps this class onto the SETTING table. Each row is one named value, and PROVISIONINGID
-    /// links it to a profile. SETTINGID is the key for all Where.PKOnly statements.
+    /// links it to a profile. SETTINGID is the key for all Where.Primary statements.
     /// </summary>
     [DataMappedClass("SETTING")]
     public class SETTING : IDataHolder
@@ -24,7 +24,7 @@ namespace Velrovo.IXNERO.DataLayer
             Validate.IsNotNull(nameof(database), database, nameof(SelectPrimary));
             Validate.IsGreaterThanZero(nameof(settingid), settingid, nameof(SelectPrimary));
 
-            return database.SqlSelect<SETTING>(Where.PKOnly, ""
+            return database.SqlSelect<SETTING>(Where.Primary, ""
             ).Execute(new SETTING()
             {
                 SETTINGID = settingid,
@@ -59,7 +59,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlSelect<SETTING>(
-                  Where.AllKeys
+                  Where.NoneOrCustom
                 , where.ToString()
                 , database.GetParameters(
                   "@PROVISIONINGID", DbType.Int32, provisioningid
@@ -73,7 +73,7 @@ namespace Velrovo.IXNERO.DataLayer
         }
 
         [DataMap(DbType.Int32)]
-        [DataMapPK(SequenceType = SequenceType.Table)]
+        [DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
         public int SETTINGID { get; set; }
         /// <summary>
         /// Nullable, so a setting can exist without a profile. SelectBy cannot filter for a null
@@ -117,7 +117,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlUpdate<SETTING>(
-                  Where.PKOnly
+                  Where.Primary
                 , ""
                 ).Execute(
                     this
@@ -132,7 +132,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlDelete<SETTING>(
-                  Where.PKOnly
+                  Where.Primary
                 , ""
                 ).Execute(
                     this
@@ -150,7 +150,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlUpdate<SETTING>(
-                  Where.PKOnly
+                  Where.Primary
                 , ""
                 ).Execute(
                     this
@@ -168,7 +168,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlUpdate<SETTING>(
-                  Where.PKOnly
+                  Where.Primary
                 , ""
                 ).Execute(
                     this

@@ -9,7 +9,7 @@ using Velrovo.Platform.Toolbox;
 namespace Velrovo.IXNERO.DataLayer
 {
     /// <summary>
-    /// Maps this class onto the TEAMVIEW contact table. TEAMVIEWID is the key for all Where.PKOnly
+    /// Maps this class onto the TEAMVIEW contact table. TEAMVIEWID is the key for all Where.Primary
     /// statements.
     /// </summary>
     [DataMappedClass("TEAMVIEW")]
@@ -24,7 +24,7 @@ namespace Velrovo.IXNERO.DataLayer
             Validate.IsNotNull(nameof(database), database, nameof(SelectPrimary));
             Validate.IsGreaterThanZero(nameof(teamviewid), teamviewid, nameof(SelectPrimary));
 
-            return database.SqlSelect<TEAMVIEW>(Where.PKOnly, ""
+            return database.SqlSelect<TEAMVIEW>(Where.Primary, ""
             ).Execute(new TEAMVIEW()
             {
                 TEAMVIEWID = teamviewid,
@@ -80,7 +80,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlSelect<TEAMVIEW>(
-                  Where.AllKeys
+                  Where.NoneOrCustom
                 , where.ToString()
                 , database.GetParameters(
                   "@ACCOUNTID", DbType.Int32, accountid
@@ -112,7 +112,7 @@ namespace Velrovo.IXNERO.DataLayer
         }
 
         [DataMap(DbType.Int32)]
-        [DataMapPK(SequenceType = SequenceType.Table)]
+        [DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
         public int TEAMVIEWID { get; set; }
         [DataMap(DbType.Int32)]
         [DataMapFK(nameof(TEAMVIEW), nameof(TEAMVIEW.ACCOUNTID))]
@@ -202,7 +202,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlUpdate<TEAMVIEW>(
-                  Where.PKOnly
+                  Where.Primary
                 , ""
                 ).Execute(
                     this
@@ -217,7 +217,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlDelete<TEAMVIEW>(
-                  Where.PKOnly
+                  Where.Primary
                 , ""
                 ).Execute(
                     this
@@ -236,7 +236,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlUpdate<TEAMVIEW>(
-                  Where.PKOnly
+                  Where.Primary
                 , ""
                 ).Execute(
                     this
@@ -254,7 +254,7 @@ namespace Velrovo.IXNERO.DataLayer
 
             return
                 database.SqlUpdate<TEAMVIEW>(
-                  Where.PKOnly
+                  Where.Primary
                 , ""
                 ).Execute(
                     this

@@ -36,7 +36,7 @@ namespace Velrovo.IXNERO.DataLayer
             // Only the key is filled in; the generated select takes its WHERE values from this
             // holder, so the other columns keep their defaults and are not used for matching.
             var holder = new TEAMVIEW_GROUP { TEAMVIEW_GROUPID=teamview_groupid };
-            var query = database.SqlSelect<TEAMVIEW_GROUP>();
+            var query = database.SqlSelect<TEAMVIEW_GROUP>(Where.Primary);
             // SuccessOrThrow turns a failed query into an exception, so callers never get back a
             // half-failed result.
             var qr = query.Execute(holder, transaction).SuccessOrThrow();
@@ -75,7 +75,7 @@ namespace Velrovo.IXNERO.DataLayer
             if(sql.ToString().EndsWith(" AND ")) sql.Length-=5;
             // All four parameters are always passed, even ones whose clause was skipped, so the
             // names in the clause text and in this list must stay in step.
-            var query=database.SqlSelect<TEAMVIEW_GROUP>(Where.Custom,sql.ToString(),
+            var query=database.SqlSelect<TEAMVIEW_GROUP>(Where.NoneOrCustom,sql.ToString(),
                 database.GetParameters(
                     "@ACCOUNTID",DbType.Int32,accountid,
                     "@NAME",DbType.String,name,
@@ -116,7 +116,7 @@ namespace Velrovo.IXNERO.DataLayer
         public QueryResult Update(IDatabase database, IDbTransaction transaction = null)
         {
             Validate.IsNotNull(nameof(database), database, nameof(Update));
-            var query = database.SqlUpdate<TEAMVIEW_GROUP>();
+            var query = database.SqlUpdate<TEAMVIEW_GROUP>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -131,7 +131,7 @@ namespace Velrovo.IXNERO.DataLayer
         public QueryResult Erase(IDatabase database, IDbTransaction transaction = null)
         {
             Validate.IsNotNull(nameof(database), database, nameof(Erase));
-            var query = database.SqlDelete<TEAMVIEW_GROUP>();
+            var query = database.SqlDelete<TEAMVIEW_GROUP>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -151,7 +151,7 @@ namespace Velrovo.IXNERO.DataLayer
             // even if the update fails. Every other mapped column is written back from this
             // instance as well.
             VALID=0;
-            var query = database.SqlUpdate<TEAMVIEW_GROUP>();
+            var query = database.SqlUpdate<TEAMVIEW_GROUP>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -170,7 +170,7 @@ namespace Velrovo.IXNERO.DataLayer
             // As with Delete, the flag is set in memory first and the update then writes the whole
             // row, including any other unsaved edits on this instance.
             VALID=1;
-            var query = database.SqlUpdate<TEAMVIEW_GROUP>();
+            var query = database.SqlUpdate<TEAMVIEW_GROUP>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -181,7 +181,7 @@ namespace Velrovo.IXNERO.DataLayer
         /// assign TEAMVIEW_GROUPID.
         /// </summary>
         [DataMap(DbType.Int32)]
-        [DataMapPK(SequenceType = SequenceType.Custom)]
+        [DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
         public int TEAMVIEW_GROUPID { get; set; }
         
         [DataMap(DbType.Int32)]

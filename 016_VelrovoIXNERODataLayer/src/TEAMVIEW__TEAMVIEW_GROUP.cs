@@ -35,7 +35,7 @@ namespace Velrovo.IXNERO.DataLayer
             // Only the key is set; the generated select matches on it, and the other fields keep
             // their defaults.
             var holder = new TEAMVIEW__TEAMVIEW_GROUP { TEAMVIEW__TEAMVIEW_GROUPID=teamview__teamview_groupid };
-            var query = database.SqlSelect<TEAMVIEW__TEAMVIEW_GROUP>();
+            var query = database.SqlSelect<TEAMVIEW__TEAMVIEW_GROUP>(Where.Primary);
             // A failed query throws here instead of returning an unsuccessful result.
             var qr = query.Execute(holder, transaction).SuccessOrThrow();
             // Returns null when no link row has this key.
@@ -69,7 +69,7 @@ namespace Velrovo.IXNERO.DataLayer
             if(sql.ToString().EndsWith(" AND ")) sql.Length-=5;
             // Parameters are listed for every filter, even skipped ones, so their names must match
             // the clause text above.
-            var query=database.SqlSelect<TEAMVIEW__TEAMVIEW_GROUP>(Where.Custom,sql.ToString(),
+            var query=database.SqlSelect<TEAMVIEW__TEAMVIEW_GROUP>(Where.NoneOrCustom,sql.ToString(),
                 database.GetParameters(
                     "@TEAMVIEWID",DbType.Int32,teamviewid,
                     "@TEAMVIEW_GROUPID",DbType.Int32,teamview_groupid,
@@ -108,7 +108,7 @@ namespace Velrovo.IXNERO.DataLayer
         public QueryResult Update(IDatabase database, IDbTransaction transaction = null)
         {
             Validate.IsNotNull(nameof(database), database, nameof(Update));
-            var query = database.SqlUpdate<TEAMVIEW__TEAMVIEW_GROUP>();
+            var query = database.SqlUpdate<TEAMVIEW__TEAMVIEW_GROUP>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -123,7 +123,7 @@ namespace Velrovo.IXNERO.DataLayer
         public QueryResult Erase(IDatabase database, IDbTransaction transaction = null)
         {
             Validate.IsNotNull(nameof(database), database, nameof(Erase));
-            var query = database.SqlDelete<TEAMVIEW__TEAMVIEW_GROUP>();
+            var query = database.SqlDelete<TEAMVIEW__TEAMVIEW_GROUP>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -142,7 +142,7 @@ namespace Velrovo.IXNERO.DataLayer
             // The flag is changed in memory before the write, and a full-row update follows, so
             // any other pending edits on this instance are saved too.
             VALID=0;
-            var query = database.SqlUpdate<TEAMVIEW__TEAMVIEW_GROUP>();
+            var query = database.SqlUpdate<TEAMVIEW__TEAMVIEW_GROUP>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -160,7 +160,7 @@ namespace Velrovo.IXNERO.DataLayer
             Validate.IsNotNull(nameof(database), database, nameof(Undelete));
             // Restoring works the same way: VALID is set to 1, then the whole row is written back.
             VALID=1;
-            var query = database.SqlUpdate<TEAMVIEW__TEAMVIEW_GROUP>();
+            var query = database.SqlUpdate<TEAMVIEW__TEAMVIEW_GROUP>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -170,7 +170,7 @@ namespace Velrovo.IXNERO.DataLayer
         /// The key uses a custom sequence; the data layer fills it in on Insert.
         /// </summary>
         [DataMap(DbType.Int32)]
-        [DataMapPK(SequenceType = SequenceType.Custom)]
+        [DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
         public int TEAMVIEW__TEAMVIEW_GROUPID { get; set; }
         
         [DataMap(DbType.Int32)]

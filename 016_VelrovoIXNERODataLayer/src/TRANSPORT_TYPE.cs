@@ -34,7 +34,7 @@ namespace Velrovo.IXNERO.DataLayer
             Validate.IsGreaterThanZero(nameof(transport_typeid), transport_typeid, nameof(SelectPrimary));
             // The holder carries only the key for the generated select to match on.
             var holder = new TRANSPORT_TYPE { TRANSPORT_TYPEID=transport_typeid };
-            var query = database.SqlSelect<TRANSPORT_TYPE>();
+            var query = database.SqlSelect<TRANSPORT_TYPE>(Where.Primary);
             // A failed query raises an exception here.
             var qr = query.Execute(holder, transaction).SuccessOrThrow();
             // Returns null when no row has this key.
@@ -63,7 +63,7 @@ namespace Velrovo.IXNERO.DataLayer
             // = @NAME". With both filters null the clause is empty.
             if(sql.ToString().EndsWith(" AND ")) sql.Length-=5;
             // Both parameters are always supplied; their names must match the clause text.
-            var query=database.SqlSelect<TRANSPORT_TYPE>(Where.Custom,sql.ToString(),
+            var query=database.SqlSelect<TRANSPORT_TYPE>(Where.NoneOrCustom,sql.ToString(),
                 database.GetParameters(
                     "@NAME",DbType.String,name,
                     "@VALID",DbType.Int32,valid));
@@ -100,7 +100,7 @@ namespace Velrovo.IXNERO.DataLayer
         public QueryResult Update(IDatabase database, IDbTransaction transaction = null)
         {
             Validate.IsNotNull(nameof(database), database, nameof(Update));
-            var query = database.SqlUpdate<TRANSPORT_TYPE>();
+            var query = database.SqlUpdate<TRANSPORT_TYPE>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -115,7 +115,7 @@ namespace Velrovo.IXNERO.DataLayer
         public QueryResult Erase(IDatabase database, IDbTransaction transaction = null)
         {
             Validate.IsNotNull(nameof(database), database, nameof(Erase));
-            var query = database.SqlDelete<TRANSPORT_TYPE>();
+            var query = database.SqlDelete<TRANSPORT_TYPE>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -133,7 +133,7 @@ namespace Velrovo.IXNERO.DataLayer
             Validate.IsNotNull(nameof(database), database, nameof(Delete));
             // VALID is set on the instance first, then all mapped columns are written back.
             VALID=0;
-            var query = database.SqlUpdate<TRANSPORT_TYPE>();
+            var query = database.SqlUpdate<TRANSPORT_TYPE>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -151,7 +151,7 @@ namespace Velrovo.IXNERO.DataLayer
             Validate.IsNotNull(nameof(database), database, nameof(Undelete));
             // Sets VALID back to 1 and writes the full row, including any other unsaved changes.
             VALID=1;
-            var query = database.SqlUpdate<TRANSPORT_TYPE>();
+            var query = database.SqlUpdate<TRANSPORT_TYPE>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -161,7 +161,7 @@ namespace Velrovo.IXNERO.DataLayer
         /// The key uses a custom sequence and is assigned during Insert.
         /// </summary>
         [DataMap(DbType.Int32)]
-        [DataMapPK(SequenceType = SequenceType.Custom)]
+        [DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
         public int TRANSPORT_TYPEID { get; set; }
         
         [DataMap(DbType.String)]

@@ -35,7 +35,7 @@ namespace Velrovo.IXNERO.DataLayer
             // The holder carries only the key; the other fields keep their defaults and are not
             // matched.
             var holder = new USEDLINKS { USEDLINKSID=usedlinksid };
-            var query = database.SqlSelect<USEDLINKS>();
+            var query = database.SqlSelect<USEDLINKS>(Where.Primary);
             // A failed query throws instead of returning an unsuccessful result.
             var qr = query.Execute(holder, transaction).SuccessOrThrow();
             // Returns null when no row has this key.
@@ -66,7 +66,7 @@ namespace Velrovo.IXNERO.DataLayer
             // becomes "LINK = @LINK". With both filters null the clause is empty.
             if(sql.ToString().EndsWith(" AND ")) sql.Length-=5;
             // Both parameters are always passed; their names must match the clause text above.
-            var query=database.SqlSelect<USEDLINKS>(Where.Custom,sql.ToString(),
+            var query=database.SqlSelect<USEDLINKS>(Where.NoneOrCustom,sql.ToString(),
                 database.GetParameters(
                     "@LINK",DbType.String,link,
                     "@VALID",DbType.Int32,valid));
@@ -103,7 +103,7 @@ namespace Velrovo.IXNERO.DataLayer
         public QueryResult Update(IDatabase database, IDbTransaction transaction = null)
         {
             Validate.IsNotNull(nameof(database), database, nameof(Update));
-            var query = database.SqlUpdate<USEDLINKS>();
+            var query = database.SqlUpdate<USEDLINKS>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -118,7 +118,7 @@ namespace Velrovo.IXNERO.DataLayer
         public QueryResult Erase(IDatabase database, IDbTransaction transaction = null)
         {
             Validate.IsNotNull(nameof(database), database, nameof(Erase));
-            var query = database.SqlDelete<USEDLINKS>();
+            var query = database.SqlDelete<USEDLINKS>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -137,7 +137,7 @@ namespace Velrovo.IXNERO.DataLayer
             // VALID is set in memory first, then a full-row update writes it along with any other
             // edits.
             VALID=0;
-            var query = database.SqlUpdate<USEDLINKS>();
+            var query = database.SqlUpdate<USEDLINKS>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -155,7 +155,7 @@ namespace Velrovo.IXNERO.DataLayer
             Validate.IsNotNull(nameof(database), database, nameof(Undelete));
             // Restores the row by setting VALID to 1 and writing every mapped column.
             VALID=1;
-            var query = database.SqlUpdate<USEDLINKS>();
+            var query = database.SqlUpdate<USEDLINKS>(Where.Primary);
             return query.Execute(this, transaction);
         }
 
@@ -165,7 +165,7 @@ namespace Velrovo.IXNERO.DataLayer
         /// The key uses a custom sequence and is assigned by the data layer on Insert.
         /// </summary>
         [DataMap(DbType.Int32)]
-        [DataMapPK(SequenceType = SequenceType.Custom)]
+        [DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
         public int USEDLINKSID { get; set; }
         
         [DataMap(DbType.String)]

@@ -442,6 +442,9 @@ namespace Velrovo.IXNERO.Resources
                 public static readonly String THEME_CYTANEX = "/Velrovo.IXNERO.Resources;component/ColorDef_Cytanex.xaml";
                 public static readonly String THEME_QUAMENIX = "/Velrovo.IXNERO.Resources;component/ColorDef_Quamenix.xaml";
                 public static readonly String THEME_PELLAVO = "/Velrovo.IXNERO.Resources;component/ColorDef_Pellavo.xaml";
+                public static readonly String THEME_HFO = "/Velrovo.IXNERO.Resources;component/ColorDef_HFO.xaml";
+                public static readonly String THEME_WINWIN = "/Velrovo.IXNERO.Resources;component/ColorDef_WinWin.xaml";
+                public static readonly String THEME_OSTERDAG = "/Velrovo.IXNERO.Resources;component/ColorDef_Osterdag.xaml";
             }
 
             public static class AppParams

@@ -83,14 +83,13 @@ public static class DatabaseExtensions
     /// <summary>
     /// Execute an insert SQL statement and retrieve an inserted sequence (normally an autoincrement id number)
     /// </summary>
-    /// <param name="returnInsertedId">If true, the result InsertId will be filled as a number with a generated id, otherwise, a generated guid will be filled as string</param>
+    /// <param name="returnInsertedId">If true, the result InsertId will be filled as a number with a generated id, otherwise no id is fetched</param>
     public static QueryResult ExecuteInsertSequence(this IDatabase database, string queryText,
         IEnumerable<IDataParameter>? parameters = null, IDbTransaction? transaction = null,
         bool returnInsertedId = true, int queryTimeout = -1)
     {
-        // False asks for a generated guid, returned as a string, in place of a numeric id.
         return database.ExecuteInternal(queryText, DbQueryType.SqlInsertUpdateOrDeleteRows,
-            returnInsertedId ? SequenceType.ReturnInsertedId : SequenceType.ReturnsInsertedGuid,
+            returnInsertedId ? SequenceType.ReturnInsertedId : SequenceType.NoSequenceToReturn,
             parameters, transaction, queryTimeout);
     }
 

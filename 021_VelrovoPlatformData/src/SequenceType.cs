@@ -18,5 +18,5 @@ public enum SequenceType
     /// <summary>
     /// Do not fetch the last inserted key but do not throw a warning.
     /// </summary>
-    DoNotReturnInsertedId
+    NoSequenceToReturn
 }

@@ -82,8 +82,8 @@ namespace Velrovo.Platform.Logging
             int semaphoreMaxCount = config.MaxQueueLength;
             // Fatal gets no limits because it is the fallback level when no limit matches. List
             // index i is later cast back to (Level)i, so the entries must stay in enum order
-            // starting at Trace.
-            for (Level l = Level.Trace; l < Level.Fatal; l++)
+            // starting at Debug.
+            for (Level l = Level.Debug; l < Level.Fatal; l++)
             {
                 lowerBoundQueueLengthLimits.Add(config.LowerBoundQueueLengthLimits[l]);
                 upperBoundQueueLengthLimits.Add(config.UpperBoundQueueLengthLimits[l]);

@@ -152,5 +152,52 @@ namespace Velrovo.Platform.Logging
 			// follows is up to the caller.
 			Instance.Log(Level.Fatal, message, context, tag, errorCode, exception, sourceMemberName, sourceFilePath, sourceLineNumber);
 		}
+			// The forms below serve callers that give a UniConnect tag in the context position
+		// (also named logTag), an exception in the context position (also named ex, with a tag named after it), or the
+		// calling method by name.
+
+		public static void Debug(string message, UniConnect.Logging.Tag logTag, System.Exception exception = null,
+								[CallerMemberName] string sourceMemberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
+		{
+			Instance.Log(Level.Debug, message, null, logTag, null, exception, sourceMemberName, sourceFilePath, sourceLineNumber);
+		}
+
+		public static void Info(string message, UniConnect.Logging.Tag logTag, System.Exception exception = null,
+								[CallerMemberName] string sourceMemberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
+		{
+			Instance.Log(Level.Info, message, null, logTag, null, exception, sourceMemberName, sourceFilePath, sourceLineNumber);
+		}
+
+		public static void Warn(string message, UniConnect.Logging.Tag logTag, System.Exception exception = null,
+								[CallerMemberName] string sourceMemberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
+		{
+			Instance.Log(Level.Warn, message, null, logTag, null, exception, sourceMemberName, sourceFilePath, sourceLineNumber);
+		}
+
+		public static void Error(string message, UniConnect.Logging.Tag logTag, System.Exception exception = null,
+								[CallerMemberName] string sourceMemberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
+		{
+			Instance.Log(Level.Error, message, null, logTag, null, exception, sourceMemberName, sourceFilePath, sourceLineNumber);
+		}
+
+		public static void Debug(string message, System.Exception ex,
+								[CallerMemberName] string sourceMemberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0,
+								object tag = null)
+		{
+			Instance.Log(Level.Debug, message, null, tag, null, ex, sourceMemberName, sourceFilePath, sourceLineNumber);
+		}
+
+		public static void Error(string message, System.Exception ex,
+								[CallerMemberName] string sourceMemberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0,
+								object tag = null)
+		{
+			Instance.Log(Level.Error, message, null, tag, null, ex, sourceMemberName, sourceFilePath, sourceLineNumber);
+		}
+
+		public static void Error(string message, System.Exception exception, object tag, string method,
+								[CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
+		{
+			Instance.Log(Level.Error, message, null, tag, null, exception, method, sourceFilePath, sourceLineNumber);
+		}
 	}
 }

@@ -37,7 +37,7 @@ public class LoggingEvent
 
     public int SourceLineNumber { get; private set; }
 
-    public LoggingEvent(Level level, string message, string sourceMemberName, string sourceFilePath, int sourceLineNumber, object tag)
+    public LoggingEvent(Level level, string message, string sourceMemberName, string sourceFilePath, int sourceLineNumber, object tag = null)
     {
         // Reading the thread name is guarded so a failure never stops the event being created; an
         // unnamed thread yields an empty string rather than null.

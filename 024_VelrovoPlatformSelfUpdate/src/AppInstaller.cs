@@ -262,7 +262,7 @@ namespace Velrovo.Platform.SelfUpdate
                         u.UninstallCompleted += (se, ev) =>
                         {
                             var s = $"Uninstall finished with result \"{ev.Result}\".";
-                            if (ev.Result == UpdateCheckResult.UninstallSuccess)
+                            if (ev.Result == UninstallResult.Success)
                             {
                                 Log.Info(s);
                                 OnUpdateCheckFinished(new UpdateCheckFinishedEventArgs(UpdateCheckResult.UninstallSuccess));
@@ -729,7 +729,7 @@ namespace Velrovo.Platform.SelfUpdate
                                 Log.Info("Flag ForceWelcomeAfterInstall is set. Launching welcome screen.");
                                 Process.Start(new ProcessStartInfo()
                                 {
-                                    FileName = Environment.ProcessPath,
+                                    FileName = App.Assemblies.Exe.FullPath,
                                     Arguments = AppInstaller.ARG_POST_INSTALL + " \"" + this.patchNotes.WelcomePageUrl + "\"",
                                     UseShellExecute = true
                                 });

@@ -5,11 +5,8 @@ using Velrovo.Platform.Logging;
 using Velrovo.Platform.SelfUpdate;
 using Velrovo.Platform.SelfUpdate.ConfigFiles;
 using Velrovo.Platform.Toolbox;
-using Velrovo.Platform.Toolbox.App;
-using Velrovo.Platform.Toolbox.App.Assemblies;
-using Velrovo.Platform.Toolbox.Arguments;
-using Velrovo.Platform.Toolbox.FileSystem;
-using Velrovo.Platform.Toolbox.Process;
+using static Velrovo.Platform.Toolbox.App;
+using static Velrovo.Platform.Toolbox.App.Assemblies;
 
 namespace Velrovo.Platform.SelfUpdate
 {

@@ -9,10 +9,8 @@ using System.Threading;
 using Velrovo.Platform.Logging;
 using Velrovo.Platform.SelfUpdate.ConfigFiles;
 using Velrovo.Platform.Toolbox;
-using Velrovo.Platform.Toolbox.App;
-using Velrovo.Platform.Toolbox.App.Assemblies;
-using Velrovo.Platform.Toolbox.FileSystem;
-using Velrovo.Platform.Toolbox.Install;
+using static Velrovo.Platform.Toolbox.App;
+using static Velrovo.Platform.Toolbox.App.Assemblies;
 
 namespace Velrovo.Platform.SelfUpdate
 {
@@ -148,9 +146,9 @@ namespace Velrovo.Platform.SelfUpdate
             try
             {
                 var now = Exe.Folder; // current location
-                // The number of backslashes caps how many parent levels are tried, so the search
+                // The number of separators caps how many parent levels are tried, so the search
                 // cannot climb past the drive root.
-                var separatorCount = now.Count(c => c == '\\');
+                var separatorCount = now.Count(c => c == Path.DirectorySeparatorChar);
                 // The search starts one level above the exe folder, never in the exe folder
                 // itself.
                 var searchFolder = Path.Combine(now, "..");
@@ -167,7 +165,7 @@ namespace Velrovo.Platform.SelfUpdate
                             // whole folder name in the search path, so a config belonging to
                             // another product in the same parent folder is skipped.
                             var fnnoext = Path.GetFileName(file).Split('_')[0];
-                            if (searchFolder.Contains("\\" + fnnoext + "\\"))
+                            if (searchFolder.Contains(Path.DirectorySeparatorChar + fnnoext + Path.DirectorySeparatorChar))
                             {
                                 localConfigFilename = file;
                                 local = XmlHelper.DeserializeFromFile<LocalConfigFile>(localConfigFilename);

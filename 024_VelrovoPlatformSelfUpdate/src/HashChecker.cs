@@ -74,7 +74,7 @@ namespace Velrovo.Platform.SelfUpdate
                 string filename = "";
                 string[] zeilen = File.ReadAllLines(Path.Combine(directory, inputfile));
 
-                string replacer = directory + (directory.EndsWith(@"\") ? "" : @"\");
+                string replacer = directory + (directory.EndsWith(Path.DirectorySeparatorChar.ToString()) ? "" : Path.DirectorySeparatorChar.ToString());
                 List<string> allFiles = Directory.EnumerateFiles(directory, "*.*", SearchOption.AllDirectories).Where(s => s != inputfile).Select(s => s.Replace(replacer, "")).ToList();
 
                 OnHashProgress(new UpdateProgressEventArgs(stateToReport, 0, false));
@@ -87,7 +87,7 @@ namespace Velrovo.Platform.SelfUpdate
                         if (zeile != "")
                         { //skip possible empty lines
                             string[] parts = zeile.Split(';');
-                            filename = parts[0];
+                            filename = parts[0].Replace('\\', Path.DirectorySeparatorChar);
                             if (allFiles.Contains(filename))
                             {
                                 allFiles.Remove(filename);

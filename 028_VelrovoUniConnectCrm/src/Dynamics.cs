@@ -10,6 +10,7 @@ using Velrovo.UniConnect.Logging;
 using LogTags =  Velrovo.UniConnect.Logging.Tag;
 using SR = Velrovo.UniConnect.SearchEngine.SearchResult;
 using ER = Velrovo.UniConnect.SearchEngine.ExtensionMethods;
+using Velrovo.UniConnect.SearchEngine;
 using System.Reflection;
 
 namespace Velrovo.UniConnect.Crm

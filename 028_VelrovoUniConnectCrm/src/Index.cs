@@ -193,7 +193,7 @@ namespace Velrovo.UniConnect.Crm
                 }
                 else
                 {
-                    Log.Error($"Error getting crm AccessToken. HttpResult={codeRequest.Result.HttpResultCode};", context: null, (Tag)UniConnectTag.Cache, codeRequest.Result.Exception);
+                    Log.Error($"Error getting crm AccessToken. HttpResult={codeRequest.Result.HttpResultCode};", context: null, (Tag)UniConnectTag.Cache, exception: codeRequest.Result.Exception);
                     client = null;
                     OnLoginRequired(EventArgs.Empty);
                 }

@@ -1,5 +1,4 @@
 using System;
-using Velrovo.Platform.Logging.Attributes;
 using Velrovo.Platform.Toolbox;
 
 namespace Velrovo.UniConnect.Crown;

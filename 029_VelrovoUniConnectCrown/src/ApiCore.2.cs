@@ -16,7 +16,8 @@ public enum CoreState
     NotLoggedIn,
     OK,
     FailedTemp,
-    FailedPerm
+    FailedPerm,
+    FactoryDefaults
 }
 
 public enum MonitorEventType
@@ -29,7 +30,8 @@ public enum MonitorLevel
 {
     Information,
     Warning,
-    Critical
+    Critical,
+    None
 }
 
 public enum ParsingMode

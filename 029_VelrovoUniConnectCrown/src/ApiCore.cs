@@ -3,7 +3,6 @@ using System.Threading;
 using Velrovo.Platform.Logging;
 using Velrovo.Platform.Toolbox;
 using Velrovo.UniConnect.Crown.Channels;
-using Velrovo.UniConnect.Crown.Exceptions;
 using Velrovo.UniConnect.Crown.Requests;
 using Velrovo.UniConnect.Logging;
 
@@ -841,7 +840,7 @@ namespace Velrovo.UniConnect.Crown
                     {
                         if (result.Success)
                         {
-                            Log.Info($"{nameof(LoginRequest)} completed successfully.", tag: Tag.Crown);
+                            Log.Info($"{nameof(AuthenticationTokenRequest)} completed successfully.", tag: Tag.Crown);
 
                             // The token is stored before StartAllChannels because channel requests
                             // need it once they run.
@@ -854,7 +853,7 @@ namespace Velrovo.UniConnect.Crown
                         }
                         else
                         {
-                            Log.Error($"{nameof(LoginRequest)} failed: result=\"{result.State}\";", tag: Tag.Crown, exception: result.Exception);
+                            Log.Error($"{nameof(AuthenticationTokenRequest)} failed: result=\"{result.State}\";", tag: Tag.Crown, exception: result.Exception);
                             AuthenticationToken = null;
                             PerformStateChange(CoreState.NotLoggedIn);
                         }                        

@@ -169,13 +169,13 @@ namespace Velrovo.UniConnect.Crown
             switch (monitorLevel)
             {
                 case MonitorLevel.Information:
-                    return Level.INFO;
+                    return Level.Info;
 
                 case MonitorLevel.Warning:
-                    return Level.WARN;
+                    return Level.Warn;
 
                 default:
-                    return Level.ERROR;
+                    return Level.Error;
             }
         }
 

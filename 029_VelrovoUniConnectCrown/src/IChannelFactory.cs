@@ -1,6 +1,5 @@
 using Velrovo.UniConnect.Crown.Channels;
 using Velrovo.UniConnect.Logging;
-using Velrovo.Utilities;
 
 namespace Velrovo.UniConnect.Crown;
 

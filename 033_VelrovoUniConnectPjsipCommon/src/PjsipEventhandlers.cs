@@ -9,6 +9,7 @@ public delegate void CallStateEventHandler(object sender, CallStateEventArgs e);
 /// </summary>
 public enum CallState
 {
+    // Unknown..Disconnected keep the values of the SIP stack's invite states (pjsip_inv_state).
     Unknown,
     Calling,
     Incoming,
@@ -17,7 +18,17 @@ public enum CallState
     Confirmed,
     Disconnected,
     NotFound,
-    BusyHere
+    BusyHere,
+    // Names the CTI and remote engines use for the same states.
+    UnknownState = Unknown,
+    Dialing = Calling,
+    Established = Confirmed,
+    Terminated = Disconnected,
+    Busy = BusyHere,
+    Ringing,
+    EarlyMedia,
+    OutgoingInit,
+    CONTACT_UPDATED
 }
 
 public delegate void IncomingCallEventHandler(object sender, IncomingCallEventArgs e);

@@ -26,13 +26,12 @@ namespace Velrovo.UniConnect.Crown.ApiParams
                 cjId = NullableStringXml(CallJournal.CallJournalId, "callJournalId");
             }
 
-            // Only Details is XML-escaped here.
-            return NullableStringXml($@"
+            // Text values are XML-escaped by NullableStringXml; the wrapper holds markup and is not.
+            return $@"<callJournalChanges>
 				{callId}
 				{cjId}
-				{NullableStringXml(SecurityElement.Escape(CallJournal.Details), "details")}
-				{NullableStringXml(CallJournal.ProjectCode, "projectCode")}"
-                    , "callJournalChanges");
+				{NullableStringXml(CallJournal.Details, "details")}
+				{NullableStringXml(CallJournal.ProjectCode, "projectCode")}</callJournalChanges>";
         }
     }
 }

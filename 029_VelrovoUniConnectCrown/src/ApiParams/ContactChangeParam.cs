@@ -29,8 +29,7 @@ namespace Velrovo.UniConnect.Crown.ApiParams
         /// zero.
         /// </summary>
         internal override string GetCommandTagsXml() =>
-            NullableStringXml(
-                $@"
+                $@"<contactChange>
 				{NullableStringXml(PersonId, "ID")}
 				{NullableStringXml(SecurityElement.Escape(FirstName), "firstName")}
 				{NullableStringXml(SecurityElement.Escape(LastName), "lastName")}
@@ -41,16 +40,14 @@ namespace Velrovo.UniConnect.Crown.ApiParams
 				{NullableStringXml(SecurityElement.Escape(Title), "title")}
 				{NullableStringXml(SecurityElement.Escape(Salutation), "salutation")}
 				{(Address == null ? "" : GetAddressXml())}
-				{GroupIds?.ToStringXml() ?? ""}",
-                "contactChange");
+				{GroupIds?.ToStringXml() ?? ""}</contactChange>";
 
         /// <summary>
         /// Called only when Address is not null. Phone, mail and postal code values are not
         /// escaped, while location, country and street are.
         /// </summary>
         private string GetAddressXml() =>
-            NullableStringXml(
-                $@"
+                $@"<personAddress>
 				{NullableStringXml(Address.InternalNumber, "internalNumber")}
 				{NullableStringXml(Address.Phone1, "phone1")}
 				{NullableStringXml(Address.Phone2, "phone2")}
@@ -62,7 +59,6 @@ namespace Velrovo.UniConnect.Crown.ApiParams
 				{NullableStringXml(SecurityElement.Escape(Address.Location), "location")}
 				{NullableStringXml(SecurityElement.Escape(Address.Country), "country")}
 				{NullableStringXml(Address.PostalCode, "postalCode")}
-				{NullableStringXml(SecurityElement.Escape(Address.StreetAndNumber), "streetAndNumber")}",
-                "personAddress");
+				{NullableStringXml(SecurityElement.Escape(Address.StreetAndNumber), "streetAndNumber")}</personAddress>";
     }
 }

@@ -17,15 +17,13 @@ namespace Velrovo.UniConnect.Crown.ApiParams
 		public string FromIdentity { get; set; }
 
 		internal override string GetCommandTagsXml() =>
-			NullableStringXml(
-				$@"
+				$@"<routeChange>
 				{NullableStringXml(RouteId, "routeId")}
 				{NullableStringXml(Name, "name")}
 				{NullableStringXml(InternalNumber, "internalNumber")}
 				{NullableStringXml(Numbers, "numbers")}
 				{NullableStringXml(PreferredIdentity, "preferredIdentity")}
-				{NullableStringXml(FromIdentity, "fromIdentity")}",
-				"routeChange");
+				{NullableStringXml(FromIdentity, "fromIdentity")}</routeChange>";
 
 	}
 }

@@ -47,6 +47,7 @@ namespace Velrovo.UniConnect.Crown.Channels
 
             // Waits with no timeout; if Finished is never raised, this call never returns.
             syncer.WaitOne();
+            OnRequestFinished(new RequestFinishedEventArgs(request, result));
 
             if (DebugMode)
             {

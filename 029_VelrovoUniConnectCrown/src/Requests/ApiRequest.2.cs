@@ -34,6 +34,11 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 	/// channels no longer all paused.
 	/// </summary>
 	private AutoResetEvent reAuthWaiter = new AutoResetEvent(false);
+	/// <summary>
+	/// Set when a re-login started by this request's challenge succeeded; Execute then sends the
+	/// request again with the new token.
+	/// </summary>
+	private bool reAuthSucceeded;
 
 	/// <summary>
 	/// Gets the parsed result from rootNode.
@@ -41,6 +46,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 	/// <param name="rootNode">The root node.</param>
 	/// <returns>The parsed result.</returns>
 	public abstract T ParseResult(XmlNode rootNode);
+	public virtual T ParseResult(string json) => throw new NotImplementedException("Json parsing not yet implemented.");
 
 	internal FinishedCallback<T> FinishedCallback { get; private set; }
 
@@ -130,7 +136,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 
 		var parsingMode = Channel.ApiCore.ParsingMode;
 
-		if (parsingMode == CrownParsingMode.Xml)
+		if (parsingMode == ParsingMode.Xml)
 		{
 			// Create xmlDocument.
 
@@ -144,6 +150,10 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 			// This must come before ThrowIfError: a reply carrying a challenge blocks here until
 			// re-login is over, and only then are errors and the result read.
 			BlockForReauthenticationIfRequired(doc);
+			if (reAuthSucceeded)
+			{
+				return;
+			}
 
 			ThrowIfError(root);
 
@@ -297,6 +307,12 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 			Log.Warn("Failed resetting allDone wait event in Execute().");
 		}
 
+		if (reAuthSucceeded)
+		{
+			reAuthSucceeded = false;
+			return Execute(BuildXml());
+		}
+
 		// This runs after the catch blocks as well, so whether the earlier failure state survives
 		// depends on how SetState treats it.
 		Result.SetState(RequestState.Success);
@@ -368,6 +384,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 		{
 			if (Result.State != RequestState.Aborted)
 			{
+				Result.SetHttpResponseCode((int?)(ex.Response as HttpWebResponse)?.StatusCode ?? 0);
 				Result.SetException(ex, RequestState.FailedHttp);
 
 				if (ex.Status == WebExceptionStatus.RequestCanceled)
@@ -512,6 +529,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 		// try again do to minor http problems.
 		if (result.Success)
 		{
+			reAuthSucceeded = true;
 			try
 			{
 				// Start channels and proceed with requests.
@@ -559,7 +577,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 				}
 
 				// ReSharper disable once ExceptionNotDocumentedOptional
-				ApiErrorReporter.Instance.RaiseError(Channel.ApiCore, GetType(), m, result.Exception, forceState: state);
+				ApiErrorReporter.Instance.RaiseError(Channel.ApiCore, GetType(), m, result.Exception, newCoreState: state);
 			}
 			// ReSharper disable once CatchAllClause
 			catch (Exception ex)

@@ -10,9 +10,14 @@ public delegate void FinishedCallback<T>(ApiRequest<T> request, RequestResult<T>
 public enum RequestState
 {
     Unknown,
+    None = Unknown,
     Success,
     FailedHttp,
     Failed,
     Aborted,
-    Timeout
+    Timeout,
+    ParameterError,
+    RetriesExceeded,
+    TransferError,
+    TransferMismatch
 }

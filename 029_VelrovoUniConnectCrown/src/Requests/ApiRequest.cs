@@ -74,6 +74,7 @@ namespace Velrovo.UniConnect.Crown.Requests {
     }
 
     public abstract string BuildXml();
+    public virtual string BuildJson() => throw new NotImplementedException("Json formatting not yet implemented.");
     internal abstract void Failed(Exception exception = null);
     internal abstract void ExecuteInternal(string requestData);
     public abstract void Abort(string reason);

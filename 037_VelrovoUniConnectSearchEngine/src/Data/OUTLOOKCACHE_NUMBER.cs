@@ -21,7 +21,7 @@ public class OUTLOOKCACHE_NUMBER: IDataHolder
 		Validate.IsGreaterThanZero(nameof(outlookcache_numberid), outlookcache_numberid, "SelectPrimary");
 
 		return
-			database.SqlSelect<OUTLOOKCACHE_NUMBER>()
+			database.SqlSelect<OUTLOOKCACHE_NUMBER>(Where.Primary)
 				.Execute(new OUTLOOKCACHE_NUMBER {OUTLOOKCACHE_NUMBERID = outlookcache_numberid}, transaction)
 				.SuccessOrThrow()
 				.MappedData<OUTLOOKCACHE_NUMBER>()
@@ -78,7 +78,7 @@ public class OUTLOOKCACHE_NUMBER: IDataHolder
 		// All five parameters are always passed, including the null ones, whether or not the
 		// clause refers to them.
 		return
-			database.SqlSelect<OUTLOOKCACHE_NUMBER>(Where.Custom, whereBuilder.ToString(),
+			database.SqlSelect<OUTLOOKCACHE_NUMBER>(Where.NoneOrCustom, whereBuilder.ToString(),
 				database.GetParameters(
 					"@OUTLOOKCACHEID",
 					DbType.Int32,
@@ -105,11 +105,11 @@ public class OUTLOOKCACHE_NUMBER: IDataHolder
 	/// The key is fetched from the database after insert, so it stays 0 until Insert has run.
 	/// </summary>
 	[DataMap(DbType.Int32)]
-	[DataMapPK(SequenceType = SequenceType.InsertFetch)]
+	[DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
 	public int OUTLOOKCACHE_NUMBERID { get; set; }
 	
 	[DataMap(DbType.Int32)]
-	[DataMapFK(table: nameof(OUTLOOKCACHE_NUMBER), column: "OUTLOOKCACHEID")]
+	[DataMapFK(referencedTable: nameof(OUTLOOKCACHE_NUMBER), referencedField: "OUTLOOKCACHEID")]
 	public int OUTLOOKCACHEID { get; set; }
 	
 	[DataMap(DbType.String)]
@@ -142,7 +142,7 @@ public class OUTLOOKCACHE_NUMBER: IDataHolder
 	{
 		Validate.IsNotNull(nameof(database), database, "Update");
 
-		return database.SqlUpdate<OUTLOOKCACHE_NUMBER>().Execute(this, transaction);
+		return database.SqlUpdate<OUTLOOKCACHE_NUMBER>(Where.Primary).Execute(this, transaction);
 	}
 
 
@@ -153,7 +153,7 @@ public class OUTLOOKCACHE_NUMBER: IDataHolder
 	{
 		Validate.IsNotNull("database", database, "Erase");
 
-		return database.SqlDelete<OUTLOOKCACHE_NUMBER>().Execute(this, transaction);
+		return database.SqlDelete<OUTLOOKCACHE_NUMBER>(Where.Primary).Execute(this, transaction);
 	}
 
 
@@ -165,7 +165,7 @@ public class OUTLOOKCACHE_NUMBER: IDataHolder
 		// and Undelete can restore it. The whole row is written back, so other unsaved changes on
 		// this object are saved too.
 		this.VALID = 0;
-		return database.SqlUpdate<OUTLOOKCACHE_NUMBER>().Execute(this, transaction);
+		return database.SqlUpdate<OUTLOOKCACHE_NUMBER>(Where.Primary).Execute(this, transaction);
 	}
 
 
@@ -174,6 +174,6 @@ public class OUTLOOKCACHE_NUMBER: IDataHolder
 		Validate.IsNotNull("database", database, "Undelete");
 
 		this.VALID = 1;
-		return database.SqlUpdate<OUTLOOKCACHE_NUMBER>().Execute(this, transaction);
+		return database.SqlUpdate<OUTLOOKCACHE_NUMBER>(Where.Primary).Execute(this, transaction);
 	}
 }

@@ -119,8 +119,8 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
 
                     // Stored rows and their numbers are loaded so lookups can be answered before
                     // Outlook has been read again.
-                    var entries = OUTLOOKCACHE.SelectBy(db, fETCH_NEXT_ROWS_ONLY: 1);
-                    var numbers = OUTLOOKCACHE_NUMBER.SelectBy(db, fETCH_NEXT_ROWS_ONLY: 1)
+                    var entries = OUTLOOKCACHE.SelectBy(db, valid: 1);
+                    var numbers = OUTLOOKCACHE_NUMBER.SelectBy(db, valid: 1)
                         .ToLookup(o => o.OUTLOOKCACHEID);
 
                     var hasCachedEntries = false;
@@ -402,7 +402,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                 }
 
                 // delete entries from db that are not in the new cache
-                foreach (var entry in OUTLOOKCACHE.SelectBy(db, fETCH_NEXT_ROWS_ONLY: 1))
+                foreach (var entry in OUTLOOKCACHE.SelectBy(db, valid: 1))
                 {
                     if (!newCache.Any(n => n.EntryId == entry.ENTRYID))
                         entry.Erase(db);

@@ -432,7 +432,7 @@ class MosCalculator
             statRxBytes = currentRxBytes;
             statTxBytes = currentTxBytes;
 
-            Level logLevel = Level.INFORMATION;
+            Level logLevel = Level.Info;
             string message = "";
 
             mosSum += CurrentMos;
@@ -442,7 +442,7 @@ class MosCalculator
                 float mosSumAvg = mosSum / mosCount;
                 mosCount = 0;
                 mosSum = 0;
-                logLevel = Level.INFORMATION;
+                logLevel = Level.Info;
                 // One tick is 100 ns, so ticks / 10000 gives milliseconds.
                 message = $"Call statistics for the last {deltaTime / 10000:0000}ms: callId={callId}; tx={statTxPackets} ({deltaStatTxPackets}); rx={statRxPackets} ({deltaStatRxPackets}); txBytes={statTxBytes} ({deltaStatTxBytes}); rxBytes={statRxBytes} ({deltaStatRxBytes}); duration={call.DurationMillis / 1000}s; codec=\"{call.CodecName}\"; mosTx={TxData.GetMos():n2}; mosRx={RxData.GetMos():n2}; avgMos={mosSumAvg:n2};";
 

@@ -1,0 +1,9 @@
+using Velrovo.IXNERO.ChatBase.UI.Abstractions.ViewModels;
+
+namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Factories;
+
+public interface IChatOverviewViewModelFactory
+{
+    IChatOverviewViewModel CreateOverviewViewModel();
+    IEnumerable<IChatOverviewEntryDataContext> CreateOverviewEntriesDataContext();
+}
