@@ -9,7 +9,6 @@ using Velrovo.Platform.Logging;
 using Velrovo.Platform.SelfUpdate;
 using Velrovo.Platform.SelfUpdate.ConfigFiles;
 using Velrovo.Platform.Toolbox;
-using Velrovo.Platform.Toolbox.Extensions;
 
 namespace Velrovo.AutoUpdate.Launcher
 {
@@ -32,7 +31,7 @@ namespace Velrovo.AutoUpdate.Launcher
         private int lockedMouseX;
         private int lockedMouseY;
 
-        private UpdateProgressState lastState = UpdateProgressState.Launching;
+        private UpdateProgressState lastState = UpdateProgressState.LaunchingApplication;
         /// <summary>
         /// Starts at -10 so that a first report of 0 % is already 10 steps ahead and gets logged.
         /// SetupNextStep resets it for each new state.
@@ -212,7 +211,7 @@ namespace Velrovo.AutoUpdate.Launcher
 
             // Logs only when there is no percentage or the percentage rose by at least 10 since
             // the last entry, for example 0, 12, 25, 37. Patches is never logged here.
-            if (e.State != UpdateProgressState.Patches &&
+            if (e.State != UpdateProgressState.DisplayPatchnotes &&
                 (noPercentage ||
                 e.PercentComplete - this.lastPercent >= 10))
             {
@@ -233,14 +232,14 @@ namespace Velrovo.AutoUpdate.Launcher
 
             switch (e.State)
             {
-                case UpdateProgressState.Downloading:
+                case UpdateProgressState.DownloadingUpdate:
                     var text1 = GetTextForStatus(e.State);
                     var text2 = !noPercentage ? $"{e.PercentComplete} %" : "";
                     this.ApplyStatusText(text1, text2, ((int) e.State + 1), e.PercentComplete, e.CanBeCancelled);
                     this.ShowMe();
 					break;
 
-                case UpdateProgressState.WaitForExit:
+                case UpdateProgressState.WaitingForProcessExit:
                     this.ShowMe();
                     this.ApplyStatusText(GetTextForStatus(e.State), string.Format(this.res.GetString("STATUS_PLEASE_CLOSE_APP"), this.appDisplayName), ((int) e.State + 1), -1, e.CanBeCancelled);
                     // This extra handler aborts the wait for other copies to exit. It removes
@@ -248,25 +247,25 @@ namespace Velrovo.AutoUpdate.Launcher
                     this.cmdCancel.Click += this.cmdCancel_WaitForExit_Click;
 					break;
 
-                case UpdateProgressState.Patches:
+                case UpdateProgressState.DisplayPatchnotes:
                     this.ApplyStatusText(GetTextForStatus(e.State), "", ((int) e.State + 1), -1);
                     this.DisplayPatchNotes(e.DataObject);
                     break;
 
-				case UpdateProgressState.Uninstalling:
+				case UpdateProgressState.UninstallingApp:
                     this.ShowMe();
                     this.ApplyStatusText(GetTextForStatus(e.State), "", ((int) e.State + 1), -1);
                     this.SwitchToMarquee();
                     break;
 
-				case UpdateProgressState.UserMissedMsiUpdate:
+				case UpdateProgressState.DisplayMsiWarning:
 					// The install runs outside this window here, so the launcher steps out of the
 					// way.
 					this.HideMe();
 					break;
 
-                case UpdateProgressState.ContactingServer:
-                case UpdateProgressState.VersionCompare:
+                case UpdateProgressState.ContactingUpdateServer:
+                case UpdateProgressState.PerformingVersionCompare:
                 default:
                     var text3 = GetTextForStatus(e.State);
 					var text4 = !noPercentage ? $"{e.PercentComplete} %" : "";
@@ -278,7 +277,7 @@ namespace Velrovo.AutoUpdate.Launcher
         private void Installer_UpdateCheckStarted(object sender, EventArgs e)
         {
 			Log.Info("Update check started.");
-			this.lastState = UpdateProgressState.Launching;
+			this.lastState = UpdateProgressState.LaunchingApplication;
             this.ApplyStatusText(this.res.GetString("STATUS_STARTED"), "", 0);
         }
 
@@ -289,67 +288,67 @@ namespace Velrovo.AutoUpdate.Launcher
 
             switch (e.Result)
             {
-                case UpdateCheckResult.ApplyUpdate:
+                case UpdateCheckResult.Success:
                     this.RedBar(false);
                     this.ApplyStatusText(this.res.GetString("STATUS_DONE"), this.res.GetString("STATUS_LAUNCHING"), -1);
                     this.CloseMe();
                     break;
 
-                case UpdateCheckResult.NoUpdate:
+                case UpdateCheckResult.AskForReinstall:
                     this.RedBar(false);
                     this.ApplyStatusText(this.res.GetString("STATUS_DONE"), "", -1);
                     this.AskForReinstall();
                     break;
 
-                case UpdateCheckResult.NoUpdateOnDiskFileAccessError:
+                case UpdateCheckResult.FailedLocalFileAccess:
                     this.RedBar(true);
                     this.ApplyStatusText(this.res.GetString("STATUS_DONE_WITH_ERRORS"), "", -1);
                     Program.RETURN_CODE = ReturnCode.FAILED_FILE_ACCESS;
                     this.ErrorMessage(this.res.GetString("ERR_TITLE"), this.res.GetString("ERROR_LOCAL_FILE_ACCESS") + e.Exception?.Message);
                     break;
 
-                case UpdateCheckResult.NoUpdateOnDiskFileHashCheckError:
+                case UpdateCheckResult.FailedHashCheck:
                     this.RedBar(true);
                     this.ApplyStatusText(this.res.GetString("STATUS_DONE_WITH_ERRORS"), "", -1);
                     this.AskForReinstallHashCheck();
                     break;
 
-				case UpdateCheckResult.NoUpdateAppIsNotStartable:
+				case UpdateCheckResult.FailedAppNotLaunchable:
 					this.RedBar(true);
 					this.ApplyStatusText(this.res.GetString("STATUS_DONE_WITH_ERRORS"), "", -1);
 					Program.RETURN_CODE = ReturnCode.FAILED_NOT_LAUNCHABLE;
 					this.ErrorMessage(this.res.GetString("ERR_TITLE"), this.res.GetString("ERROR_APP_LAUNCH_FAILED") + this.res.GetString("ERROR_APP_NOT_LAUNCHABLE"));
 					break;
 
-				case UpdateCheckResult.AppLaucnhError:
+				case UpdateCheckResult.FailedWithException:
                     this.RedBar(true);
 					this.ApplyStatusText(this.res.GetString("STATUS_DONE_WITH_ERRORS"), "", -1);
 					Program.RETURN_CODE = ReturnCode.FAILED_OTHER;
 					this.ErrorMessage(this.res.GetString("ERR_TITLE"), this.res.GetString("ERROR_APP_LAUNCH_FAILED") + e.Exception?.Message);
 					break;
 
-				case UpdateCheckResult.NewVersionInstallError:
+				case UpdateCheckResult.InstallFailed:
 					this.RedBar(true);
 					this.ApplyStatusText(this.res.GetString("STATUS_DONE_WITH_ERRORS"), "", -1);
 					Program.RETURN_CODE = ReturnCode.FATAL_INSTALL_FAILED;
 					this.ErrorMessage(this.res.GetString("ERR_TITLE"), this.res.GetString("ERROR_APP_INSTALL_FAILED"));
 					break;
 
-				case UpdateCheckResult.Abort:
+				case UpdateCheckResult.Aborted:
 					this.RedBar(true);
 					this.ApplyStatusText(this.res.GetString("STATUS_DONE_WITH_ERRORS"), "", -1);
 					Program.RETURN_CODE = ReturnCode.FATAL_ABORTED;
 					this.ErrorMessage(this.res.GetString("ERR_TITLE"), this.res.GetString("ERROR_APP_INSTALL_ABORTED"));
 					break;
 
-				case UpdateCheckResult.Installed:
+				case UpdateCheckResult.UninstallSuccess:
 					Program.RETURN_CODE = ReturnCode.SUCCESS;
 					// Installed and Uninstalled close at once, with no final status text and no
 					// delay.
 					this.RunOnUIThread(this.Close);
 					break;
 
-				case UpdateCheckResult.Uninstalled:
+				case UpdateCheckResult.UninstallFailed:
 					Program.RETURN_CODE = ReturnCode.FAILED_UNINSTALL;
 					this.RunOnUIThread(this.Close);
 					break;
@@ -448,11 +447,11 @@ namespace Velrovo.AutoUpdate.Launcher
 				{
 					// The launch icon is shown while checking, verifying, launching or showing
 					// notes. Every other state counts as setup work and gets the install icon.
-					bool isCheckingUpdates = state == UpdateProgressState.ContactingServer
-											 || state == UpdateProgressState.VersionCompare
-											 || state == UpdateProgressState.ApplyingHashCheck
-											 || state == UpdateProgressState.Launching
-											 || state == UpdateProgressState.Patches;
+					bool isCheckingUpdates = state == UpdateProgressState.ContactingUpdateServer
+											 || state == UpdateProgressState.PerformingVersionCompare
+											 || state == UpdateProgressState.VerifyingInstallation
+											 || state == UpdateProgressState.LaunchingApplication
+											 || state == UpdateProgressState.DisplayPatchnotes;
 					
 					this.Icon = isCheckingUpdates ? this.launchModeIcon : this.setupModeIcon;
 				}
@@ -507,7 +506,7 @@ namespace Velrovo.AutoUpdate.Launcher
 								this.cmdCancel.Visible = (bool) this.cmdCancel.Tag;
 								// Kill is offered only next to a visible Cancel, and only while
 								// waiting for running copies to exit.
-								this.cmdKill.Visible = this.cmdCancel.Visible && this.lastState == UpdateProgressState.WaitForExit;
+								this.cmdKill.Visible = this.cmdCancel.Visible && this.lastState == UpdateProgressState.WaitingForProcessExit;
 							});
                         });
 
@@ -572,18 +571,18 @@ namespace Velrovo.AutoUpdate.Launcher
         {
             switch (state)
             {
-                case UpdateProgressState.Applying: return this.res.GetString("STATUS_APPLYING_UPDATE");
-                case UpdateProgressState.ContactingServer: return this.res.GetString("STATUS_CONTACTING_SERVER");
-                case UpdateProgressState.Downloading: return this.res.GetString("STATUS_DOWNLOADING");
-                case UpdateProgressState.Launching: return this.res.GetString("STATUS_LAUNCHING_APPLICATION");
-                case UpdateProgressState.VersionCompare: return this.res.GetString("STATUS_VERSION_COMPARE");
+                case UpdateProgressState.ApplyingUpdate: return this.res.GetString("STATUS_APPLYING_UPDATE");
+                case UpdateProgressState.ContactingUpdateServer: return this.res.GetString("STATUS_CONTACTING_SERVER");
+                case UpdateProgressState.DownloadingUpdate: return this.res.GetString("STATUS_DOWNLOADING");
+                case UpdateProgressState.LaunchingApplication: return this.res.GetString("STATUS_LAUNCHING_APPLICATION");
+                case UpdateProgressState.PerformingVersionCompare: return this.res.GetString("STATUS_VERSION_COMPARE");
                 case UpdateProgressState.RemovingOldVersion: return this.res.GetString("STATUS_REMOVING_OLD_VERSION");
-                case UpdateProgressState.Unzipping: return this.res.GetString("STATUS_UNZIPPING");
-                case UpdateProgressState.WaitForExit: return this.res.GetString("STATUS_WAIT_FOR_EXIT");
-                case UpdateProgressState.Patches: return this.res.GetString("STATUS_PATCH_NOTES");
-				case UpdateProgressState.Uninstalling: return this.res.GetString("STATUS_UNINSTALLING");
-				case UpdateProgressState.ApplyingHashCalc:
-                case UpdateProgressState.ApplyingHashCheck: return this.res.GetString("STATUS_VERIFYING");
+                case UpdateProgressState.UnzippingUpdate: return this.res.GetString("STATUS_UNZIPPING");
+                case UpdateProgressState.WaitingForProcessExit: return this.res.GetString("STATUS_WAIT_FOR_EXIT");
+                case UpdateProgressState.DisplayPatchnotes: return this.res.GetString("STATUS_PATCH_NOTES");
+				case UpdateProgressState.UninstallingApp: return this.res.GetString("STATUS_UNINSTALLING");
+				case UpdateProgressState.VerifyingUpdate:
+                case UpdateProgressState.VerifyingInstallation: return this.res.GetString("STATUS_VERIFYING");
             }
 
             // States without a text of their own leave the upper label empty.
