@@ -639,7 +639,7 @@ namespace Velrovo.AutoUpdate.Launcher
                                     this.Close();
                                 }
                             };
-                            this.patchNotesViewer.ShowWelcomePage();
+                            this.patchNotesViewer.ShowWelcomePage(PatchNotesViewStyle.TopMost);
                             return;
                         }
                     }
@@ -658,7 +658,7 @@ namespace Velrovo.AutoUpdate.Launcher
                                 this.Close();
                             }
                         };
-                        this.patchNotesViewer.ShowPatchNotes();
+                        this.patchNotesViewer.ShowPatchNotes(PatchNotesViewStyle.TopMost);
                     }
                 }
             });

@@ -132,6 +132,9 @@ namespace Velrovo.IXNERO.ChatBase.UI
                 _container.RegisterInstance(dataCrypt);
                 _container.RegisterInstance(messageMapper);
 
+                // The manager subscribes to the chat events when it is built.
+                _container.GetInstance<GuiManager>();
+
                 //4. all done
                 _isBootstrapped = true;
             }

@@ -9,7 +9,7 @@ namespace Velrovo.IXNERO.DataLayer
     /// Holds the single-row schema version that DbUpdater reads and writes.
     /// </summary>
     [DataMappedClass("DB_VERSION")]   
-    internal class DB_VERSION : IDataHolder
+    public class DB_VERSION : IDataHolder
     {
         [DataMap(DbType.Int32, FieldName = "VERSION")]
         public int Version { get; set; }

@@ -11,6 +11,7 @@ using Velrovo.Platform.Logging;
 using Velrovo.Platform.Toolbox;
 using Velrovo.UniConnect.Logging;
 using Velrovo.UniConnect.SearchEngine.Data;
+using Velrovo.IXNERO.DataLayer;
 using PhoneNumbers;
 using Error = Velrovo.UniConnect.Logging.Error;
 using System.Diagnostics;
@@ -459,12 +460,12 @@ namespace Velrovo.UniConnect.SearchEngine
 
                                 if (contactSources.Any())
                                 {
-                                    result.AddContactSources(contactSources);
+                                    result2.AddContactSources(contactSources);
                                 }
 
                                 // The picture is fetched in the background, and only from the
                                 // engine that resolved the number.
-                                new Task(() => GetAvatar(rawNumber, result, engine.GetType())).Start();
+                                new Task(() => GetAvatar(rawNumber, result2, engine.GetType())).Start();
 
                                 result2.PersistContact?.Invoke();
 

@@ -59,20 +59,22 @@ namespace CloudServices
         private readonly CancellationTokenSource stop = new();
         private readonly ConcurrentDictionary<TcpClient, bool> clients = new();
         private readonly ConcurrentDictionary<string, X509Certificate2> hostCertificates = new();
-        private readonly ECDsa authorityKey = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+        private readonly X509Certificate2 authority;
 
-        /// <summary>The test certificate authority that signs the certificates for tunnelled hosts.</summary>
+        /// <summary>The test certificate authority that signs the certificates for tunnelled hosts (public part).</summary>
         public X509Certificate2 Authority { get; }
 
         public int Port { get; private set; }
 
         protected HttpHost()
         {
-            var request = new CertificateRequest("CN=CloudServices test authority", authorityKey, HashAlgorithmName.SHA256);
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            var request = new CertificateRequest("CN=CloudServices test authority", key, HashAlgorithmName.SHA256);
             request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
             request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.KeyCertSign | X509KeyUsageFlags.CrlSign, true));
             request.CertificateExtensions.Add(new X509SubjectKeyIdentifierExtension(request.PublicKey, false));
-            Authority = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+            authority = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+            Authority = X509CertificateLoader.LoadCertificate(authority.RawData);
         }
 
         protected abstract Response Handle(Request request);
@@ -203,8 +205,7 @@ namespace CloudServices
             request.CertificateExtensions.Add(X509AuthorityKeyIdentifierExtension.CreateFromCertificate(Authority, true, false));
             var serial = RandomNumberGenerator.GetBytes(16);
             serial[0] &= 0x7f;
-            using var issuer = Authority.CopyWithPrivateKey(authorityKey);
-            using var certificate = request.Create(issuer, DateTimeOffset.UtcNow.AddHours(-1), DateTimeOffset.UtcNow.AddDays(29), serial);
+            using var certificate = request.Create(authority, DateTimeOffset.UtcNow.AddHours(-1), DateTimeOffset.UtcNow.AddDays(29), serial);
             using var withKey = certificate.CopyWithPrivateKey(key);
             return X509CertificateLoader.LoadPkcs12(withKey.Export(X509ContentType.Pkcs12), null);
         });

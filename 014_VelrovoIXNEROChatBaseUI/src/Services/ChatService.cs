@@ -21,6 +21,8 @@ namespace Velrovo.IXNERO.ChatBase.UI.Services
     /// </summary>
     public class ChatService : IChatService
     {
+        private const int MessagePageSize = 50;
+
         private IMessageMapper _mapper;
         private readonly IChatRepository _chatRepository;
         private readonly IEventAggregator _eventAggregator;
@@ -126,6 +128,15 @@ namespace Velrovo.IXNERO.ChatBase.UI.Services
         /// Keeps only users who are in the roster and not pending; returns an empty array when no
         /// external delegate is set.
         /// </summary>
+        /// <summary>
+        /// One page of MessagePageSize messages, skipping the currentMessageCount already loaded.
+        /// </summary>
+        public IEnumerable<Velrovo.IXNERO.ChatBase.Abstractions.Models.ChatMessage> GetChatMessages(string chatId, int currentMessageCount, bool descending = false)
+        {
+            return _chatRepository.GetChatMessages(chatId, descending, MessagePageSize, currentMessageCount)
+                                  .Select(_mapper.MapToChatMessage);
+        }
+
         public IEnumerable<ChatUserInfo> GetAllContacts()
         {
             var users = _externalDelegates.GetAllChatUserExternally?.Invoke()

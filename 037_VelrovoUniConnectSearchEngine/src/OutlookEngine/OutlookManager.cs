@@ -17,7 +17,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
     using Data;
     using DateTime = System.DateTime;
     using Exception = System.Exception;
-    using IDataReader = Platform.Data.IDataReader;
+    using IDataReader = System.Data.IDataReader;
     using TimeSpan = System.TimeSpan;
 
     #endregion

@@ -7,6 +7,17 @@ namespace Velrovo.IXNERO.ChatBase.UI.Factories.ViewModelFactories;
 /// </summary>
 public class ViewModelFactory : IViewModelFactory
 {
+    public ViewModelFactory(IChatOverviewViewModelFactory chatOverviewViewModelFactory,
+        IChatWindowViewModelFactory chatWindowViewModelFactory,
+        INewGroupDialogViewModelFactory newGroupDialogViewModelFactory,
+        IPartnerAvatarStatusViewModelFactory partnerAvatarStatusViewModelFactory)
+    {
+        ChatOverviewViewModelFactory = chatOverviewViewModelFactory;
+        ChatWindowViewModelFactory = chatWindowViewModelFactory;
+        NewGroupDialogViewModelFactory = newGroupDialogViewModelFactory;
+        PartnerAvatarStatusViewModelFactory = partnerAvatarStatusViewModelFactory;
+    }
+
     public IChatOverviewViewModelFactory ChatOverviewViewModelFactory { get; set; }
     public IChatWindowViewModelFactory ChatWindowViewModelFactory { get; set; }
     public INewGroupDialogViewModelFactory NewGroupDialogViewModelFactory { get; set; }

@@ -21,6 +21,7 @@ using Velrovo.IXNERO.ChatBase.UI.Screens.Dialogs;
 using Velrovo.Platform.Toolbox;
 using Velrovo.IXNERO.Events;
 using ChatState = Velrovo.IXNERO.ChatBase.Abstractions.Models.ChatState;
+using Timer = System.Timers.Timer;
 
 namespace Velrovo.IXNERO.ChatBase.UI.Screens.Windows
 {
@@ -310,7 +311,7 @@ namespace Velrovo.IXNERO.ChatBase.UI.Screens.Windows
                 if (IsGroupChat)
                 {
                     _eventAggregator.GetEvent<NewParticipantAddedToGroup>().Publish(
-                        new NewParticipantAddedToGroupEventArgs(chatId: _chatId, DisplayName, newChats));
+                        new NewParticipantAddedToGroupEventArgs(GroupId: _chatId, DisplayName, newChats));
                 }
                 else
                 {
