@@ -25,6 +25,7 @@ namespace Velrovo.AutoUpdate.Launcher
 
         private bool wantToClose;
         private bool isFormVisible;
+        private bool loaded;
 
         private Icon setupModeIcon;
         private Icon launchModeIcon;
@@ -125,6 +126,9 @@ namespace Velrovo.AutoUpdate.Launcher
 
         protected override void OnLoad(EventArgs e)
         {
+            // Mono raises OnLoad again each time the handle is recreated (ShowInTaskbar does that).
+            if (this.loaded) return;
+            this.loaded = true;
             base.OnLoad(e);
 
             // The window starts shown only in non-silent install, apply-update or post-install

@@ -76,6 +76,12 @@ namespace Velrovo.UniConnect.Pjsip
                 x64Name = name;
             }
 
+            // Off Windows the stack is the managed replacement of pjsua2; there are no native libraries to load.
+            if (!OperatingSystem.IsWindows())
+            {
+                return;
+            }
+
             var directory = Path.GetDirectoryName(typeof(SIP).Assembly.Location);
 
             var dll = Environment.Is64BitProcess ? $"x64/{x64Name}.dll" : $"x86/{name}.dll";

@@ -1,4 +1,4 @@
-using ObmeVia.Helpers;
+using static ObmeVia.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -530,7 +530,7 @@ namespace ObmeVia
         private void BatteryStatusUpdateEvent(ushort deviceId, IntPtr batteryStatusPtr)
         {
             // The helper can return null, in which case no event is raised.
-            var batteryStatus = Helpers.Helpers.ExtractBatteryStatusFromNativePtr(batteryStatusPtr);
+            var batteryStatus = Helpers.ExtractBatteryStatusFromNativePtr(batteryStatusPtr);
             if (batteryStatus != null)
                 Task.Run(() => BatteryStatusUpdateInput?.Invoke(this, new BatteryStatusUpdateEventArgs
                 {
@@ -763,7 +763,7 @@ namespace ObmeVia
         {
             // Passing NotSupported lets the helper report the failure the same way the other
             // status checks do.
-            Helpers.Helpers.CheckDeviceStatusForExceptions(DeviceStatus.NotSupported);
+            Helpers.CheckDeviceStatusForExceptions(DeviceStatus.NotSupported);
         }
 
         public bool PreloadDeviceInfo(string zipFileName)
@@ -774,7 +774,7 @@ namespace ObmeVia
         public DeviceStatus SetHIDEventsFromNonFenlarioDevices(bool hidEvents)
         {
             var status = NativeProvider.SetHIDEventsFromNonFenlarioDevices(hidEvents);
-            Helpers.Helpers.CheckDeviceStatusForExceptions(status);
+            Helpers.CheckDeviceStatusForExceptions(status);
             return status;
         }
 

@@ -494,7 +494,8 @@ namespace ObmeVia
     public enum DataType
     {
         Byte = 0,
-        String = 1
+        String = 1,
+        Bool = 2
     };
 }
 
@@ -761,6 +762,9 @@ namespace ObmeVia
         Sdk_TooOldForFwUpdate,
         No_OtaUpdateSupport,
         Non_Fenlario_Device_Detection_disabled,
+        // Names the code also uses for success.
+        NoError = ReturnOk,
+        OK = ReturnOk,
     };
 }
 

@@ -117,9 +117,9 @@ public abstract class DatabaseContext
     /// <param name="path">SQLite-Datenbankdatei, zu der eine Verbindung hergestellt werden soll.</param>
     private void OpenConnection(string path)
     {
-        // WAL with NORMAL sync lets readers run during writes; the 30 passed as busyTimeout
+        // WAL with NORMAL sync lets readers run during writes; the 30 passed as defaultQueryTimeout
         // decides how long a locked database is waited on before an error.
-        Context = new SqliteDb(path, true, busyTimeout: 30)
+        Context = new SqliteDb(path, true, defaultQueryTimeout: 30)
         {
             Synchronous = "NORMAL",
             JournalMode = "WAL"

@@ -22,11 +22,11 @@ public interface IChatRepository : IDisposable
     /// Gibt alle Nachrichten aus einem bestimmten Chat zurück.
     /// </summary>
     /// <param name="chatId">The chat identifier</param>
-    /// <param name="descending">Sort descending</param>
-    /// <param name="limit">Anzahl der Datensätze</param>
+    /// <param name="resetTimestamp">Sort descending (newest first)</param>
+    /// <param name="count">Anzahl der Datensätze</param>
     /// <param name="offset">Versatz</param>
     /// <returns>Die Nachrichten aus dem Chat.</returns>
-    IEnumerable<IChatMessageDataHolder> GetChatMessages(string chatId, bool descending = false, int? limit = null,
+    IEnumerable<IChatMessageDataHolder> GetChatMessages(string chatId, bool resetTimestamp = false, int? count = null,
         int? offset = null);
 
     /// <summary>
@@ -75,8 +75,8 @@ public interface IChatRepository : IDisposable
     /// Inkrementiert oder Löscht den Nachrichtenzähler eines Chats
     /// </summary>
     /// <param name="chatId">The chat identifier</param>
-    /// <param name="reset"><para>false = Erhöhen um 1</para><para>true = Zurücksetzen auf 0</para></param>
-    void IncrementOrResetResetCountChat(string chatId, bool reset);
+    /// <param name="resetCount"><para>false = Erhöhen um 1</para><para>true = Zurücksetzen auf 0</para></param>
+    void IncrementOrResetResetCountChat(string chatId, bool resetCount = false);
 
     /// <summary>
     /// Ruft einen Chat anhand der Chat-ID ab.

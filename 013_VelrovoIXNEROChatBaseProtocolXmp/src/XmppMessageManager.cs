@@ -82,7 +82,7 @@ public class XmppMessageManager : IMessageManager
   public Abstractions.Models.IMessage? GenerateBlankMessageModel()
   {
     // Uses a single space as the body, not an empty one.
-    return new XmppMessage(" ");
+    return new XmppMessage(" ", " ", null);
   }
 
   public Abstractions.Models.IMessage? GetFirstMessageByDate(DateTimeOffset date)

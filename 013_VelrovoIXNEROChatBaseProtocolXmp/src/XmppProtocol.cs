@@ -10,7 +10,7 @@ using Models;
 
 using Platform.Logging;
 
-using QuickConnect;
+using Extensions;
 
 using Sharp.Xmpp;
 using Sharp.Xmpp.Client;
@@ -45,7 +45,7 @@ public class XmppProtocol : IProtocol
   /// </summary>
   private int _skipCount;
 
-  public XmppProtocol(Data.IChatRepository chatRepository, Velrovo.IXNERO.Events.IEventAggregator eventAggregator)
+  public XmppProtocol(ChatBase.Data.IChatRepository chatRepository, Velrovo.IXNERO.Events.IEventAggregator eventAggregator)
   {
     _eventAggregator = eventAggregator ?? throw new ArgumentNullException(nameof(eventAggregator));
     ChatRepository = chatRepository ?? throw new ArgumentNullException(nameof(chatRepository));
@@ -59,7 +59,7 @@ public class XmppProtocol : IProtocol
 
   public string? ConnectionId { get; private set; }
 
-  public Data.IChatRepository ChatRepository { get; }
+  public ChatBase.Data.IChatRepository ChatRepository { get; }
 
   public bool IsConnected => _xmppClient?.Connected ?? false;
 
@@ -290,7 +290,7 @@ public class XmppProtocol : IProtocol
     _eventAggregator.GetEvent<MessageReceivedByProtocol>().Publish(new MessageReceivedByProtocolEventArgs
     {
       Id = e.Jid.ToString(),
-      Message = (IMessage)e.Message.MapToXmppMessage(),
+      Message = (IMessage)XmppMessageMapper.MapToXmppMessage(e.Message),
       IsForwarded = e.IsForwarded
     });
   }
@@ -404,7 +404,7 @@ public class XmppProtocol : IProtocol
 
   private void XmppClient_Error(object? sender, ErrorEventArgs e)
   {
-    Log.Error("Error in XMPP-Library", tag: Tag.Chat, exc: e.Exception);
+    Log.Error("Error in XMPP-Library", tag: Tag.Chat, exception: e.Exception);
   }
 }
 

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Velrovo.Platform.Logging;
+using Velrovo.UniConnect.Logging;
 using static Velrovo.Net.Services.CalendarService.CalendarItem;
 
 namespace Velrovo.Net.Services.CalendarService
@@ -131,7 +132,7 @@ namespace Velrovo.Net.Services.CalendarService
 							}
 							catch
 							{
-								Log.Warn($"Calendar check aborted while waiting for {nameof(Appointment)} to start.");
+								Log.Warn($"Calendar check aborted while waiting for appointment to start.");
 							}
 						}
 					}

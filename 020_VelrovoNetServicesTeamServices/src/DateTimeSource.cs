@@ -1,4 +1,3 @@
-using Velrovo.UniConnect.TeamService;
 using System;
 
 namespace Velrovo.Net.Services.TeamServices

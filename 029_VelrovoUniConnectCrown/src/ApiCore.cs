@@ -55,7 +55,7 @@ namespace Velrovo.UniConnect.Crown
         /// </summary>
         public string LoginName
         {
-            get { return Configuration?.ApiLoginname.Loginname ?? ""; }
+            get { return Configuration?.ApiLoginname?.Loginname ?? ""; }
         }
 
         /// <summary>

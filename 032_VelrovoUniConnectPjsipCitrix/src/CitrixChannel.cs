@@ -70,7 +70,7 @@ internal static class CitrixChannel
 
     private static void Channel_CitrixEvent(object sender, CitrixEventArgs e)
     {
-        Log.Instance.Log(e.Level, $"Citrix event received: message=\"{e.Message}\";", Tag.Pjsip);
+        Log.Instance.Log((Level)e.Level, $"Citrix event received: message=\"{e.Message}\";", tag: Tag.Pjsip);
 
         CitrixEvent?.Invoke(null, e);
     }
@@ -127,7 +127,7 @@ internal static class CitrixChannel
         }
         catch (Exception e)
         {
-            Log.Error("Unexpected response received: packet=\"" + new ByteStream(response).ToString(fmt:16) + "\";",
+            Log.Error("Unexpected response received: packet=\"" + new ByteStream(response).ToString(16) + "\";",
                 Tag.Pjsip, exception: e);
         }
 
@@ -146,7 +146,7 @@ internal static class CitrixChannel
         }
         catch (Exception e)
         {
-            Log.Error("Unexpected command received: packet=\"" + new ByteStream(response).ToString(fmt: 16) + "\";",
+            Log.Error("Unexpected command received: packet=\"" + new ByteStream(response).ToString(16) + "\";",
                 Tag.Pjsip, exception: e);
         }
 
@@ -189,11 +189,11 @@ internal static class CitrixChannel
     }
 
     /// <summary>
-    /// Blocks for up to timeOutMs (5000 ms by default) and returns null when the answer cannot be
+    /// Blocks for up to timeOutInMS (5000 ms by default) and returns null when the answer cannot be
     /// parsed as TResponse.
     /// </summary>
     internal static TResponse SendMessage<TResponse>(CitrixMessage msg, [CallerMemberName] string caller = "",
-        int timeOutMs = 5 * 1000)
+        int timeOutInMS = 5 * 1000)
         where TResponse : class, IMessage<TResponse>
     {
         VirtualChannel localChannel;
@@ -201,7 +201,7 @@ internal static class CitrixChannel
             localChannel = virtualChannel;
         if (localChannel != null)
         {
-            var res = localChannel.SendCommand(msg.ToByteArray(), timeOutMs);
+            var res = localChannel.SendCommand(msg.ToByteArray(), timeOutInMS);
             return ParseResponse<TResponse>(res);
         }
         else

@@ -95,7 +95,7 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
         {
             try
             {
-                Log.Instance.Log(e.Level, $"Citrix event received: message=\"{e.Message}\";", tag: LogTag.Citrix);
+                Log.Instance.Log((Level)e.Level, $"Citrix event received: message=\"{e.Message}\";", tag: LogTag.Citrix);
 
                 if (e.Level == CitrixEventLevel.Error)
                 {
@@ -704,9 +704,9 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
 
                         // recreate everything
                         ChangeVirtualChannelConnectionState(false);
-                        // While the error repeats, errors from reopening are ignored so a closed
-                        // session does not throw on every tick.
-                        CitrixChannel.ReCreateChannel(ignoreErrors: prevent);
+                        // While the error repeats, reopening logs nothing, so a closed session does
+                        // not log on every tick.
+                        CitrixChannel.ReCreateChannel(suppressLog: prevent);
                         DoHandshake();
                         // This also clears remoteAudioDeviceManager, so the status check that
                         // follows reports Stopped, and the stack is restarted by the Stopped

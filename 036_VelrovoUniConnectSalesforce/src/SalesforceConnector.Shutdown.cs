@@ -22,7 +22,7 @@ namespace Velrovo.UniConnect.Salesforce
 
         public void Shutdown()
         {
-            Log.Debug("Shutting down salesforce.", tags: Velrovo.UniConnect.Logging.Tag.OAuthClient);
+            Log.Debug("Shutting down salesforce.", tag: Velrovo.UniConnect.Logging.Tag.OAuthClient);
         }
 
         protected virtual void Dispose(bool disposing)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Lync.Model;
-using Microsoft.Lync.Model.Extensibility;
 using Velrovo.UniConnect.Logging;
 using Velrovo.Platform.Logging;
 
@@ -31,7 +30,7 @@ namespace Velrovo.IXNERO.Skype
             }
             catch (Exception ex)
             {
-                Log.Error("Error getting skype instance (lyncClient).", tag: Tag.Feature, e: ex);
+                Log.Error("Error getting skype instance (lyncClient).", tag: Tag.Feature, exception: ex);
             }
         }
 
@@ -60,7 +59,7 @@ namespace Velrovo.IXNERO.Skype
             }
             catch (Exception ex)
             {
-                Log.Error($"Error setting skype presence.", tag: Tag.Feature, e: ex);
+                Log.Error($"Error setting skype presence.", tag: Tag.Feature, exception: ex);
             }
         }
 

@@ -21,7 +21,7 @@ namespace Microsoft.Office.Interop.Outlook
 
     public enum OlBusyStatus { olFree = 0, olTentative = 1, olBusy = 2, olOutOfOffice = 3, olWorkingElsewhere = 4 }
 
-    public enum OlRecurrenceType { olRecurrenceDaily = 0, olRecurrenceWeekly = 1, olRecurrenceMonthly = 2, olRecurrenceMonthNth = 3, olRecurrenceYearly = 5, olRecurrenceYearNth = 6 }
+    public enum OlRecurrenceType { olRecursDaily = 0, olRecursWeekly = 1, olRecursMonthly = 2, olRecursMonthNth = 3, olRecursYearly = 5, olRecursYearNth = 6 }
 
     [Flags]
     public enum OlDaysOfWeek { olSunday = 1, olMonday = 2, olTuesday = 4, olWednesday = 8, olThursday = 16, olFriday = 32, olSaturday = 64 }

@@ -151,7 +151,7 @@ public class ChatArchiveService(IChatRepository chatRepository, IProtocol protoc
             var firstMessage = protocol.MessageManager.GetFirstMessageByDate(toTs);
             if (firstMessage?.Timestamp != null)
             {
-                toTs = firstMessage.Timestamp!.GetValueOrDefault().DateTime;
+                toTs = firstMessage.Timestamp.DateTime;
             }
             else
             {
@@ -260,7 +260,7 @@ public class ChatArchiveService(IChatRepository chatRepository, IProtocol protoc
                 chatRepository.AddChat(chatId, isGroupChat ? groupmembers : new List<string> { chatId }, isGroupChat, message.GetChatName(), true);
             }
 
-            chatRepository.AddChatMessage(chatId, message, message.Timestamp!.Value.LocalDateTime, message.IsReadOnly, true);
+            chatRepository.AddChatMessage(chatId, message, message.Timestamp.LocalDateTime, message.IsReadOnly, true);
         }
         catch (Exception)
         {

@@ -45,7 +45,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
         ? Context.GetParameters("@xmppid", DbType.String, messageId)
         : null;
 
-      return Context.SqlSelect<ChatMessageDataHolder>(Where.Filter, filter: filter, parameters: parameters)
+      return Context.SqlSelect<ChatMessageDataHolder>(Where.NoneOrCustom, additionalWhere: filter, additionalParameters: parameters)
         .Execute()
         .MappedData<ChatMessageDataHolder>()
         .FirstOrDefault();
@@ -82,7 +82,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
 
       var result = limit.HasValue
         ? Context.ExecuteSelect(sql, Context.GetParameters("@chatId", DbType.String, chatId))
-        : Context.SqlSelect<ChatMessageDataHolder>(Where.DataHolderAndFilter, filter: "VALID=1", orderByClause: orderField)
+        : Context.SqlSelect<ChatMessageDataHolder>(Where.Foreign, additionalWhere: "VALID=1", orderBy: orderField)
           .Execute(row);
       return result.MappedData<ChatMessageDataHolder>();
     }
@@ -118,8 +118,8 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
       if (isArchive) // no need to save the same message twice
       {
         var scalarResult =
-          Context.SqlSelect<ChatMessageDataHolder>(Where.Filter, filter: "XMPPID=@xmppid and ARCHIVE=1",
-            parameters: Context.GetParameters("@xmppid", DbType.String, message.Id))
+          Context.SqlSelect<ChatMessageDataHolder>(Where.NoneOrCustom, additionalWhere: "XMPPID=@xmppid and ARCHIVE=1",
+            additionalParameters: Context.GetParameters("@xmppid", DbType.String, message.Id))
             .Execute();
         if(scalarResult.Success && scalarResult.RowsAffected > 0)
           return;
@@ -140,7 +140,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
 
     public bool ChatExists(string chatId)
     {
-      var result = Context.SqlSelect<ChatDataHolder>(Where.PrimaryKey)
+      var result = Context.SqlSelect<ChatDataHolder>(Where.Primary)
         .Execute(new ChatDataHolder() { ChatId = chatId });
       return result.Success && result.RowsAffected > 0;
     }
@@ -196,7 +196,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
         ChatId = chatId
       };
 
-      var scalarResult = Context.SqlSelect<ChatDataHolder>(Where.PrimaryKey)
+      var scalarResult = Context.SqlSelect<ChatDataHolder>(Where.Primary)
         .Execute(row);
       if (scalarResult.RowsAffected == 0)
       {
@@ -206,7 +206,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
       row = scalarResult.MappedData<ChatDataHolder>().First();
       row.UnreadMessageCount = reset ? 0 : row.UnreadMessageCount + 1;
 
-      Context.SqlUpdate<ChatDataHolder>(Where.PrimaryKey)
+      Context.SqlUpdate<ChatDataHolder>(Where.Primary)
         .Execute(row);
     }
 
@@ -216,7 +216,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
     /// <returns>Returns the chat data, null if not available.</returns>
     public IChatDataHolder GetChat(string chatId)
     {
-      return Context.SqlSelect<ChatDataHolder>(Where.PrimaryKey)
+      return Context.SqlSelect<ChatDataHolder>(Where.Primary)
         .Execute(new ChatDataHolder() { ChatId = chatId })
         .MappedData<ChatDataHolder>()
         .FirstOrDefault();
@@ -231,7 +231,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
     {
       if (includeEmptyMessageChats)
       {
-        return Context.SqlSelect<ChatDataHolder>(Where.Filter, filter: "VALID=1")
+        return Context.SqlSelect<ChatDataHolder>(Where.NoneOrCustom, additionalWhere: "VALID=1")
           .Execute()
           .MappedData<ChatDataHolder>();
       }
@@ -260,7 +260,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
         ChatId = chatId
       };
 
-      var scalarResult = Context.SqlSelect<ChatDataHolder>(Where.PrimaryKey)
+      var scalarResult = Context.SqlSelect<ChatDataHolder>(Where.Primary)
         .Execute(row);
       if (scalarResult.RowsAffected == 0)
       {
@@ -280,7 +280,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
         row.IsValid = isValid.Value;
       }
       
-      Context.SqlUpdate<ChatDataHolder>(Where.PrimaryKey)
+      Context.SqlUpdate<ChatDataHolder>(Where.Primary)
         .Execute(row);
     }
 
@@ -300,7 +300,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
         ChatId = chatId
       };
 
-      var scalarResult = Context.SqlSelect<ChatDataHolder>(Where.PrimaryKey)
+      var scalarResult = Context.SqlSelect<ChatDataHolder>(Where.Primary)
         .Execute(row);
       if (scalarResult.RowsAffected == 0)
       {
@@ -319,7 +319,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
         row.IsValid = isValid.Value;
       }
 
-      Context.SqlUpdate<ChatDataHolder>(Where.PrimaryKey)
+      Context.SqlUpdate<ChatDataHolder>(Where.Primary)
         .Execute(row);
     }
 
@@ -338,8 +338,8 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
     /// <param name="to">The end date to finish removal.</param>
     public void RemoveNonArchiveMessages(DateTime from, DateTime to)
     {
-      var result = Context.SqlDelete<ChatMessageDataHolder>(Where.Filter, filter: "TIMESTAMP>=@from and TIMESTAMP<=@to and FILENAME is null and ARCHIVE=0",
-        parameters: Context.GetParameters("@from", DbType.Int64, from.ToUniversalTime().Ticks, "@to", DbType.Int64, to.ToUniversalTime().Ticks))
+      var result = Context.SqlDelete<ChatMessageDataHolder>(Where.NoneOrCustom, additionalWhere: "TIMESTAMP>=@from and TIMESTAMP<=@to and FILENAME is null and ARCHIVE=0",
+        additionalParameters: Context.GetParameters("@from", DbType.Int64, from.ToUniversalTime().Ticks, "@to", DbType.Int64, to.ToUniversalTime().Ticks))
         .Execute();
       if (!result.Success)
       {
@@ -361,8 +361,8 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
         Participating = true
       };
 
-      var result = Context.SqlSelect<ChatPartnerDataHolder>(Where.Filter, filter: "CHATID=@ChatId and JID=@JID",
-        parameters: Context.GetParameters("@ChatId", DbType.String, chatId, "@JID", DbType.String, partnerId.ToLower()))
+      var result = Context.SqlSelect<ChatPartnerDataHolder>(Where.NoneOrCustom, additionalWhere: "CHATID=@ChatId and JID=@JID",
+        additionalParameters: Context.GetParameters("@ChatId", DbType.String, chatId, "@JID", DbType.String, partnerId.ToLower()))
         .Execute();
 
       if (result.RowsAffected == 0)
@@ -377,7 +377,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
       }
 
       row.PartnerId = Convert.ToInt32(result.Data.Rows[0]["CHAT_PARTNERID"]);
-      result = Context.SqlUpdate<ChatPartnerDataHolder>(Where.PrimaryKey).Execute(row);
+      result = Context.SqlUpdate<ChatPartnerDataHolder>(Where.Primary).Execute(row);
       return true;
     }
 
@@ -389,8 +389,8 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
     public bool RemoveChatPartnerNotParticipating(string chatId, IEnumerable<string> memberIds)
     {
       var retVal = false;
-      var oldMembersResult = Context.SqlSelect<ChatPartnerDataHolder>(Where.Filter, filter: "CHATID=@ChatId",
-        parameters: Context.GetParameters("@ChatId", DbType.String, chatId))
+      var oldMembersResult = Context.SqlSelect<ChatPartnerDataHolder>(Where.NoneOrCustom, additionalWhere: "CHATID=@ChatId",
+        additionalParameters: Context.GetParameters("@ChatId", DbType.String, chatId))
         .Execute();
 
       var memberArray = memberIds.ToArray();
@@ -402,8 +402,8 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
         {
           // Not a participating chat partner anymore or moved from others
           member.Participating = false;
-          Context.SqlUpdate<ChatPartnerDataHolder>(Where.Filter, filter: "CHATID = @ChatId and JID = @UID",
-            parameters: Context.GetParameters("@ChatId", DbType.String, chatId, "@UID", DbType.String, member.Uid))
+          Context.SqlUpdate<ChatPartnerDataHolder>(Where.NoneOrCustom, additionalWhere: "CHATID = @ChatId and JID = @UID",
+            additionalParameters: Context.GetParameters("@ChatId", DbType.String, chatId, "@UID", DbType.String, member.Uid))
             .Execute(member);
           retVal = true;
         }
@@ -424,8 +424,8 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
         ChatId = chatId
       };
 
-      return Context.SqlSelect<ChatPartnerDataHolder>(Where.Filter, filter: "CHATID=@ChatId and PARTICIPATING=1",
-        parameters: Context.GetParameters("@ChatId", DbType.String, chatId))
+      return Context.SqlSelect<ChatPartnerDataHolder>(Where.NoneOrCustom, additionalWhere: "CHATID=@ChatId and PARTICIPATING=1",
+        additionalParameters: Context.GetParameters("@ChatId", DbType.String, chatId))
         .Execute(row)
         .MappedData<ChatPartnerDataHolder>();
     }
@@ -438,8 +438,8 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
     /// <exception cref="KeyNotFoundException">If the key is not found.</exception>
     public string GetSetting(string key)
     {
-      var result = Context.SqlSelect<ChatSettingDataHolder>(Where.Filter, filter: "KEY=@key",
-      parameters: Context.GetParameters("@key", DbType.String, key))
+      var result = Context.SqlSelect<ChatSettingDataHolder>(Where.NoneOrCustom, additionalWhere: "KEY=@key",
+      additionalParameters: Context.GetParameters("@key", DbType.String, key))
       .Execute();
       if (!result.Success)
       {
@@ -459,8 +459,8 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
     /// <param name="value">The value to set.</param>
     public void SetSetting(string key, string value)
     {
-      var result = Context.SqlSelect<ChatSettingDataHolder>(Where.Filter, filter: "KEY=@key",
-      parameters: Context.GetParameters("@key", DbType.String, key))
+      var result = Context.SqlSelect<ChatSettingDataHolder>(Where.NoneOrCustom, additionalWhere: "KEY=@key",
+      additionalParameters: Context.GetParameters("@key", DbType.String, key))
       .Execute();
 
       if (result.Success && result.RowsAffected != 0)
@@ -468,7 +468,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
         var settingEntry = result.MappedData<ChatSettingDataHolder>().FirstOrDefault();
         if (settingEntry == null) throw new InvalidOperationException("Failed to retrieve setting entity.");
         settingEntry.Value = value;
-        Context.SqlUpdate<ChatSettingDataHolder>(Where.PrimaryKey).Execute(settingEntry);
+        Context.SqlUpdate<ChatSettingDataHolder>(Where.Primary).Execute(settingEntry);
         return;
       }
       

@@ -12,7 +12,7 @@ internal static class RosterMapper
     /// <summary> Maps an Xmpp <see cref="Roster"/> object to a <see cref="IRoster"/> object. </summary>
     /// <param name="roster">The Xmpp <see cref="Roster"/> object.</param>
     /// <returns>A generic <see cref="IRoster"/> object.</returns>
-    public static IRoster MapToGenericRoster(Roster roster)
+    public static IRoster MapToGenericRoster(this Roster roster)
     {
         return new XmppRoster(roster);
     }   
@@ -20,7 +20,7 @@ internal static class RosterMapper
     /// <summary> Maps an Xmpp <see cref="RosterItem"/> object to a <see cref="IRosterItem"/> object. </summary>
     /// <param name="rosterItem">The Xmpp <see cref="RosterItem"/> object.</param>
     /// <returns>A generic <see cref="IRosterItem"/> object.</returns>
-    public static IRosterItem MapToGenericRosterItem(RosterItem rosterItem)
+    public static IRosterItem MapToGenericRosterItem(this RosterItem rosterItem)
     {
         // Pending is copied once at mapping time; later changes on the protocol item are not
         // reflected.

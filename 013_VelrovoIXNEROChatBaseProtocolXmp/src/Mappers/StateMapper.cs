@@ -11,7 +11,7 @@ public static class StateMapper
     /// <summary> Maps a <see cref="Sharp.Xmpp.Extensions.ChatState"/> to its corresponding generic <see cref="ChatState"/>. </summary>
     /// <param name="state">The Xmpp chat state to be mapped.</param>
     /// <returns>The mapped generic state.</returns>
-    public static ChatState MapToGenericState(Sharp.Xmpp.Extensions.ChatState state)
+    public static ChatState MapToGenericState(this Sharp.Xmpp.Extensions.ChatState state)
     {
         // Maps one to one; any value outside the five known states throws rather than falling back
         // to a default.
@@ -29,7 +29,7 @@ public static class StateMapper
     /// <summary> Maps a generic <see cref="ChatState"/> to its corresponding Xmpp <see cref="Sharp.Xmpp.Extensions.ChatState"/>. </summary>
     /// <param name="state">The generic state to be mapped.</param>
     /// <returns>The mapped Xmpp chat state.</returns>
-    public static Sharp.Xmpp.Extensions.ChatState MapToXmppState(ChatState state)
+    public static Sharp.Xmpp.Extensions.ChatState MapToXmppState(this ChatState state)
     {
         // The inverse of the mapping above, so a state survives a round trip unchanged; unknown
         // values throw.

@@ -11,10 +11,10 @@ internal static class StatusMapper
     /// <returns>Generic availability</returns>
     public static Available MapToGenericAvailability(Availability availability)
     {
-        // Unavailable maps to None, while any other unlisted value, including the plain online
-        // state, falls to Unknown.
+        // Unavailable maps to None; any other unlisted value falls to Unknown.
         return availability switch
         {
+            Availability.Available => Available.Online,
             Availability.Away => Available.Away,
             Availability.Chat => Available.Chat,
             Availability.Dnd => Available.Dnd,
@@ -27,7 +27,7 @@ internal static class StatusMapper
     /// <summary> Maps an Xmpp <see cref="Status"/> object to a <see cref="IStatus"/> object. </summary>
     /// <param name="status">The Xmpp <see cref="Status"/> object.</param>
     /// <returns>A generic <see cref="IStatus"/> object.</returns>
-    public static IStatus MapToGenericStatus(Status status)
+    public static IStatus MapToGenericStatus(this Status status)
     {
         // Wraps without copying, so later availability reads see the current protocol status.
         return new XmppStatus(status);

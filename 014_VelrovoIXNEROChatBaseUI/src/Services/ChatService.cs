@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Velrovo.IXNERO.ChatBase.Abstractions;
 using Velrovo.IXNERO.ChatBase.Abstractions.Events.UI;
-using Velrovo.IXNERO.ChatBase.Abstractions.Messaging;
 using Velrovo.IXNERO.ChatBase.Abstractions.Models;
 using Velrovo.IXNERO.ChatBase.Abstractions.Services;
 using Velrovo.IXNERO.ChatBase.Data;
@@ -125,10 +124,6 @@ namespace Velrovo.IXNERO.ChatBase.UI.Services
         }
 
         /// <summary>
-        /// Keeps only users who are in the roster and not pending; returns an empty array when no
-        /// external delegate is set.
-        /// </summary>
-        /// <summary>
         /// One page of MessagePageSize messages, skipping the currentMessageCount already loaded.
         /// </summary>
         public IEnumerable<Velrovo.IXNERO.ChatBase.Abstractions.Models.ChatMessage> GetChatMessages(string chatId, int currentMessageCount, bool descending = false)
@@ -137,6 +132,10 @@ namespace Velrovo.IXNERO.ChatBase.UI.Services
                                   .Select(_mapper.MapToChatMessage);
         }
 
+        /// <summary>
+        /// Keeps only users who are in the roster and not pending; returns an empty array when no
+        /// external delegate is set.
+        /// </summary>
         public IEnumerable<ChatUserInfo> GetAllContacts()
         {
             var users = _externalDelegates.GetAllChatUserExternally?.Invoke()

@@ -228,13 +228,13 @@ public class OutlookCalendar : ICalendarProvider
         var isMatch = false;
         switch (pattern.RecurrenceType)
         {
-            case Outlook.OlRecurrenceType.olRecurrenceDaily:
+            case Outlook.OlRecurrenceType.olRecursDaily:
                 // Whole days since the series start, modulo the interval; for example with
                 // interval 3, starting on the 1st matches the 4th and 7th.
                 isMatch = pattern.Interval <= 1 || ((now - item.Start).Days % pattern.Interval) == 0;
                 break;
 
-            case Outlook.OlRecurrenceType.olRecurrenceMonthly:
+            case Outlook.OlRecurrenceType.olRecursMonthly:
                 if (item.Start.Day == now.Day)
                 {
                     isMatch = IsMonthHit(item, pattern, now);
@@ -242,7 +242,7 @@ public class OutlookCalendar : ICalendarProvider
 
                 break;
 
-            case Outlook.OlRecurrenceType.olRecurrenceMonthNth:
+            case Outlook.OlRecurrenceType.olRecursMonthNth:
                 if (IsMonthHit(item, pattern, now))
                 {
                     isMatch = IsWeekMatch(pattern, now);
@@ -250,7 +250,7 @@ public class OutlookCalendar : ICalendarProvider
 
                 break;
 
-            case Outlook.OlRecurrenceType.olRecurrenceWeekly:
+            case Outlook.OlRecurrenceType.olRecursWeekly:
                 // The day-of-week mask uses one bit per day with Sunday as bit 0, so Wednesday is
                 // 2^3 = 8.
                 var dayOfWeek = Convert.ToInt32(Math.Pow(2, (int)now.DayOfWeek));
@@ -271,7 +271,7 @@ public class OutlookCalendar : ICalendarProvider
 
                 break;
 
-            case Outlook.OlRecurrenceType.olRecurrenceYearly:
+            case Outlook.OlRecurrenceType.olRecursYearly:
                 if (pattern.MonthOfYear == now.Month && pattern.DayOfMonth == now.Day)
                 {
                     // For yearly patterns the interval is in months, so dividing by 12 gives the
@@ -281,7 +281,7 @@ public class OutlookCalendar : ICalendarProvider
 
                 break;
 
-            case Outlook.OlRecurrenceType.olRecurrenceYearNth:
+            case Outlook.OlRecurrenceType.olRecursYearNth:
                 if (pattern.MonthOfYear == now.Month && ((now.Year - item.Start.Year) % (pattern.Interval / 12)) == 0)
                 {
                     isMatch = IsWeekMatch(pattern, now);

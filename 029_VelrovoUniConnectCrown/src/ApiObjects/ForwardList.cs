@@ -39,8 +39,8 @@ namespace Velrovo.UniConnect.Crown.ApiObjects
         protected internal override void UnionWith(ApiObject other)
         {
             base.UnionWith(other);
-            ForwardLists.AddRange(other.ChildObjects.OfType<ForwardList>());
-            Forwards.AddRange(other.ChildObjects.OfType<Forward>());
+            (ForwardLists ??= []).AddRange(other.ChildObjects.OfType<ForwardList>());
+            (Forwards ??= []).AddRange(other.ChildObjects.OfType<Forward>());
         }
     }
 }

@@ -184,7 +184,7 @@ namespace Velrovo.UniConnect.Crown.Channels
 
                 ApiCore.Monitor?.RegisterEvent(MonitorLevel.Warning, request, e.Message);
 
-                Log.Error($"Exception caught in executing request: channel=\"{Name}\"; request=\"{request.Name}\";", null, Tag.UniConnectCrown, e);
+                Log.Error($"Exception caught in executing request: channel=\"{Name}\"; request=\"{request.Name}\";", null, Tag.UniConnectCrown, null, e);
                 request.Failed(e);
             }
         }

@@ -109,7 +109,7 @@ namespace Velrovo.UniConnect.Crown.Channels
                 }
                 catch (Exception e)
                 {
-                    Log.Error("Invoked callback for \"" + param.GetType().Name + "\" threw an exception.", null, Tag.UniConnectCrown, e);
+                    Log.Error("Invoked callback for \"" + param.GetType().Name + "\" threw an exception.", null, Tag.UniConnectCrown, null, e);
                 }
             }
 

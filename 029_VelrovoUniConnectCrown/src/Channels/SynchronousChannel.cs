@@ -31,7 +31,7 @@ namespace Velrovo.UniConnect.Crown.Channels
             {
                 CheckChannelCanEnqueue();
 
-                Log.Info($"Enqueuing synchronous request: channel=\"{Name}\"; request=\"{request.Name}\";", log: LogTags.Info_Verbose_Crown_OutgoingRequests);
+                Log.Info($"Enqueuing synchronous request: channel=\"{Name}\"; request=\"{request.Name}\";", tag: LogTags.Info_Verbose_Crown_OutgoingRequests);
                 request.RunningInSynchronousMode = true;
                 // The handler stores the result before signalling, so the waiting thread reads a
                 // filled result after WaitOne returns.
@@ -51,7 +51,7 @@ namespace Velrovo.UniConnect.Crown.Channels
 
             if (DebugMode)
             {
-                Log.Info($"Synchronous request finished: result=\"{result.State}\"; channel=\"{Name}\"; request=\"{request.Name}\";", log: LogTags.Info_Verbose_Crown_OutgoingRequests);
+                Log.Info($"Synchronous request finished: result=\"{result.State}\"; channel=\"{Name}\"; request=\"{request.Name}\";", tag: LogTags.Info_Verbose_Crown_OutgoingRequests);
             }
 
             return (RequestResult<T>)result;

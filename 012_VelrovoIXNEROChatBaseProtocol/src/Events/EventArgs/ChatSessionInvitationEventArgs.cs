@@ -82,5 +82,10 @@ public enum ChatInvitationState
     /// <summary>
     /// Not used by AldeBex service invite, AnswerInvitation have to be only received
     /// </summary>
-    Decline
+    Decline,
+
+    // The names the XMPP protocol uses for the same states.
+    Requested = Invite,
+    Accepted = Accept,
+    Declined = Decline
 }

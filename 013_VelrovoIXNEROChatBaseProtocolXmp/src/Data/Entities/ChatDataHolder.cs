@@ -7,7 +7,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data.Entities
     [DataMappedClass("CHAT")]
     public class ChatDataHolder : IChatDataHolder
     {
-        [DataMap(DbType.String, FieldName = "CHATID"), DataMapPK(SequenceType = SequenceType.UUID)]
+        [DataMap(DbType.String, FieldName = "CHATID"), DataMapPK(SequenceType = SequenceType.NotASequence)]
         public string ChatId { get; set; }
 
         [DataMap(DbType.Boolean, FieldName = "GROUPCHAT")]

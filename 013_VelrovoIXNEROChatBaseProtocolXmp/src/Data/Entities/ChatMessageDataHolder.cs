@@ -7,7 +7,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data.Entities
     [DataMappedClass("CHAT_MESSAGE")]
     public class ChatMessageDataHolder : IChatMessageDataHolder
     {
-        [DataMap(DbType.Int32, FieldName = "CHAT_MESSAGEID"), DataMapPK(SequenceType = SequenceType.Integer)]
+        [DataMap(DbType.Int32, FieldName = "CHAT_MESSAGEID"), DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
         public int ChatMessageId { get; set; }
 
         [DataMap(DbType.String, FieldName = "CHATID"), DataMapFK("CHAT", "CHATID")]

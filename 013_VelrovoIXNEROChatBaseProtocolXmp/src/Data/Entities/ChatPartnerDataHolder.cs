@@ -7,7 +7,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data.Entities
     [DataMappedClass("CHAT_PARTNER")]
     public class ChatPartnerDataHolder : IChatPartnerDataHolder
     {
-        [DataMap(DbType.Int32, FieldName = "CHAT_PARTNERID"), DataMapPK(SequenceType = SequenceType.Integer)]
+        [DataMap(DbType.Int32, FieldName = "CHAT_PARTNERID"), DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
         public int PartnerId { get; set; }
 
         [DataMap(DbType.String, FieldName = "CHATID"), DataMapFK("CHAT", "CHATID")]

@@ -7,7 +7,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data.Entities
     [DataMappedClass("SETTING")]
     public class ChatSettingDataHolder : IChatSettingDataHolder
     {
-        [DataMap(DbType.Int32, FieldName = "SETTINGID"), DataMapPK(SequenceType = SequenceType.Integer)]
+        [DataMap(DbType.Int32, FieldName = "SETTINGID"), DataMapPK(SequenceType = SequenceType.ReturnInsertedId)]
         public int SettingId { get; set; }
 
         [DataMap(DbType.String, FieldName = "KEY")]

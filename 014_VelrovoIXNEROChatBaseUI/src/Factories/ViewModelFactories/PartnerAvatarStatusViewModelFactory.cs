@@ -1,6 +1,5 @@
 using Velrovo.IXNERO.ChatBase.Abstractions;
 using Velrovo.IXNERO.ChatBase.Abstractions.Services;
-using Velrovo.IXNERO.ChatBase.Abstractions.Utilities;
 using Velrovo.IXNERO.ChatBase.UI.Abstractions.Factories;
 using Velrovo.IXNERO.ChatBase.UI.Abstractions.Models;
 using Velrovo.IXNERO.ChatBase.UI.Abstractions.Services;

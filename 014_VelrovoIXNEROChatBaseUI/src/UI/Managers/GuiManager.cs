@@ -50,6 +50,8 @@ public class GuiManager : IDisposable
         _baseElement = baseElement ?? throw new ArgumentNullException(nameof(baseElement));
         _dispatcher = baseElement.Dispatcher;
 
+        SetupChatOverview();
+
         _eventAggregator.GetEvent<OpenChatWindowRequested>().Subscribe(OnOpenChatWindowRequested);
         _eventAggregator.GetEvent<CloseChatWindowRequested>().Subscribe(OnCloseChatWindowRequested);
         _eventAggregator.GetEvent<CloseAllChatWindowsRequested>().Subscribe(OnCloseAllChatWindowsRequested);
@@ -58,8 +60,6 @@ public class GuiManager : IDisposable
         _eventAggregator.GetEvent<InitialSetupChatOverviewControl>().Subscribe(SetupChatOverview);
         _eventAggregator.GetEvent<UpdateChatOverviewWindowRequested>().Subscribe(OnUpdateChatOverviewWindowRequested);
         _eventAggregator.GetEvent<UpdateUnreadMessageCountOnOverviewEntry>().Subscribe(OnUpdateUnreadMessageCount);
-
-        SetupChatOverview();
 
         // Day headings ("Today", "Yesterday") of open windows move on once a day.
         _windowUpdater = new PeriodicWindowUpdater(RefreshChatWindows);
@@ -237,9 +237,12 @@ public class GuiManager : IDisposable
         });
     }
 
+    /// <summary>
+    /// Queued without waiting, so stopping the updater from the UI thread cannot wait on itself.
+    /// </summary>
     private void RefreshChatWindows()
     {
-        _dispatcher.Invoke(() =>
+        _dispatcher.BeginInvoke(() =>
         {
             foreach (var window in _chatWindows.Values)
             {

@@ -468,7 +468,7 @@ namespace Velrovo.UniConnect.Pjsip.Windows
                     OnInternalRouteNameChanged(EventArgs.Empty);
 
                     //Extract CrownCallId
-                    CallState = callInfo.state;
+                    CallState = (Common.CallState)callInfo.state;
                     // prm.e.body.txMsg is read even for state changes that carry no transmitted
                     // message. If this throws, the outer catch logs it and the state handling
                     // below is skipped for this callback.
