@@ -654,6 +654,7 @@ namespace Velrovo.Platform.SelfUpdate
                         if (justDownloaded)
                         {
                             Log.Warn("Hash check of patch failed. Ignoring this patch. Launching current version.");
+                            this.hashChecker.Reset();
                             this.LaunchCurrentVersion();
                         }
                         else

@@ -235,8 +235,10 @@ namespace Velrovo.UniConnect.Crm
                 // Raised after every pass, including failed passes and passes without a client.
                 OnCacheCreated(EventArgs.Empty);
                 // Waits up to CACHE_REFRESH_FREQUENCY. Signalling refreshWatiter starts the next
-                // pass early.
-                refreshWatiter.WaitOne(CACHE_REFRESH_FREQUENCY);
+                // pass early. Checked under DisposeLock so a disposed refreshWatiter is not waited on.
+                lock (DisposeLock)
+                    if (!disposedValue)
+                        refreshWatiter.WaitOne(CACHE_REFRESH_FREQUENCY);
             }
         }
 

@@ -105,7 +105,7 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
                 UpdateLists();
             }
 
-            Log.Debug($"Added {objectToAdd.GetType().Name} {objectToAdd.ObjectId} to object list.", tags: Tag.UniconnectPjsipCitrix);
+            Log.Debug($"Added {objectToAdd.GetType().Name} {objectToAdd.ObjectId} to object list.", tag: Tag.UniconnectPjsipCitrix);
         }
 
         public void Remove(int objectId)
@@ -128,7 +128,7 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
 
             if (type != "")
             {
-                Log.Debug($"Removed {type} {objectId} from object list.", tags: Tag.UniconnectPjsipCitrix);
+                Log.Debug($"Removed {type} {objectId} from object list.", tag: Tag.UniconnectPjsipCitrix);
             }
         }
 

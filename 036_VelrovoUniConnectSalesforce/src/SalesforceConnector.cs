@@ -115,7 +115,7 @@ namespace Velrovo.UniConnect.Salesforce
         {
             if (string.IsNullOrEmpty(refreshToken))
             {
-                Log.Debug("No salesforce refresh-token found. Requesting user login.", tags: Velrovo.UniConnect.Logging.Tag.OAuthClient);
+                Log.Debug("No salesforce refresh-token found. Requesting user login.", tag: Velrovo.UniConnect.Logging.Tag.OAuthClient);
                 OnLoginRequired(EventArgs.Empty);
                 return;
             }
@@ -156,7 +156,7 @@ namespace Velrovo.UniConnect.Salesforce
             }
             else
             {
-                Log.Error($"Salesforce authentication: Could not create access token. HttpResult={request.Result.HttpResultCode};", tags: Velrovo.UniConnect.Logging.Tag.OAuthClient);
+                Log.Error($"Salesforce authentication: Could not create access token. HttpResult={request.Result.HttpResultCode};", tag: Velrovo.UniConnect.Logging.Tag.OAuthClient);
                 // Cleared so a rejected or expired access token is not reused.
                 accessToken = "";
 

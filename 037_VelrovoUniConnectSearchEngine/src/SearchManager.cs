@@ -13,7 +13,6 @@ using Velrovo.UniConnect.Logging;
 using Velrovo.UniConnect.SearchEngine.Data;
 using Velrovo.IXNERO.DataLayer;
 using PhoneNumbers;
-using Error = Velrovo.UniConnect.Logging.Error;
 using System.Diagnostics;
 
 namespace Velrovo.UniConnect.SearchEngine
@@ -610,7 +609,7 @@ namespace Velrovo.UniConnect.SearchEngine
             }
 
             Log.Info($"Database upgrade succeeded: startedWithVersion={startVersion}; newVersion={newVersion};",
-                type: (Tag)Info.Database);
+                tag: (Tag)Info.Database);
 
             return db;
         }
@@ -632,7 +631,7 @@ namespace Velrovo.UniConnect.SearchEngine
             {
                 if (disposing)
                 {
-                    Log.Debug($"Disposing SearchManager.", type: (Tag)Debugging.Dispose);
+                    Log.Debug($"Disposing SearchManager.", tag: (Tag)Debugging.Dispose);
 
                     UnloadEngines();
 

@@ -13,7 +13,7 @@ namespace Velrovo.UniConnect.Citrix;
 public class VirtualChannel
 {
     public const string PortSetting = "CITRIX_VC_PORT";
-    internal const byte KindOpen = 0, KindCommand = 1, KindAnswer = 2;
+    public const byte KindOpen = 0, KindCommand = 1, KindAnswer = 2;
 
     private readonly object writeLock = new();
     private readonly ConcurrentDictionary<ulong, TaskCompletionSource<byte[]>> pendingSync = new();
@@ -134,7 +134,8 @@ public class VirtualChannel
         }
     }
 
-    internal static void WriteFrame(Stream s, byte kind, ulong id, byte[] data)
+    /// <summary>Writes one frame; the peer stand-in uses the same framing.</summary>
+    public static void WriteFrame(Stream s, byte kind, ulong id, byte[] data)
     {
         var frame = new byte[13 + data.Length];
         frame[0] = kind;
@@ -146,7 +147,7 @@ public class VirtualChannel
     }
 
     /// <summary>Reads one frame; null when the stream has ended.</summary>
-    internal static (byte kind, ulong id, byte[] data)? ReadFrame(Stream s)
+    public static (byte kind, ulong id, byte[] data)? ReadFrame(Stream s)
     {
         var head = new byte[13];
         if (!ReadExactly(s, head))

@@ -1,8 +1,8 @@
 // Stand-in for the outside services of the connectors: the sign-in token endpoints (Microsoft
-// identity platform, Zoom, Salesforce, the backend's auth server), the contact look-ups and searches
-// of Cockpit, Dynamics 365, Business Central, Mobimed and the backend, Zoom's meetings and Microsoft
-// Graph's presence. Its data (contacts, meetings, presence, known refresh tokens and codes) comes
-// from a JSON file and is written back on every change.
+// identity platform, Zoom, Salesforce), the contact look-ups of Cockpit, Dynamics 365, Business
+// Central and Mobimed, Zoom's meetings and Microsoft Graph's presence. Its data (contacts, meetings,
+// presence, known refresh tokens and codes) comes from a JSON file and is written back on every
+// change.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -58,10 +58,14 @@ namespace CloudServices
             if (r.Method == "POST" && (Regex.IsMatch(path, "^/[^/]+/oauth2/v2.0/token$") || path.EndsWith("/oauth/token") || path.EndsWith("/services/oauth2/token")))
                 return Token(r);
 
+            Match m;
+            // The start address carries its own key (zak) in place of a bearer token.
+            if (r.Method == "GET" && (m = Regex.Match(path, "^/s/(\\d+)$")).Success)
+                return SetMeetingStatus(m.Groups[1].Value, "started", r.Query.GetValueOrDefault("zak"));
+
             if (!Authorized(r))
                 return Error(401, "InvalidAuthenticationToken", "Access token is missing, unknown or expired.");
 
-            Match m;
             if (r.Method == "GET" && path.EndsWith("/api/data/rest/softphone/search"))
                 return Cockpit(r);
             if (r.Method == "GET" && (m = Regex.Match(path, "/api/data/v9.0/(accounts|contacts)$")).Success)
@@ -70,16 +74,10 @@ namespace CloudServices
                 return BusinessCentral(r, m.Groups[1].Value, m.Groups[2].Value);
             if (r.Method == "GET" && path.EndsWith("/phone"))
                 return Mobimed(r);
-            if (r.Method == "GET" && path.EndsWith("/api/contacts/v2/resolvemany"))
-                return Json(200, new JsonArray(Array("backend").Where(c => SameNumber(c["phone"], r.Query.GetValueOrDefault("phoneNumber")) || SameNumber(c["phone2"], r.Query.GetValueOrDefault("phoneNumber"))).Select(c => c.DeepClone()).ToArray()));
-            if (r.Method == "GET" && path.EndsWith("/api/contacts/v2/search"))
-                return Json(200, new JsonArray(Array("backend").Where(c => Matches($"{c["firstName"]} {c["lastName"]} {c["customer"]}", r.Query.GetValueOrDefault("name"))).Select(c => c.DeepClone()).ToArray()));
             if (path.EndsWith("/v2/users/me/meetings"))
                 return r.Method == "POST" ? CreateMeeting(r) : LiveMeetings(r);
-            if (r.Method == "GET" && (m = Regex.Match(path, "^/s/(\\d+)$")).Success)
-                return SetMeetingStatus(m.Groups[1].Value, "started");
             if (r.Method == "PUT" && (m = Regex.Match(path, "^/v2/meetings/(\\d+)/status$")).Success)
-                return JsonNode.Parse(r.Body)?["action"]?.GetValue<string>() == "end" ? SetMeetingStatus(m.Groups[1].Value, "finished") : Error(400, "300", "Unknown action.");
+                return JsonNode.Parse(r.Body)?["action"]?.GetValue<string>() == "end" ? SetMeetingStatus(m.Groups[1].Value, "finished", null) : Error(400, "300", "Unknown action.");
             if (path.EndsWith("/me/presence"))
                 return Presence(r, path);
             if (r.Method == "POST" && path.EndsWith("/me/presence/setPresence"))
@@ -113,10 +111,6 @@ namespace CloudServices
                             return Json(400, new JsonObject { ["error"] = "invalid_grant", ["error_description"] = "The code is unknown or was used before." });
                         codes.Remove(code);
                         newRefreshToken = "rt-" + Guid.NewGuid().ToString("N");
-                        break;
-                    case "client_credentials":
-                        if (string.IsNullOrEmpty(form.GetValueOrDefault("client_id")))
-                            return Json(401, new JsonObject { ["error"] = "invalid_client" });
                         break;
                     default:
                         return Json(400, new JsonObject { ["error"] = "unsupported_grant_type" });
@@ -157,9 +151,6 @@ namespace CloudServices
         #endregion
 
         #region Contacts
-        private static bool Matches(string source, string term) =>
-            (term ?? "").ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries).All(source.ToLowerInvariant().Contains);
-
         private Response Cockpit(Request r)
         {
             var number = r.Query.GetValueOrDefault("number");
@@ -271,13 +262,15 @@ namespace CloudServices
             }
         }
 
-        private Response SetMeetingStatus(string id, string status)
+        private Response SetMeetingStatus(string id, string status, string startKey)
         {
             lock (dataLock)
             {
                 var meeting = Meetings().FirstOrDefault(m => ((long?)m["id"])?.ToString() == id);
                 if (meeting == null)
                     return Error(404, "3001", "Meeting does not exist.");
+                if (status == "started" && !((string)meeting["start_url"] ?? "").EndsWith("?zak=" + startKey))
+                    return Error(401, "124", "Invalid start key.");
                 meeting["status"] = status;
                 Save();
                 return status == "started" ? new Response(200, "<html><body>Meeting started.</body></html>") { ContentType = "text/html" } : new Response(204, "");

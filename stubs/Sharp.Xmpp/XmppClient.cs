@@ -114,7 +114,7 @@ namespace Sharp.Xmpp.Client
             if (answer.LocalName != "success")
             {
                 Dispose();
-                throw new AuthenticationException("Authentication failed: " + answer.FirstChild?.LocalName);
+                throw new AuthenticationException("Authentication failed: " + answer.OuterXml);
             }
 
             OpenStream();
@@ -236,7 +236,7 @@ namespace Sharp.Xmpp.Client
             {
                 if (_reader.NodeType == XmlNodeType.Element)
                 {
-                    var node = (XmlElement)new XmlDocument().ReadNode(_reader);
+                    var node = ReadSubtree();
                     if (node.LocalName == "error" && node.NamespaceURI == NsStream)
                         throw new XmppException("Stream error: " + node.FirstChild?.LocalName, node);
                     return node;
@@ -246,6 +246,46 @@ namespace Sharp.Xmpp.Client
             }
 
             throw new IOException("The server closed the stream.");
+        }
+
+        /// <summary>
+        /// Builds the element the reader is on without reading past its end tag (XmlDocument.ReadNode
+        /// would wait for the next stanza).
+        /// </summary>
+        private XmlElement ReadSubtree()
+        {
+            var document = new XmlDocument();
+            XmlElement root = null;
+            var open = new Stack<XmlElement>();
+            do
+            {
+                switch (_reader.NodeType)
+                {
+                    case XmlNodeType.Element:
+                        var element = document.CreateElement(_reader.Prefix, _reader.LocalName, _reader.NamespaceURI);
+                        var empty = _reader.IsEmptyElement;
+                        while (_reader.MoveToNextAttribute())
+                        {
+                            if (_reader.NamespaceURI != "http://www.w3.org/2000/xmlns/")
+                                element.SetAttributeNode(_reader.LocalName, _reader.NamespaceURI).Value = _reader.Value;
+                        }
+
+                        if (open.Count == 0) root = element;
+                        else open.Peek().AppendChild(element);
+                        if (!empty) open.Push(element);
+                        break;
+                    case XmlNodeType.Text:
+                    case XmlNodeType.CDATA:
+                    case XmlNodeType.SignificantWhitespace:
+                        open.Peek().AppendChild(document.CreateTextNode(_reader.Value));
+                        break;
+                    case XmlNodeType.EndElement:
+                        open.Pop();
+                        break;
+                }
+            } while (open.Count > 0 && _reader.Read());
+
+            return root;
         }
 
         private void ReadLoop()

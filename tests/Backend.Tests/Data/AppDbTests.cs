@@ -12,8 +12,8 @@ using static Velrovo.IXNERO.Resources.Const;
 namespace Backend.Tests.Data
 {
     /// <summary>
-    /// AppDb is one instance per process, rooted in ApplicationData: the test points
-    /// XDG_CONFIG_HOME at a temp folder before anything reads it, and prepares an older app.db there.
+    /// AppDb is one instance per process, rooted in ApplicationData (a temp folder, see
+    /// TestConfigHome): the test prepares an older app.db there before AppDb opens it.
     /// </summary>
     [Collection("AppDb")]
     public class AppDbTests
@@ -22,8 +22,7 @@ namespace Backend.Tests.Data
 
         static AppDbTests()
         {
-            var config = Path.Combine(Path.GetTempPath(), "appdb-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            _ = TestConfigHome.Folder;
             Directory.CreateDirectory(FilesAndFolders.ROAMING_APP_ROOT_FOLDER_NAME);
             var file = Path.Combine(FilesAndFolders.ROAMING_APP_ROOT_FOLDER_NAME, FilesAndFolders.APPDB_FILENAME);
             if (!File.Exists(file))

@@ -128,6 +128,13 @@ namespace Backend.Tests.Teams
             Assert.True(service.GetFavoriteStates()[olga.TeamMemberId]);
             Assert.False(service.GetFavoriteStates()[team.FindByPersonId(6)!.TeamMemberId]);
             Assert.Equal(ExpandedState.Expanded, service.GetExpandedStates()["Sales"]);
+
+            // a fetch that cannot read its source reports the error and keeps the saved team
+            Exception? error = null;
+            service.ErrorOccurred += (s, e) => error = e.Exception;
+            await service.FetchTeamAsync();
+            Assert.IsType<FileNotFoundException>(error);
+            Assert.Equal(2, service.GetCurrentTeam().TeamMembers.Count());
         }
 
         public void Dispose()

@@ -18,7 +18,7 @@ public class PjsipCall : ISipCall, IDisposable
     private readonly string callUri;
     private readonly CallOpParam callParams;
     private bool isHold;
-    private bool? holdNotified;
+    private bool holdNotified;
     private bool cameraOn;
     private bool isVideoActive;
     private bool videoWindowOpened;
