@@ -37,7 +37,7 @@ public class OutlookCalendar : ICalendarProvider
         }
         finally
         {
-            if (outlookApplication is not null)
+            if (outlookApplication is not null && Marshal.IsComObject(outlookApplication))
             {
                 // Only the application reference is released here; the namespace obtained from it
                 // stays in use below and is released in the outer finally.
@@ -124,7 +124,7 @@ public class OutlookCalendar : ICalendarProvider
                     // Every visited appointment is closed without saving and released, including
                     // the one whose values were already copied into the result.
                     appointment.Close(Outlook.OlInspectorClose.olDiscard);
-                    if (appointment != null)
+                    if (appointment != null && Marshal.IsComObject(appointment))
                     {
                         Marshal.ReleaseComObject(appointment);
                     }
@@ -144,12 +144,12 @@ public class OutlookCalendar : ICalendarProvider
         {
             try
             {
-                if (calendarItems is not null)
+                if (calendarItems is not null && Marshal.IsComObject(calendarItems))
                 {
                     Marshal.ReleaseComObject(calendarItems);
                 }
 
-                if (calendarFolder is not null)
+                if (calendarFolder is not null && Marshal.IsComObject(calendarFolder))
                 {
                     Marshal.ReleaseComObject(calendarFolder);
                 }
@@ -159,7 +159,8 @@ public class OutlookCalendar : ICalendarProvider
                     // Logging off ends the MAPI session opened for this lookup before the
                     // namespace reference is released.
                     outlookNamespace.Session.Logoff();
-                    Marshal.ReleaseComObject(outlookNamespace);
+                    if (Marshal.IsComObject(outlookNamespace))
+                        Marshal.ReleaseComObject(outlookNamespace);
                 }
             }
             catch (Exception e)

@@ -168,9 +168,9 @@ public class ChatCoreTests(ChatFixture f) : IClassFixture<ChatFixture>
         f.EnsureConnected();
         Assert.True(f.Get<IRosterService>().IsOnRoster("bob@localhost"));
 
-        var online = f.Wait<PresenceChanged, ContactPresenceEventArgs>(a => a.Id == "bob@localhost");
+        var online = f.Wait<PresenceChanged, ContactPresenceEventArgs>(a => a.Id == "bob@localhost" && a.Available == Available.Online);
         using var bob = f.Peer("bob");
-        Assert.Equal(Available.Online, (await online).Available);
+        await online;
         var presence = f.Get<IPresenceService>();
         Assert.Equal(Available.Online, presence.GetPresenceState("bob@localhost"));
 

@@ -40,8 +40,10 @@ namespace Backend.Tests.Search
             var manager = SearchManager.Instance;
             manager.SetCountryCode("DE");
             manager.AddEngine(new OutlookEngine());
-            manager.AddEngine(backend);
             manager.InitializeEngines();
+            // the backend engine has its token already (SetCredentials), so it is registered
+            // without Initialize, which would first ask the fixed token host for a new one
+            manager.AddEngine(backend);
             try
             {
                 // one result per number of the contact

@@ -56,9 +56,9 @@ public class SipCallTests : IClassFixture<LocalEngine>
         new[] { "Via: SIP/2.0/TCP [local_ip]:[local_port];branch=[branch]", "From: \"Bob Müller\" <sip:200@127.0.0.1>;tag=[pid]SIPpTag09", to, "Call-ID: [call_id]", $"CSeq: {cseq} {method}", "Max-Forwards: 70" }.Concat(more).ToArray());
 
     /// <summary>After registering, the server calls alice, takes the answer, then hangs up.</summary>
-    static readonly string Caller = $"""
+    static string Caller(string alertInfo) => $"""
         <pause milliseconds="300"/>
-        {Request("INVITE", 1, "To: \"Sales\" <sip:alice@127.0.0.1>", "Contact: <sip:200@[local_ip]:[local_port];transport=tcp>", "X-Crown-CallId: crown-4711", Sdp)}
+        {Request("INVITE", 1, "To: \"Sales\" <sip:alice@127.0.0.1>", "Contact: <sip:200@[local_ip]:[local_port];transport=tcp>", "X-Crown-CallId: crown-4711", alertInfo, Sdp)}
         <recv response="100" optional="true"/>
         <recv response="180"/>
         <recv response="200"/>
@@ -145,19 +145,31 @@ public class SipCallTests : IClassFixture<LocalEngine>
         Assert.Equal(0, account.GetCallCount());
     }
 
-    [Fact]
-    public void Incoming_call_is_announced_answered_and_ended_by_the_remote()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void Incoming_call_is_announced_answered_and_ended_by_the_remote(bool autoAnswer)
     {
-        using var session = new Session(afterRegister: Caller);
+        using var session = new Session(afterRegister: Caller(autoAnswer ? "Alert-Info: <sip:127.0.0.1>;info=alert-autoanswer" : "Alert-Info: <sip:127.0.0.1>;info=alert-internal"));
         var account = session.Account;
         IncomingCallEventArgs incoming = null;
-        account.IncomingCall += (s, e) => incoming = e;
+        ConcurrentQueue<string> events = null;
+        account.IncomingCall += (s, e) =>
+        {
+            events = Watch(account.GetCall(e.PjsipCallId));
+            incoming = e;
+        };
         Until(() => incoming != null);
         Assert.Equal(("crown-4711", "Bob Müller", "200"), (incoming.CrownCallId, incoming.DisplayName, incoming.DisplayNumber));
         var call = account.GetCall(incoming.PjsipCallId);
-        Assert.True(call.IsIncoming && call.IsRinging);
-        var events = Watch(call);
-        call.AnswerAudio();
+        Assert.True(call.IsIncoming);
+        if (!autoAnswer)
+        {
+            Assert.True(call.IsRinging);
+            Thread.Sleep(200);
+            Assert.DoesNotContain("established", events);
+            call.AnswerAudio();
+        }
         Until(() => events.Contains("established"));
         Assert.Equal("Sales", call.RouteName);
         Until(() => events.Contains(Ended(CallState.Disconnected)));
