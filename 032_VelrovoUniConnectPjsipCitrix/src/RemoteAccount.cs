@@ -102,8 +102,14 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
 
         public bool HasVideoCall() => calls.Values.Any(c => c.IsVideoActive);
 
+        /// <summary>
+        /// As with local accounts, the account hears first of a call's end and establishment, so
+        /// later handlers already see the new call count.
+        /// </summary>
         private void AddCall(RemoteCall call)
         {
+            call.Established += (s, e) => OnCallCountChanged(EventArgs.Empty);
+            call.Terminated += (s, e) => RemoveCall(call);
             calls.Add(call);
             OnCallCountChanged(EventArgs.Empty);
         }
@@ -153,18 +159,10 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
 
         internal void EarlyCallNotification(EarlyCallNotification n) => Call(n.CallId).NotifyEarly(n.RouteName);
 
-        internal void ConfirmedCallNotification(ConfirmedCallNotification n)
-        {
-            Call(n.CallId).NotifyConfirmed();
-            OnCallCountChanged(EventArgs.Empty);
-        }
+        internal void ConfirmedCallNotification(ConfirmedCallNotification n) => Call(n.CallId).NotifyConfirmed();
 
-        internal void TerminatedCallNotification(TerminatedCallNotification n)
-        {
-            var call = Call(n.CallId);
-            call.NotifyTerminated((CallTerminationReason)n.Reason);
-            RemoveCall(call);
-        }
+        internal void TerminatedCallNotification(TerminatedCallNotification n) =>
+            Call(n.CallId).NotifyTerminated((CallTerminationReason)n.Reason);
 
         internal void CallMediaStateNotification(CallMediaStateNotification n) => Call(n.CallId).NotifyCallMediaState(n);
 

@@ -18,6 +18,7 @@ namespace CitrixPeer;
 public class RemoteEngine : IDisposable
 {
     public const string ChannelName = "MFME";
+    private const int RegistrarDelayMs = 50;
 
     public class Account
     {
@@ -38,7 +39,8 @@ public class RemoteEngine : IDisposable
     private readonly object stateLock = new();
     private readonly object writeLock = new();
     private readonly ConcurrentDictionary<ulong, TaskCompletionSource<CitrixMessage>> pending = new();
-    private readonly BlockingCollection<CitrixMessage> notifications = new();
+    private readonly BlockingCollection<(CitrixMessage Msg, int DelayMs)> notifications = new();
+    private readonly List<(CitrixMessage, int)> afterAnswer = new();
     private readonly StringBuilder log = new();
     private NetworkStream client;
     private long lastId;
@@ -141,10 +143,7 @@ public class RemoteEngine : IDisposable
                 new Thread(() => Serve(tcp)) { IsBackground = true, Name = "CitrixPeer client" }.Start();
             }
         }
-        catch (SocketException)
-        {
-        }
-        catch (ObjectDisposedException)
+        catch (Exception) when (disposed)
         {
         }
     }
@@ -171,11 +170,17 @@ public class RemoteEngine : IDisposable
                     }
                     var answer = Handle(msg);
                     Write(s, VirtualChannel.KindAnswer, f.id, answer);
+                    lock (stateLock)
+                    {
+                        afterAnswer.ForEach(notifications.Add);
+                        afterAnswer.Clear();
+                    }
                     ActionHandled?.Invoke(msg);
                 }
             }
-            catch (IOException)
+            catch (Exception ex)
             {
+                Append($"channel closed: {ex.Message}");
             }
             finally
             {
@@ -207,15 +212,25 @@ public class RemoteEngine : IDisposable
         return tcs.Task.Result;
     }
 
-    /// <summary>Notifications go out in order, one at a time, after the answer to the action that caused them.</summary>
-    private void Notify(CitrixMessage msg) => notifications.Add(msg);
+    /// <summary>
+    /// Notifications go out in order, one at a time; those an action causes only after its answer,
+    /// and delayMs later, as a registrar's answer would come.
+    /// </summary>
+    private void Notify(CitrixMessage msg, int delayMs = 0)
+    {
+        if (Monitor.IsEntered(stateLock) && handling)
+            afterAnswer.Add((msg, delayMs));
+        else
+            notifications.Add((msg, delayMs));
+    }
 
     private void NotifyLoop()
     {
-        foreach (var msg in notifications.GetConsumingEnumerable())
+        foreach (var (msg, delayMs) in notifications.GetConsumingEnumerable())
         {
             try
             {
+                Thread.Sleep(delayMs);
                 SendCommand(msg);
             }
             catch (Exception ex)
@@ -276,10 +291,27 @@ public class RemoteEngine : IDisposable
         AccountRegStateChangedNotification = new AccountRegStateChangedNotification { AccountId = acc.Id, IsConnected = acc.Registered, StatusCode = 200 }
     };
 
+    private bool handling;
+
     private CitrixMessage Handle(CitrixMessage msg)
     {
         Append($"action {msg.InnerCase}");
         lock (stateLock)
+        {
+            handling = true;
+            try
+            {
+                return HandleLocked(msg);
+            }
+            finally
+            {
+                handling = false;
+            }
+        }
+    }
+
+    private CitrixMessage HandleLocked(CitrixMessage msg)
+    {
         {
             switch (msg.InnerCase)
             {
@@ -339,7 +371,7 @@ public class RemoteEngine : IDisposable
                         Id = NextObjectId(), Username = a.Username, Realm = a.Realm, Host = a.Host, Password = a.Password, Transport = a.Transport, Registered = true
                     };
                     Accounts[acc.Id] = acc;
-                    Notify(RegState(acc));
+                    Notify(RegState(acc), RegistrarDelayMs);
                     return new CitrixMessage
                     {
                         CreateAccountAnswer = new CreateAccountAnswer { ObjectIdResponse = new ObjectIdResponse { Ack = Ok(), ObjectId = acc.Id }, IdUri = $"sip:{a.Username}@{a.Realm}" }
@@ -356,7 +388,7 @@ public class RemoteEngine : IDisposable
                     if (!Accounts.TryGetValue(msg.SetRegistrationAction.AccountId, out var acc))
                         return Reply(Failed("Unknown account"));
                     acc.Registered = msg.SetRegistrationAction.Register;
-                    Notify(RegState(acc));
+                    Notify(RegState(acc), RegistrarDelayMs);
                     return Reply(Ok());
                 }
                 case CitrixMessage.InnerOneofCase.UpdateAccountPasswordAction:
@@ -364,7 +396,7 @@ public class RemoteEngine : IDisposable
                     if (!Accounts.TryGetValue(msg.UpdateAccountPasswordAction.AccountId, out var acc))
                         return Reply(Failed("Unknown account"));
                     acc.Password = msg.UpdateAccountPasswordAction.Password;
-                    Notify(RegState(acc));
+                    Notify(RegState(acc), RegistrarDelayMs);
                     return Reply(Ok());
                 }
 
@@ -534,8 +566,11 @@ public class RemoteEngine : IDisposable
     }
     #endregion
 
+    private volatile bool disposed;
+
     public void Dispose()
     {
+        disposed = true;
         listener.Stop();
         notifications.CompleteAdding();
         client?.Close();

@@ -29,7 +29,7 @@ namespace Backend.Tests.Chat;
 public sealed class ChatFixture : IDisposable
 {
     public const string Alice = "alice@localhost";
-    public ProsodyServer Server { get; } = new("alice", "bob", "carol", "dave", "erin", "frank");
+    public ProsodyServer Server { get; } = new("alice", "bob", "carol", "dave", "erin", "frank", "gina");
     public EventAggregator Events { get; } = new();
     public DataCrypt Crypt { get; } = new();
     public IChatRepository Repository { get; }
@@ -90,7 +90,7 @@ public sealed class ChatFixture : IDisposable
         return done.Task.WaitAsync(TimeSpan.FromSeconds(30));
     }
 
-    public Peer Peer(string user) => new(user, Server.Port);
+    public Peer Peer(string user, string resource = "test") => new(user, Server.Port, resource);
 
     public void Dispose()
     {
@@ -108,14 +108,14 @@ public sealed class Peer : IDisposable
     public BlockingCollection<StatusEventArgs> Statuses { get; } = new();
     public BlockingCollection<Sharp.Xmpp.Extensions.ChatStateChangedEventArgs> States { get; } = new();
 
-    public Peer(string user, int port)
+    public Peer(string user, int port, string resource)
     {
         Jid = user + "@" + ProsodyServer.Host;
         Client = new XmppClient(ProsodyServer.Host, port) { DefaultTimeOut = 10000 };
         Client.Message += (_, e) => Messages.Add(e.Message);
         Client.StatusChanged += (_, e) => Statuses.Add(e);
         Client.ChatStateChanged += (_, e) => States.Add(e);
-        Client.Connect("test");
+        Client.Connect(resource);
         Client.Authenticate(user, ProsodyServer.Password);
     }
 
@@ -134,6 +134,12 @@ public sealed class Peer : IDisposable
         Client.SendMessage(message);
         return message;
     }
+
+    /// <summary>Publishes a user activity (XEP-0108) through PEP, which the replacement client has no call for.</summary>
+    public void PublishActivity(string activity) =>
+        typeof(XmppClient).GetMethod("Send", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(Client,
+        [$"<iq type='set' id='act'><pubsub xmlns='http://jabber.org/protocol/pubsub'><publish node='http://jabber.org/protocol/activity'><item>" +
+         $"<activity xmlns='http://jabber.org/protocol/activity'>{activity}</activity></item></publish></pubsub></iq>"]);
 
     public void Dispose() => Client.Dispose();
 }
@@ -172,7 +178,20 @@ public class ChatCoreTests(ChatFixture f) : IClassFixture<ChatFixture>
         using var bob = f.Peer("bob");
         await online;
         var presence = f.Get<IPresenceService>();
+        // One resource going offline leaves the contact online while another one is.
+        f.Peer("bob", "mobile").Dispose();
+        await Task.Delay(300);
+        var processed = f.Wait<ChatStateChanged, Velrovo.IXNERO.ChatBase.Abstractions.Events.Args.ChatStateChangedEventArgs>(a => a.ExternalId == bob.Jid);
+        bob.Client.SetChatState(ChatFixture.Alice, XmppChatState.Active);
+        await processed;
         Assert.Equal(Available.Online, presence.GetPresenceState("bob@localhost"));
+
+        var onThePhone = f.Wait<PresenceChanged, ContactPresenceEventArgs>(a => a.Id == bob.Jid && a.OnThePhone);
+        bob.PublishActivity("<talking><on_the_phone/></talking>");
+        Assert.Equal(Available.Away, (await onThePhone).Available);
+        var offThePhone = f.Wait<PresenceChanged, ContactPresenceEventArgs>(a => a.Id == bob.Jid && !a.OnThePhone);
+        bob.PublishActivity("");
+        Assert.Equal(Available.Online, (await offThePhone).Available);
 
         presence.SetPresence(Available.Away, "at lunch");
         var status = Peer.Next(bob.Statuses, s => s.Jid.GetBareJid() == ChatFixture.Alice && s.Status.Availability == Availability.Away);
@@ -274,6 +293,20 @@ public class ChatCoreTests(ChatFixture f) : IClassFixture<ChatFixture>
         dave.Send(control, m => Group(m, dave.Jid, "erin@localhost"));
         await closed;
         Assert.True(f.Repository.GetChat(chatId).IsReadOnly);
+    }
+
+    [Fact]
+    public async Task CarbonOfOwnMessageFromOtherDevice_StoredWithoutCreatingChat()
+    {
+        f.EnsureConnected();
+        using var otherDevice = f.Peer("alice", "phone");
+        var copied = f.Wait<NewMessageReceived, NewMessageReceivedEventArgs>(a => a.ChatId == "gina@localhost");
+        var sent = new Message("gina@localhost", "Sent from the phone");
+        otherDevice.Client.SendMessage(sent);
+
+        Assert.Equal(sent.Id, (await copied).MessageId);
+        Assert.False(f.Repository.ChatExists("gina@localhost"));
+        Assert.Single(f.Repository.GetChatMessages("gina@localhost"));
     }
 
     [Fact]

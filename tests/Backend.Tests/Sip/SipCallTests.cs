@@ -51,20 +51,20 @@ public class SipCallTests : IClassFixture<LocalEngine>
 
     const string Carol = "To: \"Carol\" <sip:201@127.0.0.1>;tag=[pid]SIPpTag01[call_number]";
 
-    static string Request(string method, int cseq, string to, params string[] more) => Send(
-        $"{method} sip:alice@127.0.0.1;transport=tcp SIP/2.0",
+    static string Request(string user, string method, int cseq, string to, params string[] more) => Send(
+        $"{method} sip:{user}@127.0.0.1;transport=tcp SIP/2.0",
         new[] { "Via: SIP/2.0/TCP [local_ip]:[local_port];branch=[branch]", "From: \"Bob Müller\" <sip:200@127.0.0.1>;tag=[pid]SIPpTag09", to, "Call-ID: [call_id]", $"CSeq: {cseq} {method}", "Max-Forwards: 70" }.Concat(more).ToArray());
 
-    /// <summary>After registering, the server calls alice, takes the answer, then hangs up.</summary>
-    static string Caller(string alertInfo) => $"""
+    /// <summary>After registering, the server calls the user, takes the answer, then hangs up.</summary>
+    static string Caller(string user, string alertInfo) => $"""
         <pause milliseconds="300"/>
-        {Request("INVITE", 1, "To: \"Sales\" <sip:alice@127.0.0.1>", "Contact: <sip:200@[local_ip]:[local_port];transport=tcp>", "X-Crown-CallId: crown-4711", alertInfo, Sdp)}
+        {Request(user, "INVITE", 1, $"To: \"Sales\" <sip:{user}@127.0.0.1>", "Contact: <sip:200@[local_ip]:[local_port];transport=tcp>", "X-Crown-CallId: crown-4711", alertInfo, Sdp)}
         <recv response="100" optional="true"/>
         <recv response="180"/>
         <recv response="200"/>
-        {Request("ACK", 1, "[last_To:]")}
+        {Request(user, "ACK", 1, "[last_To:]")}
         <pause milliseconds="300"/>
-        {Request("BYE", 2, "[last_To:]")}
+        {Request(user, "BYE", 2, "[last_To:]")}
         <recv response="200"/>
         """;
 
@@ -80,11 +80,14 @@ public class SipCallTests : IClassFixture<LocalEngine>
             Assert.True(DateTime.Now < end, "timed out");
     }
 
-    /// <summary>sipp with a scenario and alice registered at it; both go at the end of the test.</summary>
-    sealed class Session(string onInvite = "", string afterRegister = "") : IDisposable
+    /// <summary>
+    /// sipp with a scenario and the user registered at it; both go at the end of the test. Each test
+    /// has its own user, as a destroyed account leaves the stack only a moment later.
+    /// </summary>
+    sealed class Session(string user, string onInvite = "", string afterRegister = "") : IDisposable
     {
-        public readonly Sipp Sipp = new(onInvite, afterRegister);
-        public readonly ISipAccount Account = SIP.CreateAccount(Params("alice", "secret"), 5000);
+        public readonly Sipp Sipp = new(user, onInvite, afterRegister);
+        public readonly ISipAccount Account = SIP.CreateAccount(Params(user, "secret"), 5000);
 
         public void Dispose()
         {
@@ -109,7 +112,7 @@ public class SipCallTests : IClassFixture<LocalEngine>
     [Fact]
     public void Registers_with_digest_and_reports_a_refused_registration()
     {
-        using var session = new Session();
+        using var session = new Session("alice");
         Assert.True(session.Account.IsConnected);
         var states = new ConcurrentQueue<AccountStateEventArgs>();
         var bob = SIP.CreateAccount(Params("bob", "wrong"), 0);
@@ -124,7 +127,7 @@ public class SipCallTests : IClassFixture<LocalEngine>
     [Fact]
     public void Outgoing_call_rings_is_established_and_hung_up_and_a_busy_callee_ends_it()
     {
-        using var session = new Session(onInvite: Callee);
+        using var session = new Session("anna", onInvite: Callee);
         var account = session.Account;
         var call = account.MakeCall("201", false);
         var events = Watch(call);
@@ -150,7 +153,8 @@ public class SipCallTests : IClassFixture<LocalEngine>
     [InlineData(true)]
     public void Incoming_call_is_announced_answered_and_ended_by_the_remote(bool autoAnswer)
     {
-        using var session = new Session(afterRegister: Caller(autoAnswer ? "Alert-Info: <sip:127.0.0.1>;info=alert-autoanswer" : "Alert-Info: <sip:127.0.0.1>;info=alert-internal"));
+        string user = autoAnswer ? "auto" : "agent";
+        using var session = new Session(user, afterRegister: Caller(user, $"Alert-Info: <sip:127.0.0.1>;info=alert-{(autoAnswer ? "autoanswer" : "internal")}"));
         var account = session.Account;
         IncomingCallEventArgs incoming = null;
         ConcurrentQueue<string> events = null;
@@ -179,7 +183,7 @@ public class SipCallTests : IClassFixture<LocalEngine>
     [Fact]
     public void Hold_resume_dtmf_forward_and_merge()
     {
-        using var session = new Session(onInvite: Callee);
+        using var session = new Session("hanna", onInvite: Callee);
         var account = session.Account;
         var first = account.MakeCall("201", false);
         var events = Watch(first);
@@ -232,7 +236,7 @@ public class SipCallTests : IClassFixture<LocalEngine>
         Assert.True(DateTime.Now - started >= TimeSpan.FromMilliseconds(250));
         Assert.False(player.IsPlaying);
 
-        using var session = new Session(onInvite: Callee);
+        using var session = new Session("rec", onInvite: Callee);
         var account = session.Account;
         var call = account.MakeCall("201", false);
         var events = Watch(call);

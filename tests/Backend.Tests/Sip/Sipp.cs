@@ -6,7 +6,7 @@ namespace Backend.Tests.Sip;
 /// <summary>
 /// Debian's sipp as the SIP server and peer on 127.0.0.1:5060 over TCP (the registrar port the code
 /// uses for TCP accounts), running a scenario from a temp folder with a message trace. A REGISTER
-/// gets a digest challenge; alice/secret is accepted, anyone else refused with 403.
+/// gets a digest challenge; the given user with password "secret" is accepted, anyone else refused with 403.
 /// </summary>
 sealed class Sipp : IDisposable
 {
@@ -15,7 +15,7 @@ sealed class Sipp : IDisposable
 
     /// <param name="onInvite">Steps for a call from the client, starting with the INVITE's receive.</param>
     /// <param name="afterRegister">Steps after a successful registration (e.g. calling the client).</param>
-    public Sipp(string onInvite = "", string afterRegister = "")
+    public Sipp(string user, string onInvite = "", string afterRegister = "")
     {
         string first = onInvite == "" ? "<recv request=\"REGISTER\"/><nop next=\"reg\"/>" : "<recv request=\"REGISTER\" optional=\"true\" next=\"reg\"/>";
         string scenario = $"""
@@ -26,7 +26,7 @@ sealed class Sipp : IDisposable
             <nop next="end"/>
             <label id="reg"/>
             {Send("SIP/2.0 401 Unauthorized", Tagged, "WWW-Authenticate: Digest realm=\"127.0.0.1\", nonce=\"[pid]n[call_number]\"")}
-            <recv request="REGISTER"><action><verifyauth assign_to="authok" username="alice" password="secret"/></action></recv>
+            <recv request="REGISTER"><action><verifyauth assign_to="authok" username="{user}" password="secret"/></action></recv>
             <nop test="authok" next="regok"/>
             {Send("SIP/2.0 403 Forbidden", Tagged)}
             <nop next="end"/>
