@@ -44,6 +44,8 @@ namespace Velrovo.AutoUpdate.Launcher
             // The constructor disposes the form when the config can't be read.
             if (!form.IsDisposed)
             {
+                // Under Mono the loop doesn't always end with the main form.
+                form.FormClosed += (s, e) => Application.ExitThread();
                 Application.Run(form);
             }
             return (int)RETURN_CODE;

@@ -287,7 +287,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
             {
                 // Only the Application wrapper is released here. The MAPI session obtained from it
                 // stays referenced until the outer finally block logs off and releases it.
-                if (outlook != null)
+                if (outlook != null && Marshal.IsComObject(outlook))
                     Marshal.ReleaseComObject(outlook);
             }
 
@@ -322,7 +322,8 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                         // Release object
                         try
                         {
-                            Marshal.ReleaseComObject(folder);
+                            if (Marshal.IsComObject(folder))
+                                Marshal.ReleaseComObject(folder);
                         }
                         catch (Exception ex)
                         {
@@ -358,7 +359,8 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                             // Release object
                             try
                             {
-                                Marshal.ReleaseComObject(childFolder);
+                                if (Marshal.IsComObject(childFolder))
+                                    Marshal.ReleaseComObject(childFolder);
                             }
                             catch (Exception ex)
                             {
@@ -420,7 +422,8 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                     if (session != null)
                     {
                         session.Session.Logoff();
-                        Marshal.ReleaseComObject(session);
+                        if (Marshal.IsComObject(session))
+                            Marshal.ReleaseComObject(session);
                     }
                 }
                 catch (Exception ex)
@@ -547,7 +550,8 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                         // Closing with olDiscard drops any in-memory changes so that nothing is
                         // written back to Outlook.
                         item.Close(OlInspectorClose.olDiscard);
-                        Marshal.ReleaseComObject(item);
+                        if (Marshal.IsComObject(item))
+                            Marshal.ReleaseComObject(item);
                     }
                     catch (Exception ex)
                     {
@@ -645,7 +649,8 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                                     try
                                     {
                                         item.Close(OlInspectorClose.olDiscard);
-                                        Marshal.ReleaseComObject(item);
+                                        if (Marshal.IsComObject(item))
+                                            Marshal.ReleaseComObject(item);
                                     }
                                     catch (Exception ex)
                                     {
@@ -669,7 +674,8 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                         {
                             // Each subfolder wrapper is released whether or not reading it failed,
                             // so one bad folder does not keep COM references alive.
-                            Marshal.ReleaseComObject(subFolder);
+                            if (Marshal.IsComObject(subFolder))
+                                Marshal.ReleaseComObject(subFolder);
                         }
                         catch (Exception ex)
                         {
@@ -683,7 +689,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
             {
                 // The Folders collection wrapper is released separately from the folder wrappers
                 // it handed out.
-                if (subFolders != null)
+                if (subFolders != null && Marshal.IsComObject(subFolders))
                     Marshal.ReleaseComObject(subFolders);
             }
 
@@ -807,7 +813,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                         // Release object
                         try
                         {
-                            if (!subreleased)
+                            if (!subreleased && Marshal.IsComObject(subfolder))
                                 Marshal.ReleaseComObject(subfolder);
                         }
                         catch (Exception ex)
@@ -869,7 +875,8 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                     // Display(true) is modal, so this call blocks until the user closes the
                     // contact window.
                     create.Display(true);
-                    Marshal.ReleaseComObject(create);
+                    if (Marshal.IsComObject(create))
+                        Marshal.ReleaseComObject(create);
                 }
 
                 // update cache
@@ -885,7 +892,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
             }
             finally
             {
-                if (outlook != null)
+                if (outlook != null && Marshal.IsComObject(outlook))
                     Marshal.ReleaseComObject(outlook);
             }
         }

@@ -25,10 +25,10 @@ public class CitrixModeTests
         [AccountConfigParamName.Password] = "secret", [AccountConfigParamName.Transport] = "udp",
     };
 
-    private static void Until(Func<bool> condition)
+    private static void Until(Func<bool> condition, Func<string> state = null)
     {
         for (var end = DateTime.Now + Wait; !condition(); Thread.Sleep(20))
-            Assert.True(DateTime.Now < end, "timed out");
+            Assert.True(DateTime.Now < end, "timed out " + state?.Invoke());
     }
 
     /// <summary>Points the channel at the peer, lets SIP choose and start the remote engine, and undoes it all afterwards.</summary>
@@ -45,7 +45,11 @@ public class CitrixModeTests
         finally
         {
             if (SIP.IsRunning) SIP.Stop();
-            typeof(SIP).GetField("isip", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
+            // Undoes SIP.Create: the engine is a singleton, so its handlers would pile up.
+            const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
+            CitrixSip.Instance.ConnectionStateChanged -= typeof(SIP).GetMethod("Isip_ConnectionStateChanged", hidden)!.CreateDelegate<EventHandler<SipConnectionStateEventArgs>>();
+            CitrixSip.Instance.AudioDevicesChanged -= typeof(SIP).GetMethod("OnAudioDevicesChanged", hidden)!.CreateDelegate<EventHandler>();
+            typeof(SIP).GetField("isip", hidden)!.SetValue(null, null);
             Environment.SetEnvironmentVariable(VirtualChannel.PortSetting, null);
         }
     }
@@ -126,7 +130,7 @@ public class CitrixModeTests
             {
                 var account = SIP.CreateAccount(Params(), 5000);
                 peer.DropClient();
-                Until(() => { lock (states) return states.SequenceEqual([false, true]); });
+                Until(() => { lock (states) return states.SequenceEqual([false, true]); }, () => string.Join(",", states));
                 Assert.Null(SIP.FindAccount(account.Id));
                 Assert.True(peer.StackRunning);
                 Assert.NotNull(SIP.CreateAccount(Params(), 5000));
@@ -136,6 +140,35 @@ public class CitrixModeTests
                 SIP.SipConnectionStateChanged -= onState;
             }
             await Task.CompletedTask;
+        });
+    }
+
+    [Fact]
+    public async Task DeviceChoiceAndPlayerGoToTheRemoteStack()
+    {
+        using var peer = new RemoteEngine();
+        await InRemoteMode(peer, async () =>
+        {
+            var changed = new TaskCompletionSource<object>();
+            EventHandler onChanged = (s, e) => changed.TrySetResult(s);
+            SIP.AudioDevicesChanged += onChanged;
+            try
+            {
+                var adm = SIP.AudioDeviceManager;
+                var headset = adm.SpeakerDevices.Single(d => d.Name == "Stand-in headset");
+                adm.DefaultSpeakerDevice = headset;
+                Assert.Same(adm, await changed.Task.WaitAsync(Wait));
+                Assert.Equal(headset, adm.DefaultSpeakerDevice);
+            }
+            finally
+            {
+                SIP.AudioDevicesChanged -= onChanged;
+            }
+
+            using var player = SIP.Factory.CreatePlayer(Path.Combine("sounds", "ring.wav"), loop: true);
+            player.Play();
+            Assert.True(player.IsPlaying);
+            Assert.Equal(("ring.wav", true, true), peer.Players.Values.Single());
         });
     }
 

@@ -3,21 +3,41 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Threading;
 using Backend.Tests.Data;
 using BackendContactService;
+using CloudServices;
 using Velrovo.Platform.Data;
 using Velrovo.Platform.Data.Sqlite;
 using Velrovo.UniConnect.SearchEngine;
 using Velrovo.UniConnect.SearchEngine.Backend;
 using Velrovo.UniConnect.SearchEngine.OutlookEngine;
 using Xunit;
+using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace Backend.Tests.Search
 {
+    // Shares the Connectors collection: it swaps the process-wide proxy for a while, and both use SearchManager.Instance.
+    [Collection("Connectors")]
     public class SearchManagerTests
     {
+        /// <summary>The fixed token host (auth.backend.example), reached through the default proxy:
+        /// HttpHost answers its CONNECT with TLS; each request is handed on to the contact service.</summary>
+        private sealed class TokenHost(string contactService) : HttpHost
+        {
+            protected override Response Handle(Request r)
+            {
+                using var client = new HttpClient(new HttpClientHandler { UseProxy = false });
+                var answer = client.Send(new HttpRequestMessage(new HttpMethod(r.Method), contactService + r.Path)
+                    { Content = new StringContent(r.Body, Encoding.UTF8, "application/x-www-form-urlencoded") });
+                return new Response((int)answer.StatusCode, answer.Content.ReadAsStringAsync().Result);
+            }
+        }
+
         [Fact]
         public void FindsByNameAndResolvesNumbersThroughTheRegisteredEngines()
         {
@@ -31,21 +51,45 @@ namespace Backend.Tests.Search
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            using var server = new BackendContactServer(contacts, "token-1");
+            // no token is known at start: the engine's own token request must fetch one
+            using var server = new BackendContactServer(contacts);
             server.Start(port);
+            using var tokenHost = new TokenHost($"http://127.0.0.1:{port}");
+            tokenHost.Start();
+            using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            store.Add(tokenHost.Authority);
+            var proxy = HttpClient.DefaultProxy;
+            HttpClient.DefaultProxy = new WebProxy($"http://127.0.0.1:{tokenHost.Port}", true);
+
+            var olga = (Outlook.ContactItem)new Outlook.Application().CreateItem(Outlook.OlItemType.olContactItem);
+            (olga.FirstName, olga.LastName, olga.CompanyName, olga.Email1Address) = ("Olga", "Kowalski", "Kowa KG", "olga@example.test");
+            (olga.BusinessTelephoneNumber, olga.MobileTelephoneNumber) = ("+49 221 987654", "+49 172 1112223");
+            olga.Save();
 
             var backend = new BackendEngine();
-            backend.SetCredentials($"http://127.0.0.1:{port}/", "token-1", "user-1");
+            backend.SetCredentials($"http://127.0.0.1:{port}/", "", "user-1");
             backend.SetZohoLinks("https://crm.example.test/contacts/{id}", "https://crm.example.test/search?n={number}", "https://crm.example.test/new");
             var manager = SearchManager.Instance;
             manager.SetCountryCode("DE");
+            var ready = new ManualResetEventSlim();
+            manager.ReadyToSearch += (s, e) => ready.Set();
+            manager.AddEngine(backend);
             manager.AddEngine(new OutlookEngine());
             manager.InitializeEngines();
-            // the backend engine has its token already (SetCredentials), so it is registered
-            // without Initialize, which would first ask the fixed token host for a new one
-            manager.AddEngine(backend);
             try
             {
+                Assert.True(ready.Wait(20000));
+                // Outlook's contact: one result per number, each listing all numbers and the mail
+                var found = manager.Search("kowalski olga").ToList();
+                Assert.Equal(new[] { "+49 172 1112223", "+49 221 987654" }, found.Select(r => r.PhoneNumber).OrderBy(n => n));
+                Assert.All(found, r => Assert.Equal(("Olga", "Kowa KG", "Outlook"), (r.FirstName, r.CompanyName, r.SearchEngineName)));
+                Assert.Equal(new[] { "Mobile: +49 172 1112223", "Business: +49 221 987654", "<mail>: olga@example.test" }, found[0].ContactSources);
+                // the backend does not know the number and names its "new contact" link; Outlook's cache resolves it
+                var olgaCall = manager.ResolveNumber("0221 987654", "call-0");
+                Assert.Equal(("Olga", "Kowalski", "+49 221 987654", "Outlook"), (olgaCall.FirstName, olgaCall.LastName, olgaCall.PhoneNumber, olgaCall.SearchEngineName));
+                Assert.Equal(new[] { "<Zoho>: https://crm.example.test/new" }, olgaCall.ContactSources);
+
                 // one result per number of the contact
                 var anna = manager.Search("meier anna").ToList();
                 Assert.Equal(new[] { "+49 171 2345678", "+49 30 1234567" }, anna.Select(r => r.PhoneNumber).OrderBy(n => n));
@@ -72,10 +116,13 @@ namespace Backend.Tests.Search
                 var cacheDb = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Velrovo", "SearchEngine", "Cache.db");
                 for (var i = 0; i < 50 && !File.Exists(cacheDb); i++) Thread.Sleep(100);
                 Assert.Equal(3, Convert.ToInt32(new SqliteDb(cacheDb).ExecuteScalar("SELECT VERSION FROM DB_VERSION").SingleFieldResult));
+                Assert.Equal("Kowalski", new SqliteDb(cacheDb).ExecuteScalar("SELECT LASTNAME FROM OUTLOOKCACHE").SingleFieldResult);
             }
             finally
             {
                 manager.UnloadEngines();
+                HttpClient.DefaultProxy = proxy;
+                store.Remove(tokenHost.Authority);
             }
         }
     }

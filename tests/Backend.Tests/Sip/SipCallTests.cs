@@ -15,7 +15,9 @@ public sealed class LocalEngine : IDisposable
 {
     public LocalEngine()
     {
-        if (!SIP.Available) SIP.Create(suppressCitrix: true, isCti: false);
+        Dispose();
+        SIP.Create(suppressCitrix: true, isCti: false);
+        Assert.Equal(RuntimeMode.Local, SIP.RuntimeMode);
         SIP.Start(false);
     }
 
@@ -178,6 +180,27 @@ public class SipCallTests : IClassFixture<LocalEngine>
         Assert.Equal("Sales", call.RouteName);
         Until(() => events.Contains(Ended(CallState.Disconnected)));
         Assert.Equal(0, account.GetCallCount());
+    }
+
+    [Fact]
+    public void A_call_arriving_while_another_rings_is_declined_busy()
+    {
+        string second = Send("INVITE sip:bea@127.0.0.1;transport=tcp SIP/2.0", "Via: SIP/2.0/TCP [local_ip]:[local_port];branch=[branch]", "From: <sip:300@127.0.0.1>;tag=second",
+            "To: <sip:bea@127.0.0.1>", "Call-ID: second-[call_id]", "CSeq: 1 INVITE", "Max-Forwards: 70", "Contact: <sip:300@[local_ip]:[local_port];transport=tcp>", Sdp);
+        using var session = new Session("bea", afterRegister: $"""
+            <pause milliseconds="300"/>
+            {Request("bea", "INVITE", 1, "To: <sip:bea@127.0.0.1>", "Contact: <sip:200@[local_ip]:[local_port];transport=tcp>", Sdp)}
+            <recv response="100" optional="true"/>
+            <recv response="180"/>
+            {second}
+            <pause milliseconds="2000"/>
+            """);
+        var incoming = new ConcurrentQueue<IncomingCallEventArgs>();
+        session.Account.IncomingCall += (s, e) => incoming.Enqueue(e);
+        Until(() => session.Sipp.Trace.Contains("SIP/2.0 486 Busy Here"));
+        Until(() => session.Account.GetCallCount() == 1);
+        Assert.Single(incoming);
+        Assert.True(session.Account.HasRingingCall());
     }
 
     [Fact]
