@@ -158,6 +158,7 @@ public class RemoteEngine : IDisposable
                 var open = VirtualChannel.ReadFrame(s);
                 if (open is not { kind: VirtualChannel.KindOpen } || Encoding.UTF8.GetString(open.Value.data) != ChannelName)
                     return;
+                Write(s, VirtualChannel.KindOpen, 0, new CitrixMessage());
                 client = s;
                 while (VirtualChannel.ReadFrame(s) is { } f)
                 {

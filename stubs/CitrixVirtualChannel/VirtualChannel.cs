@@ -3,7 +3,7 @@
 // on 127.0.0.1 at the port the environment setting CITRIX_VC_PORT names. Without that setting there is
 // no session, and Open throws VirtualChannelException as the real channel does outside Citrix.
 // Frames both ways: kind (1 byte: 0 open, 1 command, 2 answer), message id (8 bytes), length (4 bytes),
-// payload; the open frame carries the channel name.
+// payload; the open frame carries the channel name, and the peer sends it back if it serves the channel.
 using System.Collections.Concurrent;
 using System.Net.Sockets;
 using System.Text;
@@ -51,11 +51,16 @@ public class VirtualChannel
             client = c;
             stream = c.GetStream();
             Write(KindOpen, 0, Encoding.UTF8.GetBytes(Name));
+            // The peer answers the open frame when it serves the channel, and hangs up otherwise.
+            c.ReceiveTimeout = 5000;
+            if (ReadFrame(stream) is not { kind: KindOpen })
+                throw new IOException("the remote side does not serve this channel");
+            c.ReceiveTimeout = 0;
         }
-        catch (SocketException ex)
+        catch (Exception ex) when (ex is SocketException or IOException)
         {
             Close();
-            throw new VirtualChannelException(ex.ErrorCode, $"Virtual channel \"{Name}\" could not be opened: {ex.Message}");
+            throw new VirtualChannelException((ex as SocketException)?.ErrorCode ?? 5, $"Virtual channel \"{Name}\" could not be opened: {ex.Message}");
         }
         var s = stream;
         new Thread(() => ReadLoop(s)) { IsBackground = true, Name = "VirtualChannel " + Name }.Start();
