@@ -214,7 +214,7 @@ namespace Velrovo.AutoUpdate.Launcher
             bool noPercentage = e.PercentComplete == -1;
 
             // Logs only when there is no percentage or the percentage rose by at least 10 since
-            // the last entry, for example 0, 12, 25, 37. Patches is never logged here.
+            // the last entry, for example 0, 12, 25, 37. DisplayPatchnotes is never logged here.
             if (e.State != UpdateProgressState.DisplayPatchnotes &&
                 (noPercentage ||
                 e.PercentComplete - this.lastPercent >= 10))
@@ -347,7 +347,7 @@ namespace Velrovo.AutoUpdate.Launcher
 
 				case UpdateCheckResult.UninstallSuccess:
 					Program.RETURN_CODE = ReturnCode.SUCCESS;
-					// Installed and Uninstalled close at once, with no final status text and no
+					// UninstallSuccess and UninstallFailed close at once, with no final status text and no
 					// delay.
 					this.RunOnUIThread(this.Close);
 					break;
@@ -384,14 +384,14 @@ namespace Velrovo.AutoUpdate.Launcher
                 return;
             }
 
-			this.RunOnUIThread(() =>
+			this.Invoke((Action)(() =>
             {
                 this.ShowInTaskbar = false;
                 this.isFormVisible = false;
                 this.Visible = false;
                 Application.DoEvents(); // ensures that the message loop processes the event queue before next label changes takes place
                 Thread.Sleep(10);
-            });
+            }));
         }
 
         private void ShowMe()
@@ -401,7 +401,9 @@ namespace Velrovo.AutoUpdate.Launcher
                 return;
             }
 
-			this.RunOnUIThread(() =>
+			// Invoke, not BeginInvoke: ShowInTaskbar recreates the handle, and under Mono a post from
+			// the calling thread while that runs fails.
+			this.Invoke((Action)(() =>
             {
                 this.ShowInTaskbar = true;
                 this.isFormVisible = true;
@@ -411,7 +413,7 @@ namespace Velrovo.AutoUpdate.Launcher
 				this.Refresh();
 				Application.DoEvents(); // ensures that the message loop processes the event queue before next label changes takes place
                 Thread.Sleep(10);
-            });
+            }));
         }
 
         private void SwitchToMarquee()
