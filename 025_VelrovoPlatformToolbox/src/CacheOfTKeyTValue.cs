@@ -75,8 +75,6 @@ namespace Velrovo.Platform.Toolbox
 		{
 			lock (items)
 			{
-				foreach (var entry in items.Values)
-					(entry.Value as IDisposable)?.Dispose();
 				items.Clear();
 			}
 		}

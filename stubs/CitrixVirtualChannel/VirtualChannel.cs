@@ -32,8 +32,6 @@ public class VirtualChannel
     /// <summary>Time an answer to SendCommandAsync may take before Timeout is raised.</summary>
     public int AsyncTimeoutMs { get; set; } = 5000;
 
-    public bool IsOpen => client?.Connected ?? false;
-
     public event EventHandler<PacketEventArgs> CommandReceived;
     public event EventHandler<PacketEventArgs> AnswerReceived;
     public event EventHandler<CitrixEventArgs> CitrixEvent;

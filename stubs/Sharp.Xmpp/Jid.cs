@@ -28,8 +28,6 @@ namespace Sharp.Xmpp
         public string Domain { get; }
         public string Resource { get; }
 
-        public bool IsBareJid => string.IsNullOrEmpty(Resource);
-
         public Jid GetBareJid() => new Jid(Domain, Node);
 
         public override string ToString() =>

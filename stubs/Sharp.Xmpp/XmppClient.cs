@@ -65,8 +65,6 @@ namespace Sharp.Xmpp.Client
 
         public bool Connected { get; private set; }
 
-        public bool Authenticated { get; private set; }
-
         /// <summary>The full JID bound to this session.</summary>
         public Jid Jid => _jid;
 
@@ -125,7 +123,6 @@ namespace Sharp.Xmpp.Client
             if (bound.GetAttribute("type") != "result")
                 throw new XmppException("Resource binding failed.", bound);
             _jid = new Jid(bound["bind", NsBind]["jid", NsBind].InnerText);
-            Authenticated = true;
 
             new Thread(ReadLoop) { IsBackground = true, Name = "XMPP reader" }.Start();
             new Thread(DispatchLoop) { IsBackground = true, Name = "XMPP dispatcher" }.Start();
@@ -207,7 +204,6 @@ namespace Sharp.Xmpp.Client
             if (_disposed) return;
             _disposed = true;
             Connected = false;
-            Authenticated = false;
             try
             {
                 Send("</stream:stream>");

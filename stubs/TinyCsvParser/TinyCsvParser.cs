@@ -90,7 +90,6 @@ namespace TinyCsvParser
 
     public class CsvMappingError
     {
-        public int ColumnIndex { get; set; }
         public string Value { get; set; }
     }
 
@@ -122,7 +121,7 @@ namespace TinyCsvParser.Mapping
             foreach (var (column, property) in properties)
             {
                 if (column >= values.Length)
-                    return new CsvMappingResult<TEntity> { RowIndex = rowIndex, Error = new CsvMappingError { ColumnIndex = column, Value = $"Column {column} is out of range." } };
+                    return new CsvMappingResult<TEntity> { RowIndex = rowIndex, Error = new CsvMappingError { Value = $"Column {column} is out of range." } };
                 try
                 {
                     var type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
@@ -135,7 +134,7 @@ namespace TinyCsvParser.Mapping
                 }
                 catch (Exception)
                 {
-                    return new CsvMappingResult<TEntity> { RowIndex = rowIndex, Error = new CsvMappingError { ColumnIndex = column, Value = $"Column {column} with value '{values[column]}' cannot be converted to {property.PropertyType.Name}." } };
+                    return new CsvMappingResult<TEntity> { RowIndex = rowIndex, Error = new CsvMappingError { Value = $"Column {column} with value '{values[column]}' cannot be converted to {property.PropertyType.Name}." } };
                 }
             }
             return new CsvMappingResult<TEntity> { RowIndex = rowIndex, Result = entity };

@@ -7,15 +7,10 @@ public static class ImageExtensions
 {
     /// <summary>
     /// Converts a GDI+ image into a frozen WPF bitmap, decoded at once so the stream can be
-    /// released and the bitmap used from any thread; null gives null.
+    /// released and the bitmap used from any thread.
     /// </summary>
     public static BitmapImage ToBitmapImageOptimized(this System.Drawing.Image image)
     {
-        if (image == null)
-        {
-            return null;
-        }
-
         using var stream = new MemoryStream();
         image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
         stream.Position = 0;

@@ -5,7 +5,6 @@ namespace Velrovo.UniConnect.Logging
     /// </summary>
     public enum Tag
     {
-        None,
         APICORE,
         APP,
         APPCORE,

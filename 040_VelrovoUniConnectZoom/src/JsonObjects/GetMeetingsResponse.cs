@@ -7,12 +7,6 @@ namespace Velrovo.UniConnect.Zoom.JsonObjects
     /// </summary>
     public class GetMeetingsResponse
     {
-        [JsonProperty("page_size")]
-        public int PageSize { set; get; }
-
-        [JsonProperty("total_records")]
-        public int TotalRecords { set; get; }
-
         [JsonProperty("meetings")]
         public Meeting[] Meetings { set; get; }
     }

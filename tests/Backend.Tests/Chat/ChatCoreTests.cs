@@ -338,12 +338,12 @@ public class ChatCoreTests(ChatFixture f) : IClassFixture<ChatFixture>
     {
         f.EnsureConnected();
         using var frank = f.Peer("frank");
-        var secondArrived = f.Wait<NewMessageReceived, NewMessageReceivedEventArgs>(a => a.ChatId == frank.Jid);
+        var firstArrived = f.Wait<NewMessageReceived, NewMessageReceivedEventArgs>(a => a.ChatId == frank.Jid);
         frank.Send("one");
-        await Task.Delay(300);
+        await firstArrived;
+        var secondArrived = f.Wait<NewMessageReceived, NewMessageReceivedEventArgs>(a => a.ChatId == frank.Jid);
         frank.Send("two");
         await secondArrived;
-        await Task.Delay(300);
         Assert.Equal(2, f.Repository.GetChat(frank.Jid).UnreadMessageCount);
 
         var unread = f.Wait<UnreadMessageSet, int>();

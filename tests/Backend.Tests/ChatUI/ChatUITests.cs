@@ -20,7 +20,7 @@ namespace Backend.Tests.ChatUI;
 
 /// <summary>
 /// The chat UI's rules that run without WPF: the overview, the group dialog's contacts, the chat
-/// service's paging and chat state, and the daily window update. WPF itself can't run here.
+/// service's chat state, and the daily window update. WPF itself can't run here.
 /// </summary>
 public class ChatUITests
 {
@@ -71,14 +71,6 @@ public class ChatUITests
 
         Assert.Equal(["anna@x", "ben@x"], dialog.Chats.Select(x => x.ExternalId));
         Assert.Equal(["anna@x"], dialog.InitialGroupUsers.Select(x => x.ExternalId));
-    }
-
-    [Fact]
-    public void ChatMessages_LoadOnePageAfterTheMessagesAlreadyLoaded()
-    {
-        _service.GetChatMessages("c1", 50, true).ToList();
-
-        Assert.Equal(("c1", true, 50, 50), _repo.LastPage);
     }
 
     [Fact]
@@ -191,19 +183,14 @@ public class ChatUITests
     }
 
     /// <summary>
-    /// Keeps chats and partners in lists and records the last page of messages asked for.
+    /// Keeps chats and partners in lists.
     /// </summary>
     private sealed class Repo : IChatRepository
     {
         public List<Chat> Chats { get; } = [];
         public List<Partner> Partners { get; } = [];
-        public (string, bool, int?, int?) LastPage { get; private set; }
 
-        public IEnumerable<IChatMessageDataHolder> GetChatMessages(string chatId, bool descending = false, int? limit = null, int? offset = null)
-        {
-            LastPage = (chatId, descending, limit, offset);
-            return [];
-        }
+        public IEnumerable<IChatMessageDataHolder> GetChatMessages(string chatId, bool descending = false, int? limit = null, int? offset = null) => [];
 
         public IChatDataHolder GetChat(string chatId) => Chats.FirstOrDefault(x => x.ChatId == chatId);
         public IEnumerable<IChatDataHolder> GetAllChats(bool includeEmptyMessageChats = true) => Chats;

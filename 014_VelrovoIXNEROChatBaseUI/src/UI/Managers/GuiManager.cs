@@ -95,7 +95,7 @@ public class GuiManager : IDisposable
 
     /// <summary>
     /// A window the user asks for is opened or brought to the front. A window asked for by the
-    /// system (a new message) is opened without focus, if the settings allow, and flashes.
+    /// system (a new message) is opened without focus and flashes.
     /// </summary>
     private void OnOpenChatWindowRequested(OpenChatWindowRequestedArgs args)
     {
@@ -104,11 +104,6 @@ public class GuiManager : IDisposable
         {
             if (!_chatWindows.TryGetValue(args.Id, out var window))
             {
-                if (!byUser && !_settings.OpenWhenNewChat)
-                {
-                    return;
-                }
-
                 window = CreateChatWindow(args.Id, byUser);
                 window.Show();
                 _eventAggregator.GetEvent<ChatWindowOpened>().Publish(new ChatWindowOpenedArgs(args.Id));
