@@ -24,27 +24,26 @@ namespace Velrovo.UniConnect.Crown.ApiParams
         public User User { get; set; }
 
         /// <summary>
-        /// Free-text fields are escaped with SecurityElement.Escape; numbers and ids are inserted
-        /// as they are. Since PersonId is not nullable, an ID element is always written, even for
+        /// Text fields are escaped by NullableStringXml; numbers and ids are inserted as they
+        /// are. Since PersonId is not nullable, an ID element is always written, even for
         /// zero.
         /// </summary>
         internal override string GetCommandTagsXml() =>
                 $@"<contactChange>
 				{NullableStringXml(PersonId, "ID")}
-				{NullableStringXml(SecurityElement.Escape(FirstName), "firstName")}
-				{NullableStringXml(SecurityElement.Escape(LastName), "lastName")}
+				{NullableStringXml(FirstName, "firstName")}
+				{NullableStringXml(LastName, "lastName")}
 				{NullableStringXml(CompanyId, "companyId")}
-				{NullableStringXml(SecurityElement.Escape(Division), "division")}
-				{NullableStringXml(SecurityElement.Escape(Profession), "profession")}
-				{NullableStringXml(SecurityElement.Escape(Position), "position")}
-				{NullableStringXml(SecurityElement.Escape(Title), "title")}
-				{NullableStringXml(SecurityElement.Escape(Salutation), "salutation")}
+				{NullableStringXml(Division, "division")}
+				{NullableStringXml(Profession, "profession")}
+				{NullableStringXml(Position, "position")}
+				{NullableStringXml(Title, "title")}
+				{NullableStringXml(Salutation, "salutation")}
 				{(Address == null ? "" : GetAddressXml())}
 				{GroupIds?.ToStringXml() ?? ""}</contactChange>";
 
         /// <summary>
-        /// Called only when Address is not null. Phone, mail and postal code values are not
-        /// escaped, while location, country and street are.
+        /// Called only when Address is not null. Every text value is escaped by NullableStringXml.
         /// </summary>
         private string GetAddressXml() =>
                 $@"<personAddress>
@@ -56,9 +55,9 @@ namespace Velrovo.UniConnect.Crown.ApiParams
 				{NullableStringXml(Address.Mobile2, "mobile2")}
 				{NullableStringXml(Address.Fax, "fax")}
 				{NullableStringXml(Address.EMail, "email")}
-				{NullableStringXml(SecurityElement.Escape(Address.Location), "location")}
-				{NullableStringXml(SecurityElement.Escape(Address.Country), "country")}
+				{NullableStringXml(Address.Location, "location")}
+				{NullableStringXml(Address.Country, "country")}
 				{NullableStringXml(Address.PostalCode, "postalCode")}
-				{NullableStringXml(SecurityElement.Escape(Address.StreetAndNumber), "streetAndNumber")}</personAddress>";
+				{NullableStringXml(Address.StreetAndNumber, "streetAndNumber")}</personAddress>";
     }
 }
