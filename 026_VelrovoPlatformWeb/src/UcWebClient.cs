@@ -33,7 +33,7 @@ namespace Velrovo.Platform.Web
 
         public UcWebClient(int timeoutMillis)
         {
-            Validate.IsInRange(nameof(TimeoutMillis), TimeoutMillis, 1000, 60000, ".ctor");
+            Validate.IsInRange(nameof(timeoutMillis), timeoutMillis, 1000, 60000, ".ctor");
 
             TimeoutMillis = timeoutMillis;
         }

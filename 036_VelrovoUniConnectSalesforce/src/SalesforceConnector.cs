@@ -153,6 +153,9 @@ namespace Velrovo.UniConnect.Salesforce
                 // Raised on every successful response so the host can persist the newest renewal
                 // token.
                 OnRefreshTokenChanged(refreshToken);
+
+                if (!engineReportedReady)
+                    OnEngineReady(EventArgs.Empty);
             }
             else
             {

@@ -158,9 +158,12 @@ public class CrmTests
     {
         using var salesforce = new SalesforceConnector(new SalesforceCredentials("sf-app", "sf-secret", "rt-sf"));
         string refreshToken = null;
+        var ready = new ManualResetEventSlim();
         salesforce.RefreshTokenChanged += (s, e) => refreshToken = e.Item;
+        salesforce.EngineReady += (s, e) => ready.Set();
         salesforce.Initialize();
         Assert.True(Wait.For(() => refreshToken != null));
+        Assert.True(ready.Wait(10000));
 
         using var refused = new SalesforceConnector(new SalesforceCredentials("sf-app", "sf-secret", "rt-revoked"));
         var loginRequired = new ManualResetEventSlim();
