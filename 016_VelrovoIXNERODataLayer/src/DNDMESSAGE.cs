@@ -36,7 +36,7 @@ namespace Velrovo.IXNERO.DataLayer
             whereClause.Append("VALID = @VALID");
          }
          
-         // Cuts a trailing " AND " left when valid is null, so the text never ends in a bare AND.
+         // Cuts a trailing " AND " left when top is null, so the text never ends in a bare AND.
          if (whereClause.ToString().EndsWith(" AND "))
          {
             whereClause.Length -= 5;

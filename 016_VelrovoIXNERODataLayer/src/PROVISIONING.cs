@@ -35,7 +35,7 @@ namespace Velrovo.IXNERO.DataLayer
 
         /// <summary>
         /// Every non-null argument adds an equality test, and the tests are joined with AND. By
-        /// default valid is 1, so soft-deleted rows are left out unless the caller passes null or
+        /// default activeData is 1, so soft-deleted rows are left out unless the caller passes null or
         /// 0.
         /// </summary>
         public static IEnumerable<PROVISIONING> SelectBy(IDatabase database, string uuid = null, string server = null, string lastxml = null, long? checksum = null, string alias = null, string pepper = null, string salt = null, string hotdeskingid = null, int? autoconnect = null, int? personid = null, int? activeData = 1, IDbTransaction transaction = null)
@@ -57,7 +57,7 @@ namespace Velrovo.IXNERO.DataLayer
             // With uuid "x" and valid 1 the filter is "UUID = @UUID AND VALID = @VALID".
             if (activeData != null) { where.Append("VALID = @VALID"); }
 
-            // When valid is null, the last clause still ends in " AND ", and cutting 5 characters
+            // When activeData is null, the last clause still ends in " AND ", and cutting 5 characters
             // removes it. For example, "UUID = @UUID AND " becomes "UUID = @UUID". With every
             // argument null the filter stays empty.
             if (where.ToString().EndsWith(" AND "))

@@ -11,13 +11,6 @@ namespace Velrovo.Net.Services.TeamServices;
 /// </summary>
 public class AvatarDownloader : IAvatarDownloader
 {
-    private readonly string userAgent;
-
-    public AvatarDownloader(string userAgent = "")
-    {
-        this.userAgent = userAgent;
-    }
-
     public async Task<List<AvatarRequestResult>> DownloadAvatarsAsync(IEnumerable<AvatarRequestData> requestData)
     {
         return (await Task.WhenAll(requestData.Select(Download))).ToList();
@@ -26,7 +19,7 @@ public class AvatarDownloader : IAvatarDownloader
     private Task<AvatarRequestResult> Download(AvatarRequestData data)
     {
         var done = new TaskCompletionSource<AvatarRequestResult>();
-        var request = BinaryWebRequest.Get(data.AvatarRequestKey, userAgent: userAgent);
+        var request = BinaryWebRequest.Get(data.AvatarRequestKey);
         request.Finished += (s, e) => done.TrySetResult(new AvatarRequestResult(e.Item.Success, data.PersonId, e.Item.Content, e.Item.Exception));
         request.Enqueue();
         return done.Task;

@@ -152,7 +152,8 @@ namespace Velrovo.Platform.Logging
 			// follows is up to the caller.
 			Instance.Log(Level.Fatal, message, context, tag, errorCode, exception, sourceMemberName, sourceFilePath, sourceLineNumber);
 		}
-			// The forms below serve callers that give a UniConnect tag in the context position
+
+		// The forms below serve callers that give a UniConnect tag in the context position
 		// (also named logTag), an exception in the context position (also named ex, with a tag named after it), or the
 		// calling method by name.
 

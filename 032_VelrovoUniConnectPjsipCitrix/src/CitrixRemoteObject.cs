@@ -25,4 +25,17 @@ public class CitrixRemoteObject
             throw new InvalidOperationException($"Can not access object {this.GetType().Name}. Remote object not created (yet).");
         }
     }
+
+    /// <summary>
+    /// Sends an action on this remote object; false (logged) when the remote side does not acknowledge it.
+    /// </summary>
+    protected bool SendAction(CitrixMessage msg, LogTag tag = LogTag.SipManager)
+    {
+        CheckValid();
+        Ack ack = CitrixChannel.SendMessage<Ack>(msg, msg.InnerCase.ToString(), 5000);
+        if (CitrixChannel.IsAckOk(ack))
+            return true;
+        Log.Error($"Remote {msg.InnerCase} failed: objectId={ObjectId}; message=\"{ack?.StatusMessage}\"; status={ack?.StatusCode};", tag: tag);
+        return false;
+    }
 }

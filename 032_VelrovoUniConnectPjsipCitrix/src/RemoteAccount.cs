@@ -47,15 +47,9 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
 
         private void SendAccountAction(CitrixMessage msg)
         {
-            CheckValid();
-            Ack ack = CitrixChannel.SendMessage<Ack>(msg, msg.InnerCase.ToString(), 5000);
-            if (CitrixChannel.IsAckOk(ack))
+            if (SendAction(msg, LogTag.Citrix))
             {
                 Log.Info($"Successfully performed {msg.InnerCase} on remote account: id=\"{ObjectId}\";", tag: LogTag.Citrix);
-            }
-            else
-            {
-                Log.Error($"Remote {msg.InnerCase} of account failed: id=\"{ObjectId}\"; message=\"{ack?.StatusMessage}\"; status={ack?.StatusCode};", tag: LogTag.Citrix);
             }
         }
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Velrovo.Platform.Logging;
-using Velrovo.UniConnect.Logging;
 using Velrovo.UniConnect.Pjsip.Citrix.Proto;
 using Velrovo.UniConnect.Pjsip.Common;
 
@@ -40,7 +38,7 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
         public PjsipAudioDevice DefaultExtraSpeakerDevice
         {
             get => Find(last.DefaultExtraPlaybackDeviceId);
-            set => Send(new CitrixMessage { AudioDeviceSetExtraPlaybackDeviceAction = new AudioDeviceSetExtraPlaybackDeviceAction { ObjectId = ObjectId, DeviceId = value.PjsipDeviceId } });
+            set => SendAction(new CitrixMessage { AudioDeviceSetExtraPlaybackDeviceAction = new AudioDeviceSetExtraPlaybackDeviceAction { ObjectId = ObjectId, DeviceId = value.PjsipDeviceId } });
         }
 
         public int EcTailLength
@@ -77,7 +75,7 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
         private PjsipAudioDevice Find(int deviceId) => AudioDevices.FirstOrDefault(d => d.PjsipDeviceId == deviceId);
 
         private void SendDefaults(int captureId, int playbackId, int ecTail, int ecOptions) =>
-            Send(new CitrixMessage
+            SendAction(new CitrixMessage
             {
                 AudioDeviceDefaultChangedAction = new AudioDeviceDefaultChangedAction
                 {
@@ -88,15 +86,5 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
                     EcOptions = ecOptions,
                 }
             });
-
-        private void Send(CitrixMessage msg)
-        {
-            CheckValid();
-            Ack ack = CitrixChannel.SendMessage<Ack>(msg, msg.InnerCase.ToString(), 5000);
-            if (!CitrixChannel.IsAckOk(ack))
-            {
-                Log.Error($"Remote {msg.InnerCase} failed: message=\"{ack?.StatusMessage}\"; status={ack?.StatusCode};", tag: LogTag.SipManager);
-            }
-        }
     }
 }

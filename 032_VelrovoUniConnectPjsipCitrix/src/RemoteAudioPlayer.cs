@@ -1,6 +1,4 @@
 using System;
-using Velrovo.Platform.Logging;
-using Velrovo.UniConnect.Logging;
 using Velrovo.UniConnect.Pjsip.Citrix.Proto;
 using Velrovo.UniConnect.Pjsip.Common;
 
@@ -21,24 +19,14 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
 
         public void Play()
         {
-            if (Send(new CitrixMessage { AudioPlayerPlayAction = new AudioPlayerPlayAction { ObjectId = ObjectId } }))
+            if (SendAction(new CitrixMessage { AudioPlayerPlayAction = new AudioPlayerPlayAction { ObjectId = ObjectId } }))
                 IsPlaying = true;
         }
 
         public void Stop()
         {
-            if (Send(new CitrixMessage { AudioPlayerStopAction = new AudioPlayerStopAction { ObjectId = ObjectId } }))
+            if (SendAction(new CitrixMessage { AudioPlayerStopAction = new AudioPlayerStopAction { ObjectId = ObjectId } }))
                 IsPlaying = false;
-        }
-
-        internal bool Send(CitrixMessage msg)
-        {
-            CheckValid();
-            Ack ack = CitrixChannel.SendMessage<Ack>(msg, msg.InnerCase.ToString(), 5000);
-            if (CitrixChannel.IsAckOk(ack))
-                return true;
-            Log.Error($"Remote {msg.InnerCase} failed: objectId={ObjectId}; message=\"{ack?.StatusMessage}\"; status={ack?.StatusCode};", tag: LogTag.SipManager);
-            return false;
         }
 
         public void Dispose()
@@ -47,7 +35,7 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
                 return;
             disposed = true;
             IsPlaying = false;
-            Send(new CitrixMessage { AudioPlayerDisposeAction = new AudioPlayerDisposeAction { ObjectId = ObjectId } });
+            SendAction(new CitrixMessage { AudioPlayerDisposeAction = new AudioPlayerDisposeAction { ObjectId = ObjectId } });
         }
     }
 }

@@ -1,5 +1,3 @@
-using Velrovo.Platform.Logging;
-using Velrovo.UniConnect.Logging;
 using Velrovo.UniConnect.Pjsip.Citrix.Proto;
 using Velrovo.UniConnect.Pjsip.Common;
 
@@ -13,27 +11,17 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
         private bool disposed;
 
         public void Start(ISipCall call) =>
-            Send(new CitrixMessage { AudioRecorderStartAction = new AudioRecorderStartAction { ObjectId = ObjectId, CallId = call.Id } });
+            SendAction(new CitrixMessage { AudioRecorderStartAction = new AudioRecorderStartAction { ObjectId = ObjectId, CallId = call.Id } });
 
         public void Stop() =>
-            Send(new CitrixMessage { AudioRecorderStopAction = new AudioRecorderStopAction { ObjectId = ObjectId } });
-
-        private void Send(CitrixMessage msg)
-        {
-            CheckValid();
-            Ack ack = CitrixChannel.SendMessage<Ack>(msg, msg.InnerCase.ToString(), 5000);
-            if (!CitrixChannel.IsAckOk(ack))
-            {
-                Log.Error($"Remote {msg.InnerCase} failed: objectId={ObjectId}; message=\"{ack?.StatusMessage}\"; status={ack?.StatusCode};", tag: LogTag.SipManager);
-            }
-        }
+            SendAction(new CitrixMessage { AudioRecorderStopAction = new AudioRecorderStopAction { ObjectId = ObjectId } });
 
         public void Dispose()
         {
             if (disposed)
                 return;
             disposed = true;
-            Send(new CitrixMessage { AudioRecorderDisposeAction = new AudioRecorderDisposeAction { ObjectId = ObjectId } });
+            SendAction(new CitrixMessage { AudioRecorderDisposeAction = new AudioRecorderDisposeAction { ObjectId = ObjectId } });
         }
     }
 }

@@ -5,25 +5,25 @@
 //   GET  /api/contacts/v2/resolvemany?phoneNumber=   contacts whose phone or phone2 is that number
 //   GET  /api/contacts/v2/search?name=               contacts whose names contain every part
 // The contacts API wants "Authorization: bearer <token>" with a token this server issued (or one
-// given at start); anything else gets 401.
+// given at start); anything else gets 401. Used as HTTP proxy it also serves the fixed token host.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
 using System.Text.Json;
-using System.Threading.Tasks;
-using System.Web;
+using CloudServices;
 
 namespace BackendContactService
 {
-    public class BackendContactServer : IDisposable
+    /// <summary>
+    /// Served by CloudServices' HttpHost: plain HTTP on 127.0.0.1 for the contacts API, and as HTTP
+    /// proxy the fixed token host (CONNECT answered with TLS of the host's test authority).
+    /// </summary>
+    public class BackendContactServer : HttpHost
     {
         private readonly List<Dictionary<string, string>> contacts;
         private readonly ConcurrentDictionary<string, string> tokens = new ConcurrentDictionary<string, string>();
-        private HttpListener listener;
 
         public BackendContactServer(string contactsFile, params string[] acceptedTokens)
         {
@@ -32,98 +32,49 @@ namespace BackendContactService
                 tokens[token] = "";
         }
 
-        public void Start(int port)
+        protected override Response Handle(Request request)
         {
-            listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            Task.Run(Serve);
-        }
-
-        private async Task Serve()
-        {
-            while (listener?.IsListening == true)
+            var path = request.Path.TrimEnd('/');
+            if (request.Method == "POST" && path == "/oauth/token")
             {
-                HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                try { Handle(context); }
-                catch (Exception ex) { Reply(context, 500, JsonSerializer.Serialize(new { error = ex.Message })); }
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
-        {
-            var request = context.Request;
-            var path = request.Url.AbsolutePath.TrimEnd('/');
-            if (request.HttpMethod == "POST" && path == "/oauth/token")
-            {
-                var form = HttpUtility.ParseQueryString(new StreamReader(request.InputStream).ReadToEnd());
-                if (form["grant_type"] != "client_credentials" || string.IsNullOrEmpty(form["client_id"]))
-                {
-                    Reply(context, 400, JsonSerializer.Serialize(new { error = "invalid_request" }));
-                    return;
-                }
+                var form = request.Form;
+                if (form.GetValueOrDefault("grant_type") != "client_credentials" || string.IsNullOrEmpty(form.GetValueOrDefault("client_id")))
+                    return new Response(400, JsonSerializer.Serialize(new { error = "invalid_request" }));
                 var token = Convert.ToBase64String(Guid.NewGuid().ToByteArray()).TrimEnd('=');
-                tokens[token] = form["user_id"] ?? "";
-                Reply(context, 200, JsonSerializer.Serialize(new { access_token = token, token_type = "Bearer", expires_in = 86400 }));
-                return;
+                tokens[token] = form.GetValueOrDefault("user_id") ?? "";
+                return new Response(200, JsonSerializer.Serialize(new { access_token = token, token_type = "Bearer", expires_in = 86400 }));
             }
 
-            if (request.HttpMethod != "GET" || !path.StartsWith("/api/contacts/v2/"))
-            {
-                Reply(context, 404, "");
-                return;
-            }
+            if (request.Method != "GET" || !path.StartsWith("/api/contacts/v2/"))
+                return new Response(404, "");
 
-            var auth = request.Headers["Authorization"] ?? "";
+            var auth = request.Header("Authorization");
             if (!auth.StartsWith("bearer ", StringComparison.OrdinalIgnoreCase) || !tokens.ContainsKey(auth.Substring(7).Trim()))
-            {
-                Reply(context, 401, "");
-                return;
-            }
+                return new Response(401, "");
 
-            var query = HttpUtility.ParseQueryString(request.Url.Query);
+            var query = request.Query;
             IEnumerable<Dictionary<string, string>> found;
             switch (path.Substring("/api/contacts/v2/".Length))
             {
                 case "resolvemany":
-                    var number = Digits(query["phoneNumber"]);
+                    var number = Digits(query.GetValueOrDefault("phoneNumber"));
                     found = contacts.Where(c => number.Length > 0 && (Digits(Get(c, "phone")) == number || Digits(Get(c, "phone2")) == number));
                     break;
                 case "search":
-                    var parts = (query["name"] ?? "").ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    var parts = (query.GetValueOrDefault("name") ?? "").ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
                     found = contacts.Where(c => parts.Length > 0 && parts.All(p =>
                         $"{Get(c, "firstName")} {Get(c, "lastName")} {Get(c, "customer")}".ToLowerInvariant().Contains(p)));
                     break;
                 default:
-                    Reply(context, 404, "");
-                    return;
+                    return new Response(404, "");
             }
-            Reply(context, 200, JsonSerializer.Serialize(found.ToList()));
+            return new Response(200, JsonSerializer.Serialize(found.ToList()));
         }
 
         private static string Get(Dictionary<string, string> contact, string key) => contact.TryGetValue(key, out var v) ? v ?? "" : "";
 
         /// <summary>"+49 (30) 123-45" and "+493012345" compare equal.</summary>
         private static string Digits(string number) => new string((number ?? "").Where(c => char.IsDigit(c) || c == '+').ToArray());
-
-        private static void Reply(HttpListenerContext context, int status, string body)
-        {
-            var bytes = Encoding.UTF8.GetBytes(body);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
-        }
-
-        public void Dispose()
-        {
-            var l = listener;
-            listener = null;
-            l?.Close();
-        }
     }
 
     public static class Program
@@ -138,7 +89,7 @@ namespace BackendContactService
             }
             using var server = new BackendContactServer(args[1], args.Skip(2).ToArray());
             server.Start(int.Parse(args[0]));
-            Console.WriteLine($"Backend contact service listening on http://127.0.0.1:{args[0]}/");
+            Console.WriteLine($"Backend contact service listening on http://127.0.0.1:{server.Port}/");
             var stop = new System.Threading.ManualResetEventSlim();
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             stop.Wait();

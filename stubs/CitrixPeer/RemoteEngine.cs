@@ -54,13 +54,9 @@ public class RemoteEngine : IDisposable
     public Dictionary<int, (string File, bool Loop, bool Playing)> Players { get; } = new();
     public Dictionary<int, (int CallId, bool Recording)> Recorders { get; } = new();
     public bool StackRunning => running;
-    public string UserAgent { get; private set; } = "";
 
     /// <summary>Protocol version the engine reports in its welcome answer.</summary>
     public int ProtocolVersion { get; set; } = 2;
-
-    /// <summary>Raised after each action from the client has been answered.</summary>
-    public event Action<CitrixMessage> ActionHandled;
 
     public RemoteEngine(int port = 0)
     {
@@ -176,7 +172,6 @@ public class RemoteEngine : IDisposable
                         afterAnswer.ForEach(notifications.Add);
                         afterAnswer.Clear();
                     }
-                    ActionHandled?.Invoke(msg);
                 }
             }
             catch (Exception ex)
@@ -328,7 +323,6 @@ public class RemoteEngine : IDisposable
                     return StackStatus(Ok());
                 case CitrixMessage.InnerOneofCase.SipStackStartAction:
                     running = true;
-                    UserAgent = msg.SipStackStartAction.UserAgent;
                     return StackStatus(Ok());
                 case CitrixMessage.InnerOneofCase.SipStackStopAction:
                     running = false;

@@ -79,7 +79,7 @@ namespace CloudServices
             if (r.Method == "PUT" && (m = Regex.Match(path, "^/v2/meetings/(\\d+)/status$")).Success)
                 return JsonNode.Parse(r.Body)?["action"]?.GetValue<string>() == "end" ? SetMeetingStatus(m.Groups[1].Value, "finished", null) : Error(400, "300", "Unknown action.");
             if (path.EndsWith("/me/presence"))
-                return Presence(r, path);
+                return Presence();
             if (r.Method == "POST" && path.EndsWith("/me/presence/setPresence"))
                 return SetPresence(r);
             if (r.Method == "POST" && path.EndsWith("/me/presence/setStatusMessage"))
@@ -288,7 +288,7 @@ namespace CloudServices
             return presence;
         }
 
-        private Response Presence(Request r, string path)
+        private Response Presence()
         {
             lock (dataLock)
             {

@@ -305,7 +305,7 @@ public sealed class PbxState : IDisposable
                 case "changeCallJournals": ChangeCallJournals(p); break;
                 case "changeContacts": ChangeContacts(p); break;
                 case "changeRoutes": ChangeRoutes(p); break;
-                case "changeTimedDialplans": ChangeTimedDialplans(p, me); break;
+                case "changeTimedDialplans": ChangeTimedDialplans(p); break;
                 default: throw new PbxException($"Unknown method \"{method}\".");
             }
         }
@@ -540,7 +540,7 @@ public sealed class PbxState : IDisposable
         Bump("routeList");
     }
 
-    private void ChangeTimedDialplans(XElement p, UserInfo me)
+    private void ChangeTimedDialplans(XElement p)
     {
         var targets = LongIds(p, "routeIds").Select(id => Find("routeList", "ID", id.ToString(), "route"))
             .Concat(LongIds(p, "personIds").SelectMany(PersonRoutes))

@@ -16,7 +16,6 @@ public class StandInNativeProvider : INativeProvider
     private FirstScanForDevicesDoneFunc firstScanDone;
     private DeviceAttachedFunc deviceAttached;
     private DeviceRemovedFunc deviceRemoved;
-    private ButtonInDataRawHidFunc rawButton;
     private ButtonInDataTranslatedFunc translatedButton;
     private bool initialized, firstScanCompleted;
 
@@ -60,12 +59,6 @@ public class StandInNativeProvider : INativeProvider
         translatedButton(deviceId, buttonId, value);
     }
 
-    public void PressRawButton(ushort deviceId, ushort usagePage, ushort usage, bool value)
-    {
-        CheckAttached(deviceId);
-        rawButton(deviceId, usagePage, usage, value);
-    }
-
     private void Check()
     {
         if (!initialized)
@@ -95,7 +88,6 @@ public class StandInNativeProvider : INativeProvider
         firstScanDone = firstscanDoneCallbackPointer;
         deviceAttached = deviceAttachedCallbackPointer;
         deviceRemoved = deviceDetachedCallbackPointer;
-        rawButton = buttonInDataRawHidCallbackpointer;
         translatedButton = buttonInDataTranslatedCallbackpointer;
         initialized = true;
         return true;

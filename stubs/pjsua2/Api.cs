@@ -95,8 +95,6 @@ namespace pjsua2
 
         public int getId() => id;
 
-        public bool isActive() => stack.Read(() => id >= 0 && stack.Dialogs.TryGetValue(id, out var d) && d.State != pjsip_inv_state.PJSIP_INV_STATE_DISCONNECTED);
-
         public CallInfo getInfo() => stack.Read(() =>
         {
             var d = Dialog;

@@ -59,14 +59,6 @@ namespace pjsua2
 
         public bool libIsThreadRegistered() => registered.Value;
 
-        public void hangupAllCalls()
-        {
-            Stack.Run(cbs =>
-            {
-                foreach (var d in Stack.Dialogs.Values) d.Hangup(new CallOpParam(), cbs);
-            });
-        }
-
         /// <summary>Codec id as "name[/clock[/channels]]"; priority 0 disables the codec.</summary>
         public void codecSetPriority(string codec_id, byte priority)
         {

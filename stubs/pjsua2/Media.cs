@@ -18,13 +18,9 @@ namespace pjsua2
     {
         private static readonly object bridge = new();
         private static readonly HashSet<(AudioMedia Source, AudioMedia Sink)> connections = new();
-        private static int nextPort;
-        private readonly int portId = Interlocked.Increment(ref nextPort);
         private float rxLevel = 1, txLevel = 1;
 
         public static AudioMedia typecastFromMedia(Media media) => media as AudioMedia ?? throw new Error("Media is no audio media");
-
-        public int getPortId() => portId;
 
         public void startTransmit(AudioMedia sink)
         {
@@ -68,8 +64,6 @@ namespace pjsua2
 
         public void adjustRxLevel(float level) => rxLevel = level;
         public void adjustTxLevel(float level) => txLevel = level;
-        public float getRxLevelAdjustment() => rxLevel;
-        public float getTxLevelAdjustment() => txLevel;
 
         public override void Dispose() => DisconnectAll();
     }

@@ -63,7 +63,7 @@ namespace pjsua2
         public static IntPtr VideoWindow_getInfo(HandleRef h)
         {
             var w = Window(h);
-            return Native.New(new VideoWindowInfo.Data { IsNative = true, Hwnd = w.Hwnd, Show = w.Shown, X = w.X, Y = w.Y, W = w.W, H = w.H });
+            return Native.New(new VideoWindowInfo.Data { Hwnd = w.Hwnd, Show = w.Shown, X = w.X, Y = w.Y, W = w.W, H = w.H });
         }
 
         public static IntPtr VideoWindow_getVideoMedia(HandleRef h) { Window(h); return IntPtr.Zero; }
@@ -143,8 +143,8 @@ namespace pjsua2
     {
         internal sealed class Data
         {
-            public bool IsNative, Show;
             public HwndData Hwnd;
+            public bool Show;
             public int X, Y;
             public uint W, H;
         }
@@ -156,7 +156,6 @@ namespace pjsua2
 
         private Data D => Native.Get<Data>(ptr);
 
-        public bool isNative => D.IsNative;
         public bool show => D.Show;
         public MediaCoordinate pos => new() { x = D.X, y = D.Y };
         public MediaSize size => new() { w = D.W, h = D.H };

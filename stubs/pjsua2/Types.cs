@@ -86,7 +86,6 @@ namespace pjsua2
     {
         public uint port { get; set; }
         public uint portRange { get; set; }
-        public string boundAddress { get; set; } = "";
     }
 
     public class AccountMediaConfig
@@ -123,7 +122,6 @@ namespace pjsua2
     public class UaConfig
     {
         public string userAgent { get; set; } = "";
-        public uint maxCalls { get; set; } = 4;
     }
 
     public class LogConfig
@@ -136,7 +134,6 @@ namespace pjsua2
     public class MediaConfig
     {
         public bool noVad { get; set; }
-        public uint ecTailLen { get; set; } = 200;
         public uint ecOptions { get; set; }
     }
 
@@ -222,7 +219,6 @@ namespace pjsua2
     {
         public CallSetting(bool useDefaultValues = false) { }
         public uint flag { get; set; }
-        public uint audioCount { get; set; } = 1;
         public uint videoCount { get; set; } = 1;
     }
 
@@ -231,7 +227,6 @@ namespace pjsua2
         public string targetUri { get; set; } = "";
         public SipHeaderVector headers { get; set; } = new();
         public string contentType { get; set; } = "";
-        public string msgBody { get; set; } = "";
     }
 
     public class CallOpParam
@@ -257,7 +252,6 @@ namespace pjsua2
     {
         public int id { get; set; } = -1;
         public string localUri { get; set; } = "";
-        public string localContact { get; set; } = "";
         public string remoteUri { get; set; } = "";
         public string remoteContact { get; set; } = "";
         public string callIdString { get; set; } = "";
@@ -280,9 +274,6 @@ namespace pjsua2
         public uint bytes { get; set; }
         public uint discard { get; set; }
         public uint loss { get; set; }
-        public uint reorder { get; set; }
-        public uint dup { get; set; }
-        public MathStat lossPeriodUsec { get; set; } = new();
         public MathStat jitterUsec { get; set; } = new();
     }
 

@@ -54,11 +54,7 @@ public static class Cloud
         var server = new CloudServer(Path.Combine(Folder, "data.json"));
         server.Start();
         WebRequest.DefaultWebProxy = HttpClient.DefaultProxy = new WebProxy($"http://127.0.0.1:{server.Port}", true);
-        using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
-        {
-            store.Open(OpenFlags.ReadWrite);
-            store.Add(server.Authority);
-        }
+        RootStore.Trust(server.Authority);
         var bin = Directory.CreateDirectory(Path.Combine(Folder, "bin")).FullName;
         File.WriteAllText(Path.Combine(bin, "xdg-open"), $"#!/bin/sh\necho \"$1\" >> '{opened}'\n");
         File.SetUnixFileMode(Path.Combine(bin, "xdg-open"), (UnixFileMode)0b111_101_101);
@@ -69,9 +65,7 @@ public static class Cloud
     public static void Stop()
     {
         Server.Dispose();
-        using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
-        store.Open(OpenFlags.ReadWrite);
-        store.Remove(Server.Authority);
+        RootStore.Trust(Server.Authority, false);
         Directory.Delete(Folder, true);
     }
 
@@ -87,6 +81,20 @@ public static class Cloud
         if (json != null) request.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
         var body = client.Send(request).EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
         return body.Length == 0 ? null : JsonNode.Parse(body);
+    }
+}
+
+/// <summary>
+/// Lets this user trust a test authority, or no longer: the CurrentUser Root store, which .NET on
+/// Linux consults when it checks a chain.
+/// </summary>
+public static class RootStore
+{
+    public static void Trust(X509Certificate2 authority, bool trust = true)
+    {
+        using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        if (trust) store.Add(authority); else store.Remove(authority);
     }
 }
 

@@ -4,14 +4,14 @@ using Velrovo.UniConnect.Crown.ApiObjects;
 using Velrovo.UniConnect.Crown.ApiParams;
 using Velrovo.UniConnect.Crown.Channels;
 using Velrovo.UniConnect.Crown.Requests;
+using Backend.Tests.Connectors;
 using Xunit;
 
 namespace Backend.Tests.Crown;
 
 /// <summary>
-/// Makes a server certificate at run time and lets this user trust the authority that signed it
-/// (the CurrentUser Root store, which .NET on Linux consults when it checks a chain); removed again
-/// at the end.
+/// Makes a server certificate at run time and lets this user trust the authority that signed it;
+/// removed again at the end.
 /// </summary>
 public sealed class CrownTrust : IDisposable
 {
@@ -21,17 +21,10 @@ public sealed class CrownTrust : IDisposable
     public CrownTrust()
     {
         Certificate = CrownServer.CrownServer.CreateCertificate(out authority);
-        using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
-        store.Open(OpenFlags.ReadWrite);
-        store.Add(authority);
+        RootStore.Trust(authority);
     }
 
-    public void Dispose()
-    {
-        using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
-        store.Open(OpenFlags.ReadWrite);
-        store.Remove(authority);
-    }
+    public void Dispose() => RootStore.Trust(authority, false);
 }
 
 [CollectionDefinition("Crown")]

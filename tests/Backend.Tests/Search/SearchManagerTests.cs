@@ -4,13 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Security.Cryptography.X509Certificates;
-using System.Text;
 using System.Threading;
+using Backend.Tests.Connectors;
 using Backend.Tests.Data;
 using BackendContactService;
-using CloudServices;
 using Velrovo.Platform.Data;
 using Velrovo.Platform.Data.Sqlite;
 using Velrovo.UniConnect.SearchEngine;
@@ -25,19 +22,6 @@ namespace Backend.Tests.Search
     [Collection("Connectors")]
     public class SearchManagerTests
     {
-        /// <summary>The fixed token host (auth.backend.example), reached through the default proxy:
-        /// HttpHost answers its CONNECT with TLS; each request is handed on to the contact service.</summary>
-        private sealed class TokenHost(string contactService) : HttpHost
-        {
-            protected override Response Handle(Request r)
-            {
-                using var client = new HttpClient(new HttpClientHandler { UseProxy = false });
-                var answer = client.Send(new HttpRequestMessage(new HttpMethod(r.Method), contactService + r.Path)
-                    { Content = new StringContent(r.Body, Encoding.UTF8, "application/x-www-form-urlencoded") });
-                return new Response((int)answer.StatusCode, answer.Content.ReadAsStringAsync().Result);
-            }
-        }
-
         [Fact]
         public void FindsByNameAndResolvesNumbersThroughTheRegisteredEngines()
         {
@@ -47,20 +31,14 @@ namespace Backend.Tests.Search
             File.WriteAllText(contacts, @"[
                 {""id"":""1"",""externalId"":""Z-17"",""origin"":""Zoho"",""firstName"":""Anna"",""lastName"":""Meier"",""email"":""anna@example.test"",""phone"":""+49 30 1234567"",""phone2"":""+49 171 2345678"",""customer"":""ACME""},
                 {""id"":""2"",""externalId"":"""",""origin"":""Local"",""firstName"":""Bernd"",""lastName"":""Schulz"",""phone"":""+49 40 7654321"",""customer"":""Other""}]");
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            // no token is known at start: the engine's own token request must fetch one
+            // no token is known at start: the engine's own token request must fetch one; the fixed
+            // token host (auth.backend.example) reaches the same stand-in through the default proxy
             using var server = new BackendContactServer(contacts);
-            server.Start(port);
-            using var tokenHost = new TokenHost($"http://127.0.0.1:{port}");
-            tokenHost.Start();
-            using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
-            store.Open(OpenFlags.ReadWrite);
-            store.Add(tokenHost.Authority);
+            server.Start();
+            var port = server.Port;
+            RootStore.Trust(server.Authority);
             var proxy = HttpClient.DefaultProxy;
-            HttpClient.DefaultProxy = new WebProxy($"http://127.0.0.1:{tokenHost.Port}", true);
+            HttpClient.DefaultProxy = new WebProxy($"http://127.0.0.1:{port}", true);
 
             var olga = (Outlook.ContactItem)new Outlook.Application().CreateItem(Outlook.OlItemType.olContactItem);
             (olga.FirstName, olga.LastName, olga.CompanyName, olga.Email1Address) = ("Olga", "Kowalski", "Kowa KG", "olga@example.test");
@@ -122,7 +100,7 @@ namespace Backend.Tests.Search
             {
                 manager.UnloadEngines();
                 HttpClient.DefaultProxy = proxy;
-                store.Remove(tokenHost.Authority);
+                RootStore.Trust(server.Authority, false);
             }
         }
     }

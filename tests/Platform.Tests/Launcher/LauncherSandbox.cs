@@ -5,6 +5,8 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Threading;
@@ -71,6 +73,15 @@ namespace Platform.Tests.Launcher
                 $"  <PatchNotesSource>{patchNotesSource}</PatchNotesSource>\n  <Domains><string>{domainRule}</string></Domains>\n  <ServerVersions>\n" +
                 string.Concat(versions.Select(v => $"    <ServerVersionEntry><Version>{v}</Version></ServerVersionEntry>\n")) +
                 "  </ServerVersions>\n</RemoteVersionFile>\n");
+        }
+
+        internal static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            var port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
         }
 
         internal static string Md5(string file)

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 
@@ -127,7 +126,7 @@ namespace Platform.Tests.Launcher
         [Fact]
         public void BackgroundUpdater_FindsTheUpdateAndPatchNotesAndHandsTheUpdateToTheLauncher()
         {
-            var port = FreePort();
+            var port = LauncherSandbox.FreePort();
             using (var notes = new HttpListener())
             using (var s = new LauncherSandbox())
             {
@@ -225,15 +224,6 @@ namespace Platform.Tests.Launcher
                 Assert.Contains("AskForReinstall: User decided to reinstall the app.", s.InstallLog);
                 Assert.Contains("Deleting app bin folder.", s.InstallLog);
             }
-        }
-
-        private static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -18,11 +17,7 @@ namespace Platform.Tests.Web
 
         public XmlWebRequestTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            baseUrl = $"http://127.0.0.1:{port}/";
+            baseUrl = $"http://127.0.0.1:{Launcher.LauncherSandbox.FreePort()}/";
             listener.Prefixes.Add(baseUrl);
             listener.Start();
             Task.Run(Serve);

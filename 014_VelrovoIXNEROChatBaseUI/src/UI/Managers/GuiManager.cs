@@ -28,13 +28,12 @@ public class GuiManager : IDisposable
     private readonly ConcurrentDictionary<string, ChatWindow> _chatWindows = new();
     private readonly IViewModelFactory _viewModelFactory;
     private readonly IEventAggregator _eventAggregator;
-    private readonly ISessionService _sessionService;
-    private readonly ChatUIBehaviourSettings _settings;
     private readonly IChatService _chatService;
     private readonly UIElement _baseElement;
     private readonly Dispatcher _dispatcher;
     private readonly PeriodicWindowUpdater _windowUpdater;
 
+    /// <remarks>The bootstrapper also hands over the session service and the settings; the window factories read the settings themselves.</remarks>
     public GuiManager(IViewModelFactory viewModelFactory,
         IEventAggregator eventAggregator,
         ISessionService sessionService,
@@ -44,8 +43,6 @@ public class GuiManager : IDisposable
     {
         _viewModelFactory = viewModelFactory ?? throw new ArgumentNullException(nameof(viewModelFactory));
         _eventAggregator = eventAggregator ?? throw new ArgumentNullException(nameof(eventAggregator));
-        _sessionService = sessionService ?? throw new ArgumentNullException(nameof(sessionService));
-        _settings = settings ?? throw new ArgumentNullException(nameof(settings));
         _chatService = chatService ?? throw new ArgumentNullException(nameof(chatService));
         _baseElement = baseElement ?? throw new ArgumentNullException(nameof(baseElement));
         _dispatcher = baseElement.Dispatcher;
