@@ -178,7 +178,7 @@ public abstract class AccountBase : BindableBase, IAccount
 
     protected virtual void OnConnectionStateChanged(ConnectionStateEventArgs e)
     {
-        Log.Debug("Raising event \"ConnectionStateChanged\".", tags: Tag.Presence, methodName:nameof(OnConnectionStateChanged));
+        Log.Debug("Raising event \"ConnectionStateChanged\".", tag: Tag.Presence);
         ConnectionStateChanged?.Invoke(this, e);
     }
 

@@ -12,7 +12,7 @@ using System.Windows.Media;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.IXNERO.DataLayer;
 using Velrovo.IXNERO.Resources;
-using Velrovo.IXNERO.Resources.Const;
+using static Velrovo.IXNERO.Resources.Const;
 using Velrovo.IXNERO.Resources.Properties;
 using Velrovo.Platform.Logging;
 using Velrovo.Platform.Toolbox;

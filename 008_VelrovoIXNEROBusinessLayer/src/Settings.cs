@@ -2,7 +2,8 @@ using System.Diagnostics;
 using System.Security.Cryptography;
 using System.Text;
 using Velrovo.IXNERO.DataLayer;
-using static Velrovo.Platform.Logging.Context;
+using Velrovo.Platform.Data;
+using Velrovo.Platform.Logging;
 
 namespace Velrovo.IXNERO.BusinessLayer
 {

@@ -6,7 +6,7 @@ using Velrovo.Platform.Logging;
 using Velrovo.Platform.Toolbox;
 using Velrovo.UniConnect.Logging;
 using Velrovo.UniConnect.Pjsip.Common;
-using Velrovo.UniConnect.Pjsip.SIP;
+using static Velrovo.UniConnect.Pjsip.SIP;
 
 namespace Velrovo.IXNERO.BusinessLayer
 {
@@ -145,29 +145,29 @@ namespace Velrovo.IXNERO.BusinessLayer
                 ringTone = Const.Sounds.DEFAULTRINGTONE;
             }
             // Ringtones repeat until stopped and are played on the extra audio device.
-            soundQueue.Enqueue(new (ringTone, true, true));
+            soundQueue.Enqueue(new AudioOptions(ringTone, true, true));
         }
         public void PlaySoundFile(string soundFile)
         {
             if (string.IsNullOrEmpty(soundFile))
                 return;
             
-            soundQueue.Enqueue(new (soundFile, false, false));
+            soundQueue.Enqueue(new AudioOptions(soundFile, false, false));
         }
         public void PlayFreeLine()
         {
             Log.Debug("Play FreeLine", tag: Tag.Audio);
-            soundQueue.Enqueue(new (Const.Sounds.FREELINETONE, true, false));
+            soundQueue.Enqueue(new AudioOptions(Const.Sounds.FREELINETONE, true, false));
         }
         public void PlayBusyHere()
         {
             Log.Debug("Play BusyHere", tag: Tag.Audio);
-            soundQueue.Enqueue(new (Const.Sounds.BUSYHERETONE, false, false));
+            soundQueue.Enqueue(new AudioOptions(Const.Sounds.BUSYHERETONE, false, false));
         }
         public void PlayKnocking()
         {
             Log.Debug("Play Knocking", tag: Tag.Audio);
-            soundQueue.Enqueue(new (Const.Sounds.KNOCKINGTONE, true, false));
+            soundQueue.Enqueue(new AudioOptions(Const.Sounds.KNOCKINGTONE, true, false));
         }
         public void PlayTerminated()
         {
@@ -176,7 +176,7 @@ namespace Velrovo.IXNERO.BusinessLayer
             // The hang-up tone is enqueued on a thread-pool continuation after about 100 ms.
             // Requests enqueued in that window are handled before it.
             Task.Delay(100).ContinueWith(t => {
-                soundQueue.Enqueue(new(Const.Sounds.TERMINATEDTONE, false, false));
+                soundQueue.Enqueue(new AudioOptions(Const.Sounds.TERMINATEDTONE, false, false));
             });
         }
         /// <summary>
@@ -191,7 +191,7 @@ namespace Velrovo.IXNERO.BusinessLayer
 
              // "*" and "#" become "star" and "hash" before being put into the DTMF sound name,
              // e.g. "#" fills the placeholder with "hash".
-             soundQueue.Enqueue(new (string.Format(Const.Sounds.DTMFSOUND, digit.Replace("*", "star").Replace("#", "hash")), false, false));
+             soundQueue.Enqueue(new AudioOptions(string.Format(Const.Sounds.DTMFSOUND, digit.Replace("*", "star").Replace("#", "hash")), false, false));
         }
 
         /// <summary>
@@ -200,7 +200,7 @@ namespace Velrovo.IXNERO.BusinessLayer
         /// </summary>
         public void StopSound()
         {
-            soundQueue.Enqueue(new ());
+            soundQueue.Enqueue(new AudioOptions());
         }
         #endregion "Methods"
 
@@ -251,7 +251,7 @@ namespace Velrovo.IXNERO.BusinessLayer
                     // exists at a time.
                     player?.Dispose();
 
-                    player = Factory.CreatePlayer(name, repeat:repeat, extraAudioDevice:extraAudioDevice);
+                    player = Factory.CreatePlayer(name, loop:repeat, extraAudioDevice:extraAudioDevice);
 
                     if (player != null)
                     {

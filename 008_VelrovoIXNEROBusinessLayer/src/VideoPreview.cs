@@ -1,6 +1,6 @@
 using System;
 using Velrovo.UniConnect.Pjsip.Common;
-using Velrovo.UniConnect.Pjsip.SIP;
+using static Velrovo.UniConnect.Pjsip.SIP;
 
 namespace Velrovo.IXNERO.BusinessLayer
 {

@@ -3,7 +3,7 @@ namespace Velrovo.UniConnect.Crown.ApiObjects
     /// <summary>
     /// A profile; Id here is text, unlike the numeric ids of IdObject.
     /// </summary>
-    public class Profile : ApiObject
+    public class Profile : ApiObject, Model.Json.IProfileInfo
     {
         #region ApiObject Fields
 

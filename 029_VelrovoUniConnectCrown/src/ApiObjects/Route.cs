@@ -3,7 +3,7 @@ namespace Velrovo.UniConnect.Crown.ApiObjects
     /// <summary>
     /// Base route data shared by person and group routes.
     /// </summary>
-    public class Route : IdObject
+    public class Route : IdObject, Model.Json.IRouteInfo
     {
         #region ApiObject Fields
 

@@ -1,0 +1,6 @@
+namespace Velrovo.IXNERO.BusinessLayer.Bindings;
+
+public interface IApplication
+{
+    void Restart();
+}
