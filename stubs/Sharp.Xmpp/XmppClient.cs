@@ -2,7 +2,9 @@
 // (RFC 6120/6121) over plain TCP: SASL PLAIN, resource binding, roster and roster pushes,
 // presence, messages, chat states (XEP-0085), carbons (XEP-0280), user activity events
 // (XEP-0108 via PEP) and the message archive (XEP-0313) with result set paging (XEP-0059).
-// Meeting invitations and file transfer have no counterpart on a standard server: no-ops.
+// Zoom meeting invitations and their answers travel as messages carrying an element of this
+// replacement's own namespace (the library's wire format is not known here). AldeBex session
+// invitations and file transfer have no counterpart on a standard server: no-ops.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -38,6 +40,7 @@ namespace Sharp.Xmpp.Client
         private const string NsPubSubEvent = "http://jabber.org/protocol/pubsub#event";
         private const string NsDiscoInfo = "http://jabber.org/protocol/disco#info";
         private const string NsCaps = "http://jabber.org/protocol/caps";
+        private const string NsZoom = "urn:sharp-xmpp-replacement:zoom-invitation";
 
         private readonly string _hostname;
         private readonly int _port;
@@ -191,12 +194,19 @@ namespace Sharp.Xmpp.Client
         {
         }
 
-        public void InviteToZoomInstantMeeting(Jid jid, string url)
-        {
-        }
+        /// <summary>Sends the contact the link of a running meeting; it raises ZoomInvitation there.</summary>
+        public void InviteToZoomInstantMeeting(Jid jid, string url) => SendZoomInvitation(jid, url, InvitationState.Invited);
 
-        public void AnswerZoomInvitation(Jid jid, string url, bool accept = true)
+        /// <summary>Tells the inviting contact whether the invitation was taken.</summary>
+        public void AnswerZoomInvitation(Jid jid, string url, bool accept = true) =>
+            SendZoomInvitation(jid, url, accept ? InvitationState.Accepted : InvitationState.Declined);
+
+        private void SendZoomInvitation(Jid jid, string url, InvitationState state)
         {
+            ArgumentNullException.ThrowIfNull(jid);
+            Send($"<message to='{Esc(jid.ToString())}' type='normal' id='{NextId()}'>" +
+                 $"<invitation xmlns='{NsZoom}' url='{Esc(url ?? "")}' state='{state.ToString().ToLowerInvariant()}'/>" +
+                 "<no-store xmlns='urn:xmpp:hints'/></message>");
         }
 
         public void Dispose()
@@ -372,6 +382,14 @@ namespace Sharp.Xmpp.Client
             if (items?.GetAttribute("node") == NsActivity)
             {
                 OnActivity(from, items);
+                return;
+            }
+
+            var invitation = stanza["invitation", NsZoom];
+            if (invitation != null)
+            {
+                if (Enum.TryParse<InvitationState>(invitation.GetAttribute("state"), true, out var invitationState))
+                    ZoomInvitation?.Invoke(this, new ZoomInvitationEventArgs(from, invitation.GetAttribute("url"), invitationState));
                 return;
             }
 
