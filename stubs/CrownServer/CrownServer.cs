@@ -1,6 +1,7 @@
 // Stand-in for the phone system's server API as part 029 (Velrovo.UniConnect.Crown) speaks it:
 // one POST endpoint taking a form field "request" with the XML envelope, the RSA sign-up and
-// login handshake, tokens that expire, object lists with long polling, and the commands.
+// login handshake, tokens that expire, object lists with long polling, and the commands; on the
+// same host the provisioning service (Provisioning.cs).
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -22,6 +23,7 @@ public sealed class CrownServer : IDisposable
     private readonly Dictionary<string, ApiLogin> apiLogins = new();
     private readonly Dictionary<string, Token> tokens = new();
     private readonly HttpsServer http;
+    private readonly Provisioning provisioning;
     private long sequence;
 
     public PbxState State { get; }
@@ -30,7 +32,9 @@ public sealed class CrownServer : IDisposable
 
     public CrownServer(int port, string dataFile, X509Certificate2 certificate)
     {
-        State = new PbxState(XDocument.Load(dataFile).Root);
+        var data = XDocument.Load(dataFile).Root;
+        State = new PbxState(data);
+        provisioning = new Provisioning(data);
         http = new HttpsServer(port, certificate, Handle);
     }
 
@@ -48,6 +52,7 @@ public sealed class CrownServer : IDisposable
 
     private async Task<HttpReply> Handle(string path, string body, CancellationToken cancel)
     {
+        if (path.Split('?')[0] == Provisioning.Path) return provisioning.Handle(body);
         if (path.Split('?')[0] != EndpointPath) return new HttpReply(404, "text/plain", Encoding.UTF8.GetBytes("Not found"));
         var field = body.Split('&').Select(p => p.Split('=', 2)).FirstOrDefault(p => p[0] == "request");
         if (field == null || field.Length < 2) return Xml(Error("Form field \"request\" missing."));
