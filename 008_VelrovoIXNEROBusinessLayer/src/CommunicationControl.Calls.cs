@@ -68,6 +68,15 @@ public static partial class CommunicationControl
             Log.Warn("No region for phone numbers; the current culture's is kept.", tag: Tag.SearchEngine, exception: ex);
         }
 
+        lock (searchEngines)
+        {
+            // The team engine is always added first: once the search manager has unloaded it,
+            // all were unloaded and are added anew.
+            if (searchEngines.TryGetValue("Team", out var team) && ((TeamViewResolver)team).IsDisposed)
+            {
+                searchEngines.Clear();
+            }
+        }
         Add("Team", () => new TeamViewResolver(() => Identity.ProvisionedIdentity));
         if (settings.GetBool(SettingNames.SearchEngine.SEARCH_USE_OUTLOOK, false))
         {

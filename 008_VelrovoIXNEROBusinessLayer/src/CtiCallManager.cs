@@ -18,7 +18,8 @@ namespace Velrovo.IXNERO.BusinessLayer;
 /// <summary>
 /// The call manager of CTI mode: the phone-system server places, answers, forwards, merges and
 /// ends the own person's calls (on the CTI device where one is set), and its active-calls list,
-/// read over long polling, tells the CTI engine the state of each.
+/// as the long polling of the identity's server services brings it, tells the CTI engine the
+/// state of each.
 /// </summary>
 internal sealed class CtiCallManager : ICtiManager, IDisposable
 {
@@ -36,8 +37,9 @@ internal sealed class CtiCallManager : ICtiManager, IDisposable
         this.core = core;
         this.personId = personId;
         this.deviceId = deviceId;
+        // The server services already poll the own active calls; a second parameter of the same
+        // type would replace theirs.
         core.LongPollingChannel.LongPollingReturned += LongPollingReturned;
-        core.LongPollingChannel.AddParam(new ActiveCallsParam());
     }
 
     public string InitiateCall(string phoneNumber)

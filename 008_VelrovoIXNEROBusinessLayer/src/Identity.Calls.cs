@@ -105,12 +105,12 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
 
     partial void StartCallServices()
     {
-        callAccount = SipAccount?.Sip;
-        if (callAccount != null)
+        var sipAccount = SipAccount;
+        if (sipAccount != null)
         {
-            callAccount.IncomingCall += CallAccount_IncomingCall;
-            callAccount.OutgoingCall += CallAccount_OutgoingCall;
+            sipAccount.ConnectionStateChanged += SipAccount_ConnectionStateChanged;
         }
+        BindCallAccount();
         if (DndHandling != null)
         {
             DndHandling.PickupableCallsChanged += DndHandling_PickupableCallsChanged;
@@ -122,12 +122,12 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
 
     partial void StopCallServices()
     {
-        if (callAccount != null)
+        var sipAccount = SipAccount;
+        if (sipAccount != null)
         {
-            callAccount.IncomingCall -= CallAccount_IncomingCall;
-            callAccount.OutgoingCall -= CallAccount_OutgoingCall;
-            callAccount = null;
+            sipAccount.ConnectionStateChanged -= SipAccount_ConnectionStateChanged;
         }
+        UnbindCallAccount();
         if (DndHandling != null)
         {
             DndHandling.PickupableCallsChanged -= DndHandling_PickupableCallsChanged;
@@ -143,6 +143,61 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         zoom = null;
         ctiManager?.Dispose();
         ctiManager = null;
+    }
+
+    /// <summary>
+    /// A new login of the SIP account (a changed password) brings a new engine account.
+    /// </summary>
+    private void SipAccount_ConnectionStateChanged(IAccount sender, ConnectionStateEventArgs e) => BindCallAccount();
+
+    /// <summary>
+    /// Listens to the SIP account's engine account, and takes on the calls it already has (one
+    /// that rang in during the login).
+    /// </summary>
+    private void BindCallAccount()
+    {
+        var account = SipAccount?.Sip;
+        lock (callsLock)
+        {
+            if (account == callAccount)
+            {
+                return;
+            }
+        }
+        UnbindCallAccount();
+        if (account == null)
+        {
+            return;
+        }
+        lock (callsLock)
+        {
+            callAccount = account;
+        }
+        account.IncomingCall += CallAccount_IncomingCall;
+        account.OutgoingCall += CallAccount_OutgoingCall;
+        foreach (var call in account.GetCalls())
+        {
+            var phoneCall = Track(call, call.DisplayNumber, call.CrownCallId, announce: call.IsIncoming);
+            if (call.IsIncoming && call.IsRinging)
+            {
+                StartRinging(phoneCall);
+            }
+        }
+    }
+
+    private void UnbindCallAccount()
+    {
+        ISipAccount account;
+        lock (callsLock)
+        {
+            account = callAccount;
+            callAccount = null;
+        }
+        if (account != null)
+        {
+            account.IncomingCall -= CallAccount_IncomingCall;
+            account.OutgoingCall -= CallAccount_OutgoingCall;
+        }
     }
 
     /// <summary>
@@ -186,7 +241,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         {
             Log.Info($"Initiating call: number=\"{number}\"; video={isVideo};", tag: Tag.Dialing);
             var call = account.MakeCall(number, isVideo && EnvironmentManager.CanMakeVideoCall(number));
-            Track(call, number, null, null);
+            Track(call, number, null);
             call.Dial();
             return true;
         }
@@ -351,7 +406,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
             return;
         }
         Log.Info($"Incoming call: id={e.PjsipCallId}; number=\"{e.DisplayNumber}\"; crownCallId=\"{e.CrownCallId}\";", tag: Tag.UICall);
-        var phoneCall = Track(call, e.DisplayNumber, e.CrownCallId, e.DisplayName, announce: true);
+        var phoneCall = Track(call, e.DisplayNumber, e.CrownCallId, announce: true);
         if (call.IsRinging)
         {
             StartRinging(phoneCall);
@@ -363,7 +418,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         var call = callAccount?.GetCall(e.PjsipCallId);
         if (call != null)
         {
-            Track(call, e.DisplayNumber, null, null);
+            Track(call, e.DisplayNumber, null);
         }
     }
 
@@ -371,7 +426,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     /// Wraps the engine's call once and resolves its number in the background; an incoming call
     /// is announced once resolved, unless it ended meanwhile.
     /// </summary>
-    private PhoneCall Track(ISipCall call, string number, string crownCallId, string name, bool announce = false)
+    private PhoneCall Track(ISipCall call, string number, string crownCallId, bool announce = false)
     {
         PhoneCall phoneCall;
         lock (callsLock)

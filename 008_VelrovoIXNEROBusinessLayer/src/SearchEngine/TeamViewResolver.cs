@@ -113,7 +113,13 @@ public class TeamViewResolver : ISearchEngine
     {
     }
 
+    /// <summary>
+    /// Set when the search manager unloaded the engine.
+    /// </summary>
+    internal bool IsDisposed { get; private set; }
+
     public void Dispose()
     {
+        IsDisposed = true;
     }
 }
