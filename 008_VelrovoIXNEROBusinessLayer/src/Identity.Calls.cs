@@ -9,6 +9,7 @@ using Velrovo.IXNERO.ChatBase.Abstractions.Events.UI;
 using Velrovo.IXNERO.ChatBase.Abstractions.Models;
 using Velrovo.IXNERO.ChatBase.Protocol;
 using Velrovo.IXNERO.Events;
+using Velrovo.Net.Services.PresenceService;
 using Velrovo.Net.Services.TeamServices;
 using Velrovo.Platform.Logging;
 using Velrovo.Platform.Toolbox;
@@ -37,6 +38,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     private ISipAccount callAccount;
     private CtiCallManager ctiManager;
     private ZoomConnector zoom;
+    private PhoneStateSink phoneStateSink;
     private PhoneCall ringingCall;
     private EnvironmentManager environmentManager;
     private bool canTakeoverCall;
@@ -118,6 +120,12 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         CommunicationControl.AddEnabledSearchEngines();
         FillChatDelegates();
         StartZoom();
+        var sink = new PhoneStateSink();
+        if (sink.IsEnabled)
+        {
+            phoneStateSink = sink;
+            UpdatePhoneState();
+        }
     }
 
     partial void StopCallServices()
@@ -141,6 +149,8 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         CanTakeoverCall = false;
         zoom?.Dispose();
         zoom = null;
+        phoneStateSink?.Dispose();
+        phoneStateSink = null;
         ctiManager?.Dispose();
         ctiManager = null;
     }
@@ -253,8 +263,8 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     }
 
     /// <summary>
-    /// Forwards the call with the phone-system server's call id: an own call through the engine,
-    /// another (an operator's ringing call) through the server.
+    /// Forwards the call with the phone-system server's call id: an own answered call through the
+    /// engine, a ringing one (an operator's) through the server.
     /// </summary>
     public bool AutoCallFowrward(string callId, string phoneNumber)
     {
@@ -262,7 +272,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         try
         {
             var own = PhoneCalls.OfType<PhoneCall>().FirstOrDefault(c => c.CrownCallId == callId);
-            if (own != null)
+            if (own != null && (own.IsEstablished || ActiveCallManager == null))
             {
                 own.Forward(number);
             }
@@ -285,13 +295,20 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     }
 
     /// <summary>
-    /// Sends the tone on the active call.
+    /// Sends the tone on the active call, where the engine sends tones.
     /// </summary>
     public void DialDtmf(string digit)
     {
-        if (HasActiveCalls)
+        try
         {
-            callAccount?.DialDtmf(digit);
+            if (HasActiveCalls)
+            {
+                callAccount?.DialDtmf(digit);
+            }
+        }
+        catch (NotSupportedException)
+        {
+            Log.Info("The engine sends no tones.", tag: Tag.Dialing);
         }
     }
 
@@ -441,6 +458,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
             phoneCall.Terminated += PhoneCall_Terminated;
             phoneCalls.Add(phoneCall);
         }
+        UpdatePhoneState();
         Task.Run(() =>
         {
             phoneCall.RemotePerson = Resolve(number, crownCallId ?? call.CrownCallId);
@@ -472,6 +490,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     private void PhoneCall_Established(object sender, EventArgs e)
     {
         StopRinging((PhoneCall)sender);
+        UpdatePhoneState();
     }
 
     private void PhoneCall_Terminated(object sender, EventArgs e)
@@ -483,7 +502,31 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
             phoneCalls.Remove(call);
         }
         Log.Info($"Call ended: id={call.Id}; number=\"{call.RemoteNumber}\"; incoming={call.IsIncoming}; missed={call.IsMissed};", tag: Tag.UICall);
+        UpdatePhoneState();
         OnPhoneCallEnded(call);
+    }
+
+    /// <summary>
+    /// Tells Skype and Teams, where enabled, whether a call rings or goes on.
+    /// </summary>
+    private void UpdatePhoneState()
+    {
+        var sink = phoneStateSink;
+        if (sink == null)
+        {
+            return;
+        }
+        var calls = PhoneCalls;
+        var states = PresenceStates.Online;
+        if (calls.Any(c => c.IsEstablished))
+        {
+            states |= PresenceStates.OnThePhone;
+        }
+        else if (calls.Count > 0)
+        {
+            states |= PresenceStates.Ringing;
+        }
+        sink.SetPresence(states);
     }
 
     /// <summary>

@@ -220,6 +220,7 @@ public class CallsTests(CrownTrust trust) : IDisposable
         using var s = ClientSession.LoggedIn(trust);
         var identity = s.Identity;
         var ben = s.Crown.State.FindUser("ben");
+        identity.PresenceService.AddIdsForMonitoring([3]);
         var ringing = s.Crown.State.Command("initiateCall", new XElement("p", new XElement("targetNumber", "203")), ben).Element("callId")!.Value;
         Until(() => identity.CanTakeoverCall, "takeover offered");
 
