@@ -36,14 +36,15 @@ namespace Velrovo.IXNERO.BusinessLayer
                 // Construct MailWriter object with our FileStream
                 var mailWriter = mailWriterContructor.Invoke(new object[] { filestream, true });
 
-                // Get reflection info for Send method on MailMessage
-                var sendMethod = typeof(MailMessage).GetMethod("Send",
-                BindingFlags.Instance | BindingFlags.NonPublic);
+                // Get reflection info for the send method on MailMessage: on .NET it is
+                // SendAsync<TIOAdapter>, run synchronously with the sync adapter.
+                var sendMethod = typeof(MailMessage).GetMethod("SendAsync",
+                BindingFlags.Instance | BindingFlags.NonPublic).MakeGenericMethod(assembly.GetType("System.Net.SyncReadWriteAdapter"));
 
                 // Call method passing in MailWriter 
-                sendMethod.Invoke(message,
+                ((System.Threading.Tasks.Task)sendMethod.Invoke(message,
                 BindingFlags.Instance | BindingFlags.NonPublic, null,
-                new[] { mailWriter, true, true }, null);
+                new[] { mailWriter, true, true, System.Threading.CancellationToken.None }, null)).GetAwaiter().GetResult();
 
                 // Finally get reflection info for Close method on our MailWriter
                 var closeMethod = mailWriter.GetType().GetMethod("Close",

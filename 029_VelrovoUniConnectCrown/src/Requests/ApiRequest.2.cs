@@ -183,8 +183,14 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 
 	internal override void Failed(Exception exception = null)
 	{
-		Result?.SetException(exception, RequestState.Failed);
-		OnFinished(new FinishedEventArgs<T>(this, Result));
+		// A request disposed while it ran (its core destroyed) has no result left to report.
+		var result = Result;
+		if (result == null)
+		{
+			return;
+		}
+		result.SetException(exception, RequestState.Failed);
+		OnFinished(new FinishedEventArgs<T>(this, result));
 	}
 
 	internal override void ExecuteInternal(string requestData)
