@@ -7,6 +7,15 @@ public interface ICallHistory
 {
     event EventHandler<ListEventArgs<ICallHistoryEntry>> VoiceMailsChanged;
     /// <summary>
+    /// The shown call history changed: rebuilt (Flags 0, e.g. after the all/missed/own-route
+    /// switch) or new entries (else).
+    /// </summary>
+    event EventHandler<ListEventArgs<ICallHistoryEntry>> CallHistoryChanged;
+    /// <summary>
+    /// The call history as the current all/missed/own-route switch shows it, newest first.
+    /// </summary>
+    IEnumerable<ICallHistoryEntry> GetCallHistory();
+    /// <summary>
     /// The entries of the calls with any of the numbers.
     /// </summary>
     List<ICallHistoryEntry> GetEntriesForContact(List<string> phoneNumbers);
