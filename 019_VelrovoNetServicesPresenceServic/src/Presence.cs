@@ -18,7 +18,13 @@ namespace Velrovo.Net.Services.PresenceService
         Ringing = 16,
         Redirected = 32,
         GSM = 64,
-        NoNetwork = 128
+        NoNetwork = 128,
+        Active = 256,
+        InCall = 512,
+        InMeeting = 1024,
+        Focusing = 2048,
+        Idle = 4096,
+        DoNotDisturb = 8192
     }
 
     public interface IPresenceSink
