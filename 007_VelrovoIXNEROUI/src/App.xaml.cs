@@ -12,7 +12,7 @@ using System.Windows.Threading;
 using Sentry;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.Resources;
-using Velrovo.IXNERO.Resources.Const;
+using static Velrovo.IXNERO.Resources.Const;
 using Velrovo.IXNERO.UI.ViewModels;
 using Velrovo.Platform.Logging;
 using Velrovo.Platform.Toolbox;
@@ -155,7 +155,7 @@ namespace Velrovo.IXNERO.UI
                     }
                     catch (Exception tmpEx)
                     {
-                        Log.Fatal("Error stopping running application.", logContext, ex: tmpEx);
+                        Log.Fatal("Error stopping running application.", logContext, exception: tmpEx);
                         ToolboxApp.AppProcess.BringToFront("");
                         var dWnd = OpenDummyWindow();
                         System.Windows.MessageBox.Show(Velrovo.IXNERO.UI.Properties.Resources.AskForShutdown, Brandings.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -243,7 +243,7 @@ namespace Velrovo.IXNERO.UI
             }
             catch (Exception ex)
             {
-                Log.Fatal("Error starting up application.", logContext, ex: ex);
+                Log.Fatal("Error starting up application.", logContext, exception: ex);
                 var dWnd = OpenDummyWindow();
                 System.Windows.MessageBox.Show(Velrovo.IXNERO.UI.Properties.Resources.AppError, Brandings.ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
                 dWnd.Close();
@@ -297,7 +297,7 @@ namespace Velrovo.IXNERO.UI
                         }
                         catch (Exception ex)
                         {
-                            Log.Error("A crash occured but the eventlog cannot be read out.", logContext, ex: ex);
+                            Log.Error("A crash occured but the eventlog cannot be read out.", logContext, exception: ex);
                         }
                     }
                 }
@@ -312,7 +312,7 @@ namespace Velrovo.IXNERO.UI
             catch (Exception ex)
             {
                 Log.Instance.AddAppender(tmpAppender);
-                Log.Fatal("Error starting up businesslayer.", logContext, ex: ex);
+                Log.Fatal("Error starting up businesslayer.", logContext, exception: ex);
                 var dWnd = OpenDummyWindow();
                 System.Windows.MessageBox.Show(Velrovo.IXNERO.UI.Properties.Resources.AppError + "\r\n\r\n" + ex.Message, Brandings.ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
                 dWnd.Close();
@@ -368,7 +368,7 @@ namespace Velrovo.IXNERO.UI
                         SafeInvoke.InvokeMethod(() =>
                         {
                             
-                            var tmpMessageResult = System.Windows.MessageBox.Show(Properties.Resources.InvalidLink, Brandings.ProductName, MessageBoxButton.OKCancel);
+                            var tmpMessageResult = System.Windows.MessageBox.Show(Velrovo.IXNERO.UI.Properties.Resources.InvalidLink, Brandings.ProductName, MessageBoxButton.OKCancel);
                             bool isRunning = false;
                             // Only OK with a previous identity reopens that account. Cancel, or
                             // having no previous identity, leaves the new login window open.
@@ -489,7 +489,7 @@ namespace Velrovo.IXNERO.UI
             }
             catch (Exception tmpEx)
             {
-                Log.Error("Exception caught opening pipe stream for callToHandler.", logContext, ex: tmpEx);
+                Log.Error("Exception caught opening pipe stream for callToHandler.", logContext, exception: tmpEx);
                 var dWnd = OpenDummyWindow();
                 System.Windows.MessageBox.Show(Velrovo.IXNERO.UI.Properties.Resources.PipeError, Brandings.ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
                 dWnd.Close();

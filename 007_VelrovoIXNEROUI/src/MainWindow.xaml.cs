@@ -147,7 +147,7 @@ namespace Velrovo.IXNERO.UI
             {
                 var operatorModel = new OperatorViewModel(identity, identity, identity.EnvironmentManager, identity.TeamService, identity.PresenceService, identity, identity, identity.CallHistory, identity, identity.ActiveCallManager,
                     identity.DndHandling, identity.DndHandling, identity.RoutesManager, SearchManager.Instance, identity.CallCenterTeams, identity, identity, identity.UserSettings, identity, identity, identity, identity.SetForward);
-                var operatorScreen = new OperatorScreen(identity.EnvironmentManager);
+                var operatorScreen = new OperatorScreen(identity.EnvironmentManager, systemTray);
                 operatorScreen.DataContext = operatorModel;
                 operatorScreen.Show();
             }

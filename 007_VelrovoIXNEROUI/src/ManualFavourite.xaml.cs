@@ -8,5 +8,7 @@ namespace Velrovo.IXNERO.UI
         /// Any behaviour beyond the XAML comes only from PositionSaverWindow.
         /// </summary>
         public ManualFavourite() => InitializeComponent();
+
+        protected override Identity FindIdentity() => null;
     }
 }

@@ -8,7 +8,7 @@ using System.Windows.Threading;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.IXNERO.Resources;
-using Velrovo.IXNERO.Resources.Const;
+using static Velrovo.IXNERO.Resources.Const;
 using Velrovo.IXNERO.UI.ViewModels;
 using Velrovo.Net.Services.PresenceService;
 using Velrovo.Platform.Logging;
@@ -26,6 +26,8 @@ namespace Velrovo.IXNERO.UI
         private bool allowClose;
         private SettingWindow settingWindow;
         private readonly SystemTray _systemTray;
+        private ClientJoins clientJoins;
+        private PopupHandler popupHandler;
 
         /// <summary>
         /// Closing hides the window unless shutdown or the installer check in OnClosing sets
@@ -76,6 +78,26 @@ namespace Velrovo.IXNERO.UI
             ((OperatorViewModel)DataContext).MenuViewModel.OpenSettingsRequest += MenuViewModel_OpenSettingsRequest;
             ((OperatorViewModel)DataContext).BringToFront += OperatorScreen_BringToFront;
             ((OperatorViewModel)DataContext).MenuViewModel.BringToview += (s, a) => BringToView();
+            if (_systemTray != null)
+            {
+                _systemTray.BringToView += (s, a) => BringToView();
+            }
+
+            // The ringing screen, the chat windows and the controls' events join the identity;
+            // the pick-up pop-ups start with each login (they need its services).
+            var operatorViewModel = (OperatorViewModel)DataContext;
+            clientJoins = new ClientJoins(operatorViewModel.Identity, operatorViewModel.MenuViewModel, () => _systemTray, this);
+            operatorViewModel.Identity.LoginFinished += (s, a) =>
+            {
+                if (a.Success)
+                {
+                    SafeInvoke.InvokeMethod(() => StartPopupHandler(operatorViewModel), this);
+                }
+            };
+            if (operatorViewModel.Identity.IsLoggedIn)
+            {
+                StartPopupHandler(operatorViewModel);
+            }
 
             // A saved width of -1 marks that the window was last maximized; OnStateChanged writes
             // it.
@@ -120,21 +142,21 @@ namespace Velrovo.IXNERO.UI
 
                 if (allowClose)
                 {
-                    Log.Debug("Closing application", tag: Tag.Application);
+                    Log.Debug("Closing application", tag: Velrovo.UniConnect.Logging.Tag.Application);
                     base.OnClosing(e);
                 }
                 else
                 {
                     e.Cancel = true;
                     base.OnClosing(e);
-                    Log.Debug("Minimizing OperatorWindow", tag: Tag.OperatorScreen);
+                    Log.Debug("Minimizing OperatorWindow", tag: Velrovo.UniConnect.Logging.Tag.OperatorScreen);
                     WindowState = WindowState.Minimized;
                 }
             }
             catch (Exception ex)
             {
                 // If the check throws before Cancel is set, the close goes ahead.
-                Log.Debug($"Error Handling OnClosing: {ex}", tag: Tag.OperatorScreen);
+                Log.Debug($"Error Handling OnClosing: {ex}", tag: Velrovo.UniConnect.Logging.Tag.OperatorScreen);
             }
         }
 
@@ -208,6 +230,29 @@ namespace Velrovo.IXNERO.UI
             Left = Forms.Screen.PrimaryScreen.WorkingArea.Width / 2 - (Width) / 2;
         }
 
-        protected override Identity FindIdentity() => null;
+        /// <summary>
+        /// The pick-up pop-ups of the current login, as the monitor settings choose them.
+        /// </summary>
+        private void StartPopupHandler(OperatorViewModel viewModel)
+        {
+            popupHandler?.Dispose();
+            popupHandler = null;
+            var identity = viewModel.Identity;
+            if (identity.DndHandling == null || identity.TeamService == null)
+            {
+                return;
+            }
+            popupHandler = new PopupHandler(identity.TeamService, identity.ActiveCallManager, identity, identity.DndHandling, viewModel.AvatarCache, identity.CrownId ?? -1, identity.UserSettings);
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            popupHandler?.Dispose();
+            clientJoins?.Dispose();
+            ErrorReporter.Instance.ShowErrorMessage -= Instance_ShowErrorMessage;
+            base.OnClosed(e);
+        }
+
+        protected override Identity FindIdentity() => (DataContext as OperatorViewModel)?.Identity;
     }
 }

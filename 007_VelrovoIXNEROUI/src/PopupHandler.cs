@@ -5,7 +5,6 @@ using System.Windows;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.IXNERO.BusinessLayer.Crown;
-using Velrovo.IXNERO.BusinessLayer.Teams;
 using Velrovo.IXNERO.UI.Converters;
 using Velrovo.IXNERO.UI.ViewModels;
 using Velrovo.Net.Services.TeamServices;

@@ -1,5 +1,5 @@
 using Velrovo.IXNERO.BusinessLayer;
-using Velrovo.IXNERO.Resources.Const;
+using static Velrovo.IXNERO.Resources.Const;
 using Velrovo.Platform.Logging;
 using Velrovo.Platform.Toolbox;
 using Velrovo.UniConnect.Logging;

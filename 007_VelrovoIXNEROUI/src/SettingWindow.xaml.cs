@@ -8,7 +8,7 @@ using System.Windows.Input;
 using Velrovo.Platform.Logging;
 using Velrovo.Platform.WpfHotkey;
 using Velrovo.IXNERO.BusinessLayer;
-using Velrovo.IXNERO.Resources.Const;
+using static Velrovo.IXNERO.Resources.Const;
 using Velrovo.IXNERO.UI.ViewModels;
 using System.Threading;
 using Const = Velrovo.IXNERO.Resources.Const;

@@ -1,11 +1,10 @@
-using Hardcodet.Wpf.TaskbarNotification;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Velrovo.IXNERO.BusinessLayer;
-using Velrovo.IXNERO.Resources.Const;
+using static Velrovo.IXNERO.Resources.Const;
 using Velrovo.IXNERO.UI.ViewModels;
 using Velrovo.Platform.Logging;
 using Velrovo.Platform.WpfHotkey;

@@ -4,6 +4,7 @@ using System.Linq;
 using Velrovo.IXNERO.DataLayer;
 using Velrovo.IXNERO.UI.ViewModels;
 using Velrovo.Platform.Logging;
+using Velrovo.Platform.Toolbox;
 using Velrovo.UniConnect.Logging;
 
 namespace Velrovo.IXNERO.UI
@@ -63,7 +64,7 @@ namespace Velrovo.IXNERO.UI
             // On failure the list is left as it was, so the item is still shown.
             if (!result.Success)
             {
-                Log.Error($"Could not erase previous dnd message. messageId={e.Item};", null, Tag.Database, null, result.Exception);
+                Log.Error($"Could not erase previous dnd message. messageId={e.Item};", null, Velrovo.UniConnect.Logging.Tag.Database, null, result.Exception);
                 return;
             }
 
@@ -108,7 +109,7 @@ namespace Velrovo.IXNERO.UI
             var result = prevMessage.Insert(AppDb.Instance.DB);
             if (!result.Success)
             {
-                Log.Error("Could not insert new dndMessage into database. Message=" + StatusTextBox.Text + ";", null, Tag.Database, null, result.Exception);
+                Log.Error("Could not insert new dndMessage into database. Message=" + StatusTextBox.Text + ";", null, Velrovo.UniConnect.Logging.Tag.Database, null, result.Exception);
             }
         }
 

@@ -4,7 +4,6 @@ namespace Velrovo.IXNERO.UI.Controls
     using System.Windows.Controls;
     using Velrovo.IXNERO.BusinessLayer.Crown;
     using Velrovo.Platform.Toolbox;
-    using Velrovo.UniConnect.SearchEngine.Data.SearchResultElements;
 
     public partial class CallCenterItem : UserControl
     {

@@ -7,20 +7,15 @@ using System.Windows.Media;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.IXNERO.Resources;
-using Velrovo.IXNERO.Resources.Const;
+using static Velrovo.IXNERO.Resources.Const;
 using Velrovo.IXNERO.UI.Properties;
 using Velrovo.IXNERO.UI.ViewModels;
 using Velrovo.Net.Services.TeamServices;
 using Velrovo.Platform.Logging;
 using Velrovo.Platform.Toolbox;
-using Velrovo.UniConnect.Crm.Objects.ZohoData;
 using Velrovo.UniConnect.Logging;
 using Control = System.Windows.Controls.Control;
 using TextRenderer = System.Windows.Forms.TextRenderer;
-using Velrovo.IXNERO.UI.Resources;
-using Velrovo.IXNERO.UI.Util;
-using Velrovo.IXNERO.Resources.Mapping.Enums;
-using Velrovo.Net.Services.TeamServices.ModelRestrictions;
 
 namespace Velrovo.IXNERO.UI.Controls;
 

@@ -1,9 +1,5 @@
-using Velrovo.Extensions.Windows;
-using Velrovo.Extensions.Windows.Controls;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
-using Velrovo.IXNERO.BusinessLayer.ContactSearch;
-using Velrovo.IXNERO.UI.Resources.Icons;
 using System;
 using System.Windows;
 using System.Windows.Controls;

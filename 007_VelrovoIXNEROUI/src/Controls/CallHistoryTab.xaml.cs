@@ -1,6 +1,4 @@
 using Velrovo.IXNERO.BusinessLayer;
-using MahApps.Metro.IconPacks;
-using Velrovo.IXNERO.BusinessLayer.Settings;
 using Velrovo.Platform.Logging;
 using Velrovo.UniConnect.Logging;
 using System;

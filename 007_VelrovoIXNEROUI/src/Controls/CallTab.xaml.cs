@@ -1,11 +1,6 @@
-using Velrovo.Extensions.Windows;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
-using Velrovo.IXNERO.BusinessLayer.ContactSearch;
-using MahApps.Metro.IconPacks;
-using Velrovo.IXNERO.BusinessLayer.Settings;
 using Velrovo.IXNERO.Events;
-using Velrovo.Platform.Extensions;
 using Velrovo.Platform.Logging;
 using Velrovo.UniConnect.Logging;
 using System.Windows;

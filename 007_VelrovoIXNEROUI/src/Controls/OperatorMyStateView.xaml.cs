@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Velrovo.IXNERO.Data.Model;
-using Velrovo.IXNERO.Rsc.Properties;
-using Velrovo.IXNERO.UI.Common;
 
 namespace Velrovo.IXNERO.UI.Controls
 {

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Velrovo.IXNERO.Rsc.Properties;
-using Velrovo.IXNERO.UI.Common;
 using Velrovo.IXNERO.UI.ViewModels;
 
 namespace Velrovo.IXNERO.UI.Controls

@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Velrovo.IXNERO.Data.Model;
-using Velrovo.IXNERO.Rsc.Properties;
-using Velrovo.IXNERO.UI.Common;
 
 namespace Velrovo.IXNERO.UI.Controls
 {

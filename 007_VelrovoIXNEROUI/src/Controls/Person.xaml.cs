@@ -6,7 +6,6 @@ using System.Windows.Input;
 
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
-using Velrovo.IXNERO.UI.Controls.Interfaces;
 using Velrovo.UniConnect.Logging;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using static Velrovo.Platform.Logging.Log;
@@ -28,7 +27,7 @@ public partial class Person : UserControl
     {
         Debug(
             $"{nameof(Person)} raising event \"OpeninContextMenu\".",
-            tag: Velrovo.Platform.Logging.Log.Tag.Ui );
+            tag: Velrovo.UniConnect.Logging.Tag.Ui );
 
         OpenContextMenu?.Invoke(this, e);
     }
@@ -37,7 +36,7 @@ public partial class Person : UserControl
     {
         Debug(
             $"{nameof(Person)} raising event \"{nameof(AvatarClicked)}\".",
-            tag: Velrovo.Platform.Logging.Log.Tag.Ui );
+            tag: Velrovo.UniConnect.Logging.Tag.Ui );
         
         AvatarClicked?.Invoke(this, e);
     }
@@ -52,7 +51,7 @@ public partial class Person : UserControl
     {
         Debug(
             $"Raising event \"{nameof(PersonClicked)}\".",
-            tag: Velrovo.Platform.Logging.Log.Tag.Ui );
+            tag: Velrovo.UniConnect.Logging.Tag.Ui );
         
         PersonClicked?.Invoke(this, e);
     }
@@ -61,7 +60,7 @@ public partial class Person : UserControl
     {
         Debug(
             $"Person double clicked.",
-            tag: Velrovo.Platform.Logging.Log.Tag.Ui );
+            tag: Velrovo.UniConnect.Logging.Tag.Ui );
         
 
         // Double-clicks are caught in the preview phase, so this runs before child elements see
@@ -116,7 +115,7 @@ public partial class Person : UserControl
         }
         catch(Exception e)
         {
-            Error($"Could not copy phonenumber to clipboard. stringToCopy=\"{stringToCopy}\"; formattedString=\"{formattedString}\";", tag: Velrovo.Platform.Logging.Log.Tag.Ui, exception: e );
+            Error($"Could not copy phonenumber to clipboard. stringToCopy=\"{stringToCopy}\"; formattedString=\"{formattedString}\";", tag: Velrovo.UniConnect.Logging.Tag.Ui, exception: e );
         }
     }
 }

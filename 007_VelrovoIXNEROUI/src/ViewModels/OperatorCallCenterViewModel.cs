@@ -28,7 +28,7 @@ namespace Velrovo.IXNERO.UI.ViewModels
             this.callCenterTeams = callCenterTeams;
             // Id -1 is the "book out all" entry; created once so every rebuild reuses the same
             // instance.
-            bookOutAll = new OperatorCallCenterItemViewModel(-1L, Resources.BookOutAll, callCenterTeams);
+            bookOutAll = new OperatorCallCenterItemViewModel(-1L, Properties.Resources.BookOutAll, callCenterTeams);
             callCenterTeams.TeamsChanged += CallCenterTeams_TeamsChanged;
             callCenterTeams.TeamBookStateChanged += CallCenterTeams_TeamBookStateChanged;
         }

@@ -4,7 +4,7 @@ using System.Linq;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.IXNERO.UI.Command;
-using Velrovo.IXNERO.Resources.Const;
+using static Velrovo.IXNERO.Resources.Const;
 
 namespace Velrovo.IXNERO.UI.ViewModels
 {

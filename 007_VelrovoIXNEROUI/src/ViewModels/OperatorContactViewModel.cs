@@ -6,17 +6,12 @@ using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
-using Velrovo.IXNERO.Contract;
-using Velrovo.IXNERO.UI.Extensions;
-using Velrovo.IXNERO.UI.Model;
 using Velrovo.Net.Services.PresenceService;
 using Velrovo.Net.Services.TeamServices;
 using Velrovo.UniConnect.SearchEngine;
 using Velrovo.Net.Services.TeamServices;
 using Velrovo.IXNERO.UI.Command;
-using Velrovo.IXNERO.UI.Helpers;
 using Velrovo.IXNERO.UI.Properties;
-using Velrovo.IXNERO.UI.Views;
 using Velrovo.IXNERO.Resources.Properties;
 
 namespace Velrovo.IXNERO.UI.ViewModels;

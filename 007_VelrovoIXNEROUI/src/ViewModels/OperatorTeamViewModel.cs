@@ -7,13 +7,12 @@ using System.Windows;
 using System.Windows.Data;
 using Velrovo.IXNERO.UI.Command;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
-using Velrovo.IXNERO.Resources.Const;
+using static Velrovo.IXNERO.Resources.Const;
 using Velrovo.Net.Services.PresenceService;
 using Velrovo.Net.Services.TeamServices;
 using Velrovo.Platform.Logging;
 using Velrovo.UniConnect.Logging;
 using Velrovo.UniConnect.SearchEngine;
-using Velrovo.UniConnect.SkypeContacts.Types;
 
 namespace Velrovo.IXNERO.UI.ViewModels;
 

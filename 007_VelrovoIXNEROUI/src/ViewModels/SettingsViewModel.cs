@@ -4,7 +4,7 @@ using Microsoft.Win32;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.IXNERO.Resources;
-using Velrovo.IXNERO.Resources.Const;
+using static Velrovo.IXNERO.Resources.Const;
 using Velrovo.IXNERO.UI.Command;
 using Velrovo.Platform.Logging;
 using Velrovo.UniConnect.Logging;
@@ -39,6 +39,11 @@ namespace Velrovo.IXNERO.UI.ViewModels
         private bool initialSWRendering;
 
         public IUserSettings UserSettings { get; private set; }
+
+        /// <summary>
+        /// The settings of this computer (devices, hotkeys, region), shown beside the user's.
+        /// </summary>
+        public LocalSettingsViewModel Local { get; } = new LocalSettingsViewModel();
 
         public bool GeneralSettingsChecked
         {
@@ -285,7 +290,7 @@ namespace Velrovo.IXNERO.UI.ViewModels
             // restarting.
             if (initialZoomSetting && !UserSettings.UseZoom)
             {
-                BusinessLayer.Settings.Instance.SetValue(SettingNames.Zoom.REFRESHTOKEN, "", store: true);
+                BusinessLayer.Settings.Instance.SetValue(SettingNames.Zoom.REFRESHTOKEN, "", log: true);
             }
             application.Restart();
         }
@@ -371,13 +376,13 @@ namespace Velrovo.IXNERO.UI.ViewModels
             Log.Debug("Button PlayRingtone clicked.");
             if (UserSettings.RingTonePlaying)
             {
-                Sounds.Instance.StopSound();
+                BusinessLayer.Sounds.Instance.StopSound();
             }
             else
             {
                 // The chosen ring device becomes the default speaker before playing the tone.
                 AudioDeviceManager.Instance.DefaultSpeakerDeviceName = UserSettings.DefaultRingDevice.Name;
-                Sounds.Instance.PlayRingTone(UserSettings.RingTone);
+                BusinessLayer.Sounds.Instance.PlayRingTone(UserSettings.RingTone);
             }
             // The flag flips after the action, so the next press stops or starts the opposite way.
             UserSettings.RingTonePlaying = !UserSettings.RingTonePlaying;

@@ -33,7 +33,7 @@ namespace Velrovo.IXNERO.UI.ViewModels
                 isExpanded = value;
                 if (IsFavorite)
                 {
-                    Settings.Instance.SetValue(Resources.Const.SettingNames.FAVORITES_EXPANDED, isExpanded, store: true);
+                    Settings.Instance.SetValue(Resources.Const.SettingNames.FAVORITES_EXPANDED, isExpanded, log: true);
                 }
                 else
                 {

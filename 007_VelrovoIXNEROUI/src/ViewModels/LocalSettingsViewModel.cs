@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Velrovo.IXNERO.BusinessLayer;
+using Velrovo.IXNERO.BusinessLayer.Bindings;
+using Velrovo.Platform.WpfHotkey;
+using Velrovo.UniConnect.Pjsip;
+using Velrovo.UniConnect.SearchEngine;
+using static Velrovo.IXNERO.Resources.Const;
+
+namespace Velrovo.IXNERO.UI.ViewModels;
+
+/// <summary>
+/// The settings of this computer the settings window shows besides the user's: audio devices and
+/// boosts, echo cancellation, the region numbers are read in, chat and the hotkeys (switching one
+/// on or off loads the global hotkeys again). Each is read from and written to Settings.Instance.
+/// </summary>
+public class LocalSettingsViewModel : BindableBase
+{
+    private static Settings Store => Settings.Instance;
+
+    private bool Get(string name, bool defaultValue) => Store.GetBool(name, defaultValue);
+
+    private void Set(string name, object value, string property, bool hotkeys = false)
+    {
+        Store.SetValue(name, value);
+        OnPropertyChanged(property);
+        if (hotkeys)
+        {
+            HotkeyManager.OnHotkeySettingsChanged();
+        }
+    }
+
+    public bool UseHotkeys { get => Get(SettingNames.USE_HOTKEYS, true); set => Set(SettingNames.USE_HOTKEYS, value, nameof(UseHotkeys), true); }
+    public bool UseAnswerAudio { get => Get(SettingNames.USE_ANSWERAUDIO, true); set => Set(SettingNames.USE_ANSWERAUDIO, value, nameof(UseAnswerAudio), true); }
+    public bool UseHangup { get => Get(SettingNames.USE_HANGUP, true); set => Set(SettingNames.USE_HANGUP, value, nameof(UseHangup), true); }
+    public bool UseDialClipboard { get => Get(SettingNames.USE_DIALCLIPBOARD, true); set => Set(SettingNames.USE_DIALCLIPBOARD, value, nameof(UseDialClipboard), true); }
+    public bool UseHold { get => Get(SettingNames.USE_HOLD, true); set => Set(SettingNames.USE_HOLD, value, nameof(UseHold), true); }
+    public bool BringToFrontOnHotkey { get => Get(SettingNames.BRINGTOFRONTONHOTKEY, false); set => Set(SettingNames.BRINGTOFRONTONHOTKEY, value, nameof(BringToFrontOnHotkey)); }
+    public bool OpenWhenNewChat { get => Get(SettingNames.OPEN_WHEN_NEW_CHAT, false); set => Set(SettingNames.OPEN_WHEN_NEW_CHAT, value, nameof(OpenWhenNewChat)); }
+    public bool MicrophoneBoost { get => Get(SettingNames.IS_MICROPHONEBOOST_ENABLED, DefaultSettingValues.IS_MICROPHONEBOOST_ENABLED_DEFAULT); set => Set(SettingNames.IS_MICROPHONEBOOST_ENABLED, value, nameof(MicrophoneBoost)); }
+    public bool SpeakerBoost { get => Get(SettingNames.IS_SPEAKERBOOST_ENABLED, DefaultSettingValues.IS_SPEAKERBOOST_ENABLED_DEFAULT); set => Set(SettingNames.IS_SPEAKERBOOST_ENABLED, value, nameof(SpeakerBoost)); }
+
+    public int EcTailLength
+    {
+        get => Store.GetInt(SettingNames.EC_TAIL_LENGTH, DefaultSettingValues.EC_TAIL_LENGTH_DEFAULT);
+        set
+        {
+            Set(SettingNames.EC_TAIL_LENGTH, value, nameof(EcTailLength));
+            if (SIP.Available)
+            {
+                SIP.AudioDeviceManager.EcTailLength = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The two-letter regions phone numbers can be read in.
+    /// </summary>
+    public List<string> Countries { get; } = CultureInfo.GetCultures(CultureTypes.SpecificCultures)
+        .Select(c => { try { return new RegionInfo(c.Name).TwoLetterISORegionName; } catch { return null; } })
+        .Where(r => r is { Length: 2 }).Distinct().OrderBy(r => r).ToList();
+
+    public string Country
+    {
+        get => Store.GetString(SettingNames.DEFAULT_CULTURE_INFO, new RegionInfo(CultureInfo.CurrentCulture.Name).TwoLetterISORegionName);
+        set
+        {
+            Set(SettingNames.DEFAULT_CULTURE_INFO, value, nameof(Country));
+            SearchManager.Instance.SetCountryCode(value);
+        }
+    }
+
+    public List<string> Microphones => SIP.Available ? SIP.AudioDeviceManager.MicrophoneDevices.Select(d => d.Name).ToList() : [];
+    public List<string> Speakers => SIP.Available ? SIP.AudioDeviceManager.SpeakerDevices.Select(d => d.Name).ToList() : [];
+
+    public string Microphone
+    {
+        get => Store.GetString(SettingNames.DEFAULT_MICROPHONE_DEVICE_NAME, "");
+        set
+        {
+            Set(SettingNames.DEFAULT_MICROPHONE_DEVICE_NAME, value, nameof(Microphone));
+            var device = SIP.Available ? SIP.AudioDeviceManager.MicrophoneDevices.FirstOrDefault(d => d.Name == value) : null;
+            if (device != null)
+            {
+                SIP.AudioDeviceManager.DefaultMicrophoneDevice = device;
+            }
+        }
+    }
+
+    public string Speaker
+    {
+        get => Store.GetString(SettingNames.DEFAULT_SPEAKER_DEVICE_NAME, "");
+        set
+        {
+            AudioDeviceManager.Instance.DefaultSpeakerDeviceName = value;
+            OnPropertyChanged(nameof(Speaker));
+        }
+    }
+
+    public string RingDevice { get => Store.GetString(SettingNames.DEFAULT_RING_DEVICE_NAME, ""); set => Set(SettingNames.DEFAULT_RING_DEVICE_NAME, value, nameof(RingDevice)); }
+
+    public string ExtraRingDevice
+    {
+        get => Store.GetString(SettingNames.DEFAULT_EXTRA_SPEAKER_DEVICE_NAME, "");
+        set
+        {
+            Set(SettingNames.DEFAULT_EXTRA_SPEAKER_DEVICE_NAME, value, nameof(ExtraRingDevice));
+            var device = SIP.Available ? SIP.AudioDeviceManager.SpeakerDevices.FirstOrDefault(d => d.Name == value) : null;
+            if (device != null)
+            {
+                SIP.AudioDeviceManager.DefaultExtraSpeakerDevice = device;
+            }
+        }
+    }
+}

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using Velrovo.IXNERO.BusinessLayer;
+using Velrovo.IXNERO.BusinessLayer.Bindings;
+using Velrovo.Platform.Logging;
+using Velrovo.Platform.Toolbox;
+using Velrovo.Platform.WpfHotkey;
+using Velrovo.UniConnect.Logging;
+using static Velrovo.IXNERO.Resources.Const;
+
+namespace Velrovo.IXNERO.UI.ViewModels;
+
+/// <summary>
+/// The identity's calls that rang in: ringing until answered, then active until they end; and the
+/// global hotkeys that act on them.
+/// </summary>
+public class PhoneCallsViewModel : BindableBase
+{
+    private readonly Identity identity;
+
+    public ObservableCollection<OperatorRingingCallItemViewModel> RingingCalls { get; } = [];
+    public ObservableCollection<OperatorActiveCallViewModel> ActiveCalls { get; } = [];
+
+    public PhoneCallsViewModel(Identity identity)
+    {
+        this.identity = identity;
+        identity.IncomingCall += Identity_IncomingCall;
+    }
+
+    private void Identity_IncomingCall(object sender, ItemEventArgs<IPhoneCall> e)
+    {
+        var call = e.Item;
+        OnDispatcher(() => RingingCalls.Add(new OperatorRingingCallItemViewModel(call)));
+        call.Established += (s, a) => OnDispatcher(() =>
+        {
+            Remove(call);
+            ActiveCalls.Add(new OperatorActiveCallViewModel(call));
+        });
+        call.Terminated += (s, a) => OnDispatcher(() => Remove(call));
+    }
+
+    private void Remove(IPhoneCall call)
+    {
+        foreach (var ringing in RingingCalls.Where(c => c.PhoneCall == call).ToList())
+        {
+            RingingCalls.Remove(ringing);
+        }
+        foreach (var active in ActiveCalls.Where(c => c.PhoneCall == call).ToList())
+        {
+            ActiveCalls.Remove(active);
+        }
+    }
+
+    private static void OnDispatcher(Action action)
+    {
+        Application.Current?.Dispatcher.BeginInvoke(action);
+    }
+
+    /// <summary>
+    /// Runs what a global hotkey stands for; true when it was one of the call hotkeys or brings
+    /// the window to front.
+    /// </summary>
+    public bool HandleHotkey(string hotkey, Action bringToFront)
+    {
+        var settings = Settings.Instance;
+        bool handled = true;
+        if (hotkey == settings.GetString(SettingNames.HOTKEY_ANSWER_HANGUP_AUDIO, HotKeys.HOTKEY_ANSWER_HANGUP_AUDIO_DEFAULT))
+        {
+            var ringing = RingingCalls.FirstOrDefault();
+            if (ringing != null)
+                ringing.PhoneCall.Answer();
+            else
+                ActiveCalls.FirstOrDefault()?.PhoneCall.Hangup();
+        }
+        else if (hotkey == settings.GetString(SettingNames.HOTKEY_HANGUP_CALL, HotKeys.HOTKEY_HANGUP_CALL_DEFAULT))
+        {
+            identity.HangupAllCalls();
+        }
+        else if (hotkey == settings.GetString(SettingNames.HOTKEY_DIAL_FROM_CLIPBOARD, HotKeys.HOTKEY_DIAL_FROM_CLIPBOARD_DEFAULT))
+        {
+            var number = PhoneNumberConverter.FormatNumberForCalling(Clipboard.GetText());
+            if (!string.IsNullOrEmpty(number))
+            {
+                identity.InitiateCall(number);
+            }
+        }
+        else if (hotkey == settings.GetString(SettingNames.HOTKEY_HOLD, HotKeys.HOTKEY_HOLD_DEFAULT))
+        {
+            ActiveCalls.FirstOrDefault()?.ToggleHoldCommand.Execute(null);
+        }
+        else
+        {
+            handled = false;
+        }
+        Log.Debug($"Hotkey \"{hotkey}\": handled={handled};", tag: Tag.UI);
+        if (handled && settings.GetBool(SettingNames.BRINGTOFRONTONHOTKEY, false))
+        {
+            bringToFront();
+        }
+        return handled;
+    }
+}
