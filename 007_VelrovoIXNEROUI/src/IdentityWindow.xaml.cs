@@ -50,10 +50,23 @@ public partial class IdentityWindow : PositionSaverWindow
     private ICallHistory joinedCallHistory;
     private bool allowClose;
 
+    private SystemTray systemTray;
+
     /// <summary>
     /// The tray icon, once the login created one; closing the window then hides it in the tray.
     /// </summary>
-    public SystemTray SystemTray { get; set; }
+    public SystemTray SystemTray
+    {
+        get => systemTray;
+        set
+        {
+            systemTray = value;
+            if (systemTray != null)
+            {
+                systemTray.BringToView += (s, e) => BringToView();
+            }
+        }
+    }
 
     public IdentityWindow(Identity identity)
     {
@@ -71,6 +84,7 @@ public partial class IdentityWindow : PositionSaverWindow
         menuViewModel.OpenSettingsRequest += MenuViewModel_OpenSettingsRequest;
         menuViewModel.BringToview += (s, e) => BringToView();
         calls = new PhoneCallsViewModel(identity);
+        CallsPanel.DataContext = calls;
         _ = new ClientJoins(identity, menuViewModel, () => SystemTray, this);
 
         BindingOperations.EnableCollectionSynchronization(callHistory, callHistoryLock);
@@ -139,7 +153,6 @@ public partial class IdentityWindow : PositionSaverWindow
             {
                 SystemTray = new SystemTray { DataContext = identity };
                 SystemTray.Show();
-                SystemTray.BringToView += (s, a) => BringToView();
                 ShowInTaskbar = true;
                 WindowState = WindowState.Minimized;
                 ShowInTaskbar = false;

@@ -253,5 +253,9 @@ namespace Velrovo.IXNERO.UI.Properties {
         public static string Favourites {
             get { return ResourceManager.GetString("Favourites", resourceCulture); }
         }
+    
+        public static string ResetForward {
+            get { return ResourceManager.GetString("ResetForward", resourceCulture); }
+        }
     }
 }

@@ -9,7 +9,7 @@ using Velrovo.UniConnect.Logging;
 namespace Velrovo.IXNERO.UI.ViewModels;
 
 /// <summary>
-/// The main window's menu: settings, status text (DND with a text), forwarding, licence, error
+/// The main window's menu: settings, status text (DND with a text), DND off, forwarding, licence, error
 /// report, centring the windows and exit. The identity's services are read when an entry is
 /// chosen, so the menu works from before the login on.
 /// </summary>
@@ -32,6 +32,7 @@ public class MenuViewModel : BindableBase
 
     public RelayCommand SettingsCommand { get; }
     public RelayCommand StatusTextCommand { get; }
+    public RelayCommand DndOffCommand { get; }
     public RelayCommand SetForwardCommand { get; }
     public RelayCommand ResetForwardCommand { get; }
     public RelayCommand LicenseCommand { get; }
@@ -44,6 +45,7 @@ public class MenuViewModel : BindableBase
         this.identity = identity;
         SettingsCommand = new RelayCommand(() => OpenSettingsRequest?.Invoke(this, EventArgs.Empty));
         StatusTextCommand = new RelayCommand(OpenStatusText, () => identity.IsLoggedIn);
+        DndOffCommand = new RelayCommand(() => identity.DndHandling.SetPersonDnd(false, "", null), () => identity.IsLoggedIn);
         SetForwardCommand = new RelayCommand(() => OpenSetForward(""), CanForward);
         ResetForwardCommand = new RelayCommand(() => identity.SetForward.ResetForward(), CanForward);
         LicenseCommand = new RelayCommand(OpenLicense);
@@ -61,6 +63,7 @@ public class MenuViewModel : BindableBase
     private void RefreshCommands()
     {
         StatusTextCommand.RaiseCanExecuteChanged();
+        DndOffCommand.RaiseCanExecuteChanged();
         SetForwardCommand.RaiseCanExecuteChanged();
         ResetForwardCommand.RaiseCanExecuteChanged();
     }

@@ -166,6 +166,13 @@ public class OperatorViewModel : BindableBase, IDisposable
         profileHandling.ProfilesChanged += (s, e) => Application.Current?.Dispatcher.BeginInvoke(new Action(FillProfiles));
         FillProfiles();
         OnPropertyChanged(null);
+        if (!string.IsNullOrEmpty(App.CallToNumber))
+        {
+            // Started with callto:/tel:, the number is dialled once logged in.
+            var number = App.CallToNumber;
+            App.CallToNumber = "";
+            System.Threading.Tasks.Task.Run(() => callService.InitiateCall(number));
+        }
     }
 
     private void FillCallHistory(IEnumerable<ICallHistoryEntry> entries, int flags)
