@@ -94,7 +94,15 @@ public partial class IdentityWindow : PositionSaverWindow
 
         identity.LoginFinished += Identity_LoginFinished;
         ErrorReporter.Instance.ShowErrorMessage += ErrorReporter_ShowErrorMessage;
-        App.SplashScreen.Close(TimeSpan.FromMilliseconds(150));
+        try
+        {
+            App.SplashScreen.Close(TimeSpan.FromMilliseconds(150));
+        }
+        catch (Exception ex)
+        {
+            // A second window (the fallback after a failed link) finds it closed already.
+            Log.Debug("Splash screen already closed.", tag: LogTag.UI, exception: ex);
+        }
         if (identity.IsLoggedIn)
         {
             ShowLoggedIn();
@@ -403,6 +411,7 @@ public partial class IdentityWindow : PositionSaverWindow
     protected override void OnClosed(EventArgs e)
     {
         identity.LoginFinished -= Identity_LoginFinished;
+        calls.Dispose();
         ErrorReporter.Instance.ShowErrorMessage -= ErrorReporter_ShowErrorMessage;
         settingWindow?.Close();
         base.OnClosed(e);

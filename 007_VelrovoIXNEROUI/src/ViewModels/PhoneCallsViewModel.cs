@@ -6,7 +6,6 @@ using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.Platform.Logging;
 using Velrovo.Platform.Toolbox;
-using Velrovo.Platform.WpfHotkey;
 using Velrovo.UniConnect.Logging;
 using static Velrovo.IXNERO.Resources.Const;
 
@@ -16,7 +15,7 @@ namespace Velrovo.IXNERO.UI.ViewModels;
 /// The identity's calls that rang in: ringing until answered, then active until they end; and the
 /// global hotkeys that act on them.
 /// </summary>
-public class PhoneCallsViewModel : BindableBase
+public class PhoneCallsViewModel : BindableBase, IDisposable
 {
     private readonly Identity identity;
 
@@ -51,6 +50,11 @@ public class PhoneCallsViewModel : BindableBase
         {
             ActiveCalls.Remove(active);
         }
+    }
+
+    public void Dispose()
+    {
+        identity.IncomingCall -= Identity_IncomingCall;
     }
 
     private static void OnDispatcher(Action action)
