@@ -152,6 +152,12 @@ public class OperatorViewModel : BindableBase, IDisposable
         var teams = identity.CallCenterTeams ?? callCenterTeams;
         var history = identity.CallHistory ?? callHistory;
         var activeCalls = identity.ActiveCallManager ?? activeCallManager;
+        if (team == null || presence == null || dnd == null || routes == null || teams == null || history == null || activeCalls == null)
+        {
+            // Logged in without the phone-system server's services (the server was not reached).
+            Velrovo.Platform.Logging.Log.Warn("Operator views not built: the phone-system services are missing.", tag: Velrovo.UniConnect.Logging.Tag.OperatorScreen);
+            return;
+        }
 
         Team = new OperatorTeamViewModel(team, AvatarCache, presence, callService, searchManager, myself, WindowControl, identity.EnvironmentManager ?? environmentManager, crmService);
         Team.DrawTeamviewFromCache();
