@@ -164,10 +164,12 @@ public class CallsTests(CrownTrust trust) : IDisposable
         Assert.True(identity.InitiateCall("201"));
         var first = SingleCall(identity);
         Until(() => first.IsEstablished, "first established");
+        // Each re-INVITE is through once sipp has its ACK.
+        int Acks() => s.Sipp.Trace.Split("\nACK sip:").Length - 1;
         first.SetHold(true);
-        Until(() => first.IsOnHold && s.Sipp.Trace.Contains("a=sendonly"), "on hold");
+        Until(() => first.IsOnHold && s.Sipp.Trace.Contains("a=sendonly") && Acks() == 2, "on hold");
         first.SetHold(false);
-        Until(() => !first.IsOnHold, "resumed");
+        Until(() => !first.IsOnHold && Acks() == 3, "resumed");
         first.Forward("300");
         Until(() => s.Sipp.Trace.Contains("Refer-To: <sip:300@127.0.0.1;transport=tcp>") && s.Sipp.Trace.Contains("202 Accepted"), "forwarded");
 
