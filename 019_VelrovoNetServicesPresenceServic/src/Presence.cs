@@ -18,7 +18,17 @@ namespace Velrovo.Net.Services.PresenceService
         Ringing = 16,
         Redirected = 32,
         GSM = 64,
-        NoNetwork = 128
+        NoNetwork = 128,
+        /// <summary>
+        /// The names the windows read (007 PersonDisplayViewModel). The phone system's do-not-disturb
+        /// and talking are the same states as Dnd and OnThePhone, so those two are aliases.
+        /// </summary>
+        DoNotDisturb = Dnd,
+        InCall = OnThePhone,
+        Active = 256,
+        InMeeting = 512,
+        Focusing = 1024,
+        Idle = 2048
     }
 
     public interface IPresenceSink

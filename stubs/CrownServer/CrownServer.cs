@@ -9,7 +9,7 @@ using System.Xml.Linq;
 
 namespace CrownServer;
 
-public sealed class CrownServer : IDisposable
+public sealed partial class CrownServer : IDisposable
 {
     public const string Namespace = "http://www.pbx-server.example/api/1.0";
     public const string EndpointPath = "/ajax/api/post.xml";
@@ -48,6 +48,7 @@ public sealed class CrownServer : IDisposable
 
     private async Task<HttpReply> Handle(string path, string body, CancellationToken cancel)
     {
+        if (path.Split('?')[0] == TeamExportPath) return TeamExport(body);
         if (path.Split('?')[0] != EndpointPath) return new HttpReply(404, "text/plain", Encoding.UTF8.GetBytes("Not found"));
         var field = body.Split('&').Select(p => p.Split('=', 2)).FirstOrDefault(p => p[0] == "request");
         if (field == null || field.Length < 2) return Xml(Error("Form field \"request\" missing."));

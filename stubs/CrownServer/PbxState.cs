@@ -6,7 +6,7 @@ using System.Xml.Linq;
 
 namespace CrownServer;
 
-public sealed class PbxState : IDisposable
+public sealed partial class PbxState : IDisposable
 {
     public class UserInfo { public string LoginName; public string Password; public long PersonId; }
     private class Presence { public bool Online, Dnd, BusyWhileTalking; public string Message = ""; public DateTime ReworkingUntil; public HashSet<long> DndRoutes = new(); }

@@ -23,10 +23,24 @@ public class CallHistoryEntry : ICallHistoryEntry
     public bool HasNotes { get; set; }
     public bool ShowHeader { get; set; }
     public string RouteName { get; set; } = "";
+    /// <summary>
+    /// The call went over one of the person's own routes (not a group's).
+    /// </summary>
+    public bool IsOwnRoute { get; set; }
     public long VoiceBoxMessageId { get; set; }
+    /// <summary>
+    /// The device that holds the voice mail (the answering machine), else the own device of the call.
+    /// </summary>
     public long DeviceId { get; set; }
+    /// <summary>
+    /// Where the voice mail was downloaded to; null before.
+    /// </summary>
+    public string VoiceMailFile { get; set; }
     public List<IPerson> CallContacts { get; set; } = new();
-    public string AllNames => string.Join(", ", CallContacts.Select(c => c.DisplayName));
+    /// <summary>
+    /// The contacts' names, or their numbers where no name is known.
+    /// </summary>
+    public string AllNames => string.Join(", ", CallContacts.Select(c => string.IsNullOrWhiteSpace(c.DisplayName) ? c.DisplayLine2 : c.DisplayName));
     public IPerson RemotePerson => CallContacts.Count == 1 ? CallContacts[0] : null;
 
     /// <summary>

@@ -7,6 +7,14 @@ public interface ICallHistory
 {
     event EventHandler<ListEventArgs<ICallHistoryEntry>> VoiceMailsChanged;
     /// <summary>
+    /// The shown entries changed (the history or its filter, Identity.CallHistorySwitchMissedAll).
+    /// </summary>
+    event EventHandler<ListEventArgs<ICallHistoryEntry>> EntriesChanged;
+    /// <summary>
+    /// The shown entries, newest first.
+    /// </summary>
+    IEnumerable<ICallHistoryEntry> GetEntries();
+    /// <summary>
     /// The entries of the calls with any of the numbers.
     /// </summary>
     List<ICallHistoryEntry> GetEntriesForContact(List<string> phoneNumbers);
