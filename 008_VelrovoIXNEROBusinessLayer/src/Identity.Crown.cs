@@ -80,6 +80,8 @@ public partial class Identity : ICallNotesManager, IVoiceMails, IProfileHandling
 
     partial void StartCrownServices()
     {
+        // A login over a running one replaces its services.
+        StopCrownServices();
         var core = CrownApi.ApiCore;
         if (CrownId == null)
         {
