@@ -19,16 +19,12 @@ namespace Velrovo.Net.Services.PresenceService
         Redirected = 32,
         GSM = 64,
         NoNetwork = 128,
-        /// <summary>
-        /// The names the windows read (007 PersonDisplayViewModel). The phone system's do-not-disturb
-        /// and talking are the same states as Dnd and OnThePhone, so those two are aliases.
-        /// </summary>
-        DoNotDisturb = Dnd,
-        InCall = OnThePhone,
         Active = 256,
-        InMeeting = 512,
-        Focusing = 1024,
-        Idle = 2048
+        InCall = 512,
+        InMeeting = 1024,
+        Focusing = 2048,
+        Idle = 4096,
+        DoNotDisturb = 8192
     }
 
     public interface IPresenceSink

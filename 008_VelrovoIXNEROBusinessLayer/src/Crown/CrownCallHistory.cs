@@ -44,7 +44,7 @@ public sealed class CrownCallHistory : ICallHistory, IVoiceMails, IDisposable
     private bool disposed;
 
     public event EventHandler<ListEventArgs<ICallHistoryEntry>> VoiceMailsChanged;
-    public event EventHandler<ListEventArgs<ICallHistoryEntry>> EntriesChanged;
+    public event EventHandler<ListEventArgs<ICallHistoryEntry>> CallHistoryChanged;
 
     public CrownCallHistory(Identity identity, CrownLists lists)
     {
@@ -68,7 +68,7 @@ public sealed class CrownCallHistory : ICallHistory, IVoiceMails, IDisposable
     /// <summary>
     /// The shown entries, newest first, as the filter chooses them.
     /// </summary>
-    public IEnumerable<ICallHistoryEntry> GetEntries()
+    public IEnumerable<ICallHistoryEntry> GetCallHistory()
     {
         lock (entriesLock)
         {
@@ -104,7 +104,7 @@ public sealed class CrownCallHistory : ICallHistory, IVoiceMails, IDisposable
             missedOnly = !all;
             ownRoutesOnly = personal;
         }
-        EntriesChanged?.Invoke(this, new ListEventArgs<ICallHistoryEntry>(GetEntries()));
+        CallHistoryChanged?.Invoke(this, new ListEventArgs<ICallHistoryEntry>(GetCallHistory()));
     }
 
     private IEnumerable<ICallHistoryEntry> Shown(IEnumerable<CallHistoryEntry> all) =>
@@ -140,7 +140,7 @@ public sealed class CrownCallHistory : ICallHistory, IVoiceMails, IDisposable
                 .SequenceEqual(loaded.Where(e => e.VoiceBoxMessageId > 0).Select(e => e.VoiceBoxMessageId));
             entries = loaded;
         }
-        EntriesChanged?.Invoke(this, new ListEventArgs<ICallHistoryEntry>(GetEntries()));
+        CallHistoryChanged?.Invoke(this, new ListEventArgs<ICallHistoryEntry>(GetCallHistory()));
         if (voiceMailsChanged)
         {
             VoiceMailsChanged?.Invoke(this, new ListEventArgs<ICallHistoryEntry>(GetVoiceMails()));

@@ -163,7 +163,7 @@ public class CrownServicesTests(CrownTrust trust)
         s.Identity.SaveCallNotes(callId, null, "Offer sent");
         Assert.True(Wait.For(() => notes == "Offer sent"));
         s.Identity.ActiveCallManager.HangupCall(callId);
-        Assert.True(Wait.For(() => ended.IsSet && s.Identity.CallHistory.GetEntries().Any(e => e.CrownCallId == callId && e.HasNotes)));
+        Assert.True(Wait.For(() => ended.IsSet && s.Identity.CallHistory.GetCallHistory().Any(e => e.CrownCallId == callId && e.HasNotes)));
 
         PickupableCallEventArgs pickups = null;
         s.Identity.DndHandling.PickupableCallsChanged += (_, e) => pickups = e;
@@ -188,7 +188,7 @@ public class CrownServicesTests(CrownTrust trust)
         string[] Shown(bool all, bool personal)
         {
             s.Identity.CallHistorySwitchMissedAll(all, personal);
-            return history.GetEntries().Select(e => e.CrownCallId).Order().ToArray();
+            return history.GetCallHistory().Select(e => e.CrownCallId).Order().ToArray();
         }
         Assert.True(Wait.For(() => Shown(true, false).Length == 3));
         Assert.Equal(new[] { external, group, missed }.Order(), Shown(true, false));
@@ -213,7 +213,7 @@ public class CrownServicesTests(CrownTrust trust)
 
         s.Crown.State.SetOnline(2);
         Other(s, "ben", "presenceUpdate", new XElement("personId", 2), new XElement("dndState", "true"), new XElement("comment", "Back at 3"));
-        Assert.True(Wait.For(() => reported == (PresenceStates.Online | PresenceStates.DoNotDisturb)));
+        Assert.True(Wait.For(() => reported == (PresenceStates.Online | PresenceStates.Dnd | PresenceStates.DoNotDisturb)));
         Assert.Equal("Back at 3", presence.GetStatusMessage(2));
     }
 
