@@ -552,10 +552,20 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     }
 
     /// <summary>
-    /// An ended call goes to the call history.
+    /// An ended call goes to the call history (a call without the server's call id under an id of
+    /// its own); the server's record of it takes its place once listed.
     /// </summary>
     private void OnPhoneCallEnded(PhoneCall call)
     {
+        try
+        {
+            var callId = call.CrownCallId != "" ? call.CrownCallId : $"local-{Guid.NewGuid():N}";
+            AddCallToHistory(callId, call.RemoteNumber, call.RemoteName, call.IsIncoming, call.EstablishedTime != null, call.StartTime, call.EndTime ?? DateTime.Now);
+        }
+        catch (Exception ex)
+        {
+            Log.Error($"Error storing the call in the call history: id={call.Id};", tag: Tag.UICallHistory, exception: ex);
+        }
     }
 
     #endregion
