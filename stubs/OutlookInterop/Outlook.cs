@@ -1,7 +1,8 @@
 // Stand-in for Microsoft.Office.Interop.Outlook (the Outlook host program's interop assembly).
 // It holds one in-memory MAPI session shared by every Application instance, the way a running
 // Outlook serves all its clients: a "Personal Folders" store with a Contacts and a Calendar folder.
-// Only the members that the search engine (037) and the calendar service (018) call are present.
+// Only the members that the search engine (037) and the calendar service (018) call are present,
+// and an item's Delete, with which tests take their contacts away again.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -153,6 +154,12 @@ namespace Microsoft.Office.Interop.Outlook
                     items.Add(item);
         }
 
+        internal void Remove(object item)
+        {
+            lock (items)
+                items.Remove(item);
+        }
+
         public IEnumerator GetEnumerator()
         {
             object[] snapshot;
@@ -183,6 +190,9 @@ namespace Microsoft.Office.Interop.Outlook
             EntryID ??= Guid.NewGuid().ToString("N").ToUpperInvariant();
             session.GetDefaultFolder(DefaultFolder).Items.Add(this);
         }
+
+        /// <summary>Removes the item from its folder.</summary>
+        public void Delete() => session.GetDefaultFolder(DefaultFolder).Items.Remove(this);
 
         public void Close(OlInspectorClose saveMode)
         {

@@ -92,12 +92,18 @@ public class CallsTests(CrownTrust trust) : IDisposable
         return (PhoneCall)identity.PhoneCalls.Single();
     }
 
-    /// <summary>An Outlook contact of the stand-in, with the caller's number.</summary>
-    private static void OutlookContact(string first, string last, string number)
+    /// <summary>A contact in the Outlook stand-in (shared by the process) for the time of a test.</summary>
+    private sealed class OutlookContact : IDisposable
     {
-        var item = (Outlook.ContactItem)new Outlook.Application().CreateItem(Outlook.OlItemType.olContactItem);
-        (item.FirstName, item.LastName, item.BusinessTelephoneNumber) = (first, last, number);
-        item.Save();
+        private readonly Outlook.ContactItem item = (Outlook.ContactItem)new Outlook.Application().CreateItem(Outlook.OlItemType.olContactItem);
+
+        public OutlookContact(string first, string last, string number)
+        {
+            (item.FirstName, item.LastName, item.BusinessTelephoneNumber) = (first, last, number);
+            item.Save();
+        }
+
+        public void Dispose() => item.Delete();
     }
 
     /// <summary>Undoes the engine choice, so the next login chooses again (CTI, or the local engine).</summary>
@@ -123,7 +129,7 @@ public class CallsTests(CrownTrust trust) : IDisposable
     public void Incoming_call_rings_with_the_resolved_caller_is_answered_and_a_cancelled_one_is_stored_as_missed()
     {
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        OutlookContact("Otto", "Normal", "+49 89 5550001");
+        using var otto = new OutlookContact("Otto", "Normal", "+49 89 5550001");
         var tone = Path.Combine(Path.GetTempPath(), "ring-" + Guid.NewGuid() + ".wav");
         File.WriteAllBytes(tone, Wave(8000));
         using var s = ClientSession.Started(trust, sippAfterRegister: CallsAnna, settings: new Dictionary<string, string>
@@ -258,7 +264,7 @@ public class CallsTests(CrownTrust trust) : IDisposable
     public void Names_and_numbers_are_found_through_the_outlook_backend_and_team_engines_as_contacts()
     {
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        OutlookContact("Ottilie", "Quast", "+49 221 5550777");
+        using var ottilie = new OutlookContact("Ottilie", "Quast", "+49 221 5550777");
         var contacts = Path.Combine(Path.GetTempPath(), "contacts-" + Guid.NewGuid() + ".json");
         File.WriteAllText(contacts, """[{"id":"1","externalId":"","origin":"Local","firstName":"Bruno","lastName":"Zabel","phone":"+49 40 5550888","customer":"Zabel KG"}]""");
         using var backend = new BackendContactServer(contacts);
