@@ -120,12 +120,9 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         CommunicationControl.AddEnabledSearchEngines();
         FillChatDelegates();
         StartZoom();
-        var sink = new PhoneStateSink();
-        if (sink.IsEnabled)
-        {
-            phoneStateSink = sink;
-            UpdatePhoneState();
-        }
+        phoneStateSink?.Dispose();
+        phoneStateSink = new PhoneStateSink();
+        UpdatePhoneState();
     }
 
     partial void StopCallServices()
@@ -512,7 +509,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     private void UpdatePhoneState()
     {
         var sink = phoneStateSink;
-        if (sink == null)
+        if (sink == null || !sink.IsEnabled)
         {
             return;
         }
@@ -634,6 +631,8 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
 
     private void StartZoom()
     {
+        zoom?.Dispose();
+        zoom = null;
         var clientId = Settings.Instance.GetString(SettingNames.Zoom.CLIENTID, "");
         if (!UserSettings.UseZoom || clientId == "")
         {
