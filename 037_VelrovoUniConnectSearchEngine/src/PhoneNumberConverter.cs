@@ -25,18 +25,10 @@ namespace Velrovo.UniConnect.SearchEngine
         /// </summary>
         private PhoneNumberConverter()
         {
-            // The region comes from the current culture when the singleton is first used. A
-            // culture without a region (the invariant culture, a neutral one such as "de") leaves
-            // it empty until SearchManager.SetCountryCode names one, rather than failing the
-            // singleton for the whole process.
-            try
-            {
-                RegionCode = new RegionInfo(CultureInfo.CurrentCulture.Name).TwoLetterISORegionName;
-            }
-            catch (ArgumentException)
-            {
-                RegionCode = "";
-            }
+            // The region comes from the current culture when the singleton is first used; a
+            // neutral culture name such as "de" makes RegionInfo throw.
+            RegionInfo region = new RegionInfo(CultureInfo.CurrentCulture.Name);
+            RegionCode = region.TwoLetterISORegionName;
         }
 
         #endregion
