@@ -72,5 +72,12 @@ public class UserSettings : IUserSettings
     /// <summary>
     /// The region phone numbers are read in; without a setting, the one of the current culture.
     /// </summary>
-    public string DefaultCultureInfo => Store.GetString(SettingNames.DEFAULT_CULTURE_INFO, new RegionInfo(CultureInfo.CurrentCulture.Name).TwoLetterISORegionName);
+    public string DefaultCultureInfo
+    {
+        get
+        {
+            var region = Store.GetString(SettingNames.DEFAULT_CULTURE_INFO, "");
+            return region != "" ? region : new RegionInfo(CultureInfo.CurrentCulture.Name).TwoLetterISORegionName;
+        }
+    }
 }

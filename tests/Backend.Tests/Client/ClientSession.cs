@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml.Linq;
 using Backend.Tests.Chat;
 using Backend.Tests.Crown;
@@ -33,6 +34,8 @@ internal sealed class ClientSession : IDisposable
     private ClientSession(CrownTrust trust, string sippOnInvite, string sippAfterRegister, IDictionary<string, string> settings)
     {
         _ = TestConfigHome.Folder;
+        // The client runs in a culture with a region (numbers are read in it), on every thread.
+        CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
         Reset();
         var data = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "crown-data.xml"));
         var provisioning = data.Root!.Elements("user").Single(u => (string?)u.Attribute("loginName") == User).Element("provisioning")!;
