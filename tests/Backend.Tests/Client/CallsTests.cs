@@ -147,7 +147,7 @@ public class CallsTests(CrownTrust trust) : IDisposable
         Assert.True(incoming.TryTake(out var call, 15000), "no incoming call");
         Assert.True(call.IsRinging);
         Assert.Equal(("Otto Normal", Caller), (call.RemotePerson.DisplayName, call.RemoteNumber));
-        Assert.Contains("started " + tone, sounds);
+        Until(() => sounds.Contains("started " + tone), "ring tone started");
         var established = new ManualResetEventSlim();
         call.Established += (_, _) => established.Set();
         call.Answer();
