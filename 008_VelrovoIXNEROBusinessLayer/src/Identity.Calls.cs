@@ -49,6 +49,11 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     /// </summary>
     public event ItemEventHandler<IPhoneCall> IncomingCall;
 
+    /// <summary>
+    /// Raised once for a call the app places; the windows list it with the active calls.
+    /// </summary>
+    public event ItemEventHandler<IPhoneCall> OutgoingCall;
+
     public IEnvironmentManager EnvironmentManager
     {
         get
@@ -454,6 +459,10 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
             phoneCall.Established += PhoneCall_Established;
             phoneCall.Terminated += PhoneCall_Terminated;
             phoneCalls.Add(phoneCall);
+        }
+        if (!call.IsIncoming)
+        {
+            OutgoingCall?.Invoke(this, new ItemEventArgs<IPhoneCall>(phoneCall));
         }
         UpdatePhoneState();
         Task.Run(() =>

@@ -12,8 +12,8 @@ using static Velrovo.IXNERO.Resources.Const;
 namespace Velrovo.IXNERO.UI.ViewModels;
 
 /// <summary>
-/// The identity's calls that rang in: ringing until answered, then active until they end; and the
-/// global hotkeys that act on them.
+/// The identity's calls: one that rings in is ringing until answered, any call is active from being
+/// established until it ends; and the global hotkeys that act on them.
 /// </summary>
 public class PhoneCallsViewModel : BindableBase, IDisposable
 {
@@ -26,6 +26,14 @@ public class PhoneCallsViewModel : BindableBase, IDisposable
     {
         this.identity = identity;
         identity.IncomingCall += Identity_IncomingCall;
+        identity.OutgoingCall += Identity_OutgoingCall;
+    }
+
+    private void Identity_OutgoingCall(object sender, ItemEventArgs<IPhoneCall> e)
+    {
+        var call = e.Item;
+        call.Established += (s, a) => OnDispatcher(() => ActiveCalls.Add(new OperatorActiveCallViewModel(call)));
+        call.Terminated += (s, a) => OnDispatcher(() => Remove(call));
     }
 
     private void Identity_IncomingCall(object sender, ItemEventArgs<IPhoneCall> e)
@@ -55,6 +63,7 @@ public class PhoneCallsViewModel : BindableBase, IDisposable
     public void Dispose()
     {
         identity.IncomingCall -= Identity_IncomingCall;
+        identity.OutgoingCall -= Identity_OutgoingCall;
     }
 
     private static void OnDispatcher(Action action)
