@@ -33,7 +33,7 @@ public static partial class CommunicationControl
     /// </summary>
     static partial void OnShuttingDown()
     {
-        EnvironmentManager.RaiseShuttingDown();
+        (Identity.ProvisionedIdentity?.EnvironmentManager as EnvironmentManager)?.RaiseShuttingDown();
         lock (searchEngines)
         {
             searchEngines.Clear();

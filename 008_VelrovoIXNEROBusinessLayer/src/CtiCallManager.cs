@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Velrovo.IXNERO.BusinessLayer.Crown;
 using Velrovo.Platform.Logging;
 using Velrovo.Platform.Toolbox;
-using Velrovo.UniConnect.Crown;
 using Velrovo.UniConnect.Crown.ApiObjects;
 using Velrovo.UniConnect.Crown.ApiParams;
-using Velrovo.UniConnect.Crown.Channels;
 using Velrovo.UniConnect.Crown.CommandParams;
 using Velrovo.UniConnect.Crown.Requests;
 using Velrovo.UniConnect.Logging;
@@ -18,28 +17,21 @@ namespace Velrovo.IXNERO.BusinessLayer;
 /// <summary>
 /// The call manager of CTI mode: the phone-system server places, answers, forwards, merges and
 /// ends the own person's calls (on the CTI device where one is set), and its active-calls list,
-/// as the long polling of the identity's server services brings it, tells the CTI engine the
-/// state of each.
+/// as the identity's server services follow it, tells the CTI engine the state of each.
 /// </summary>
 internal sealed class CtiCallManager : ICtiManager, IDisposable
 {
-    private readonly IApiCore core;
-    private readonly long personId;
+    private readonly CrownLists lists;
     private readonly long deviceId;
-    private readonly object callsLock = new();
-    private List<CtiCallData> openCalls = [];
 
     public event EventHandler<ItemEventArgs<List<CtiCallData>>> ActiveCallsChanged;
 
     /// <param name="deviceId">The device the calls are placed and answered on; 0 for the server's choice.</param>
-    public CtiCallManager(IApiCore core, long personId, long deviceId)
+    public CtiCallManager(CrownLists lists, long deviceId)
     {
-        this.core = core;
-        this.personId = personId;
+        this.lists = lists;
         this.deviceId = deviceId;
-        // The server services already poll the own active calls; a second parameter of the same
-        // type would replace theirs.
-        core.LongPollingChannel.LongPollingReturned += LongPollingReturned;
+        lists.ListChanged += Lists_ListChanged;
     }
 
     public string InitiateCall(string phoneNumber)
@@ -47,7 +39,7 @@ internal sealed class CtiCallManager : ICtiManager, IDisposable
         var result = Send(new InitiateCallRequest(new InitiateCallParam
         {
             TargetNumber = phoneNumber,
-            SourcePersonId = personId,
+            SourcePersonId = lists.PersonId,
             SourceDevices = deviceId > 0 ? new SourceDevices(deviceId) : null,
         }));
         return result.CallId;
@@ -63,7 +55,7 @@ internal sealed class CtiCallManager : ICtiManager, IDisposable
         Send(new PickupCallRequest(new PickupCallParam
         {
             CallId = callId,
-            PersonId = personId,
+            PersonId = lists.PersonId,
             DeviceIds = deviceId > 0 ? new DeviceIds(deviceId) : null,
         }));
     }
@@ -80,10 +72,7 @@ internal sealed class CtiCallManager : ICtiManager, IDisposable
 
     public IEnumerable<CtiCallData> GetOpenCalls()
     {
-        lock (callsLock)
-        {
-            return openCalls.Select(c => new CtiCallData(c)).ToList();
-        }
+        return Mine(lists.ActiveCalls).Where(c => c.CallState != CallState.Terminated).ToList();
     }
 
     /// <summary>
@@ -91,36 +80,34 @@ internal sealed class CtiCallManager : ICtiManager, IDisposable
     /// </summary>
     private T Send<T>(ApiRequest<T> request) where T : CommandResult
     {
-        var result = core.CommandChannel.EnqueueAndWait(request);
-        if (!result.Success || result.Response == null || !result.Response.Success)
+        var result = lists.Send(request);
+        if (result == null || !result.Success || result.Response == null || !result.Response.Success)
         {
-            throw new InvalidOperationException($"The phone-system server refused the command: {result.Exception?.Message ?? result.Response?.Message ?? result.State.ToString()}", result.Exception);
+            throw new InvalidOperationException($"The phone-system server refused the command: {result?.Exception?.Message ?? result?.Response?.Message ?? result?.State.ToString()}", result?.Exception);
         }
         return result.Response;
     }
 
     /// <summary>
-    /// Each answer that carries the active-calls list replaces the open calls of the own person.
+    /// Each new active-calls list gives the state of the own person's calls.
     /// </summary>
-    private void LongPollingReturned(object sender, LongPollingReturnedEventArgs e)
+    private void Lists_ListChanged(object sender, ItemEventArgs<TimecodedList> e)
     {
-        var list = e.Result.Success ? e.Result.Response?.Objects.OfType<ActiveCallsList>().FirstOrDefault() : null;
-        if (list == null)
+        if (e.Item is not ActiveCallsList list)
         {
             return;
         }
-        var mine = list.Calls.Where(c => c.CallerPersons.Contains(personId) || c.CalleePersons.Contains(personId)).Select(ToCallData).ToList();
-        lock (callsLock)
-        {
-            openCalls = mine.Where(c => c.CallState != CallState.Terminated).ToList();
-        }
+        var mine = Mine(list);
         Log.Debug($"CTI calls changed: count={mine.Count};", tag: Tag.CTI);
         ActiveCallsChanged?.Invoke(this, new ItemEventArgs<List<CtiCallData>>(mine));
     }
 
+    private List<CtiCallData> Mine(ActiveCallsList list) =>
+        list?.Calls.Where(c => c.CallerPersons.Contains(lists.PersonId) || c.CalleePersons.Contains(lists.PersonId)).Select(ToCallData).ToList() ?? [];
+
     private CtiCallData ToCallData(Call call)
     {
-        bool outgoing = call.CallerPersons.Contains(personId);
+        bool outgoing = call.CallerPersons.Contains(lists.PersonId);
         return new CtiCallData
         {
             Id = call.CallId,
@@ -138,6 +125,6 @@ internal sealed class CtiCallManager : ICtiManager, IDisposable
 
     public void Dispose()
     {
-        core.LongPollingChannel.LongPollingReturned -= LongPollingReturned;
+        lists.ListChanged -= Lists_ListChanged;
     }
 }

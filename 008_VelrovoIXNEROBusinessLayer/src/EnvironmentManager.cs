@@ -10,11 +10,6 @@ namespace Velrovo.IXNERO.BusinessLayer;
 /// </summary>
 internal class EnvironmentManager : IEnvironmentManager
 {
-    /// <summary>
-    /// Raised once for all identities when the business layer stops.
-    /// </summary>
-    private static event EventHandler BusinessLayerStopping;
-
     private readonly Identity identity;
 
     public event EventHandler ShuttingDown;
@@ -22,13 +17,12 @@ internal class EnvironmentManager : IEnvironmentManager
     public EnvironmentManager(Identity identity)
     {
         this.identity = identity;
-        BusinessLayerStopping += (s, e) => ShuttingDown?.Invoke(identity, e);
     }
 
     /// <summary>
-    /// Tells every identity's windows that the business layer stops.
+    /// Tells the identity's windows that the business layer stops.
     /// </summary>
-    internal static void RaiseShuttingDown() => BusinessLayerStopping?.Invoke(null, EventArgs.Empty);
+    internal void RaiseShuttingDown() => ShuttingDown?.Invoke(identity, EventArgs.Empty);
 
     /// <summary>
     /// A number can be called while the telephony account is connected.

@@ -115,6 +115,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         var sipAccount = SipAccount;
         if (sipAccount != null)
         {
+            sipAccount.ConnectionStateChanged -= SipAccount_ConnectionStateChanged;
             sipAccount.ConnectionStateChanged += SipAccount_ConnectionStateChanged;
         }
         BindCallAccount();
@@ -169,21 +170,24 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     private void BindCallAccount()
     {
         var account = SipAccount?.Sip;
+        ISipAccount old;
         lock (callsLock)
         {
             if (account == callAccount)
             {
                 return;
             }
+            old = callAccount;
+            callAccount = account;
         }
-        UnbindCallAccount();
+        if (old != null)
+        {
+            old.IncomingCall -= CallAccount_IncomingCall;
+            old.OutgoingCall -= CallAccount_OutgoingCall;
+        }
         if (account == null)
         {
             return;
-        }
-        lock (callsLock)
-        {
-            callAccount = account;
         }
         account.IncomingCall += CallAccount_IncomingCall;
         account.OutgoingCall += CallAccount_OutgoingCall;
@@ -222,13 +226,13 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         {
             return;
         }
-        if (CrownApi?.ApiCore == null || CrownId == null)
+        if (crownLists == null)
         {
             Log.Error("CTI mode without a phone-system server connection; no calls can be made.", tag: Tag.CTI);
             return;
         }
         ctiManager?.Dispose();
-        ctiManager = new CtiCallManager(CrownApi.ApiCore, CrownId.Value, Settings.Instance.GetLong(SettingNames.Cti.CTI_DEVICEID, 0));
+        ctiManager = new CtiCallManager(crownLists, Settings.Instance.GetLong(SettingNames.Cti.CTI_DEVICEID, 0));
         accountParams[AccountConfigParamName.CallManager] = ctiManager;
     }
 
@@ -297,20 +301,13 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     }
 
     /// <summary>
-    /// Sends the tone on the active call, where the engine sends tones.
+    /// Sends the tone on the active call; in CTI mode the desk phone sends its own tones.
     /// </summary>
     public void DialDtmf(string digit)
     {
-        try
+        if (HasActiveCalls && SIP.RuntimeMode != RuntimeMode.Cti)
         {
-            if (HasActiveCalls)
-            {
-                callAccount?.DialDtmf(digit);
-            }
-        }
-        catch (NotSupportedException)
-        {
-            Log.Info("The engine sends no tones.", tag: Tag.Dialing);
+            callAccount?.DialDtmf(digit);
         }
     }
 
@@ -355,7 +352,6 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
             return;
         }
         SIP.StartConference(callAccount);
-        OnPropertyChanged(nameof(HasConference));
     }
 
     public void StopConference()
@@ -363,7 +359,6 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         if (HasConference)
         {
             SIP.StopConference();
-            OnPropertyChanged(nameof(HasConference));
         }
     }
 
@@ -443,7 +438,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
 
     /// <summary>
     /// Wraps the engine's call once and resolves its number in the background; an incoming call
-    /// is announced once resolved, unless it ended meanwhile.
+    /// is announced once resolved, while it still rings.
     /// </summary>
     private PhoneCall Track(ISipCall call, string number, string crownCallId, bool announce = false)
     {
@@ -455,7 +450,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
             {
                 return phoneCall;
             }
-            phoneCall = new PhoneCall(this, call, null, number);
+            phoneCall = new PhoneCall(this, call, number);
             phoneCall.Established += PhoneCall_Established;
             phoneCall.Terminated += PhoneCall_Terminated;
             phoneCalls.Add(phoneCall);
@@ -468,7 +463,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         Task.Run(() =>
         {
             phoneCall.RemotePerson = Resolve(number, crownCallId ?? call.CrownCallId);
-            if (announce && phoneCall.EndTime == null)
+            if (announce && phoneCall.IsRinging)
             {
                 IncomingCall?.Invoke(this, new ItemEventArgs<IPhoneCall>(phoneCall));
             }
@@ -483,8 +478,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     {
         try
         {
-            var found = SearchManager.Instance.ResolveNumber(number, callId ?? "", new Contact());
-            return found == null ? null : found as Contact ?? Contact.From(found);
+            return SearchManager.Instance.ResolveNumber(number, callId ?? "", new Contact()) as IPerson;
         }
         catch (Exception ex)
         {
@@ -626,7 +620,8 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     /// </summary>
     public void InviteToScreenSharingSession(string jid)
     {
-        if (zoom == null || !EnvironmentManager.CanInviteScreenSharing(jid))
+        var meetings = zoom;
+        if (meetings == null || !EnvironmentManager.CanInviteScreenSharing(jid))
         {
             Log.Warn($"Screen sharing invitation not possible: jid=\"{jid}\"; mode={ScreenSharingMode};", tag: Tag.Chat);
             return;
@@ -635,7 +630,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         {
             zoomInvitees.Add(jid);
         }
-        zoom.StartZoomCall();
+        meetings.StartZoomCall();
     }
 
     private void StartZoom()

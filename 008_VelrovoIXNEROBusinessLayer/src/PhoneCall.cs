@@ -16,12 +16,11 @@ public class PhoneCall : IPhoneCall
     public event EventHandler Established;
     public event EventHandler Terminated;
 
-    internal PhoneCall(Identity identity, ISipCall call, IPerson remotePerson, string dialedNumber = null)
+    internal PhoneCall(Identity identity, ISipCall call, string dialedNumber)
     {
         this.identity = identity;
         this.dialedNumber = dialedNumber;
         Sip = call;
-        RemotePerson = remotePerson;
         IsIncoming = call.IsIncoming;
         StartTime = DateTime.Now;
         call.Established += Call_Established;
@@ -71,8 +70,6 @@ public class PhoneCall : IPhoneCall
 
     public string CrownCallId => Sip.CrownCallId ?? "";
 
-    public string RouteName => Sip.RouteName ?? "";
-
     public IPerson RemotePerson { get; internal set; }
 
     public IAccount Account => identity.SipAccount;
@@ -94,8 +91,6 @@ public class PhoneCall : IPhoneCall
     public void Forward(string phoneNumber) => Sip.Forward(phoneNumber);
 
     public void SetHold(bool hold) => Sip.SetHold(hold);
-
-    public void DialDtmf(string digit) => Sip.DialDtmf(digit);
 
     private void Call_Established(object sender, CallStateEventArgs e)
     {

@@ -32,23 +32,4 @@ public class Contact : SearchResult, IPerson
     public PresenceState Presence { get; set; } = PresenceState.Unknown;
 
     public bool HidePresence { get; set; }
-
-    /// <summary>
-    /// A contact with the fields of an engine's plain search result.
-    /// </summary>
-    public static Contact From(SearchResult result) => new()
-    {
-        Id = result.Id,
-        JID = result.JID,
-        FirstName = result.FirstName,
-        LastName = result.LastName,
-        CompanyName = result.CompanyName,
-        PhoneNumber = result.PhoneNumber,
-        FaxNumber = result.FaxNumber,
-        MailAddress = result.MailAddress,
-        SearchEngineName = result.SearchEngineName,
-        ContactSources = result.ContactSources,
-        AdditionalInformation = result.AdditionalInformation,
-        Avatar = result.Avatar,
-    };
 }

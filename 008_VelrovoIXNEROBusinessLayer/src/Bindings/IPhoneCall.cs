@@ -30,5 +30,4 @@ public interface IPhoneCall
     void Hangup();
     void Forward(string phoneNumber);
     void SetHold(bool hold);
-    void DialDtmf(string digit);
 }

@@ -199,7 +199,7 @@ public sealed class CrownLists : IDisposable
     /// <summary>
     /// Sends a command and waits for its result; a failure is logged and returned.
     /// </summary>
-    public RequestResult<CommandResult> Send(ApiRequest<CommandResult> request)
+    public RequestResult<T> Send<T>(ApiRequest<T> request) where T : CommandResult
     {
         try
         {

@@ -65,7 +65,8 @@ public class TeamViewResolver : ISearchEngine
             return null;
         }
         using var stream = new MemoryStream(member.Avatar);
-        return new Bitmap(Image.FromStream(stream));
+        using var image = Image.FromStream(stream);
+        return new Bitmap(image);
     }
 
     private SearchResult ToResult(TeamMember member, string number, Type resultType)

@@ -1,13 +1,11 @@
 using System.Collections.Concurrent;
-using System.Globalization;
 using System.Net;
-using System.Reflection;
 using System.Xml.Linq;
 using Backend.Tests.Chat;
 using Backend.Tests.Connectors;
 using Backend.Tests.Crown;
+using Backend.Tests.Sip;
 using BackendContactService;
-using CloudServices;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.IXNERO.ChatBase;
@@ -106,9 +104,6 @@ public class CallsTests(CrownTrust trust) : IDisposable
         public void Dispose() => item.Delete();
     }
 
-    /// <summary>Undoes the engine choice, so the next login chooses again (CTI, or the local engine).</summary>
-    private static void ForgetSipEngine() => typeof(SIP).GetField("isip", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
-
     [Fact]
     public void Outgoing_call_reaches_sipp_sends_dtmf_is_hung_up_and_lands_in_the_call_history()
     {
@@ -128,13 +123,12 @@ public class CallsTests(CrownTrust trust) : IDisposable
     [Fact]
     public void Incoming_call_rings_with_the_resolved_caller_is_answered_and_a_cancelled_one_is_stored_as_missed()
     {
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         using var otto = new OutlookContact("Otto", "Normal", "+49 89 5550001");
         var tone = Path.Combine(Path.GetTempPath(), "ring-" + Guid.NewGuid() + ".wav");
-        File.WriteAllBytes(tone, Wave(8000));
+        File.WriteAllBytes(tone, SipCallTests.Wave(8000));
         using var s = ClientSession.Started(trust, sippAfterRegister: CallsAnna, settings: new Dictionary<string, string>
         {
-            ["SearchUseOutlook"] = "true", ["DefaultCultureInfo"] = "DE", ["CustomRingrone"] = tone,
+            ["SearchUseOutlook"] = "true", ["CustomRingrone"] = tone,
         });
         var identity = s.NewIdentity();
         var incoming = new BlockingCollection<IPhoneCall>();
@@ -198,7 +192,7 @@ public class CallsTests(CrownTrust trust) : IDisposable
     [Fact]
     public void Cti_call_is_placed_through_the_phone_system_server_and_shows_as_the_active_call()
     {
-        ForgetSipEngine();
+        LocalEngine.Forget();
         try
         {
             using var s = ClientSession.LoggedIn(trust, settings: new Dictionary<string, string> { ["CTIAllowed"] = "true", ["CTIMode"] = "true" });
@@ -218,7 +212,7 @@ public class CallsTests(CrownTrust trust) : IDisposable
         }
         finally
         {
-            ForgetSipEngine();
+            LocalEngine.Forget();
         }
     }
 
@@ -263,7 +257,6 @@ public class CallsTests(CrownTrust trust) : IDisposable
     [Fact]
     public void Names_and_numbers_are_found_through_the_outlook_backend_and_team_engines_as_contacts()
     {
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         using var ottilie = new OutlookContact("Ottilie", "Quast", "+49 221 5550777");
         var contacts = Path.Combine(Path.GetTempPath(), "contacts-" + Guid.NewGuid() + ".json");
         File.WriteAllText(contacts, """[{"id":"1","externalId":"","origin":"Local","firstName":"Bruno","lastName":"Zabel","phone":"+49 40 5550888","customer":"Zabel KG"}]""");
@@ -277,7 +270,6 @@ public class CallsTests(CrownTrust trust) : IDisposable
             using var s = ClientSession.LoggedIn(trust, settings: new Dictionary<string, string>
             {
                 ["SearchUseOutlook"] = "true", ["SearchUseBackend"] = "true", ["BackendUrl"] = $"http://127.0.0.1:{backend.Port}/", ["BackendId"] = "anna",
-                ["DefaultCultureInfo"] = "DE",
             });
             IEnumerable<Contact> Find(string text) => SearchManager.Instance.Search(text, resultType: typeof(Contact)).Cast<Contact>();
             Until(() => Find("quast").Any() && Find("zabel").Any() && Find("kraus").Any(), "all engines found their contact");
@@ -302,7 +294,7 @@ public class CallsTests(CrownTrust trust) : IDisposable
     [Fact]
     public void A_record_opens_by_its_tag_a_chat_opens_and_the_screen_sharing_link_reaches_the_contacts_chat_core()
     {
-        using var cloud = new ZoomCloud();
+        _ = Cloud.Server;
         using var s = ClientSession.LoggedIn(trust, settings: new Dictionary<string, string>
         {
             ["UseZoom"] = "true", ["ZoomClientId"] = "zoom-app", ["ZoomClientSecret"] = "secret", ["ZoomRefreshToken"] = "rt-zoom",
@@ -312,8 +304,8 @@ public class CallsTests(CrownTrust trust) : IDisposable
         identity.OpenCrm("<crm>: https://crm.example.test/record/17");
         identity.OpenCrm("<Zoho>: https://zoho.example.test/contacts/4");
         identity.OpenCrm("<Mobimed>: file:///etc/passwd");
-        Until(() => cloud.Opened.Contains("https://crm.example.test/record/17") && cloud.Opened.Contains("https://zoho.example.test/contacts/4"), "records opened");
-        Assert.DoesNotContain(cloud.Opened, o => o.StartsWith("file:"));
+        Until(() => Cloud.Opened.Contains("https://crm.example.test/record/17") && Cloud.Opened.Contains("https://zoho.example.test/contacts/4"), "records opened");
+        Assert.DoesNotContain(Cloud.Opened, o => o.StartsWith("file:"));
 
         var opened = new BlockingCollection<string>();
         CoreBootstrapper.Container!.GetInstance<IEventAggregator>().GetEvent<OpenChatWindowRequested>().Subscribe(a => opened.Add(a.Id));
@@ -334,64 +326,6 @@ public class CallsTests(CrownTrust trust) : IDisposable
         ChatSessionInvitationEventArgs invitation = null;
         Until(() => { identity.InviteToScreenSharingSession("ben@localhost"); return invitations.TryTake(out invitation, 1000); }, "invitation");
         Assert.Equal(("anna@localhost", ChatInvitationState.Requested), (invitation.Id, invitation.InvitationState));
-        Assert.Equal(cloud.JoinUrl, invitation.Url);
-    }
-
-    /// <summary>
-    /// The meeting service's stand-in for one test, reached through the default proxies, with a
-    /// stand-in browser recording the addresses handed to the shell.
-    /// </summary>
-    private sealed class ZoomCloud : IDisposable
-    {
-        private readonly string folder = Directory.CreateTempSubdirectory("zoomcloud").FullName;
-        private readonly CloudServer server;
-        private readonly IWebProxy webProxy = WebRequest.DefaultWebProxy, httpProxy = HttpClient.DefaultProxy;
-        private readonly string path = Environment.GetEnvironmentVariable("PATH");
-
-        public ZoomCloud()
-        {
-            File.WriteAllText(Path.Combine(folder, "data.json"), """{"oauth":{"refreshTokens":["rt-zoom"],"codes":[],"accessTokens":["at-static"]},"zoom":{"meetings":[]}}""");
-            server = new CloudServer(Path.Combine(folder, "data.json"));
-            server.Start();
-            WebRequest.DefaultWebProxy = HttpClient.DefaultProxy = new WebProxy($"http://127.0.0.1:{server.Port}", true);
-            RootStore.Trust(server.Authority);
-            File.WriteAllText(Path.Combine(folder, "xdg-open"), $"#!/bin/sh\necho \"$1\" >> '{folder}/opened.txt'\n");
-            File.SetUnixFileMode(Path.Combine(folder, "xdg-open"), (UnixFileMode)0b111_101_101);
-            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
-        }
-
-        public string[] Opened => File.Exists(Path.Combine(folder, "opened.txt")) ? File.ReadAllLines(Path.Combine(folder, "opened.txt")) : [];
-
-        /// <summary>The join address of the newest meeting.</summary>
-        public string JoinUrl
-        {
-            get
-            {
-                using var client = new HttpClient();
-                client.DefaultRequestHeaders.Authorization = new("Bearer", "at-static");
-                var meetings = System.Text.Json.Nodes.JsonNode.Parse(client.GetStringAsync("https://zoom.us/v2/users/me/meetings").Result)!["meetings"]!.AsArray();
-                return (string)meetings.Last()!["join_url"];
-            }
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("PATH", path);
-            WebRequest.DefaultWebProxy = webProxy;
-            HttpClient.DefaultProxy = httpProxy;
-            RootStore.Trust(server.Authority, false);
-            server.Dispose();
-            Directory.Delete(folder, true);
-        }
-    }
-
-    /// <summary>A silent 8 kHz 16-bit mono WAV file with the given number of data bytes.</summary>
-    private static byte[] Wave(int bytes)
-    {
-        using var stream = new MemoryStream();
-        using var w = new BinaryWriter(stream);
-        w.Write("RIFF"u8); w.Write(36 + bytes); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
-        w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(bytes); w.Write(new byte[bytes]);
-        return stream.ToArray();
+        Assert.Equal((string)Cloud.Call(HttpMethod.Get, "https://zoom.us/v2/users/me/meetings")!["meetings"]!.AsArray().Last()!["join_url"], invitation.Url);
     }
 }

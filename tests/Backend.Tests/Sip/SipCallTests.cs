@@ -21,7 +21,9 @@ public sealed class LocalEngine : IDisposable
         SIP.Start(false);
     }
 
-    public void Dispose() => typeof(SIP).GetField("isip", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
+    public void Dispose() => Forget();
+
+    public static void Forget() => typeof(SIP).GetField("isip", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
 }
 
 [CollectionDefinition("SIP")]
@@ -280,7 +282,7 @@ public class SipCallTests : IClassFixture<LocalEngine>
     }
 
     /// <summary>A silent 8 kHz 16-bit mono WAV file with the given number of data bytes.</summary>
-    static byte[] Wave(int bytes)
+    internal static byte[] Wave(int bytes)
     {
         using var stream = new MemoryStream();
         using var w = new BinaryWriter(stream);
