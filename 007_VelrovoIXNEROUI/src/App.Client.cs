@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
@@ -15,22 +16,11 @@ namespace Velrovo.IXNERO.UI
 {
     /// <summary>
     /// What the client adds to the application: the branding's theme, the restart the settings
-    /// ask for, and the operator screen of a login made in the login window.
+    /// ask for, the operator screen of a login made in the login window, and the dialling of the
+    /// number the client was started with.
     /// </summary>
     public partial class App : IApplication
     {
-        private void App_Startup(object sender, StartupEventArgs e)
-        {
-            try
-            {
-                ApplyTheme(Identity.ProvisionedIdentity?.ServerName);
-            }
-            catch (Exception ex)
-            {
-                Log.Warn("Theme of the provisioned server not applied.", tag: LogTag.UI, exception: ex);
-            }
-        }
-
         /// <summary>
         /// Puts the theme of the server's domain (Brandings.DomainThemes), else the branding's
         /// default theme, in place of the theme loaded before.
@@ -67,13 +57,29 @@ namespace Velrovo.IXNERO.UI
         }
 
         /// <summary>
+        /// Dials the number the client was started with (callto:/tel:), at the first login after
+        /// the start only: the number is taken.
+        /// </summary>
+        internal static void DialCallToNumber(ICallService callService)
+        {
+            var number = CallToNumber;
+            if (string.IsNullOrEmpty(number))
+            {
+                return;
+            }
+            CallToNumber = "";
+            Log.Info($"Calling the number the client was started with: number=\"{number}\";", tag: LogTag.Dialing);
+            Task.Run(() => callService.InitiateCall(number));
+        }
+
+        /// <summary>
         /// Starts the client again (settings that apply at start): the new process is let past
         /// the single-instance check by RESTARTAPP, and this one ends.
         /// </summary>
         public void Restart()
         {
             Log.Info("Restarting the client.", tag: LogTag.Application);
-            Settings.Instance.SetValue(SettingNames.RESTARTAPP, true, true);
+            Settings.Instance.SetValue(SettingNames.RESTARTAPP, true);
             Process.Start(new ProcessStartInfo(Environment.ProcessPath) { UseShellExecute = false });
             Shutdown();
         }

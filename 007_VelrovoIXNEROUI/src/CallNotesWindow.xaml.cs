@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 using Velrovo.IXNERO.UI.ViewModels;
 
@@ -13,6 +12,6 @@ public partial class CallNotesWindow : Window
     {
         InitializeComponent();
         DataContext = viewModel;
-        viewModel.RequestClose += (s, e) => Dispatcher.BeginInvoke(new Action(Close));
+        viewModel.RequestClose += (s, e) => Close();
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 using Velrovo.IXNERO.UI.ViewModels;
 
@@ -17,7 +16,7 @@ public partial class CallPickupPopup : Window
         {
             if (e.NewValue is CallPickupPopupViewModel viewModel)
             {
-                viewModel.RequestClose += (vs, ve) => Dispatcher.BeginInvoke(new Action(Close));
+                viewModel.RequestClose += (vs, ve) => Close();
             }
         };
     }

@@ -22,8 +22,8 @@ namespace Velrovo.IXNERO.UI;
 /// <summary>
 /// What a main window (identity window or operator screen) joins to its identity beyond its own
 /// views: the ringing screen for every call that rings in, the chat windows (014's UI over the
-/// chat core) while the chat account is online, and the controls' static events (call, chat,
-/// forwarding, notes, favourites, connectors), which act on the identity of the main window
+/// chat core) from when the chat account is first online, and the controls' static events (call,
+/// chat, forwarding, notes, favourites, connectors), which act on the identity of the main window
 /// created last.
 /// </summary>
 public sealed class ClientJoins : IDisposable
@@ -127,7 +127,8 @@ public sealed class ClientJoins : IDisposable
     }
 
     /// <summary>
-    /// The forwarding window's target for one call: forwarding it is forwarding the call.
+    /// The forwarding window's target for one call: forwarding it is forwarding the call. A
+    /// single call has no standing forwarding to reset.
     /// </summary>
     private sealed class CallForwarding(IPhoneCall call) : ISetForward
     {
@@ -151,11 +152,16 @@ public sealed class ClientJoins : IDisposable
     }
 
     /// <summary>
-    /// Follows the chat account of the current login: its windows start when it is online and
-    /// stop when it goes offline.
+    /// Follows the chat account of the current login: its windows start when it is first online
+    /// and are not stopped when it goes offline (014's UI has one container per process, which
+    /// cannot be started again once destroyed).
     /// </summary>
     private void JoinChatAccount()
     {
+        if (disposed)
+        {
+            return;
+        }
         var account = identity.Accounts.OfType<XmppAccount>().FirstOrDefault();
         if (account != xmppAccount)
         {
@@ -177,13 +183,10 @@ public sealed class ClientJoins : IDisposable
 
     private void XmppAccount_ConnectionStateChanged(IAccount sender, ConnectionStateEventArgs e)
     {
-        owner.Dispatcher.BeginInvoke(new Action(() =>
+        if (e.IsConnected)
         {
-            if (e.IsConnected)
-                StartChatWindows();
-            else
-                StopChatWindows();
-        }));
+            owner.Dispatcher.BeginInvoke(new Action(StartChatWindows));
+        }
     }
 
     /// <summary>
@@ -208,15 +211,6 @@ public sealed class ClientJoins : IDisposable
             core.GetInstance<IMessageMapper>(),
             CoreBootstrapper.ExternalDelegates,
             owner);
-    }
-
-    private static void StopChatWindows()
-    {
-        if (UIBootstrapper.Container != null)
-        {
-            Log.Info("Stopping the chat windows.", tag: LogTag.Chat);
-            UIBootstrapper.Destroy();
-        }
     }
 
     #endregion
@@ -320,7 +314,6 @@ public sealed class ClientJoins : IDisposable
         if (current == this)
         {
             current = null;
-            StopChatWindows();
         }
     }
 }

@@ -11,7 +11,6 @@ using System.Windows.Threading;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.IXNERO.BusinessLayer.SearchEngine;
-using Velrovo.IXNERO.DataLayer;
 using Velrovo.IXNERO.Resources;
 using Velrovo.IXNERO.UI.Controls;
 using Velrovo.IXNERO.UI.ViewModels;
@@ -70,6 +69,7 @@ public partial class IdentityWindow : PositionSaverWindow
 
     public IdentityWindow(Identity identity)
     {
+        App.ApplyTheme(identity.ServerName);
         InitializeComponent();
         this.identity = identity;
         // A window opened for an identity without provisioning handles its first login itself
@@ -119,7 +119,7 @@ public partial class IdentityWindow : PositionSaverWindow
         hotkeyManager.HotkeyWatcher.Hotkey += (s, args) =>
         {
             var hotkey = args.ToUserDisplayString();
-            if (hotkey == hotkeyManager.HotkeyResetWindowPositions)
+            if (hotkey == HotkeyManager.HotkeyResetWindowPositions)
             {
                 BringToView();
             }
@@ -190,13 +190,7 @@ public partial class IdentityWindow : PositionSaverWindow
             VoiceMailTab.DataContext = new VoiceMailsViewModel(identity.CallHistory, identity, identity.UserSettings);
             JoinCallHistory(identity.CallHistory);
         }
-        if (!string.IsNullOrEmpty(App.CallToNumber))
-        {
-            // Started with callto:/tel:, the number is dialled once logged in.
-            cmbContact.Text = App.CallToNumber;
-            App.CallToNumber = "";
-            Call();
-        }
+        App.DialCallToNumber(identity);
     }
 
     private void JoinCallHistory(ICallHistory history)
@@ -206,27 +200,13 @@ public partial class IdentityWindow : PositionSaverWindow
             return;
         }
         joinedCallHistory = history;
-        history.CallHistoryChanged += (s, e) => FillCallHistory(e);
-        FillCallHistory(new ListEventArgs<ICallHistoryEntry>(history.GetCallHistory()));
+        history.CallHistoryChanged += (s, e) => FillCallHistory(e.ItemList, e.Flags);
+        FillCallHistory(history.GetCallHistory(), 0);
     }
 
-    private void FillCallHistory(ListEventArgs<ICallHistoryEntry> e)
+    private void FillCallHistory(System.Collections.Generic.IEnumerable<ICallHistoryEntry> entries, int flags)
     {
-        lock (callHistoryLock)
-        {
-            if (e.Flags == 0)
-            {
-                callHistory.Clear();
-            }
-            int index = 0;
-            foreach (var entry in e.ItemList ?? [])
-            {
-                if (e.Flags == 0)
-                    callHistory.Add(entry);
-                else
-                    callHistory.Insert(index++, entry);
-            }
-        }
+        OperatorViewModel.FillCallHistory(callHistory, callHistoryLock, entries, flags, entry => entry);
     }
 
     #endregion
@@ -261,12 +241,7 @@ public partial class IdentityWindow : PositionSaverWindow
     /// </summary>
     public void CallVoiceBox()
     {
-        if (identity.Provisioning == null)
-        {
-            return;
-        }
-        var voiceBox = ACCOUNT.SelectBy(AppDb.Instance.DB, accountTypeId: AccountBase.TYPE_SIP, provisioningId: identity.Provisioning.PROVISIONINGID)
-            .FirstOrDefault()?.VOICEBOXNUMBER;
+        var voiceBox = identity.Accounts.OfType<SipAccount>().FirstOrDefault()?.VoiceBoxNumber;
         if (!string.IsNullOrEmpty(voiceBox))
         {
             Task.Run(() => identity.InitiateCall(voiceBox));

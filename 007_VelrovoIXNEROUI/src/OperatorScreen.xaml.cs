@@ -26,7 +26,6 @@ namespace Velrovo.IXNERO.UI
         private bool allowClose;
         private SettingWindow settingWindow;
         private readonly SystemTray _systemTray;
-        private ClientJoins clientJoins;
         private PopupHandler popupHandler;
 
         /// <summary>
@@ -86,7 +85,8 @@ namespace Velrovo.IXNERO.UI
             // The ringing screen, the chat windows and the controls' events join the identity;
             // the pick-up pop-ups start with each login (they need its services).
             var operatorViewModel = (OperatorViewModel)DataContext;
-            clientJoins = new ClientJoins(operatorViewModel.Identity, operatorViewModel.MenuViewModel, () => _systemTray, this);
+            App.ApplyTheme(operatorViewModel.Identity.ServerName);
+            _ = new ClientJoins(operatorViewModel.Identity, operatorViewModel.MenuViewModel, () => _systemTray, this);
             operatorViewModel.Identity.LoginFinished += (s, a) =>
             {
                 if (a.Success)
@@ -216,7 +216,7 @@ namespace Velrovo.IXNERO.UI
             var hotkeyUserString = e.ToUserDisplayString();
 
             // The reset hotkey is still passed on to the view model afterwards.
-            if (hotkeyUserString == hotkeyManager.HotkeyResetWindowPositions)
+            if (hotkeyUserString == HotkeyManager.HotkeyResetWindowPositions)
                 ResetWindow();
 
             if (DataContext is OperatorViewModel vm)
@@ -248,11 +248,11 @@ namespace Velrovo.IXNERO.UI
         protected override void OnClosed(EventArgs e)
         {
             popupHandler?.Dispose();
-            clientJoins?.Dispose();
+            (DataContext as OperatorViewModel)?.Dispose();
             ErrorReporter.Instance.ShowErrorMessage -= Instance_ShowErrorMessage;
             base.OnClosed(e);
         }
 
-        protected override Identity FindIdentity() => (DataContext as OperatorViewModel)?.Identity;
+        protected override Identity FindIdentity() => null;
     }
 }

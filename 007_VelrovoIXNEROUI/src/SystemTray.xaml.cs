@@ -39,7 +39,6 @@ public partial class SystemTray : Window
                 notifyIcon.Text = $"{Brandings.ProductName} - {identity.Username}";
             }
         };
-        Application.Current.Exit += (s, e) => notifyIcon.Dispose();
     }
 
     /// <summary>

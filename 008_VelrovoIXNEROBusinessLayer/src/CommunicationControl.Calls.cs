@@ -25,13 +25,11 @@ public static partial class CommunicationControl
 {
     private static readonly Dictionary<string, ISearchEngine> searchEngines = [];
 
-    static partial void AddSearchEngines() => AddEnabledSearchEngines();
-
     /// <summary>
     /// Tells the windows the business layer shuts down; the engines are unloaded after the
     /// logout.
     /// </summary>
-    static partial void OnShuttingDown()
+    private static void OnShuttingDown()
     {
         (Identity.ProvisionedIdentity?.EnvironmentManager as EnvironmentManager)?.RaiseShuttingDown();
         lock (searchEngines)
@@ -136,7 +134,10 @@ public static partial class CommunicationControl
         }
     }
 
-    private static void Add(string name, Func<ISearchEngine> create)
+    /// <summary>
+    /// Adds and starts the engine under the name unless one is there.
+    /// </summary>
+    internal static void Add(string name, Func<ISearchEngine> create)
     {
         ISearchEngine engine;
         lock (searchEngines)

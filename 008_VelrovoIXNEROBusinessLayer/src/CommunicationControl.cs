@@ -57,7 +57,7 @@ public static partial class CommunicationControl
         StartingTimeStamp = DateTime.Now;
         Log.Info($"Starting business layer: database=\"{AppDb.Instance.DBFilename}\";", tag: Tag.Lifetime);
         ConfigureLogger();
-        AddSearchEngines();
+        AddEnabledSearchEngines();
         StartCallToPipe();
         ReportStartToLauncher();
         CloseDummyWindow?.Invoke(null, EventArgs.Empty);
@@ -76,8 +76,6 @@ public static partial class CommunicationControl
         }
     }
 
-    static partial void AddSearchEngines();
-    static partial void OnShuttingDown();
 
     public static bool LinkAlreadyUsed(string url)
     {

@@ -220,7 +220,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     /// In CTI mode the phone-system server carries the calls: the CTI engine gets a call manager
     /// over the server connection of this login.
     /// </summary>
-    partial void AddCallManager(Dictionary<string, object> accountParams)
+    internal void AddCallManager(Dictionary<string, object> accountParams)
     {
         if (SIP.RuntimeMode != RuntimeMode.Cti)
         {

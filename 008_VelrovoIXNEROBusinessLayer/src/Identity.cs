@@ -448,19 +448,10 @@ public partial class Identity : BindableBase, IDisposable, IErrorLogProvider, IM
         crownApi?.SendProblemReport(callId, comment);
     }
 
-    /// <summary>
-    /// Gives the SIP account's parameters to the parts that add to them (the CTI call manager).
-    /// </summary>
-    internal void PrepareSipAccount(Dictionary<string, object> accountParams)
-    {
-        AddCallManager(accountParams);
-    }
-
     partial void StartCrownServices();
     partial void StopCrownServices();
     partial void StartCallServices();
     partial void StopCallServices();
-    partial void AddCallManager(Dictionary<string, object> accountParams);
 
     protected virtual void OnLoginFinished(bool success)
     {

@@ -1,9 +1,5 @@
-using System.Threading.Tasks;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.IXNERO.DataLayer;
-using Velrovo.Platform.Logging;
-using Velrovo.UniConnect.Logging;
-using Velrovo.UniConnect.SearchEngine;
 using Velrovo.UniConnect.SearchEngine.ADEngine;
 using static Velrovo.IXNERO.Resources.Const;
 
@@ -15,8 +11,6 @@ namespace Velrovo.IXNERO.BusinessLayer;
 /// </summary>
 public class LdapAccount : AccountBase
 {
-    private ADEngine engine;
-
     public LdapAccount(Identity identity, ACCOUNT account) : base(identity, account)
     {
     }
@@ -27,13 +21,7 @@ public class LdapAccount : AccountBase
         {
             return;
         }
-        if (engine == null)
-        {
-            Log.Info($"Adding directory search: path=\"{DbAccount.SERVER}\";", tag: Tag.Connection);
-            engine = new ADEngine(DbAccount.SERVER);
-            SearchManager.Instance.AddEngine(engine);
-            Task.Run(engine.Initialize);
-        }
+        CommunicationControl.Add("Ldap", () => new ADEngine(DbAccount.SERVER));
         IsConnected = true;
         OnConnectionStateChanged(new ConnectionStateEventArgs(true));
     }

@@ -47,6 +47,7 @@ public class SipAccount : AccountBase
         if (!SIP.IsRunning)
         {
             SIP.Start(Identity.UserSettings.EnableSipDetailLogging);
+            AudioDeviceManager.Instance.ApplyMicrophoneAndEcho();
         }
         var accountParams = new Dictionary<string, object>
         {
@@ -56,7 +57,7 @@ public class SipAccount : AccountBase
             [AccountConfigParamName.Password] = DbAccount.PASSWORD,
             [AccountConfigParamName.Transport] = TransportNames[DbAccount.TRANSPORT_TYPEID],
         };
-        Identity.PrepareSipAccount(accountParams);
+        Identity.AddCallManager(accountParams);
         Log.Info($"Logging in SIP account: user=\"{DbAccount.USERNAME}\"; realm=\"{DbAccount.REALM}\"; mode={SIP.RuntimeMode};", tag: Tag.Connection);
         Sip = SIP.CreateAccount(accountParams, REGISTRATION_TIMEOUT_MILLIS);
         Sip.AccountStateChanged += Sip_AccountStateChanged;

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Data;
 using System.Windows.Media;
+using Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions;
 
 namespace Velrovo.IXNERO.UI.Converters;
 
@@ -22,7 +23,7 @@ public class ImageConverter : IMultiValueConverter
             }
             if (value is System.Drawing.Image image)
             {
-                return new ImageToBitmapImageConverter().Convert(image, targetType, parameter, culture);
+                return image.ToBitmapImageOptimized();
             }
         }
         return null;

@@ -158,10 +158,6 @@ namespace Velrovo.IXNERO.UI.Properties {
             get { return ResourceManager.GetString("Licence", resourceCulture); }
         }
 
-        public static string Logout {
-            get { return ResourceManager.GetString("Logout", resourceCulture); }
-        }
-
         public static string Mobimed {
             get { return ResourceManager.GetString("Mobimed", resourceCulture); }
         }
@@ -256,6 +252,14 @@ namespace Velrovo.IXNERO.UI.Properties {
     
         public static string ResetForward {
             get { return ResourceManager.GetString("ResetForward", resourceCulture); }
+        }
+    
+        public static string BringToView {
+            get { return ResourceManager.GetString("BringToView", resourceCulture); }
+        }
+    
+        public static string CallHistory {
+            get { return ResourceManager.GetString("CallHistory", resourceCulture); }
         }
     }
 }

@@ -11,11 +11,12 @@ using static Velrovo.IXNERO.Resources.Const;
 namespace Velrovo.IXNERO.UI.ViewModels;
 
 /// <summary>
-/// The settings of this computer the settings window shows besides the user's: audio devices and
-/// boosts, echo cancellation, the region numbers are read in, chat and the hotkeys (switching one
-/// on or off loads the global hotkeys again). Each is read from and written to Settings.Instance.
+/// The settings of this computer the settings window shows besides the user's: audio devices, echo
+/// cancellation, the region numbers are read in and the hotkeys (switching one on or off loads
+/// the global hotkeys again). Each is read from and written to Settings.Instance; the ring device
+/// is put in place by the business layer when a call rings.
 /// </summary>
-public class LocalSettingsViewModel : BindableBase
+public class LocalSettingsViewModel(IUserSettings userSettings) : BindableBase
 {
     private static Settings Store => Settings.Instance;
 
@@ -37,9 +38,6 @@ public class LocalSettingsViewModel : BindableBase
     public bool UseDialClipboard { get => Get(SettingNames.USE_DIALCLIPBOARD, true); set => Set(SettingNames.USE_DIALCLIPBOARD, value, nameof(UseDialClipboard), true); }
     public bool UseHold { get => Get(SettingNames.USE_HOLD, true); set => Set(SettingNames.USE_HOLD, value, nameof(UseHold), true); }
     public bool BringToFrontOnHotkey { get => Get(SettingNames.BRINGTOFRONTONHOTKEY, false); set => Set(SettingNames.BRINGTOFRONTONHOTKEY, value, nameof(BringToFrontOnHotkey)); }
-    public bool OpenWhenNewChat { get => Get(SettingNames.OPEN_WHEN_NEW_CHAT, false); set => Set(SettingNames.OPEN_WHEN_NEW_CHAT, value, nameof(OpenWhenNewChat)); }
-    public bool MicrophoneBoost { get => Get(SettingNames.IS_MICROPHONEBOOST_ENABLED, DefaultSettingValues.IS_MICROPHONEBOOST_ENABLED_DEFAULT); set => Set(SettingNames.IS_MICROPHONEBOOST_ENABLED, value, nameof(MicrophoneBoost)); }
-    public bool SpeakerBoost { get => Get(SettingNames.IS_SPEAKERBOOST_ENABLED, DefaultSettingValues.IS_SPEAKERBOOST_ENABLED_DEFAULT); set => Set(SettingNames.IS_SPEAKERBOOST_ENABLED, value, nameof(SpeakerBoost)); }
 
     public int EcTailLength
     {
@@ -47,10 +45,7 @@ public class LocalSettingsViewModel : BindableBase
         set
         {
             Set(SettingNames.EC_TAIL_LENGTH, value, nameof(EcTailLength));
-            if (SIP.Available)
-            {
-                SIP.AudioDeviceManager.EcTailLength = value;
-            }
+            AudioDeviceManager.Instance.ApplyMicrophoneAndEcho();
         }
     }
 
@@ -63,7 +58,7 @@ public class LocalSettingsViewModel : BindableBase
 
     public string Country
     {
-        get => Store.GetString(SettingNames.DEFAULT_CULTURE_INFO, new RegionInfo(CultureInfo.CurrentCulture.Name).TwoLetterISORegionName);
+        get => userSettings.DefaultCultureInfo;
         set
         {
             Set(SettingNames.DEFAULT_CULTURE_INFO, value, nameof(Country));
@@ -80,11 +75,7 @@ public class LocalSettingsViewModel : BindableBase
         set
         {
             Set(SettingNames.DEFAULT_MICROPHONE_DEVICE_NAME, value, nameof(Microphone));
-            var device = SIP.Available ? SIP.AudioDeviceManager.MicrophoneDevices.FirstOrDefault(d => d.Name == value) : null;
-            if (device != null)
-            {
-                SIP.AudioDeviceManager.DefaultMicrophoneDevice = device;
-            }
+            AudioDeviceManager.Instance.ApplyMicrophoneAndEcho();
         }
     }
 
@@ -99,18 +90,4 @@ public class LocalSettingsViewModel : BindableBase
     }
 
     public string RingDevice { get => Store.GetString(SettingNames.DEFAULT_RING_DEVICE_NAME, ""); set => Set(SettingNames.DEFAULT_RING_DEVICE_NAME, value, nameof(RingDevice)); }
-
-    public string ExtraRingDevice
-    {
-        get => Store.GetString(SettingNames.DEFAULT_EXTRA_SPEAKER_DEVICE_NAME, "");
-        set
-        {
-            Set(SettingNames.DEFAULT_EXTRA_SPEAKER_DEVICE_NAME, value, nameof(ExtraRingDevice));
-            var device = SIP.Available ? SIP.AudioDeviceManager.SpeakerDevices.FirstOrDefault(d => d.Name == value) : null;
-            if (device != null)
-            {
-                SIP.AudioDeviceManager.DefaultExtraSpeakerDevice = device;
-            }
-        }
-    }
 }

@@ -45,7 +45,7 @@ public class MenuViewModel : BindableBase
         this.identity = identity;
         SettingsCommand = new RelayCommand(() => OpenSettingsRequest?.Invoke(this, EventArgs.Empty));
         StatusTextCommand = new RelayCommand(OpenStatusText, () => identity.IsLoggedIn);
-        DndOffCommand = new RelayCommand(() => identity.DndHandling.SetPersonDnd(false, "", null), () => identity.IsLoggedIn);
+        DndOffCommand = new RelayCommand(() => identity.DndHandling?.SetPersonDnd(false, "", null), () => identity.IsLoggedIn && identity.DndHandling != null);
         SetForwardCommand = new RelayCommand(() => OpenSetForward(""), CanForward);
         ResetForwardCommand = new RelayCommand(() => identity.SetForward.ResetForward(), CanForward);
         LicenseCommand = new RelayCommand(OpenLicense);
@@ -86,7 +86,7 @@ public class MenuViewModel : BindableBase
             if (!viewModel.Aborted)
             {
                 Log.Info("Setting DND with status text.", tag: Tag.UI);
-                identity.DndHandling.SetPersonDnd(true, viewModel.StatusText, null);
+                identity.DndHandling?.SetPersonDnd(true, viewModel.StatusText, null);
             }
         };
         statusTextWindow.Show();

@@ -26,7 +26,6 @@ public class MyStateViewModel : BindableBase, IMyStateViewModel
     private readonly Action openStatusText;
     private bool isApiOnline;
     private bool hasTeams;
-    private string profileName = "";
     private string dialoutRouteName = "";
 
     public MyStateViewModel(IDndHandling dndHandling, IRouteHandling routeHandling, IProfileHandling profileHandling, IPresenceService presenceService,
@@ -48,7 +47,6 @@ public class MyStateViewModel : BindableBase, IMyStateViewModel
         dndHandling.DndHandlingReady += (s, e) => { isApiOnline = true; Refresh(); };
         dndHandling.RoutePresenceChanged += (s, e) => Refresh();
         routeHandling.RoutesChanged += (s, e) => Refresh();
-        profileHandling.ProfilesChanged += (s, e) => Refresh();
         presenceService.PresenceChanged += (s, e) => Refresh();
         presenceService.StatusMessageChanged += (s, e) => Refresh();
         if (myself.CrownId is long id)
@@ -76,7 +74,10 @@ public class MyStateViewModel : BindableBase, IMyStateViewModel
 
     public DndState RouteDndState => Routes().Any(r => dndHandling.IsRouteDnd(r.Value.Id)) ? DndState.PersonDnd : DndState.NoDnd;
     public string RouteDndStateName => RouteDndState.ToString();
-    public string ProfileName => profileName;
+    /// <summary>
+    /// The profile last picked here or in the operator screen's profile list.
+    /// </summary>
+    public string ProfileName { get; set; } = "";
     public string DialoutRouteName => dialoutRouteName;
     public bool IsAPIOnline => isApiOnline;
     public bool HasProfiles => profileHandling.GetProfiles()?.Any() == true;
@@ -170,10 +171,10 @@ public class MyStateViewModel : BindableBase, IMyStateViewModel
 
     private void ShowProfileSelection()
     {
-        Show(profileHandling.GetProfiles().Select(p => (p.Id, p.Name, p.Name == profileName, (Action)(() =>
+        Show(profileHandling.GetProfiles().Select(p => (p.Id, p.Name, p.Name == ProfileName, (Action)(() =>
         {
             profileHandling.SetProfile(p.Id);
-            profileName = p.Name;
+            ProfileName = p.Name;
         }))).ToList());
     }
 }

@@ -18,31 +18,21 @@ namespace Velrovo.IXNERO.UI.ViewModels;
 /// The operator screen: team and contacts, ringing and active calls, call history with its filter,
 /// call centre, call notes, after-call time, own state with its selection list, profiles,
 /// voicemails and the menu. The services of a login exist only once the identity logged in, so
-/// the parts that need them are built (again) at every successful login, from the identity's
-/// services where the arguments given at creation were not there yet.
+/// the parts that need them are built (again) at every successful login from the identity's
+/// services; the constructor's arguments for those services are not used.
 /// </summary>
 public class OperatorViewModel : BindableBase, IDisposable
 {
     private readonly Identity identity;
     private readonly ICallService callService;
-    private readonly IEnvironmentManager environmentManager;
-    private readonly ITeamService teamService;
-    private readonly IPresenceService presenceService;
-    private readonly ICallHistory callHistory;
     private readonly ICallNotesManager callNotesManager;
-    private readonly IActiveCallManager activeCallManager;
-    private readonly IDndHandling dndHandling;
-    private readonly IDndHandling pickupHandling;
-    private readonly IRouteHandling routeHandling;
     private readonly ISearchManager searchManager;
-    private readonly ICallCenterTeams callCenterTeams;
     private readonly IVoiceMails voiceMails;
     private readonly IProfileHandling profileHandling;
     private readonly IUserSettings userSettings;
     private readonly IMyselfPerson myself;
     private readonly ICrmService crmService;
     private readonly IThirdPartyConnector thirdPartyConnector;
-    private readonly ISetForward setForward;
     private readonly object callHistoryLock = new();
     private SettingsViewModel settingsViewModel;
     private bool allCalls = true;
@@ -62,24 +52,14 @@ public class OperatorViewModel : BindableBase, IDisposable
     {
         this.identity = identity;
         this.callService = callService;
-        this.environmentManager = environmentManager;
-        this.teamService = teamService;
-        this.presenceService = presenceService;
-        this.callHistory = callHistory;
         this.callNotesManager = callNotesManager;
-        this.activeCallManager = activeCallManager;
-        this.dndHandling = dndHandling;
-        this.pickupHandling = pickupHandling;
-        this.routeHandling = routeHandling;
         this.searchManager = searchManager;
-        this.callCenterTeams = callCenterTeams;
         this.voiceMails = voiceMails;
         this.profileHandling = profileHandling;
         this.userSettings = userSettings;
         this.myself = myself;
         this.crmService = crmService;
         this.thirdPartyConnector = thirdPartyConnector;
-        this.setForward = setForward;
 
         BindingOperations.EnableCollectionSynchronization(CallHistory, callHistoryLock);
         MenuViewModel = new MenuViewModel(identity);
@@ -90,6 +70,7 @@ public class OperatorViewModel : BindableBase, IDisposable
         ShowPersonalCallsCommand = new RelayCommand(() => SwitchCallHistory(true, true));
 
         identity.LoginFinished += Identity_LoginFinished;
+        identity.ProfilesChanged += Identity_ProfilesChanged;
         identity.PropertyChanged += (s, e) =>
         {
             if (e.PropertyName == nameof(Identity.IsConnecting))
@@ -105,7 +86,7 @@ public class OperatorViewModel : BindableBase, IDisposable
 
     public Identity Identity => identity;
     public MenuViewModel MenuViewModel { get; }
-    public SettingsViewModel SettingsViewModel => settingsViewModel ??= new SettingsViewModel(userSettings ?? identity.UserSettings, (IApplication)Application.Current, null);
+    public SettingsViewModel SettingsViewModel => settingsViewModel ??= new SettingsViewModel(userSettings, (IApplication)Application.Current, null);
     public IWindowControl WindowControl { get; }
     public PhoneCallsViewModel Calls { get; }
     public IAvatarCache<string> AvatarCache { get; } = new AvatarCache<string>();
@@ -141,17 +122,29 @@ public class OperatorViewModel : BindableBase, IDisposable
     }
 
     /// <summary>
+    /// The identity's profiles live across logins, so they are followed once, not per login.
+    /// </summary>
+    private void Identity_ProfilesChanged(object sender, EventArgs e)
+    {
+        Application.Current?.Dispatcher.BeginInvoke(new Action(() =>
+        {
+            FillProfiles();
+            MyState?.Refresh();
+        }));
+    }
+
+    /// <summary>
     /// Builds the parts over the services of the current login.
     /// </summary>
     private void Connect()
     {
-        var team = identity.TeamService ?? teamService;
-        var presence = identity.PresenceService ?? presenceService;
-        var dnd = identity.DndHandling ?? dndHandling;
-        var routes = identity.RoutesManager ?? routeHandling;
-        var teams = identity.CallCenterTeams ?? callCenterTeams;
-        var history = identity.CallHistory ?? callHistory;
-        var activeCalls = identity.ActiveCallManager ?? activeCallManager;
+        var team = identity.TeamService;
+        var presence = identity.PresenceService;
+        var dnd = identity.DndHandling;
+        var routes = identity.RoutesManager;
+        var teams = identity.CallCenterTeams;
+        var history = identity.CallHistory;
+        var activeCalls = identity.ActiveCallManager;
         if (team == null || presence == null || dnd == null || routes == null || teams == null || history == null || activeCalls == null)
         {
             // Logged in without the phone-system server's services (the server was not reached).
@@ -159,7 +152,7 @@ public class OperatorViewModel : BindableBase, IDisposable
             return;
         }
 
-        Team = new OperatorTeamViewModel(team, AvatarCache, presence, callService, searchManager, myself, WindowControl, identity.EnvironmentManager ?? environmentManager, crmService);
+        Team = new OperatorTeamViewModel(team, AvatarCache, presence, callService, searchManager, myself, WindowControl, identity.EnvironmentManager, crmService);
         Team.DrawTeamviewFromCache();
         MyState = new MyStateViewModel(dnd, routes, profileHandling, presence, myself, Selection, MenuViewModel.OpenStatusText) { HasTeams = teams.Teamlist.Count > 0 };
         CallCenter = new OperatorCallCenterViewModel(teams);
@@ -169,34 +162,37 @@ public class OperatorViewModel : BindableBase, IDisposable
         teams.TeamsChanged += (s, e) => MyState.HasTeams = teams.Teamlist.Count > 0;
         history.CallHistoryChanged += (s, e) => FillCallHistory(e.ItemList, e.Flags);
         FillCallHistory(history.GetCallHistory(), 0);
-        profileHandling.ProfilesChanged += (s, e) => Application.Current?.Dispatcher.BeginInvoke(new Action(FillProfiles));
         FillProfiles();
         OnPropertyChanged(null);
-        if (!string.IsNullOrEmpty(App.CallToNumber))
-        {
-            // Started with callto:/tel:, the number is dialled once logged in.
-            var number = App.CallToNumber;
-            App.CallToNumber = "";
-            System.Threading.Tasks.Task.Run(() => callService.InitiateCall(number));
-        }
+        App.DialCallToNumber(callService);
     }
 
     private void FillCallHistory(IEnumerable<ICallHistoryEntry> entries, int flags)
     {
-        lock (callHistoryLock)
+        FillCallHistory(CallHistory, callHistoryLock, entries, flags, entry => new OperatorCallHistoryItemViewModel(entry, callService, thirdPartyConnector));
+    }
+
+    /// <summary>
+    /// Puts the entries of a call-history change into a list, under the list's lock: flags 0
+    /// (the whole history) replaces the list, other flags put the new entries at its top in their
+    /// order.
+    /// </summary>
+    internal static void FillCallHistory<T>(IList<T> list, object listLock, IEnumerable<ICallHistoryEntry> entries, int flags, Func<ICallHistoryEntry, T> toItem)
+    {
+        lock (listLock)
         {
             if (flags == 0)
             {
-                CallHistory.Clear();
+                list.Clear();
             }
             int index = 0;
             foreach (var entry in entries ?? [])
             {
-                var item = new OperatorCallHistoryItemViewModel(entry, callService, thirdPartyConnector);
+                var item = toItem(entry);
                 if (flags == 0)
-                    CallHistory.Add(item);
+                    list.Add(item);
                 else
-                    CallHistory.Insert(index++, item);
+                    list.Insert(index++, item);
             }
         }
     }
@@ -210,6 +206,7 @@ public class OperatorViewModel : BindableBase, IDisposable
             item.SelectionChanged += (s, e) =>
             {
                 profileHandling.SetProfile(profile.Id);
+                MyState?.ProfileName = profile.Name;
                 MyState?.Refresh();
             };
             Profiles.Add(item);
@@ -237,5 +234,7 @@ public class OperatorViewModel : BindableBase, IDisposable
     public void Dispose()
     {
         identity.LoginFinished -= Identity_LoginFinished;
+        identity.ProfilesChanged -= Identity_ProfilesChanged;
+        Calls.Dispose();
     }
 }

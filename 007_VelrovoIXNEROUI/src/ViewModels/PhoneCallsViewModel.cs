@@ -5,6 +5,7 @@ using System.Windows;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.Platform.Logging;
+using Velrovo.Platform.WpfHotkey;
 using Velrovo.Platform.Toolbox;
 using Velrovo.UniConnect.Logging;
 using static Velrovo.IXNERO.Resources.Const;
@@ -72,14 +73,13 @@ public class PhoneCallsViewModel : BindableBase, IDisposable
     }
 
     /// <summary>
-    /// Runs what a global hotkey stands for; true when it was one of the call hotkeys or brings
-    /// the window to front.
+    /// Runs what a global hotkey stands for; after one of the call hotkeys the window comes to
+    /// front where the setting asks for it.
     /// </summary>
-    public bool HandleHotkey(string hotkey, Action bringToFront)
+    public void HandleHotkey(string hotkey, Action bringToFront)
     {
-        var settings = Settings.Instance;
         bool handled = true;
-        if (hotkey == settings.GetString(SettingNames.HOTKEY_ANSWER_HANGUP_AUDIO, HotKeys.HOTKEY_ANSWER_HANGUP_AUDIO_DEFAULT))
+        if (hotkey == HotkeyManager.HotkeyAnswerHangupAudio)
         {
             var ringing = RingingCalls.FirstOrDefault();
             if (ringing != null)
@@ -87,19 +87,15 @@ public class PhoneCallsViewModel : BindableBase, IDisposable
             else
                 ActiveCalls.FirstOrDefault()?.PhoneCall.Hangup();
         }
-        else if (hotkey == settings.GetString(SettingNames.HOTKEY_HANGUP_CALL, HotKeys.HOTKEY_HANGUP_CALL_DEFAULT))
+        else if (hotkey == HotkeyManager.HotkeyHangupCall)
         {
             identity.HangupAllCalls();
         }
-        else if (hotkey == settings.GetString(SettingNames.HOTKEY_DIAL_FROM_CLIPBOARD, HotKeys.HOTKEY_DIAL_FROM_CLIPBOARD_DEFAULT))
+        else if (hotkey == HotkeyManager.HotkeyDialFromClipboard)
         {
-            var number = PhoneNumberConverter.FormatNumberForCalling(Clipboard.GetText());
-            if (!string.IsNullOrEmpty(number))
-            {
-                identity.InitiateCall(number);
-            }
+            identity.InitiateCall(Clipboard.GetText());
         }
-        else if (hotkey == settings.GetString(SettingNames.HOTKEY_HOLD, HotKeys.HOTKEY_HOLD_DEFAULT))
+        else if (hotkey == HotkeyManager.HotkeyHold)
         {
             ActiveCalls.FirstOrDefault()?.ToggleHoldCommand.Execute(null);
         }
@@ -108,10 +104,9 @@ public class PhoneCallsViewModel : BindableBase, IDisposable
             handled = false;
         }
         Log.Debug($"Hotkey \"{hotkey}\": handled={handled};", tag: Tag.UI);
-        if (handled && settings.GetBool(SettingNames.BRINGTOFRONTONHOTKEY, false))
+        if (handled && Settings.Instance.GetBool(SettingNames.BRINGTOFRONTONHOTKEY, false))
         {
             bringToFront();
         }
-        return handled;
     }
 }

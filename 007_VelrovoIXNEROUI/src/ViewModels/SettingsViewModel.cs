@@ -43,7 +43,7 @@ namespace Velrovo.IXNERO.UI.ViewModels
         /// <summary>
         /// The settings of this computer (devices, hotkeys, region), shown beside the user's.
         /// </summary>
-        public LocalSettingsViewModel Local { get; } = new LocalSettingsViewModel();
+        public LocalSettingsViewModel Local { get; }
 
         public bool GeneralSettingsChecked
         {
@@ -243,6 +243,7 @@ namespace Velrovo.IXNERO.UI.ViewModels
         public SettingsViewModel(IUserSettings userSettings, IApplication application, string startUpExe)
         {
             UserSettings = userSettings;
+            Local = new LocalSettingsViewModel(userSettings);
             // The ringtone commands live on the settings object, so they are bound here before any
             // view uses them.
             UserSettings.SelectRingToneCommand = new RelayCommand(SelectRingtone);

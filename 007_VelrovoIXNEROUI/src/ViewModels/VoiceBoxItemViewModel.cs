@@ -11,14 +11,12 @@ using Velrovo.UniConnect.Logging;
 namespace Velrovo.IXNERO.UI.ViewModels;
 
 /// <summary>
-/// One voicemail: who left it and when; played on the ring device after it is downloaded, or
-/// deleted on the server.
+/// One voicemail: who left it and when; played after it is downloaded, or deleted on the server.
 /// </summary>
 public class VoiceBoxItemViewModel : BindableBase
 {
     private readonly ICallHistoryEntry entry;
     private readonly IVoiceMails voiceMails;
-    private readonly IUserSettings userSettings;
 
     /// <summary>
     /// The voicemail was deleted; the sender is this item.
@@ -35,7 +33,6 @@ public class VoiceBoxItemViewModel : BindableBase
     {
         this.entry = entry;
         this.voiceMails = voiceMails;
-        this.userSettings = userSettings;
         Person = new VoiceBoxPersonViewModel(entry.RemotePerson);
         PlayCommand = new RelayCommand(Play);
         DeleteCommand = new RelayCommand(Delete);
@@ -48,7 +45,6 @@ public class VoiceBoxItemViewModel : BindableBase
             try
             {
                 var file = voiceMails.DownloadVoiceMail(entry.VoiceBoxMessageId, entry.DeviceId);
-                AudioDeviceManager.Instance.DefaultSpeakerDeviceName = userSettings.DefaultRingDevice.Name;
                 Sounds.Instance.PlaySoundFile(file);
             }
             catch (Exception ex)

@@ -34,11 +34,11 @@ public class HotkeyManager
     /// </summary>
     public HotkeyWatcher HotkeyWatcher { get; private set; }
 
-    public string HotkeyResetWindowPositions => Settings.Instance.GetString(SettingNames.HOTKEY_RESET_WINDOW_POSITIONS, HotKeys.HOTKEY_RESET_WINDOW_POSITIONS_DEFAULT);
-    public string HotkeyAnswerHangupAudio => Settings.Instance.GetString(SettingNames.HOTKEY_ANSWER_HANGUP_AUDIO, HotKeys.HOTKEY_ANSWER_HANGUP_AUDIO_DEFAULT);
-    public string HotkeyHangupCall => Settings.Instance.GetString(SettingNames.HOTKEY_HANGUP_CALL, HotKeys.HOTKEY_HANGUP_CALL_DEFAULT);
-    public string HotkeyDialFromClipboard => Settings.Instance.GetString(SettingNames.HOTKEY_DIAL_FROM_CLIPBOARD, HotKeys.HOTKEY_DIAL_FROM_CLIPBOARD_DEFAULT);
-    public string HotkeyHold => Settings.Instance.GetString(SettingNames.HOTKEY_HOLD, HotKeys.HOTKEY_HOLD_DEFAULT);
+    public static string HotkeyResetWindowPositions => Settings.Instance.GetString(SettingNames.HOTKEY_RESET_WINDOW_POSITIONS, HotKeys.HOTKEY_RESET_WINDOW_POSITIONS_DEFAULT);
+    public static string HotkeyAnswerHangupAudio => Settings.Instance.GetString(SettingNames.HOTKEY_ANSWER_HANGUP_AUDIO, HotKeys.HOTKEY_ANSWER_HANGUP_AUDIO_DEFAULT);
+    public static string HotkeyHangupCall => Settings.Instance.GetString(SettingNames.HOTKEY_HANGUP_CALL, HotKeys.HOTKEY_HANGUP_CALL_DEFAULT);
+    public static string HotkeyDialFromClipboard => Settings.Instance.GetString(SettingNames.HOTKEY_DIAL_FROM_CLIPBOARD, HotKeys.HOTKEY_DIAL_FROM_CLIPBOARD_DEFAULT);
+    public static string HotkeyHold => Settings.Instance.GetString(SettingNames.HOTKEY_HOLD, HotKeys.HOTKEY_HOLD_DEFAULT);
 
     /// <summary>
     /// Needs the window's handle, so it is called from SourceInitialized on. The watcher stops

@@ -10,7 +10,8 @@ namespace Velrovo.Platform.WpfHotkey;
 /// <summary>
 /// Global hotkeys of one window through the Windows API (RegisterHotKey, WM_HOTKEY on the window's
 /// message hook), and every key going down or up through a low-level keyboard hook, for the
-/// settings window to capture a new combination.
+/// settings window to capture a new combination; the keyboard hook is installed only while
+/// KeyPress has a listener.
 /// </summary>
 public sealed class HotkeyWatcher : IDisposable
 {
@@ -48,6 +49,7 @@ public sealed class HotkeyWatcher : IDisposable
     private readonly HashSet<Keys> held = new();
     private readonly LowLevelKeyboardProc keyboardProc;
     private IntPtr keyboardHook;
+    private EventHandler<KeyPressEventArgs> keyPress;
     private int nextId = 1;
 
     /// <summary>
@@ -56,9 +58,29 @@ public sealed class HotkeyWatcher : IDisposable
     public event EventHandler<HotkeyEventArgs> Hotkey;
 
     /// <summary>
-    /// Any key went down or up.
+    /// Any key went down or up. The first listener installs the system-wide keyboard hook, the
+    /// last one to leave removes it.
     /// </summary>
-    public event EventHandler<KeyPressEventArgs> KeyPress;
+    public event EventHandler<KeyPressEventArgs> KeyPress
+    {
+        add
+        {
+            keyPress += value;
+            if (keyPress != null && keyboardHook == IntPtr.Zero)
+            {
+                using var module = Process.GetCurrentProcess().MainModule;
+                keyboardHook = SetWindowsHookEx(WH_KEYBOARD_LL, keyboardProc, GetModuleHandle(module?.ModuleName), 0);
+            }
+        }
+        remove
+        {
+            keyPress -= value;
+            if (keyPress == null)
+            {
+                RemoveKeyboardHook();
+            }
+        }
+    }
 
     public HotkeyWatcher(IntPtr windowHandle)
     {
@@ -66,8 +88,6 @@ public sealed class HotkeyWatcher : IDisposable
         source = HwndSource.FromHwnd(windowHandle);
         source?.AddHook(WndProc);
         keyboardProc = KeyboardHook;
-        using var module = Process.GetCurrentProcess().MainModule;
-        keyboardHook = SetWindowsHookEx(WH_KEYBOARD_LL, keyboardProc, GetModuleHandle(module?.ModuleName), 0);
     }
 
     /// <summary>
@@ -138,7 +158,7 @@ public sealed class HotkeyWatcher : IDisposable
             // Auto-repeat of a held key is not a change.
             if ((down && held.Add(key)) || (up && held.Remove(key)))
             {
-                KeyPress?.Invoke(this, Current(down));
+                keyPress?.Invoke(this, Current(down));
             }
         }
         return CallNextHookEx(keyboardHook, nCode, wParam, lParam);
@@ -165,14 +185,24 @@ public sealed class HotkeyWatcher : IDisposable
         return new KeyPressEventArgs(key, shift, alt, control, win, keyDown);
     }
 
-    public void Dispose()
+    /// <summary>
+    /// Removes the keyboard hook; the keys it saw held are forgotten with it.
+    /// </summary>
+    private void RemoveKeyboardHook()
     {
-        UnregisterAll();
-        source?.RemoveHook(WndProc);
         if (keyboardHook != IntPtr.Zero)
         {
             UnhookWindowsHookEx(keyboardHook);
             keyboardHook = IntPtr.Zero;
         }
+        held.Clear();
+    }
+
+    public void Dispose()
+    {
+        UnregisterAll();
+        source?.RemoveHook(WndProc);
+        keyPress = null;
+        RemoveKeyboardHook();
     }
 }

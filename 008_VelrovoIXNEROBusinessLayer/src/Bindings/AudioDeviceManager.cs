@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using Velrovo.Platform.Logging;
+using Velrovo.UniConnect.Logging;
 using Velrovo.UniConnect.Pjsip;
 using Velrovo.UniConnect.Pjsip.Common;
 using static Velrovo.IXNERO.Resources.Const;
@@ -33,16 +35,45 @@ public class AudioDeviceManager
     }
 
     /// <summary>
-    /// Points the engine's extra speaker, which plays the ring tone, at the ring device stored in
-    /// the settings, where one is stored and present.
+    /// Points the engine's extra speaker, which plays the ring tone, at the user's ring device
+    /// (UserSettings.DefaultRingDevice), where one is chosen and present.
     /// </summary>
     internal void SelectRingDevice()
     {
-        var name = Settings.Instance.GetString(SettingNames.DEFAULT_RING_DEVICE_NAME, "");
+        var name = new UserSettings().DefaultRingDevice.Name;
         var device = string.IsNullOrEmpty(name) ? null : Devices?.SpeakerDevices.FirstOrDefault(d => d.Name == name);
         if (device != null && Devices.DefaultExtraSpeakerDevice != device)
         {
             Devices.DefaultExtraSpeakerDevice = device;
+        }
+    }
+
+    /// <summary>
+    /// Puts the microphone (where one is stored and present) and the echo canceller's tail length
+    /// stored in the settings in place in the engine: when the engine has started and when the
+    /// settings window changes them.
+    /// </summary>
+    public void ApplyMicrophoneAndEcho()
+    {
+        var devices = Devices;
+        if (devices == null)
+        {
+            return;
+        }
+        try
+        {
+            var name = Settings.Instance.GetString(SettingNames.DEFAULT_MICROPHONE_DEVICE_NAME, "");
+            var microphone = string.IsNullOrEmpty(name) ? null : devices.MicrophoneDevices.FirstOrDefault(d => d.Name == name);
+            if (microphone != null)
+            {
+                devices.DefaultMicrophoneDevice = microphone;
+            }
+            devices.EcTailLength = Settings.Instance.GetInt(SettingNames.EC_TAIL_LENGTH, DefaultSettingValues.EC_TAIL_LENGTH_DEFAULT);
+        }
+        catch (Exception ex)
+        {
+            // The engine keeps its own choice; a login goes on.
+            Log.Warn("The stored microphone and echo settings could not be applied.", tag: Tag.Audio, exception: ex);
         }
     }
 }
