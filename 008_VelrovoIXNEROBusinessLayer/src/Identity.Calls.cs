@@ -438,7 +438,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
 
     /// <summary>
     /// Wraps the engine's call once and resolves its number in the background; an incoming call
-    /// is announced once resolved, while it still rings.
+    /// is announced once resolved, unless it was answered or ended meanwhile.
     /// </summary>
     private PhoneCall Track(ISipCall call, string number, string crownCallId, bool announce = false)
     {
@@ -463,7 +463,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         Task.Run(() =>
         {
             phoneCall.RemotePerson = Resolve(number, crownCallId ?? call.CrownCallId);
-            if (announce && phoneCall.IsRinging)
+            if (announce && phoneCall.EstablishedTime == null && phoneCall.EndTime == null)
             {
                 IncomingCall?.Invoke(this, new ItemEventArgs<IPhoneCall>(phoneCall));
             }

@@ -6,6 +6,7 @@ using Backend.Tests.Connectors;
 using Backend.Tests.Crown;
 using Backend.Tests.Sip;
 using BackendContactService;
+using CloudServices;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.IXNERO.ChatBase;
@@ -294,7 +295,7 @@ public class CallsTests(CrownTrust trust) : IDisposable
     [Fact]
     public void A_record_opens_by_its_tag_a_chat_opens_and_the_screen_sharing_link_reaches_the_contacts_chat_core()
     {
-        _ = Cloud.Server;
+        using var cloud = new ZoomCloud();
         using var s = ClientSession.LoggedIn(trust, settings: new Dictionary<string, string>
         {
             ["UseZoom"] = "true", ["ZoomClientId"] = "zoom-app", ["ZoomClientSecret"] = "secret", ["ZoomRefreshToken"] = "rt-zoom",
@@ -304,8 +305,8 @@ public class CallsTests(CrownTrust trust) : IDisposable
         identity.OpenCrm("<crm>: https://crm.example.test/record/17");
         identity.OpenCrm("<Zoho>: https://zoho.example.test/contacts/4");
         identity.OpenCrm("<Mobimed>: file:///etc/passwd");
-        Until(() => Cloud.Opened.Contains("https://crm.example.test/record/17") && Cloud.Opened.Contains("https://zoho.example.test/contacts/4"), "records opened");
-        Assert.DoesNotContain(Cloud.Opened, o => o.StartsWith("file:"));
+        Until(() => cloud.Opened.Contains("https://crm.example.test/record/17") && cloud.Opened.Contains("https://zoho.example.test/contacts/4"), "records opened");
+        Assert.DoesNotContain(cloud.Opened, o => o.StartsWith("file:"));
 
         var opened = new BlockingCollection<string>();
         CoreBootstrapper.Container!.GetInstance<IEventAggregator>().GetEvent<OpenChatWindowRequested>().Subscribe(a => opened.Add(a.Id));
@@ -326,6 +327,54 @@ public class CallsTests(CrownTrust trust) : IDisposable
         ChatSessionInvitationEventArgs invitation = null;
         Until(() => { identity.InviteToScreenSharingSession("ben@localhost"); return invitations.TryTake(out invitation, 1000); }, "invitation");
         Assert.Equal(("anna@localhost", ChatInvitationState.Requested), (invitation.Id, invitation.InvitationState));
-        Assert.Equal((string)Cloud.Call(HttpMethod.Get, "https://zoom.us/v2/users/me/meetings")!["meetings"]!.AsArray().Last()!["join_url"], invitation.Url);
+        Assert.Equal(cloud.JoinUrl, invitation.Url);
+    }
+
+    /// <summary>
+    /// The meeting service's stand-in for one test, reached through the default proxies, with a
+    /// stand-in browser recording the addresses handed to the shell.
+    /// </summary>
+    private sealed class ZoomCloud : IDisposable
+    {
+        private readonly string folder = Directory.CreateTempSubdirectory("zoomcloud").FullName;
+        private readonly CloudServer server;
+        private readonly IWebProxy webProxy = WebRequest.DefaultWebProxy, httpProxy = HttpClient.DefaultProxy;
+        private readonly string path = Environment.GetEnvironmentVariable("PATH");
+
+        public ZoomCloud()
+        {
+            File.WriteAllText(Path.Combine(folder, "data.json"), """{"oauth":{"refreshTokens":["rt-zoom"],"codes":[],"accessTokens":["at-static"]},"zoom":{"meetings":[]}}""");
+            server = new CloudServer(Path.Combine(folder, "data.json"));
+            server.Start();
+            WebRequest.DefaultWebProxy = HttpClient.DefaultProxy = new WebProxy($"http://127.0.0.1:{server.Port}", true);
+            RootStore.Trust(server.Authority);
+            File.WriteAllText(Path.Combine(folder, "xdg-open"), $"#!/bin/sh\necho \"$1\" >> '{folder}/opened.txt'\n");
+            File.SetUnixFileMode(Path.Combine(folder, "xdg-open"), (UnixFileMode)0b111_101_101);
+            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+        }
+
+        public string[] Opened => File.Exists(Path.Combine(folder, "opened.txt")) ? File.ReadAllLines(Path.Combine(folder, "opened.txt")) : [];
+
+        /// <summary>The join address of the newest meeting.</summary>
+        public string JoinUrl
+        {
+            get
+            {
+                using var client = new HttpClient();
+                client.DefaultRequestHeaders.Authorization = new("Bearer", "at-static");
+                var meetings = System.Text.Json.Nodes.JsonNode.Parse(client.GetStringAsync("https://zoom.us/v2/users/me/meetings").Result)!["meetings"]!.AsArray();
+                return (string)meetings.Last()!["join_url"];
+            }
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+            WebRequest.DefaultWebProxy = webProxy;
+            HttpClient.DefaultProxy = httpProxy;
+            RootStore.Trust(server.Authority, false);
+            server.Dispose();
+            Directory.Delete(folder, true);
+        }
     }
 }

@@ -9,16 +9,18 @@ namespace Backend.Tests.Connectors;
 [CollectionDefinition("Connectors", DisableParallelization = true)]
 public class ConnectorsCollection : ICollectionFixture<CloudFixture> { }
 
-public sealed class CloudFixture
+public sealed class CloudFixture : IDisposable
 {
     public CloudFixture() => _ = Cloud.Server;
+
+    public void Dispose() => Cloud.Stop();
 }
 
 /// <summary>
 /// One stand-in of the outside services for the whole test run: settings-read URLs point at
 /// 127.0.0.1 directly; fixed host names reach it through the default proxies, with its test
 /// authority trusted in the user's root store. A stand-in browser (xdg-open on PATH) records the
-/// addresses the connectors hand to the shell. It stops when the test process ends.
+/// addresses the connectors hand to the shell.
 /// </summary>
 public static class Cloud
 {
@@ -57,11 +59,10 @@ public static class Cloud
         File.WriteAllText(Path.Combine(bin, "xdg-open"), $"#!/bin/sh\necho \"$1\" >> '{opened}'\n");
         File.SetUnixFileMode(Path.Combine(bin, "xdg-open"), (UnixFileMode)0b111_101_101);
         Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
-        AppDomain.CurrentDomain.ProcessExit += (_, _) => Stop();
         return server;
     }
 
-    private static void Stop()
+    public static void Stop()
     {
         Server.Dispose();
         RootStore.Trust(Server.Authority, false);
