@@ -24,7 +24,9 @@ public partial class ErrorLogForm : Window
 
     private void Send_Click(object sender, RoutedEventArgs e)
     {
-        new MailGenerator().GenerateErrorMail((IErrorLogProvider)DataContext, category, DescriptionBox.Text, callHistoryEntry, callHistoryEntry == null);
+        var generator = new MailGenerator();
+        generator.GetClientLog((IErrorLogProvider)DataContext);
+        generator.GenerateErrorMail((IErrorLogProvider)DataContext, category, DescriptionBox.Text, callHistoryEntry, callHistoryEntry == null);
         Close();
     }
 }

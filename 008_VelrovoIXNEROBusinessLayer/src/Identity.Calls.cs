@@ -601,7 +601,8 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     #region chat and screen sharing
 
     /// <summary>
-    /// Asks the chat windows to open the chat with the contact.
+    /// Asks the chat windows to open the chat with the contact, creating that chat first when there
+    /// is none.
     /// </summary>
     public void OpenChat(string jid)
     {
@@ -611,6 +612,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
             Log.Warn($"Chat can not be opened: jid=\"{jid}\";", tag: Tag.Chat);
             return;
         }
+        events.GetEvent<InsertChatToRepo>().Publish(new InsertChatToRepoArgs(jid));
         events.GetEvent<OpenChatWindowRequested>().Publish(new OpenChatWindowRequestedArgs(jid, TriggerSource.SelfInvokedAction));
     }
 

@@ -298,11 +298,8 @@ public partial class Identity : BindableBase, IDisposable, IErrorLogProvider, IM
         provisioning.HOTDESKINGID = HotDeskingId;
         provisioning.PERSONID = (int?)root.Element("personId");
         provisioning.MODIFIED = DateTime.UtcNow;
-        if (provisioning.PROVISIONINGID > 0)
-        {
-            provisioning.Update(AppDb.Instance.DB).SuccessOrThrow();
-        }
-        else
+        // A row deleted since (a reset before a link's login) is stored anew.
+        if (provisioning.PROVISIONINGID <= 0 || provisioning.Update(AppDb.Instance.DB).SuccessOrThrow().RowsAffected == 0)
         {
             provisioning.Insert(AppDb.Instance.DB).SuccessOrThrow();
         }

@@ -140,19 +140,27 @@ namespace Velrovo.UniConnect.SearchEngine
         /// <summary>
         /// The sender must be an engine registered through AddEngine; ReadyToSearch is raised once
         /// every registered engine has reported ready, and again on any later report once all are
-        /// ready.
+        /// ready. The report is taken off the engine's thread, as a running look-up holding the
+        /// engines may wait on that thread; an engine unloaded meanwhile is not added back.
         /// </summary>
         private void Engine_EngineReady(object? sender, EventArgs e)
         {
-            lock (searchEngines)
+            Task.Run(() =>
             {
-                searchEngines[(ISearchEngine)sender] = true;
-
-                if (searchEngines.All(s => s.Value))
+                lock (searchEngines)
                 {
-                    OnReadyToSearch(EventArgs.Empty);
+                    if (!searchEngines.ContainsKey((ISearchEngine)sender))
+                    {
+                        return;
+                    }
+                    searchEngines[(ISearchEngine)sender] = true;
+
+                    if (searchEngines.All(s => s.Value))
+                    {
+                        OnReadyToSearch(EventArgs.Empty);
+                    }
                 }
-            }
+            });
         }
 
         public void SetCountryCode(string twoLetterCountryCode)

@@ -125,11 +125,13 @@ public class CallsTests(CrownTrust trust) : IDisposable
     public void Incoming_call_rings_with_the_resolved_caller_is_answered_and_a_cancelled_one_is_stored_as_missed()
     {
         using var otto = new OutlookContact("Otto", "Normal", "+49 89 5550001");
+        using var cloud = new CloudStandIn("""{"oauth":{"refreshTokens":["rt-cockpit"],"codes":[],"accessTokens":[]},"cockpit":[{"numbers":["+49301234567"],"vorname":"Anna","nachname":"Berg","firma":"Berg GmbH"}]}""");
         var tone = Path.Combine(Path.GetTempPath(), "ring-" + Guid.NewGuid() + ".wav");
         File.WriteAllBytes(tone, SipCallTests.Wave(8000));
         using var s = ClientSession.Started(trust, sippAfterRegister: CallsAnna, settings: new Dictionary<string, string>
         {
-            ["SearchUseOutlook"] = "true", ["CustomRingrone"] = tone,
+            ["SearchUseOutlook"] = "true", ["CustomRingrone"] = tone, ["NVRequestUrl"] = cloud.Url + "/cockpit", ["NVTenantId"] = "t1",
+            ["NVClientId"] = "cockpit-app", ["NVScope"] = "api://cockpit/.default", ["NVRefreshToken"] = "rt-cockpit",
         });
         var identity = s.NewIdentity();
         var incoming = new BlockingCollection<IPhoneCall>();
@@ -138,6 +140,8 @@ public class CallsTests(CrownTrust trust) : IDisposable
         Sounds.Instance.SoundStarted += (_, e) => sounds.Enqueue("started " + e.Item);
         Sounds.Instance.SoundStopped += (_, _) => sounds.Enqueue("stopped");
         Assert.True(s.Login(identity, ClientSession.Password));
+        // Looked up at once, as a callto start dials then, before Cockpit's first token is there.
+        Assert.Equal("Berg GmbH", SearchManager.Instance.ResolveNumber("030 1234567", "callto", new Contact()).CompanyName);
 
         Assert.True(incoming.TryTake(out var call, 15000), "no incoming call");
         Assert.True(call.IsRinging);
@@ -184,10 +188,10 @@ public class CallsTests(CrownTrust trust) : IDisposable
         Assert.False(identity.HasConference);
         identity.StartConference();
         Assert.True(identity.HasConference);
-        identity.StopConference();
 
+        // The conference ends with its calls, so the next caller isn't refused.
         identity.HangupAllCalls();
-        Until(() => identity.PhoneCalls.Count == 0 && !identity.HasActiveCalls, "all hung up");
+        Until(() => identity.PhoneCalls.Count == 0 && !identity.HasActiveCalls && !identity.HasConference, "all hung up");
     }
 
     [Fact]
@@ -295,7 +299,7 @@ public class CallsTests(CrownTrust trust) : IDisposable
     [Fact]
     public void A_record_opens_by_its_tag_a_chat_opens_and_the_screen_sharing_link_reaches_the_contacts_chat_core()
     {
-        using var cloud = new ZoomCloud();
+        using var cloud = new CloudStandIn("""{"oauth":{"refreshTokens":["rt-zoom"],"codes":[],"accessTokens":["at-static"]},"zoom":{"meetings":[]}}""");
         using var s = ClientSession.LoggedIn(trust, settings: new Dictionary<string, string>
         {
             ["UseZoom"] = "true", ["ZoomClientId"] = "zoom-app", ["ZoomClientSecret"] = "secret", ["ZoomRefreshToken"] = "rt-zoom",
@@ -308,18 +312,25 @@ public class CallsTests(CrownTrust trust) : IDisposable
         Until(() => cloud.Opened.Contains("https://crm.example.test/record/17") && cloud.Opened.Contains("https://zoho.example.test/contacts/4"), "records opened");
         Assert.DoesNotContain(cloud.Opened, o => o.StartsWith("file:"));
 
-        var opened = new BlockingCollection<string>();
-        CoreBootstrapper.Container!.GetInstance<IEventAggregator>().GetEvent<OpenChatWindowRequested>().Subscribe(a => opened.Add(a.Id));
-        identity.OpenChat("ben@localhost");
-        Assert.True(opened.TryTake(out var chat, 5000));
-        Assert.Equal("ben@localhost", chat);
-
         // Ben's own chat core, as his client runs it.
         var events = new EventAggregator();
         var invitations = new BlockingCollection<ChatSessionInvitationEventArgs>();
+        var messages = new BlockingCollection<MessageReceivedByProtocolEventArgs>();
         events.GetEvent<ZoomInvitationByProtocol>().Subscribe(invitations.Add);
+        events.GetEvent<MessageReceivedByProtocol>().Subscribe(messages.Add);
         using var benChat = new XmppProtocol(new ChatRepository(Path.Combine(s.Prosody.Folder, "ben.db"), new DataCrypt()), events);
         benChat.Connect(new XmppProtocolConnectParameter(ProsodyServer.Host, s.Prosody.Port, "ben", ProsodyServer.Password, "desk", false));
+
+        var opened = new BlockingCollection<string>();
+        var client = CoreBootstrapper.Container!.GetInstance<IEventAggregator>();
+        client.GetEvent<OpenChatWindowRequested>().Subscribe(a => opened.Add(a.Id));
+        identity.OpenChat("ben@localhost");
+        Assert.True(opened.TryTake(out var chat, 5000));
+        Assert.Equal("ben@localhost", chat);
+        // The first message to a colleague who never wrote, as the chat window sends it.
+        client.GetEvent<SendNewMessage>().Publish(new SendNewMessageEventArgs("Hallo Ben", chat, [chat], "Ben Kraus"));
+        Assert.True(messages.TryTake(out var message, 5000), "no message");
+        Assert.Equal("Hallo Ben", message.Message.Body);
         Assert.Equal(ScreenSharingType.Zoom, identity.ScreenSharingMode);
         Assert.True(identity.EnvironmentManager.CanInviteScreenSharing("ben@localhost"));
 
@@ -331,19 +342,19 @@ public class CallsTests(CrownTrust trust) : IDisposable
     }
 
     /// <summary>
-    /// The meeting service's stand-in for one test, reached through the default proxies, with a
-    /// stand-in browser recording the addresses handed to the shell.
+    /// The outside services' stand-in with a test's own data, reached through the default proxies,
+    /// with a stand-in browser recording the addresses handed to the shell.
     /// </summary>
-    private sealed class ZoomCloud : IDisposable
+    private sealed class CloudStandIn : IDisposable
     {
         private readonly string folder = Directory.CreateTempSubdirectory("zoomcloud").FullName;
         private readonly CloudServer server;
         private readonly IWebProxy webProxy = WebRequest.DefaultWebProxy, httpProxy = HttpClient.DefaultProxy;
         private readonly string path = Environment.GetEnvironmentVariable("PATH");
 
-        public ZoomCloud()
+        public CloudStandIn(string data)
         {
-            File.WriteAllText(Path.Combine(folder, "data.json"), """{"oauth":{"refreshTokens":["rt-zoom"],"codes":[],"accessTokens":["at-static"]},"zoom":{"meetings":[]}}""");
+            File.WriteAllText(Path.Combine(folder, "data.json"), data);
             server = new CloudServer(Path.Combine(folder, "data.json"));
             server.Start();
             WebRequest.DefaultWebProxy = HttpClient.DefaultProxy = new WebProxy($"http://127.0.0.1:{server.Port}", true);
@@ -352,6 +363,8 @@ public class CallsTests(CrownTrust trust) : IDisposable
             File.SetUnixFileMode(Path.Combine(folder, "xdg-open"), (UnixFileMode)0b111_101_101);
             Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
         }
+
+        public string Url => $"http://127.0.0.1:{server.Port}";
 
         public string[] Opened => File.Exists(Path.Combine(folder, "opened.txt")) ? File.ReadAllLines(Path.Combine(folder, "opened.txt")) : [];
 

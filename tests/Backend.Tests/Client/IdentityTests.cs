@@ -45,22 +45,34 @@ public class IdentityTests(CrownTrust trust)
     }
 
     [Fact]
-    public void ProvisioningLinkLogsInWithItsTokenOnce_InvalidTokenFails()
+    public void ProvisioningLinkLogsInWithItsTokenOnce_AfterAnInvalidOneThePreviousAccountLogsInAgain()
     {
-        using var s = ClientSession.Started(trust);
-        var url = $"uniconnects://{s.Server}/desk-7?anna&Token=link-anna-1&DeviceType=Velrovo MF-WIN";
+        using var s = ClientSession.LoggedIn(trust);
+        var previous = s.Identity;
+        var url = $"uniconnects://{s.Server}/desk-7?user=anna&Token=link-anna-1&DeviceType=Velrovo MF-WIN";
         Assert.False(CommunicationControl.LinkAlreadyUsed(url));
-        Assert.False(s.Login(s.NewIdentity(), "link-unknown"));
 
         // As App.HandleStartup does for an unused link.
-        var identity = s.NewIdentity();
-        identity.IsConnecting = true;
-        identity.ResetProvisioning();
-        DBCleaner.Instance.ResetAll();
-        identity.LoginFinished += (_, e) => { if (e.Success) CommunicationControl.MarkLinkAsClicked(url); };
-        Assert.True(s.Login(identity, "link-anna-1"));
+        Identity Link()
+        {
+            var identity = s.NewIdentity();
+            identity.IsConnecting = true;
+            identity.ResetProvisioning();
+            DBCleaner.Instance.ResetAll();
+            identity.LoginFinished += (_, e) => { if (e.Success) CommunicationControl.MarkLinkAsClicked(url); };
+            return identity;
+        }
+        Assert.False(s.Login(Link(), "link-unknown"));
+        // OK on the invalid-link prompt reopens the previous account's window, which logs in there.
+        Assert.True(s.Login(previous, ClientSession.Password));
+        var stored = Assert.Single(Provisionings);
+        Assert.All(AccountRows, a => Assert.Equal(stored.PROVISIONINGID, a.PROVISIONINGID));
+        Assert.Equal(3, AccountRows.Count());
+
+        var linked = Link();
+        Assert.True(s.Login(linked, "link-anna-1"));
         Assert.True(CommunicationControl.LinkAlreadyUsed(url));
-        Assert.Same(identity, Identity.ProvisionedIdentity);
+        Assert.Same(linked, Identity.ProvisionedIdentity);
     }
 
     [Fact]

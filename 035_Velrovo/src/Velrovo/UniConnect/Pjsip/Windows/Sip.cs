@@ -300,6 +300,8 @@ public class Sip : ISip
             {
                 return;
             }
+            // The conference ends with its last call.
+            IsConferenceActive = conferenceCalls.Count > 0;
             var media = leaving.FindAudioMedia();
             if (media == null)
             {
