@@ -23,8 +23,8 @@ namespace Velrovo.IXNERO.UI;
 /// What a main window (identity window or operator screen) joins to its identity beyond its own
 /// views: the ringing screen for every call that rings in, the chat windows (014's UI over the
 /// chat core) from when the chat account is first online, and the controls' static events (call,
-/// chat, forwarding, notes, favourites, connectors), which act on the identity of the main window
-/// created last.
+/// chat, forwarding, notes, favourites, connectors, Outlook contacts), which act on the identity of
+/// the main window created last.
 /// </summary>
 public sealed class ClientJoins : IDisposable
 {
@@ -52,6 +52,7 @@ public sealed class ClientJoins : IDisposable
         CallHistoryContact.SendNotesClick += (s, e) => current?.OpenCallNotes(e.Item);
         CallHistoryContact.ManualFavouriteClicked += (s, e) => current?.OpenManualFavourite(e.Item);
         CallHistoryContact.SetForwardClicked += (s, e) => current?.menu.OpenSetForward(e.Item);
+        CallHistoryContact.CreateOutlookContactClicked += (s, e) => current?.identity.CreateOutlookContact(e.Item.DataContext as IPerson);
         SearchResultItem.CallClicked += (s, e) => current?.Call(e.Item.DataContext as IPerson, false);
         SearchResultItem.VideoClicked += (s, e) => current?.Call(e.Item.DataContext as IPerson, true);
         SearchResultItem.ChatClicked += (s, e) => current?.Chat(e.Item.DataContext as IPerson);
@@ -210,7 +211,9 @@ public sealed class ClientJoins : IDisposable
             core.GetInstance<IDataCrypt>(),
             core.GetInstance<IMessageMapper>(),
             CoreBootstrapper.ExternalDelegates,
-            owner);
+            // An element of its own: it hosts the chat overview's view model and gives the chat
+            // windows this UI thread; the main window keeps its DataContext.
+            new FrameworkElement());
     }
 
     #endregion

@@ -180,6 +180,7 @@ public partial class IdentityWindow : PositionSaverWindow
         {
             CallCenter.FillSelection(identity);
             identity.CallCenterTeams.TeamsChanged += (s, e) => SafeInvoke.InvokeMethod(() => CallCenter.FillSelection(identity), this);
+            identity.CallCenterTeams.TeamBookStateChanged += (s, e) => SafeInvoke.InvokeMethod(() => CallCenter.FillSelection(identity), this);
         }
         if (identity.TeamService != null && identity.PresenceService != null)
         {

@@ -35,8 +35,9 @@ public static partial class CommunicationControl
     public static DateTime StartingTimeStamp { get; private set; } = DateTime.Now;
 
     /// <summary>
-    /// Raised when the business layer has started, so a window kept for a message before the start
-    /// can close.
+    /// Raised once the start has gone on to open the client's first window (through the starting
+    /// thread's queue), so a window kept for a message before the start can close without ending
+    /// the app.
     /// </summary>
     public static event EventHandler CloseDummyWindow;
 
@@ -60,7 +61,7 @@ public static partial class CommunicationControl
         AddEnabledSearchEngines();
         StartCallToPipe();
         ReportStartToLauncher();
-        CloseDummyWindow?.Invoke(null, EventArgs.Empty);
+        (SynchronizationContext.Current ?? new SynchronizationContext()).Post(_ => CloseDummyWindow?.Invoke(null, EventArgs.Empty), null);
     }
 
     public static void StopBusinessLayer()

@@ -17,6 +17,7 @@ using Velrovo.UniConnect.Logging;
 using Velrovo.UniConnect.Pjsip;
 using Velrovo.UniConnect.Pjsip.Common;
 using Velrovo.UniConnect.SearchEngine;
+using Velrovo.UniConnect.SearchEngine.OutlookEngine;
 using Velrovo.UniConnect.Zoom;
 using static Velrovo.IXNERO.Resources.Const;
 
@@ -737,6 +738,31 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
         {
             Log.Error($"Error opening the record: tag=\"{crmTag}\";", tag: Tag.Crm, exception: ex);
         }
+    }
+
+    /// <summary>
+    /// Adds the contact to Outlook through the search's Outlook engine. Outlook shows the new
+    /// contact until the user closes it, so this runs in the background.
+    /// </summary>
+    public void CreateOutlookContact(IPerson person)
+    {
+        var outlook = CommunicationControl.GetEngine<OutlookEngine>();
+        if (outlook == null || person is not SearchResult contact)
+        {
+            Log.Warn("Outlook contact not created: the search does not use Outlook.", tag: Tag.SearchEngine);
+            return;
+        }
+        Task.Run(() =>
+        {
+            try
+            {
+                outlook.CreateContact(contact);
+            }
+            catch (Exception ex)
+            {
+                Log.Error("Error creating the Outlook contact.", tag: Tag.SearchEngine, exception: ex);
+            }
+        });
     }
 
     /// <summary>

@@ -70,6 +70,11 @@ public partial class Identity : ICallNotesManager, IVoiceMails, IProfileHandling
     public bool HasNumberRecording(string phoneNumber) => crownRoutes?.HasNumberRecording(phoneNumber) ?? false;
 
     /// <summary>
+    /// The person's own phone devices, of which CTI mode uses the one CTI_DEVICEID names.
+    /// </summary>
+    public List<Velrovo.UniConnect.Crown.ApiObjects.Device> OwnDevices => crownLists?.OwnDevices ?? [];
+
+    /// <summary>
     /// Stores a call the app made or took in the call history (for the calls side). The server's
     /// record of the call replaces it once the server lists it.
     /// </summary>

@@ -187,7 +187,7 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
             accessToken = response.AccessToken;
 
             OnRefreshTokenChanged(refreshToken);
-            waitForToken.Set();
+            ReleaseTokenWaits();
         }
         else
         {
@@ -204,9 +204,19 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
             {
                 // Waiting requests are released to finish with the empty token; on 400 or 401 they
                 // stay blocked until the user logs in.
-                waitForToken.Set();
+                ReleaseTokenWaits();
             }
         }
+    }
+
+    /// <summary>
+    /// A token response arriving after Dispose finds the event gone, so it releases nothing.
+    /// </summary>
+    private void ReleaseTokenWaits()
+    {
+        lock (disposeLock)
+            if (!disposedValue)
+                waitForToken.Set();
     }
 
     private void PerformGetRequest(string endpoint, Action<XmlResult> finishCallback)

@@ -261,5 +261,25 @@ namespace Velrovo.IXNERO.UI.Properties {
         public static string CallHistory {
             get { return ResourceManager.GetString("CallHistory", resourceCulture); }
         }
+    
+        public static string AfterCallTime {
+            get { return ResourceManager.GetString("AfterCallTime", resourceCulture); }
+        }
+    
+        public static string SetAfterCallTime {
+            get { return ResourceManager.GetString("SetAfterCallTime", resourceCulture); }
+        }
+    
+        public static string Stop {
+            get { return ResourceManager.GetString("Stop", resourceCulture); }
+        }
+    
+        public static string TeamSelection {
+            get { return ResourceManager.GetString("TeamSelection", resourceCulture); }
+        }
+    
+        public static string VideoCall {
+            get { return ResourceManager.GetString("VideoCall", resourceCulture); }
+        }
     }
 }

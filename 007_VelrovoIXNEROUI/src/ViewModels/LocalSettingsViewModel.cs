@@ -12,7 +12,7 @@ namespace Velrovo.IXNERO.UI.ViewModels;
 
 /// <summary>
 /// The settings of this computer the settings window shows besides the user's: audio devices, echo
-/// cancellation, the region numbers are read in and the hotkeys (switching one on or off loads
+/// cancellation, the region numbers are read in, the CTI device and the hotkeys (switching one on or off loads
 /// the global hotkeys again). Each is read from and written to Settings.Instance; the ring device
 /// is put in place by the business layer when a call rings.
 /// </summary>
@@ -88,6 +88,13 @@ public class LocalSettingsViewModel(IUserSettings userSettings) : BindableBase
             OnPropertyChanged(nameof(Speaker));
         }
     }
+
+    /// <summary>
+    /// The user's own phone devices, by name; CTI mode uses the chosen one from the next login.
+    /// </summary>
+    public List<Velrovo.UniConnect.Crown.ApiObjects.Device> CtiDevices => Identity.ProvisionedIdentity?.OwnDevices ?? [];
+
+    public long CtiDeviceId { get => Store.GetLong(SettingNames.Cti.CTI_DEVICEID, 0); set => Set(SettingNames.Cti.CTI_DEVICEID, value, nameof(CtiDeviceId)); }
 
     public string RingDevice { get => Store.GetString(SettingNames.DEFAULT_RING_DEVICE_NAME, ""); set => Set(SettingNames.DEFAULT_RING_DEVICE_NAME, value, nameof(RingDevice)); }
 }

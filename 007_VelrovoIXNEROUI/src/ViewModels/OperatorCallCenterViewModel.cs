@@ -31,6 +31,8 @@ namespace Velrovo.IXNERO.UI.ViewModels
             bookOutAll = new OperatorCallCenterItemViewModel(-1L, Properties.Resources.BookOutAll, callCenterTeams);
             callCenterTeams.TeamsChanged += CallCenterTeams_TeamsChanged;
             callCenterTeams.TeamBookStateChanged += CallCenterTeams_TeamBookStateChanged;
+            // The teams read at login, before this view model was built.
+            CallCenterTeams_TeamsChanged(this, EventArgs.Empty);
         }
 
         /// <summary>

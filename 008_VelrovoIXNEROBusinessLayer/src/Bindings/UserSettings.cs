@@ -7,7 +7,7 @@ namespace Velrovo.IXNERO.BusinessLayer.Bindings;
 /// <summary>
 /// The settings the settings window shows, each over Settings.Instance and its setting name.
 /// </summary>
-public class UserSettings : IUserSettings
+public class UserSettings : BindableBase, IUserSettings
 {
     private static Settings Store => Settings.Instance;
 
@@ -52,7 +52,11 @@ public class UserSettings : IUserSettings
     public string CustomRingTone
     {
         get => Store.GetString(SettingNames.CUSTOM_RINGTONE, "");
-        set => Store.SetValue(SettingNames.CUSTOM_RINGTONE, value);
+        set
+        {
+            Store.SetValue(SettingNames.CUSTOM_RINGTONE, value);
+            OnPropertyChanged(nameof(RingTone));
+        }
     }
 
     /// <summary>

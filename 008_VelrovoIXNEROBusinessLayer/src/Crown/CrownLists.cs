@@ -68,7 +68,7 @@ public sealed class CrownLists : IDisposable
     {
         get
         {
-            var own = Devices?.Devices.Where(d => d.PersonId == PersonId && d.Type != ANSWERING_MACHINE_DEVICE_TYPE).ToList() ?? [];
+            var own = OwnDevices;
             long ctiDevice = Settings.Instance.GetLong(SettingNames.Cti.CTI_DEVICEID, 0);
             var device = own.FirstOrDefault(d => d.Id == ctiDevice)
                 ?? own.FirstOrDefault(d => d.SipAccount == sipUsername)
@@ -76,6 +76,11 @@ public sealed class CrownLists : IDisposable
             return device?.Id;
         }
     }
+
+    /// <summary>
+    /// The person's own phone devices, answering machines aside.
+    /// </summary>
+    public List<Device> OwnDevices => Devices?.Devices.Where(d => d.PersonId == PersonId && d.Type != ANSWERING_MACHINE_DEVICE_TYPE).ToList() ?? [];
 
     public bool IsAnsweringMachine(long deviceId) => Devices?.Devices.Any(d => d.Id == deviceId && d.Type == ANSWERING_MACHINE_DEVICE_TYPE) ?? false;
 

@@ -37,7 +37,8 @@ public sealed class ChatFixture : IDisposable
 
     public ChatFixture()
     {
-        var repository = new ChatRepository(Path.Combine(Server.Folder, "chat.db"), Crypt);
+        // The core is one per process and the client tests get this one: its database outlives the fixture.
+        var repository = new ChatRepository(Path.Combine(Backend.Tests.Data.TestConfigHome.Folder, "alice-chat.db"), Crypt);
         Repository = repository;
         CoreBootstrapper.Bootstrap(() => Events, () => new XmppProtocol(repository, Events), () => Crypt, () => repository,
             new XmppMessageMapper(Crypt));

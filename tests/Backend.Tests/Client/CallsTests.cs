@@ -287,6 +287,11 @@ public class CallsTests(CrownTrust trust) : IDisposable
             var byNumber = Assert.IsType<Contact>(SearchManager.Instance.ResolveNumber("202", "c-1", new Contact()));
             Assert.Equal(("Ben Kraus", 2L), (byNumber.DisplayName, byNumber.CrownId));
             Assert.Equal("Ottilie Quast", ((Contact)SearchManager.Instance.ResolveNumber("0221 5550777", "c-2", new Contact())).DisplayName);
+
+            // "Add to Outlook" on a call-history entry's contact.
+            s.Identity.CreateOutlookContact(new Contact { FirstName = "Rita", LastName = "Roth", CompanyName = "Roth AG", PhoneNumber = "+49 30 5550999" });
+            Until(() => Find("rita roth").Any(c => c.DisplayLine2 == "+49 30 5550999"), "contact created in Outlook");
+            new Outlook.Application().GetNamespace("MAPI").GetDefaultFolder(Outlook.OlDefaultFolders.olFolderContacts).Items.OfType<Outlook.ContactItem>().Single(c => c.LastName == "Roth").Delete();
         }
         finally
         {
