@@ -116,10 +116,6 @@ public sealed class ClientJoins : IDisposable
     /// </summary>
     private void OpenCallForward(IPhoneCall call)
     {
-        if (!identity.UserSettings.AllowRedirect)
-        {
-            return;
-        }
         var viewModel = new SetForwardViewModel(new CallForwarding(call));
         var window = new SetForwardWindow { DataContext = viewModel };
         viewModel.SaveForward += (s, e) => window.Close();
@@ -197,7 +193,7 @@ public sealed class ClientJoins : IDisposable
     private void StartChatWindows()
     {
         var core = CoreBootstrapper.Container;
-        if (disposed || core == null || UIBootstrapper.Container != null || !identity.UserSettings.IsChatEnabled)
+        if (disposed || core == null || UIBootstrapper.Container != null)
         {
             return;
         }
@@ -242,21 +238,9 @@ public sealed class ClientJoins : IDisposable
         }
     }
 
-    private void Chat(IPerson person)
-    {
-        if (identity.UserSettings.IsChatEnabled && !string.IsNullOrEmpty(person?.JID))
-        {
-            identity.OpenChat(person.JID);
-        }
-    }
+    private void Chat(IPerson person) => identity.OpenChat(person?.JID);
 
-    private void InviteScreenSharing(IPerson person)
-    {
-        if (!string.IsNullOrEmpty(person?.JID))
-        {
-            identity.InviteToScreenSharingSession(person.JID);
-        }
-    }
+    private void InviteScreenSharing(IPerson person) => identity.InviteToScreenSharingSession(person?.JID);
 
     private void ToggleCallReminder(IPerson person)
     {
@@ -280,10 +264,7 @@ public sealed class ClientJoins : IDisposable
         {
             return;
         }
-        if (tag == Strings.Zoho.ZOHO_TAG)
-            identity.OpenZoho(source);
-        else
-            identity.OpenCrm(source);
+        identity.OpenCrm(source);
     }
 
     private void OpenCallNotes(ICallHistoryEntry entry)

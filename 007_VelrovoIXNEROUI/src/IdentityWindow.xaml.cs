@@ -294,16 +294,6 @@ public partial class IdentityWindow : PositionSaverWindow
             groupControl.Header.Text = group.Key;
             foreach (var result in group)
             {
-                if (result is Contact contact && group.Key == nameof(TeamViewResolver))
-                {
-                    var member = identity.TeamService?.GetCurrentTeam().FindByMemberId(contact.Id);
-                    if (member?.PersonId is long personId && identity.PresenceService != null)
-                    {
-                        contact.CrownId = personId;
-                        contact.Presence = PersonDisplayViewModel.ToPresenceState(identity.PresenceService.GetPresenceStates(personId));
-                        contact.IsCallReminderSet = identity.HasCallReminder(personId);
-                    }
-                }
                 var item = new SearchResultItem(identity, windowControl) { DataContext = result };
                 item.SetFavoriteStates();
                 groupControl.Items.Children.Add(item);

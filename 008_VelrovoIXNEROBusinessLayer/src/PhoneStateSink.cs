@@ -46,9 +46,7 @@ internal sealed class PhoneStateSink : IPresenceSink, IDisposable
         last = presenceStates;
         var (skypePresence, availability, activity) = presenceStates switch
         {
-            _ when presenceStates.HasFlag(PresenceStates.Dnd) => (SkypePresence.DoNotDisturb, "DoNotDisturb", "DoNotDisturb"),
             _ when presenceStates.HasFlag(PresenceStates.OnThePhone) || presenceStates.HasFlag(PresenceStates.Ringing) => (SkypePresence.Busy, "Busy", "InACall"),
-            _ when presenceStates.HasFlag(PresenceStates.Away) => (SkypePresence.Away, "Away", "Away"),
             _ => (SkypePresence.Free, "Available", "Available"),
         };
         if (skype)

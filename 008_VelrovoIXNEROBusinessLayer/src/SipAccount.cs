@@ -20,8 +20,6 @@ public class SipAccount : AccountBase
     /// </summary>
     private const int REGISTRATION_TIMEOUT_MILLIS = 5000;
 
-    private static readonly string[] TransportNames = ["", "tcp", "udp", "tls"];
-
     public SipAccount(Identity identity, ACCOUNT account) : base(identity, account)
     {
     }
@@ -30,8 +28,6 @@ public class SipAccount : AccountBase
     /// The engine's account while logged in; its calls and call events are the identity's.
     /// </summary>
     public ISipAccount Sip { get; private set; }
-
-    public string PhoneNumber => DbAccount.PHONENUMBER;
 
     public string VoiceBoxNumber => DbAccount.VOICEBOXNUMBER;
 
@@ -55,7 +51,7 @@ public class SipAccount : AccountBase
             [AccountConfigParamName.Realm] = DbAccount.REALM,
             [AccountConfigParamName.Host] = DbAccount.SERVER,
             [AccountConfigParamName.Password] = DbAccount.PASSWORD,
-            [AccountConfigParamName.Transport] = TransportNames[DbAccount.TRANSPORT_TYPEID],
+            [AccountConfigParamName.Transport] = TRANSPORT_TYPE.SelectPrimary(AppDb.Instance.DB, DbAccount.TRANSPORT_TYPEID).NAME,
         };
         Identity.AddCallManager(accountParams);
         Log.Info($"Logging in SIP account: user=\"{DbAccount.USERNAME}\"; realm=\"{DbAccount.REALM}\"; mode={SIP.RuntimeMode};", tag: Tag.Connection);

@@ -42,10 +42,14 @@ public class XmppAccount : AccountBase
             return;
         }
         IsConnecting = true;
-        var crypt = new DataCrypt();
-        var events = new EventAggregator();
-        var repository = new ChatRepository(Path.Combine(FilesAndFolders.ROAMING_APP_ROOT_FOLDER_NAME, string.Format(FilesAndFolders.CHATDB_FILENAME, DbAccount.USERNAME)), crypt);
-        CoreBootstrapper.Bootstrap(() => events, () => new XmppProtocol(repository, events), () => crypt, () => repository, new XmppMessageMapper(crypt));
+        // The chat core is one per process: only the first login builds it.
+        if (CoreBootstrapper.Container == null)
+        {
+            var crypt = new DataCrypt();
+            var events = new EventAggregator();
+            var repository = new ChatRepository(Path.Combine(FilesAndFolders.ROAMING_APP_ROOT_FOLDER_NAME, string.Format(FilesAndFolders.CHATDB_FILENAME, DbAccount.USERNAME)), crypt);
+            CoreBootstrapper.Bootstrap(() => events, () => new XmppProtocol(repository, events), () => crypt, () => repository, new XmppMessageMapper(crypt));
+        }
         Chat = CoreBootstrapper.Container.GetInstance<IChatManageService>();
         Log.Info($"Logging in XMPP account: jid=\"{Jid}\"; port={DbAccount.PORT};", tag: Tag.Connection);
         Chat.Connect(new XmppProtocolConnectParameter(DbAccount.SERVER, DbAccount.PORT, DbAccount.USERNAME, DbAccount.PASSWORD, Resource, false));

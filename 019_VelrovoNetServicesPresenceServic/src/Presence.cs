@@ -20,11 +20,11 @@ namespace Velrovo.Net.Services.PresenceService
         GSM = 64,
         NoNetwork = 128,
         Active = 256,
-        InCall = 512,
+        InCall = OnThePhone,
         InMeeting = 1024,
         Focusing = 2048,
         Idle = 4096,
-        DoNotDisturb = 8192
+        DoNotDisturb = Dnd
     }
 
     public interface IPresenceSink

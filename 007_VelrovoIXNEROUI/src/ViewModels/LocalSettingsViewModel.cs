@@ -84,8 +84,8 @@ public class LocalSettingsViewModel(IUserSettings userSettings) : BindableBase
         get => Store.GetString(SettingNames.DEFAULT_SPEAKER_DEVICE_NAME, "");
         set
         {
+            Set(SettingNames.DEFAULT_SPEAKER_DEVICE_NAME, value, nameof(Speaker));
             AudioDeviceManager.Instance.DefaultSpeakerDeviceName = value;
-            OnPropertyChanged(nameof(Speaker));
         }
     }
 
@@ -96,5 +96,5 @@ public class LocalSettingsViewModel(IUserSettings userSettings) : BindableBase
 
     public long CtiDeviceId { get => Store.GetLong(SettingNames.Cti.CTI_DEVICEID, 0); set => Set(SettingNames.Cti.CTI_DEVICEID, value, nameof(CtiDeviceId)); }
 
-    public string RingDevice { get => Store.GetString(SettingNames.DEFAULT_RING_DEVICE_NAME, ""); set => Set(SettingNames.DEFAULT_RING_DEVICE_NAME, value, nameof(RingDevice)); }
+    public string RingDevice { get => userSettings.DefaultRingDevice.Name; set => Set(SettingNames.DEFAULT_RING_DEVICE_NAME, value, nameof(RingDevice)); }
 }

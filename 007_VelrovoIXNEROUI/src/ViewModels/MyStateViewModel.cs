@@ -25,7 +25,6 @@ public class MyStateViewModel : BindableBase, IMyStateViewModel
     private readonly IMultiSelectListViewModel selection;
     private readonly Action openStatusText;
     private bool isApiOnline;
-    private bool hasTeams;
     private string dialoutRouteName = "";
 
     public MyStateViewModel(IDndHandling dndHandling, IRouteHandling routeHandling, IProfileHandling profileHandling, IPresenceService presenceService,
@@ -84,15 +83,7 @@ public class MyStateViewModel : BindableBase, IMyStateViewModel
     public bool HasRoutes => Routes().Count > 0;
     public bool ShowRouteDnd => Routes().Count > 1;
 
-    public bool HasTeams
-    {
-        get => hasTeams;
-        set
-        {
-            hasTeams = value;
-            OnPropertyChanged(nameof(HasTeams));
-        }
-    }
+    public bool HasTeams { get; set; }
 
     public RelayCommand OpenDndSelection { get; }
     public RelayCommand OpenRouteDndSelection { get; }

@@ -11,7 +11,7 @@ namespace Velrovo.IXNERO.UI.ViewModels;
 public class OperatorActiveCallViewModel : BindableBase
 {
     public IPhoneCall PhoneCall { get; }
-    public string DisplayName => string.IsNullOrEmpty(PhoneCall.RemotePerson?.DisplayName) ? (string.IsNullOrEmpty(PhoneCall.RemoteName) ? PhoneCall.RemoteNumber : PhoneCall.RemoteName) : PhoneCall.RemotePerson.DisplayName;
+    public string DisplayName => string.IsNullOrEmpty(PhoneCall.RemoteName) ? PhoneCall.RemoteNumber : PhoneCall.RemoteName;
     public string Number => PhoneCall.RemoteNumber;
     public bool IsOnHold => PhoneCall.IsOnHold;
     public RelayCommand ToggleHoldCommand { get; }

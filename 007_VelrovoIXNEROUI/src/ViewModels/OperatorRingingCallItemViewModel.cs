@@ -11,7 +11,7 @@ public class OperatorRingingCallItemViewModel : BindableBase
 {
     public IPhoneCall PhoneCall { get; }
     public string CallId => PhoneCall.CrownCallId;
-    public string DisplayName => string.IsNullOrEmpty(PhoneCall.RemotePerson?.DisplayName) ? (string.IsNullOrEmpty(PhoneCall.RemoteName) ? PhoneCall.RemoteNumber : PhoneCall.RemoteName) : PhoneCall.RemotePerson.DisplayName;
+    public string DisplayName => string.IsNullOrEmpty(PhoneCall.RemoteName) ? PhoneCall.RemoteNumber : PhoneCall.RemoteName;
     public string Number => PhoneCall.RemoteNumber;
     public RelayCommand AnswerCommand { get; }
     public RelayCommand HangupCommand { get; }

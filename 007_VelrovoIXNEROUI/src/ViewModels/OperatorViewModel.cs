@@ -154,12 +154,11 @@ public class OperatorViewModel : BindableBase, IDisposable
 
         Team = new OperatorTeamViewModel(team, AvatarCache, presence, callService, searchManager, myself, WindowControl, identity.EnvironmentManager, crmService);
         Team.DrawTeamviewFromCache();
-        MyState = new MyStateViewModel(dnd, routes, profileHandling, presence, myself, Selection, MenuViewModel.OpenStatusText) { HasTeams = teams.Teamlist.Count > 0 };
+        MyState = new MyStateViewModel(dnd, routes, profileHandling, presence, myself, Selection, MenuViewModel.OpenStatusText);
         CallCenter = new OperatorCallCenterViewModel(teams);
         CallNotes = new OperatorCallNotesViewModel(callNotesManager, activeCalls);
         PostProcess = new PostProcessViewModel(dnd, teams);
         VoiceMails = new VoiceMailsViewModel(history, voiceMails, userSettings);
-        teams.TeamsChanged += (s, e) => MyState.HasTeams = teams.Teamlist.Count > 0;
         history.CallHistoryChanged += (s, e) => FillCallHistory(e.ItemList, e.Flags);
         FillCallHistory(history.GetCallHistory(), 0);
         FillProfiles();

@@ -9,8 +9,8 @@ using static Velrovo.IXNERO.Resources.Const;
 namespace Velrovo.IXNERO.BusinessLayer.Bindings;
 
 /// <summary>
-/// Chooses the SIP engine's audio devices by name and keeps the choice in the settings. Engines
-/// without devices of their own (CTI) have nothing to choose.
+/// Chooses the SIP engine's audio devices by name. Engines without devices of their own (CTI)
+/// have nothing to choose.
 /// </summary>
 public class AudioDeviceManager
 {
@@ -29,7 +29,6 @@ public class AudioDeviceManager
             if (device != null)
             {
                 Devices.DefaultSpeakerDevice = device;
-                Settings.Instance.SetValue(SettingNames.DEFAULT_SPEAKER_DEVICE_NAME, value);
             }
         }
     }

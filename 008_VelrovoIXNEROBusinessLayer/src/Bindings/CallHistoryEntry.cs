@@ -32,10 +32,6 @@ public class CallHistoryEntry : ICallHistoryEntry
     /// The device that holds the voice mail (the answering machine), else the own device of the call.
     /// </summary>
     public long DeviceId { get; set; }
-    /// <summary>
-    /// Where the voice mail was downloaded to; null before.
-    /// </summary>
-    public string VoiceMailFile { get; set; }
     public List<IPerson> CallContacts { get; set; } = new();
     /// <summary>
     /// The contacts' names, or their numbers where no name is known.

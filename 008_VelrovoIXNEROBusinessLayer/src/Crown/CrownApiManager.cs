@@ -35,8 +35,6 @@ namespace Velrovo.IXNERO.BusinessLayer.Crown
         /// </summary>
         public event EventHandler LoginFinished;
 
-        private string hotDeskingId = "";
-
         /// <summary>
         /// Keeps the configuration the core reports (after a sign-up) so that a later start builds
         /// the core from it without the password.
@@ -55,18 +53,20 @@ namespace Velrovo.IXNERO.BusinessLayer.Crown
         {
             TempUserName = userName;
             TempPassword = passWord;
-            this.hotDeskingId = hotDeskingId ?? "";
             string stored = Settings.Instance.GetProtectedSettingSlim(SettingNames.CrownAPI.CROWNAPI_CONFIG64, "");
             if (string.IsNullOrEmpty(userName) && !string.IsNullOrEmpty(stored))
             {
                 Log.Info("Starting API from the stored configuration.", tag: Tag.Crown);
                 CoreImpl.CreateFromConfiguration(this, stored);
+                SetApiLogging(enableLogging);
                 Login();
             }
             else
             {
                 Log.Info($"Starting API with sign-up: server=\"{server}\"; user=\"{userName}\";", tag: Tag.Crown);
-                CoreImpl.CreateNew(this, server).SignUp(userName, passWord, this.hotDeskingId, PLATFORM, (request, result) =>
+                var core = CoreImpl.CreateNew(this, server);
+                SetApiLogging(enableLogging);
+                core.SignUp(userName, passWord, hotDeskingId ?? "", PLATFORM, (request, result) =>
                 {
                     if (result.Success)
                     {
@@ -80,9 +80,17 @@ namespace Velrovo.IXNERO.BusinessLayer.Crown
             }
         }
 
+        /// <summary>
+        /// With API logging on, the channels log every request and its data.
+        /// </summary>
+        private void SetApiLogging(bool enabled)
+        {
+            ApiCore.ImmediateChannel.DebugMode = ApiCore.CommandChannel.DebugMode = ApiCore.LongPollingChannel.DebugMode = enabled;
+        }
+
         private void Login()
         {
-            ((CoreImpl)ApiCore).Login((request, result) =>
+            ApiCore.Login((request, result) =>
             {
                 if (!result.Success)
                 {
@@ -156,7 +164,7 @@ namespace Velrovo.IXNERO.BusinessLayer.Crown
         public void StopCrownAPI()
         {
             Log.Info("Stopping API.", tag: Tag.Crown);
-            (ApiCore as CoreImpl)?.Destroy();
+            ApiCore?.Destroy();
         }
     }
 }

@@ -166,7 +166,6 @@ public sealed class CrownCallHistory : ICallHistory, IVoiceMails, IDisposable
             IsOwnRoute = row.ISOWNROUTE == 1,
             VoiceBoxMessageId = row.VOICEBOXMESSAGEID ?? 0,
             DeviceId = row.DEVICEID ?? 0,
-            VoiceMailFile = row.VOICEMESSAGEDISKLOCATION,
             CallContacts = contactList.Select(c => (IPerson)new Contact
             {
                 CrownId = c.CROWNID,

@@ -51,7 +51,6 @@ public sealed class CrownLists : IDisposable
     public ProfileList Profiles => Get<ProfileList>();
     public TeamList Teams => Get<TeamList>();
     public ActiveCallsList ActiveCalls => Get<ActiveCallsList>();
-    public CallHistoryList CallHistory => Get<CallHistoryList>();
     public PersonPresence PersonPresences => Get<PersonPresence>();
     public RoutePresence RoutePresences => Get<RoutePresence>();
 
@@ -222,7 +221,10 @@ public sealed class CrownLists : IDisposable
         }
     }
 
-    public bool SendOk(ApiRequest<CommandResult> request) => Send(request)?.Success ?? false;
+    /// <summary>
+    /// Sends a command; true when it went through and the server did not refuse it.
+    /// </summary>
+    public bool SendOk(ApiRequest<CommandResult> request) => Send(request) is { Success: true } result && result.Response?.Success != false;
 
     /// <summary>
     /// Stops announcing changes; the long polling itself ends with the connection.

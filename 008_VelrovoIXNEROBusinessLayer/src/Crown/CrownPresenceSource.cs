@@ -10,16 +10,15 @@ namespace Velrovo.IXNERO.BusinessLayer.Crown;
 /// <summary>
 /// The phone-system server's person presences as a presence source (019): for the monitored
 /// persons it reports online, do-not-disturb, talking, ringing and redirected, with the DND
-/// message as status message. Do-not-disturb and talking carry both 019's phone names (Dnd,
-/// OnThePhone) and the names the windows show (DoNotDisturb, InCall).
+/// message as status message.
 /// </summary>
 public sealed class CrownPresenceSource : IPresenceSource, IDisposable
 {
     /// <summary>
     /// The states this source knows; the presence service keeps the others from other sources.
     /// </summary>
-    private const PresenceStates RELEVANT_STATES = PresenceStates.Online | PresenceStates.Dnd | PresenceStates.DoNotDisturb
-        | PresenceStates.OnThePhone | PresenceStates.InCall | PresenceStates.Ringing | PresenceStates.Redirected;
+    private const PresenceStates RELEVANT_STATES = PresenceStates.Online | PresenceStates.Dnd | PresenceStates.OnThePhone
+        | PresenceStates.Ringing | PresenceStates.Redirected;
 
     private readonly CrownLists lists;
     private readonly HashSet<long> monitored = new();
@@ -91,8 +90,8 @@ public sealed class CrownPresenceSource : IPresenceSource, IDisposable
     {
         var states = PresenceStates.None;
         if (p.Online == true) states |= PresenceStates.Online;
-        if (p.Dnd == true) states |= PresenceStates.Dnd | PresenceStates.DoNotDisturb;
-        if (p.Talking == true) states |= PresenceStates.OnThePhone | PresenceStates.InCall;
+        if (p.Dnd == true) states |= PresenceStates.Dnd;
+        if (p.Talking == true) states |= PresenceStates.OnThePhone;
         if (p.Ringing == true) states |= PresenceStates.Ringing;
         if (p.Redirected == true) states |= PresenceStates.Redirected;
         return states;

@@ -99,13 +99,14 @@ public class TeamViewResolver : ISearchEngine
     }
 
     /// <summary>
-    /// The strongest state of a colleague's presence flags.
+    /// The strongest state of a colleague's presence flags, in the windows' order: a call before
+    /// away before do-not-disturb.
     /// </summary>
     private static PresenceState ToPresence(PresenceStates states)
     {
-        if (states.HasFlag(PresenceStates.Dnd)) return PresenceState.Dnd;
         if (states.HasFlag(PresenceStates.OnThePhone) || states.HasFlag(PresenceStates.Ringing)) return PresenceState.InCall;
         if (states.HasFlag(PresenceStates.Away)) return PresenceState.Away;
+        if (states.HasFlag(PresenceStates.Dnd)) return PresenceState.Dnd;
         if (states.HasFlag(PresenceStates.Online)) return PresenceState.Online;
         return PresenceState.Offline;
     }

@@ -7,7 +7,6 @@ namespace Velrovo.UniConnect.Crown.Model.Json
     {
         long Id { get; }
         string DisplayName { get; }
-        string InternalNumber { get; }
     }
 
     /// <summary>
