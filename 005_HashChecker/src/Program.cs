@@ -27,6 +27,11 @@ namespace HashChecker
             // Each option that takes a value advances argv once more to skip past that value.
             for (int argv = 1; argv < arguments.Length; argv++)
             {
+                if ((arguments[argv] == "-dir" || arguments[argv] == "-o" || arguments[argv] == "-i") && argv + 1 >= arguments.Length)
+                {
+                    Usage();
+                    return;
+                }
                 if (arguments[argv] == "-dir")
                 {
                     directory = arguments[argv + 1];
@@ -128,9 +133,17 @@ namespace HashChecker
 
                     foreach (var file in Directory.EnumerateFiles(directory, "*.*", SearchOption.AllDirectories))
                     {
+                        if (string.Equals(Path.GetFullPath(file), Path.GetFullPath(outputfile), StringComparison.OrdinalIgnoreCase))
+                        {
+                            continue;
+                        }
                         // Gives 32 lowercase hex characters with no dashes; CheckHashes builds the
                         // same form and compares with case-sensitive string equality.
-                        var hash = BitConverter.ToString(md5.ComputeHash(File.ReadAllBytes(file))).Replace("-", "").ToLowerInvariant();
+                        string hash;
+                        using (var stream = File.OpenRead(file))
+                        {
+                            hash = BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", "").ToLowerInvariant();
+                        }
                         // Each line is "relativePath;hash". CheckHashes splits on ';' and reads
                         // fields 0 and 1.
                         sb.AppendLine(string.Format("{0};{1}", file.Replace(root, ""), hash));
