@@ -365,7 +365,10 @@ namespace ObmeVia
                 _leftEarbudStatusDelegate = new LeftEarbudFunc(LeftEarBudStatusEvent);
                 Helpers.NativeProvider.RegisterLeftEarbudStatus((UInt16)this.DeviceId, _leftEarbudStatusDelegate);
             }
-            remove { }
+            remove
+            {
+                LeftEarbudStatusInput -= value;
+            }
         }
 
         public bool IsEqualizerSupported
