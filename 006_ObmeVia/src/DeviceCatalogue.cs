@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 
 namespace ObmeVia
 {
@@ -43,12 +44,17 @@ namespace ObmeVia
         /// </summary>
         private void DeviceDataUpdatedEvent(ushort deviceId)
         {
-            // BeginInvoke hands the event off so the native callback thread does not wait on
+            // The event is raised on a thread-pool task so the native callback thread does not wait on
             // subscribers.
-            OnDeviceDataUpdated?.BeginInvoke(this, new DeviceDataUpdatedEventArgs()
+            var handler = OnDeviceDataUpdated;
+            if (handler != null)
             {
-                DeviceId = deviceId
-            }, null, null);
+                var args = new DeviceDataUpdatedEventArgs()
+                {
+                    DeviceId = deviceId
+                };
+                Task.Run(() => handler(this, args));
+            }
         }
     }
 }
