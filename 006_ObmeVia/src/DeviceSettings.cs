@@ -356,14 +356,18 @@ namespace ObmeVia
                         if (configurableButtons[i].Actions != null && configurableButtons[i].Actions.Count > 0)
                         {
                             buttonTakeOverEventsInfo[i].ButtonEventTypeSize = configurableButtons[i].Actions.Count;
-                            ButtonTakeOverEventType buttonTakeOverEventType = new ButtonTakeOverEventType();
-                            // Only the key of the first action is written into the single native
-                            // event type. ButtonEventTypeSize still carries the full action count.
-                            buttonTakeOverEventType.Key = (ushort)configurableButtons[i].Actions.ElementAt(0).Key;
-                            buttonTakeOverEventsInfo[i].buttonTakeOverEventType = Marshal.AllocHGlobal(Marshal.SizeOf<ButtonTakeOverEventType>());
-                            Marshal.StructureToPtr(buttonTakeOverEventType, buttonTakeOverEventsInfo[i].buttonTakeOverEventType, false);
-                            Marshal.StructureToPtr(buttonTakeOverEventsInfo[i], pntrButtonEventsInfo + (i * configurableButtonSize), false);
+                            var eventTypeSize = Marshal.SizeOf<ButtonTakeOverEventType>();
+                            buttonTakeOverEventsInfo[i].buttonTakeOverEventType = Marshal.AllocHGlobal(eventTypeSize * configurableButtons[i].Actions.Count);
+                            for (int j = 0; j < configurableButtons[i].Actions.Count; j++)
+                            {
+                                ButtonTakeOverEventType buttonTakeOverEventType = new ButtonTakeOverEventType();
+                                // The key of each action is written into its own native event
+                                // type, so ButtonEventTypeSize matches the entries written.
+                                buttonTakeOverEventType.Key = (ushort)configurableButtons[i].Actions.ElementAt(j).Key;
+                                Marshal.StructureToPtr(buttonTakeOverEventType, buttonTakeOverEventsInfo[i].buttonTakeOverEventType + (j * eventTypeSize), false);
+                            }
                         }
+                        Marshal.StructureToPtr(buttonTakeOverEventsInfo[i], pntrButtonEventsInfo + (i * configurableButtonSize), false);
                     }
                     buttonTakeOverEvents.ButtonEventCount = configurableButtons.Count;
                     buttonTakeOverEvents.buttonTakeOverEventInfo = pntrButtonEventsInfo;
