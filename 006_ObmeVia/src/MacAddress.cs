@@ -51,7 +51,15 @@ namespace ObmeVia
 
         public override int GetHashCode()
         {
-            return -1984154133 + EqualityComparer<byte[]>.Default.GetHashCode(Address);
+            unchecked
+            {
+                int hash = -1984154133;
+                foreach (byte b in Address)
+                {
+                    hash = hash * -1521134295 + b;
+                }
+                return hash;
+            }
         }
     }
 }
