@@ -509,7 +509,7 @@ public partial class CallHistoryContact
 			}
 			else if (teamViewMember != null)
 			{
-				if (identity.TeamService.GetFavoriteStates()
+				if (favouriteItem != null && identity.TeamService.GetFavoriteStates()
 					.TryGetValue(teamViewMember.TeamMemberId, out isFavorite))
 				{
 					favouriteItem.Header = isFavorite ? Properties.Resources.RemoveFromFavorites : Properties.Resources.AddToFavorites;
