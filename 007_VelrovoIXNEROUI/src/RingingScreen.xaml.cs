@@ -27,10 +27,16 @@ namespace Velrovo.IXNERO.UI
                 // it.
                 call.Established += (s, e) => SafeInvoke.InvokeMethod(() => this.Close(), this);
                 call.Terminated += (s, e) => SafeInvoke.InvokeMethod(() => { try { this.Close(); } catch { } }, this);
-                menuViewModel.BringToview += (s, e) => BringToView();
+                this.Closed += (s, e) =>
+                {
+                    menuViewModel.BringToview -= OnBringToView;
+                    if (systemTray != null)
+                        systemTray.BringToView -= OnBringToView;
+                };
+                menuViewModel.BringToview += OnBringToView;
                 if (systemTray != null)
                 {
-                    systemTray.BringToView += (s, e) => BringToView();
+                    systemTray.BringToView += OnBringToView;
                 }
                 this.Caller.ConnectTo(call, activeCallManager, avatarCache, forwardToTeammember, initiateForward, openCRM, openCockpit, openZoho, openMobimed);
                 // A call that stopped ringing before the handlers were attached would never raise
@@ -44,6 +50,11 @@ namespace Velrovo.IXNERO.UI
                 // empty.
                 this.Close();
             }
+        }
+
+        private void OnBringToView(object sender, EventArgs e)
+        {
+            BringToView();
         }
 
         private void BringToView()

@@ -65,11 +65,22 @@ namespace Velrovo.IXNERO.UI
                 { SettingNames.HOTKEY_RESET_WINDOW_POSITIONS, imageResetWindowPosError },
             };
             hotkeyCollection = new List<TextBox> { tbHotkeyAnswerAudio, tbHotkeyClipboard, tbHotkeyHangup, tbHotkeyHold, tbHotkeyResetWindowPos };
-            menuViewModel.BringToview += (s, e) => BringToView();
+            this.Closed += (s, e) =>
+            {
+                menuViewModel.BringToview -= OnBringToView;
+                if (systemTray != null)
+                    systemTray.BringToView -= OnBringToView;
+            };
+            menuViewModel.BringToview += OnBringToView;
             if (systemTray != null)
             {
-                systemTray.BringToView += (s, e) => BringToView();
+                systemTray.BringToView += OnBringToView;
             }
+        }
+
+        private void OnBringToView(object sender, EventArgs e)
+        {
+            BringToView();
         }
 
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
