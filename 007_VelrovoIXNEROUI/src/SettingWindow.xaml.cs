@@ -175,11 +175,10 @@ namespace Velrovo.IXNERO.UI
             //letzten hotkey freigeben
             if (e.KeyDown)
             {
-                // The hotkey held when the box got focus is unregistered on the first real key
-                // down, so the watcher can report that combination again while it is being
-                // reassigned. It runs at most once per focus, because previousHotkey is then
-                // emptied.
-                if (previousHotkey != "" && txt != "")
+                // The hotkey held when the box got focus is unregistered on the first key down
+                // that forms a valid combination, just before the new one is registered. It runs
+                // at most once per focus, because previousHotkey is then emptied.
+                if (previousHotkey != "" && IsValidHotkey(txt))
                 {
                     var argsUnregister = new HotkeyEventArgs(previousHotkey);
                     hotkeyManager.HotkeyWatcher.UnregisterHotkey(argsUnregister.Key, argsUnregister.Shift, argsUnregister.Alt, argsUnregister.Control, argsUnregister.Win);

@@ -162,7 +162,7 @@ namespace Velrovo.IXNERO.UI
                 }
 
                 //Unreg prev hotkey
-                if (e.KeyDown && previousHotkey != "" && pressedKeyString != "")
+                if (e.KeyDown && previousHotkey != "" && IsValidHotkey(pressedKeyString))
                 {
                     var previousKeyString = new HotkeyEventArgs(previousHotkey);
                     this.hotkeyManager.HotkeyWatcher.UnregisterHotkey(previousKeyString.Key, previousKeyString.Shift, previousKeyString.Alt, previousKeyString.Control, previousKeyString.Win);
