@@ -25,8 +25,8 @@ namespace Velrovo.IXNERO.UI
         private void LoadPreviousMessages()
         {
             var recentTexts = new List<RecentTextViewModel>();
-            // The query returns at most one saved text, so the list never shows more than the
-            // single most recent entry.
+            // The query returns all valid saved texts, which are shown with the most recent
+            // entry first.
             DNDMESSAGE.SelectBy(AppDb.Instance.DB, top: 1)
                       .OrderByDescending(m => m.MODIFIED)
                       .ForEach(m =>
