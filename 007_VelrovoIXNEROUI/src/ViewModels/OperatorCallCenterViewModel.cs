@@ -41,11 +41,14 @@ namespace Velrovo.IXNERO.UI.ViewModels
         /// </summary>
         private void CallCenterTeams_TeamBookStateChanged(object sender, EventArgs e)
         {
-            foreach (var team in callCenterTeams.Teamlist)
+            lock (lockObject)
             {
-                var item = CallCenterList.FirstOrDefault(l => l.Id == team.Id);
-                if (item != null)
-                    item.IsBookedIn = team.IsBookedIn;
+                foreach (var team in callCenterTeams.Teamlist)
+                {
+                    var item = CallCenterList.FirstOrDefault(l => l.Id == team.Id);
+                    if (item != null)
+                        item.IsBookedIn = team.IsBookedIn;
+                }
             }
         }
 
@@ -55,10 +58,13 @@ namespace Velrovo.IXNERO.UI.ViewModels
         /// </summary>
         private void CallCenterTeams_TeamsChanged(object sender, EventArgs e)
         {
-            CallCenterList.Clear();
-            foreach (var t in callCenterTeams.Teamlist)
-                CallCenterList.Add(new OperatorCallCenterItemViewModel(t, callCenterTeams));
-            CallCenterList.Add(bookOutAll);
+            lock (lockObject)
+            {
+                CallCenterList.Clear();
+                foreach (var t in callCenterTeams.Teamlist)
+                    CallCenterList.Add(new OperatorCallCenterItemViewModel(t, callCenterTeams));
+                CallCenterList.Add(bookOutAll);
+            }
         }
     }
 }
