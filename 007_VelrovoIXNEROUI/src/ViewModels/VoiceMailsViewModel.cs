@@ -36,12 +36,15 @@ public class VoiceMailsViewModel : BindableBase
     {
         // Flags of zero means a full rebuild, so the old entries are removed before the new list
         // is added.
-        if (e.Flags == 0)
+        lock (voiceMailsLock)
         {
-            VoiceMails.Clear();
-        }
+            if (e.Flags == 0)
+            {
+                VoiceMails.Clear();
+            }
 
-        BuildList(e.ItemList, e.Flags);
+            BuildList(e.ItemList, e.Flags);
+        }
         OnPropertyChanged(nameof(VoiceMails));
     }
 
@@ -52,9 +55,7 @@ public class VoiceMailsViewModel : BindableBase
             foreach (ICallHistoryEntry entry in entries)
             {
                 VoiceBoxItemViewModel item = new(entry, voiceMails, userSettings);
-                // The remove handler runs outside voiceMailsLock, unlike the changes made in
-                // BuildList.
-                item.ItemDeleted += (s, e) => { VoiceMails.Remove((VoiceBoxItemViewModel)s); };
+                item.ItemDeleted += (s, e) => { lock (voiceMailsLock) { VoiceMails.Remove((VoiceBoxItemViewModel)s); } };
                 
                 // Sort order zero appends in the given order; any other value puts each new entry
                 // at the top, so a batch ends up reversed.
