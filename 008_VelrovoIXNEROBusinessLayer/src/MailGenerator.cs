@@ -327,15 +327,22 @@ namespace Velrovo.IXNERO.BusinessLayer
             {
                 // Slow call, so it runs off the UI thread. The event is set even when no log was
                 // returned, so PrepareLog never waits forever on a null result.
-                var logBin = errorLogProvider.GetClientLog();
+                try
+                {
+                    var logBin = errorLogProvider.GetClientLog();
 
-                if (!Directory.Exists(logFolder))
-                {
-                    Directory.CreateDirectory(logFolder);
+                    if (!Directory.Exists(logFolder))
+                    {
+                        Directory.CreateDirectory(logFolder);
+                    }
+                    if (logBin != null)
+                    {
+                        File.WriteAllBytes(igelLog, logBin);
+                    }
                 }
-                if (logBin != null)
+                catch (Exception exception)
                 {
-                    File.WriteAllBytes(igelLog, logBin);
+                    Log.Error("Error getting ClientLog.", null, Tag.Mail, null, exception);
                 }
 
                 try
@@ -527,7 +534,7 @@ namespace Velrovo.IXNERO.BusinessLayer
             {
                 var endIndex = xmlString.IndexOf("</password>", startIndex, StringComparison.Ordinal);
                 xmlString = $"{xmlString.Substring(0, startIndex + 10)}{"******"}{xmlString.Substring(endIndex)}";
-                startIndex = xmlString.IndexOf("<password>", endIndex, StringComparison.Ordinal);
+                startIndex = xmlString.IndexOf("<password>", startIndex + 16, StringComparison.Ordinal);
             }
 
             return xmlString;
