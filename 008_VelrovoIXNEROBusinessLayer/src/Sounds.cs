@@ -260,8 +260,10 @@ namespace Velrovo.IXNERO.BusinessLayer
                         // next queue item stops them.
                         if (!repeat)
                         {
+                            var current = player;
                             player.EofReached += (s, e) => {
-                                player.Dispose();
+                                if (System.Threading.Interlocked.CompareExchange(ref player, null, current) == current)
+                                    current.Dispose();
                                 OnSoundStopped(EventArgs.Empty);
                             };
                         }
