@@ -16,7 +16,7 @@ namespace Velrovo.IXNERO.ChatBase;
 /// </summary>
 public static class CoreBootstrapper
 {
-    private static readonly Container _container = new();
+    private static Container _container = new();
 
     private static bool _isBootstrapped;
     private static bool _currentlyBootstrapping;
@@ -52,6 +52,7 @@ public static class CoreBootstrapper
         catch (Exception)
         {
             _isBootstrapped = false;
+            throw;
         }
         finally
         {
@@ -135,13 +136,16 @@ public static class CoreBootstrapper
     }
 
     /// <summary>
-    /// Disposes the container but keeps the same static instance. Bootstrap after Destroy registers
-    /// into that disposed container again.
+    /// Disposes the container and replaces it with a fresh instance, so Bootstrap after Destroy
+    /// registers into a new container.
     /// </summary>
     public static void Destroy()
     {
         if (_isBootstrapped)
+        {
             Container.Dispose();
+            _container = new();
+        }
 
         _isBootstrapped = false;
     }
