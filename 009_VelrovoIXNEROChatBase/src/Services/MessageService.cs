@@ -347,6 +347,12 @@ public class MessageService : IMessageService, IDisposable
             Log.Debug($"Archive is still being retrieved, adding message to buffer. messageId={obj.Message.Id}; from={obj.Id};");
             lock (_receivedMessage)
             {
+                if (_chatArchiveService.IsArchiveRetrieved)
+                {
+                    OnMessageReceivedByProtocol(obj);
+                    return;
+                }
+
                 _receivedMessage.Add(obj.Message);
             }
         }
