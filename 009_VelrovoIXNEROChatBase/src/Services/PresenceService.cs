@@ -80,9 +80,9 @@ public class PresenceService : IPresenceService {
     /// </summary>
     /// <param name="isOnThePhone">Flag indicating if the user is on the phone.</param>
     public void SetPhonePresence(bool isOnThePhone) {
-        // The flag starts true only when the add-or-skip call returns false and the user is on the
+        // The flag starts true only when the add-or-skip call returns true and the user is on the
         // phone. Otherwise only a real flip below marks a change.
-        var hasChanged = !_contactService.AddOrSkipContactAvailability(_sessionService.SessionId, new CumulatedAvailability()) && isOnThePhone;
+        var hasChanged = _contactService.AddOrSkipContactAvailability(_sessionService.SessionId, new CumulatedAvailability()) && isOnThePhone;
         // This indexer read relies on the session entry existing once the add-or-skip call above
         // has run.
         CumulatedAvailability sessionAvailability = _contactService.ContactAvailabilities[_sessionService.SessionId];
