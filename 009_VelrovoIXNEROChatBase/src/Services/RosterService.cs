@@ -81,7 +81,10 @@ public class RosterService : IRosterService {
         // A removed contact loses its merged availability, so later lookups fall back to the
         // roster.
         if (obj.IsRemoved) {
+            _rosterItems.TryRemove(obj.Item.GetId(), out _);
             _contactService.RemoveContactAvailabilityIfExists(obj.Item.GetId());
+        } else {
+            _rosterItems[obj.Item.GetId()] = obj.Item;
         }
 
         _eventAggregator.GetEvent<PresenceChanged>().Publish(new ContactPresenceEventArgs(obj.Item.GetId()));
