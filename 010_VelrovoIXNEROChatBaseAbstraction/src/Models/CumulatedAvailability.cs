@@ -70,12 +70,19 @@ namespace Velrovo.IXNERO.ChatBase.Abstractions.Models
                         IsOnThePhone = false;
                     }
 
-                    // Only a non-null state ends the unknown phase. A null state is still written
-                    // to the map below.
+                    // Only a non-null state ends the unknown phase. A null state removes the
+                    // resource's entry from the map below.
                     _stateUnknown = false;
                 }
 
-                _states[resource] = state;
+                if (state == null)
+                {
+                    _states.Remove(resource);
+                }
+                else
+                {
+                    _states[resource] = state;
+                }
             }
             finally
             {
