@@ -33,10 +33,10 @@ IPartnerAvatarStatusViewModelFactory partnerAvatarFactory)
 {
     private readonly IChatService _chatService = chatService ?? throw new ArgumentNullException(nameof(chatService));
     /// <summary>
-    /// The emoji contexts come from a lazy iterator, so every enumeration, including each window's
-    /// collection and Dispose, creates new contexts from the resources.
+    /// The emoji contexts are created once from the resources and shared by every window's
+    /// collection and by Dispose.
     /// </summary>
-    private readonly IEnumerable<EmojiDataContext> _emojiDataContexts = PopulateDefaultEmojis();
+    private readonly IEnumerable<EmojiDataContext> _emojiDataContexts = PopulateDefaultEmojis().ToList();
     private readonly IEventAggregator _eventAggregator = eventAggregator ?? throw new ArgumentNullException(nameof(eventAggregator));
     private readonly IExternalDelegates _externalDelegates = externalDelegates ?? throw new ArgumentNullException(nameof(externalDelegates));
     private readonly INewGroupDialogViewModelFactory _groupDialogFactory = groupDialogFactory ?? throw new ArgumentNullException(nameof(groupDialogFactory));
