@@ -105,7 +105,11 @@ namespace Velrovo.IXNERO.ChatBase.UI
                     {
                         break;
                     }
-                    else if (DateTime.Now.Date != lastUpdate.Date && !_suspendNextCall)
+                    else if (DateTime.Now.Date != lastUpdate.Date && _suspendNextCall)
+                    {
+                        _suspendNextCall = false;
+                    }
+                    else if (DateTime.Now.Date != lastUpdate.Date)
                     {
                         _suspendNextCall = false;
                         lastUpdate = DateTime.Now;
