@@ -113,7 +113,7 @@ public class ChatHistoryView : ListView
         double offset = 0;
 
         // Loop through items until reaching target index
-        for (int i = 0; i <= targetIndex; i++)
+        for (int i = 0; i < targetIndex; i++)
         {
             var container = ItemsControl.ItemContainerGenerator.ContainerFromIndex(i) as FrameworkElement;
             if (container != null && container.IsLoaded)
@@ -252,6 +252,7 @@ public class ChatHistoryView : ListView
             var loadedMessageCount = ViewModel.ChatMessages.Count - messageCountBefore;
             if (loadedMessageCount == 0)
             {
+                _lastOffset = 0;
                 // The flag clears 222 ms later on a worker thread, which throttles further load
                 // attempts even when nothing new was loaded.
                 System.Threading.Tasks.Task.Delay(222).ContinueWith(_ => _isLoadingPreviousMessages = false);
