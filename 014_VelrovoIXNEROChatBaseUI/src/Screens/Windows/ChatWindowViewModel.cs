@@ -182,6 +182,9 @@ namespace Velrovo.IXNERO.ChatBase.UI.Screens.Windows
         public void Unload()
         {
             _newGroupDialogInstance?.Close();
+            _inactivityTimer.Stop();
+            _inactivityTimer.Elapsed -= InactivityTimerOnElapsed;
+            _inactivityTimer.Dispose();
             // Tells every partner the window closed before the subscriptions are dropped, so no
             // later state event can update a view model that is unloading.
             _chatService.SetChatState(ChatPartnerSectionItems.Select(x => x.ExternalId), ChatState.CloseChat);
