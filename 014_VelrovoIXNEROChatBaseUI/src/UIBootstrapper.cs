@@ -138,9 +138,11 @@ namespace Velrovo.IXNERO.ChatBase.UI
                 //4. all done
                 _isBootstrapped = true;
             }
-            catch (Exception)
+            catch (Exception e)
             {
                 _isBootstrapped = false;
+                // The client's start does not catch, so the failure is logged and Container stays null.
+                Velrovo.Platform.Logging.Log.Error("Chat UI bootstrap failed.", e);
             }
             finally
             {
