@@ -91,16 +91,17 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
                     // Only a "tel:" preceded by a space counts, so a link at the very start of the
                     // text is not found and IndexOf returns -1.
                     var begin = text.IndexOf(" tel:", StringComparison.Ordinal);
-                    // The number ends at the first "%20" after the link start; the span between
-                    // "tel:" (5 chars with the space) and that marker is URL-decoded.
-                    var end = text.IndexOf("%20", begin + 1, StringComparison.Ordinal);
+                    // The number ends at the last "%20" before the next plain space (or the text
+                    // end); the span between "tel:" (5 chars with the space) and that marker is
+                    // URL-decoded.
+                    var stop = text.IndexOf(' ', begin + 1);
+                    var end = text.LastIndexOf("%20", stop < 0 ? text.Length - 1 : stop - 1, StringComparison.Ordinal);
                     // For " tel:%2B49%2012%20rest", begin is 0 and end is 17, so "%2B49%2012" is
                     // decoded to "+49 12".
                     var toDecode = HttpUtility.UrlDecode(text.Substring(begin + 5, end - begin - 5));
                     nText += text.Substring(0, begin) + toDecode;
-                    // Skips the "%20" plus one more character, so the character right after the
-                    // marker is dropped along with it.
-                    text = text[(end + 4)..];
+                    // Skips the "%20" marker, so the text right after it is kept.
+                    text = text[(end + 3)..];
                 }
                 catch
                 {
