@@ -156,9 +156,9 @@ namespace Velrovo.IXNERO.DataLayer
 				{
 					// if we are able move data to new database
 					string newDBPath = path + "ne";
-					// Any failure during the copy is swallowed. dbsqlite still points at the "ne"
-					// file, possibly only partly filled, and that file becomes DB for this
-					// session.
+					// Any failure during the copy is swallowed. dbsqlite is then pointed back at
+					// the protected file, and the partly filled "ne" file is removed so it does not
+					// replace the original on the next start.
 					try
 					{
 						// A separate keyed connection reads the old file, because dbsqlite is
@@ -188,7 +188,17 @@ namespace Velrovo.IXNERO.DataLayer
 					}
 					catch
 					{
-						// ignored
+						dbsqlite = new SqliteDb(path, true, 30, 0,
+							Platform.Toolbox.App.User.SidString);
+						try
+						{
+							if (File.Exists(newDBPath))
+								File.Delete(newDBPath);
+						}
+						catch
+						{
+							// ignored
+						}
 					}
 				}
 			}
