@@ -313,7 +313,7 @@ public class OutlookCalendar : ICalendarProvider
     {
         var dayOfWeek = Convert.ToInt32(Math.Pow(2, (int)now.DayOfWeek));
         // The nth-week number is derived from the day of month; the 15th gives (14 / 7) + 1 = 3.
-        return (((int)pattern.DayOfWeekMask & dayOfWeek) == dayOfWeek) && (((now.Day - 1) / 7) + 1 == pattern.Instance);
+        return (((int)pattern.DayOfWeekMask & dayOfWeek) == dayOfWeek) && (((now.Day - 1) / 7) + 1 == pattern.Instance || (pattern.Instance == 5 && now.AddDays(7).Month != now.Month));
     }
 
     private static bool IsMonthHit(Outlook.AppointmentItem item, Outlook.RecurrencePattern pattern, DateTime now)
