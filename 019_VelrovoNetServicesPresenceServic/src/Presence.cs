@@ -324,9 +324,9 @@ namespace Velrovo.Net.Services.PresenceService
         {
             lock (this.lockObject)
             {
-                // Checks the presence map, not the watch count; ids stay in it after removal, so
-                // this stays true once an id was added or reported.
-                return this.presences.ContainsKey(PersonId);
+                // Checks the watch count, so an id is monitored only while at least one caller
+                // still watches it.
+                return this.monitoredIds.ContainsKey(PersonId);
             }
         }
 
@@ -336,29 +336,32 @@ namespace Velrovo.Net.Services.PresenceService
         /// </summary>
         public void HideAllPresences()
         {
+            System.Collections.Generic.Dictionary<long, PresenceStates> changedPresenceArgs;
             lock (this.lockObject)
             {
                 this.presencesReceived = false;
-                var changedPresenceArgs = new System.Collections.Generic.Dictionary<long, PresenceStates>(
+                changedPresenceArgs = new System.Collections.Generic.Dictionary<long, PresenceStates>(
                     from p in this.presences.Keys
                     select new KeyValuePair<long, PresenceStates>(p, PresenceStates.NoNetwork)
                     );
-                // Raised while the lock is held, unlike in the received-batch handler; handlers
-                // run under the lock.
-                OnPresenceChanged(new PresenceEventArgs(changedPresenceArgs));
             }
+            // Raised after the lock is released, as in the received-batch handler; handlers
+            // do not run under the lock.
+            OnPresenceChanged(new PresenceEventArgs(changedPresenceArgs));
         }
 
         public void RefreshAllPresences()
         {
+            System.Collections.Generic.Dictionary<long, PresenceStates> storedPresences;
             lock (this.lockObject)
             {
                 // Restores the stored states and publishes them all in one event.
                 this.presencesReceived = true;
-                // The live dictionary is handed out, not a copy; handlers see later changes and
-                // must not modify it.
-                OnPresenceChanged(new PresenceEventArgs(this.presences));
+                // A copy of the dictionary is handed out; handlers do not see later changes.
+                storedPresences = new System.Collections.Generic.Dictionary<long, PresenceStates>(this.presences);
             }
+            // Raised after the lock is released; handlers do not run under the lock.
+            OnPresenceChanged(new PresenceEventArgs(storedPresences));
         }
     }
 }
