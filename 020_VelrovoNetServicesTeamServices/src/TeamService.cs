@@ -338,8 +338,8 @@ namespace Velrovo.Net.Services.TeamServices
                 {
                     using (var context = contextBuilder())
                     {
-                        // Jids are lower-cased here but stored Jids are compared as they are. A
-                        // stored Jid containing capitals will never match.
+                        // Jids are lower-cased here; stored Jids are already lower-cased by
+                        // DbTeamMember.Jid.
                         var lowerJids = new HashSet<string>(jids.Select(s => s.ToLower()));
                         var members = context.TeamMembers.Include(m => m.Visibility).ToList();
 
