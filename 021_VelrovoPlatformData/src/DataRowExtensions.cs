@@ -50,7 +50,20 @@ public static class DataRowExtensions
                 }
 
                 if (mustConvert)
-                    value = new DateTime(Convert.ToInt64(value), DateTimeKind.Utc).ToLocalTime();
+                {
+                    var ticks = Convert.ToInt64(value);
+                    var memberType = member?.MemberInfo is FieldInfo fieldInfo
+                        ? fieldInfo.FieldType
+                        : (member?.MemberInfo as PropertyInfo)?.PropertyType;
+                    if (memberType != null)
+                        memberType = Nullable.GetUnderlyingType(memberType) ?? memberType;
+                    if (memberType == typeof(DateTimeOffset))
+                        value = new DateTimeOffset(new DateTime(ticks, DateTimeKind.Utc).ToLocalTime());
+                    else if (memberType == typeof(TimeSpan))
+                        value = new TimeSpan(ticks);
+                    else
+                        value = new DateTime(ticks, DateTimeKind.Utc).ToLocalTime();
+                }
             }
 
             member?.Set(result, value);
