@@ -1,4 +1,6 @@
+using System;
 using System.Data;
+using System.Globalization;
 using System.Text;
 
 namespace Velrovo.Platform.Data;
@@ -24,7 +26,16 @@ public static class DbCommandExtensions
             shorterConnectStr = "?";
         key.Append($".C{command.GetType().Name}@{shorterConnectStr}:{command.CommandText}");
         foreach (IDataParameter iPar in command.Parameters)
-            key.Append($"{iPar.DbType} {iPar.ParameterName}={iPar.Value ?? "null"}");
+            key.Append($"{iPar.DbType} {iPar.ParameterName}={FormatKeyValue(iPar.Value)}");
         return key.ToString();
     }
+
+    private static string FormatKeyValue(object value) => value switch
+    {
+        null => "null",
+        DateTime dt => dt.ToString("O", CultureInfo.InvariantCulture),
+        DateTimeOffset dto => dto.ToString("O", CultureInfo.InvariantCulture),
+        byte[] bytes => Convert.ToBase64String(bytes),
+        _ => $"{value}"
+    };
 }
