@@ -151,7 +151,15 @@ private static object? GetAndConvertDateTimeValue(IDataHolder dataHolder, Member
             default:
             break;
         }
-        if (isDateTime)
+        if (isDateTime && value is DateTimeOffset dateTimeOffset)
+        {
+            value = dateTimeOffset.UtcTicks;
+        }
+        else if (isDateTime && value is TimeSpan timeSpan)
+        {
+            value = timeSpan.Ticks;
+        }
+        else if (isDateTime)
         {
             DateTime dateTime = Convert.ToDateTime(value);
             // ToUniversalTime treats an Unspecified kind as local time and leaves a Utc value
