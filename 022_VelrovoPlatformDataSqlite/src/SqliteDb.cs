@@ -88,7 +88,9 @@ public class SqliteDb : IDatabase
 	public long GetLastInsertedId(IDbConnection connection, IDbTransaction transaction)
 	{
 		// The command is built once and reused; only its connection and transaction are swapped
-		// per call, so concurrent callers share one command object.
+		// per call, so concurrent callers share one command object and are serialized by a lock.
+		lock (lastInsertedLock)
+		{
 		if (lastInsertedCommand == null)
 		{
 			lastInsertedCommand = CreateCommand();
@@ -102,10 +104,12 @@ public class SqliteDb : IDatabase
 		// LAST_INSERT_ROWID is per connection, so the caller must pass the same connection that
 		// did the insert, or the result is the wrong id.
 		return Convert.ToInt64(lastInsertedCommand.ExecuteScalar());
+		}
 	}
 
 
 	private IDbCommand lastInsertedCommand;
+	private readonly object lastInsertedLock = new object();
 
 	/// <inheritdoc/>
 	public DateTime GetServerTimestamp()
