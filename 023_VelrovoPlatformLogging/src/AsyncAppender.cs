@@ -180,16 +180,26 @@ namespace Velrovo.Platform.Logging
                     return;
                 }
 
-                destination.Append(e.Item);
-                semaphore.Release();
-
-                lock (queueEmptyLock)
+                try
                 {
-                    // This is a reference comparison. The event is signaled only when the most
-                    // recently queued event has been written, which means the queue has drained.
-                    if (e.Item == synchronousLoggingEvent)
+                    destination.Append(e.Item);
+                }
+                catch (Exception)
+                {
+                    // A failing destination must not end the worker thread; this event is lost.
+                }
+                finally
+                {
+                    semaphore.Release();
+
+                    lock (queueEmptyLock)
                     {
-                        queueEmptyEvent.Set();
+                        // This is a reference comparison. The event is signaled only when the most
+                        // recently queued event has been written, which means the queue has drained.
+                        if (e.Item == synchronousLoggingEvent)
+                        {
+                            queueEmptyEvent.Set();
+                        }
                     }
                 }
             }
