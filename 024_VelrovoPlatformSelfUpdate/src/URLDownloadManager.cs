@@ -79,7 +79,12 @@ namespace Velrovo.Platform.SelfUpdate
                     client.DownloadProgressChanged += DownloadProgressChanged;
                     client.DownloadFileCompleted += (se, ev) =>
                     {
-                        if (this.LongRunningProcessWasCancelled)
+                        if (ev.Error != null && !this.LongRunningProcessWasCancelled)
+                        {
+                            Log.Error("Error on http(s) download of remote patch file.", exception: ev.Error);
+                        }
+
+                        if (this.LongRunningProcessWasCancelled || ev.Error != null)
                         {
                             this.DeleteDestinationFile(localFilename, true);
                             localFilename = string.Empty;
@@ -125,7 +130,12 @@ namespace Velrovo.Platform.SelfUpdate
                 client.DownloadProgressChanged += DownloadProgressChanged;
                 client.DownloadFileCompleted += (se, ev) =>
                 {
-                    if (this.LongRunningProcessWasCancelled)
+                    if (ev.Error != null && !this.LongRunningProcessWasCancelled)
+                    {
+                        Log.Error("Error on http(s) download of msi installer.", exception: ev.Error);
+                    }
+
+                    if (this.LongRunningProcessWasCancelled || ev.Error != null)
                     {
                         this.DeleteDestinationFile(localFilename, true);
                         localFilename = string.Empty;
