@@ -94,8 +94,12 @@ internal partial class frmMissedMsiUpdate : Form
             {
                 downloadManager.LongRunningProgress += (_, ev) =>
                 {
-                    progress.Value = ev.PercentComplete;
-                    progress.Refresh();
+                    int percent = ev.PercentComplete;
+                    RunOnUIThread(() =>
+                    {
+                        progress.Value = percent;
+                        progress.Refresh();
+                    });
                     // Hands the cancel request back to the download manager on each progress
                     // report.
                     ev.Cancel = downloadCancelled;
@@ -114,10 +118,13 @@ internal partial class frmMissedMsiUpdate : Form
     /// </summary>
     private void DownloadCompleted(string localFile)
     {
-        picCancel.Visible = false;
-        picCancel.Refresh();
-        cmdOK.Visible = false;
-        cmdOK.Refresh();
+        RunOnUIThread(() =>
+        {
+            picCancel.Visible = false;
+            picCancel.Refresh();
+            cmdOK.Visible = false;
+            cmdOK.Refresh();
+        });
 
         Delayed.RunLatest(this, 500, (_, _) => RunOnUIThread(() =>
         {
