@@ -201,10 +201,8 @@ namespace Velrovo.Platform.Toolbox
             /// <returns></returns>
             public static AppAssembly LoadAssemblyOrGetLoaded(string fileName)
             {
-                // Matches only by file name, even when a full path is given, so an already loaded
-                // assembly with the same file name from another folder is returned instead of
-                // loading the requested one.
-                return (AppAssembly)(AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).FirstOrDefault(a => string.Equals(((AppAssembly)a).Filename, fileName, StringComparison.OrdinalIgnoreCase)) ??
+                // Matches by full path, so only an assembly loaded from this very file is reused.
+                return (AppAssembly)(AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).FirstOrDefault(a => string.Equals(((AppAssembly)a).FullPath, Path.GetFullPath(fileName), StringComparison.OrdinalIgnoreCase)) ??
                     Assembly.LoadFile(fileName));
             }
 
@@ -239,6 +237,7 @@ namespace Velrovo.Platform.Toolbox
                     // the caller's folder.
                     if (path != "") { folder = path; }
                     fileNameOrMask = Path.GetFileName(fileNameOrMask);
+                    if (fileNameOrMask == "") { fileNameOrMask = "*.*"; }
 
                     // A name with no wildcard and no .dll/.exe extension is widened to any
                     // extension, e.g. "plugin" becomes "plugin.*".
