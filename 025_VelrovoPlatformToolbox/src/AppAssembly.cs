@@ -28,9 +28,8 @@ namespace Velrovo.Platform.Toolbox
         private string InfoAttributeValue(Type attributeType)
         {
             string sRet = "";
-            // Reads the attribute from the entry executable, not from this instance's Asm, so
-            // every AppAssembly reports the executable's values.
-            var args = App.Assemblies.Exe.Asm.CustomAttributes.FirstOrDefault(a => a.AttributeType == attributeType)?.ConstructorArguments;
+            // Reads the attribute from this instance's Asm.
+            var args = Asm?.CustomAttributes.FirstOrDefault(a => a.AttributeType == attributeType)?.ConstructorArguments;
 
             if (args != null && args.Count > 0)
             {
@@ -143,10 +142,11 @@ namespace Velrovo.Platform.Toolbox
                 {
                     // Normalises slashes and strips a "file:\" prefix so URI-style locations
                     // become plain paths.
+                    bool isUnc = Asm.Location.Replace("/", "\\").StartsWith(@"\\");
                     codebase = Asm.Location.Replace("/", "\\").Replace(@"file:\", "");
-                    // Strips leading backslashes but keeps at least one character, so
-                    // GetDirectoryName never receives an empty string.
-                    while (codebase.StartsWith(@"\") && codebase.Length > 1) { codebase = codebase.Substring(1); } // bei " \" startet die methode mit "path.isRooted()==true" bei einem leeren string eine exception!!!!!
+                    // Strips leading backslashes (except on network paths) but keeps at least one
+                    // character, so GetDirectoryName never receives an empty string.
+                    while (!isUnc && codebase.StartsWith(@"\") && codebase.Length > 1) { codebase = codebase.Substring(1); } // bei " \" startet die methode mit "path.isRooted()==true" bei einem leeren string eine exception!!!!!
                     codebase = Path.GetDirectoryName(codebase);
                 }
                 return codebase;
