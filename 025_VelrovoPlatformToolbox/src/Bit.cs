@@ -103,9 +103,9 @@ namespace Velrovo.Platform.Toolbox
         public static void Clear(ref short value, int bitNumber)
         {
             Validate.IsInRange(nameof(bitNumber), bitNumber, 0, 14, nameof(Clear));
-            // 0x7FFF minus the bit also clears the sign bit, so a negative value becomes
-            // non-negative.
-            value &= (short)(0x7FFF - (1 << bitNumber));
+            // The complement of the bit keeps the sign bit, so a negative value stays
+            // negative.
+            value &= (short)~(1 << bitNumber);
         }
 
         /// <summary>
@@ -198,8 +198,8 @@ namespace Velrovo.Platform.Toolbox
         public static void Clear(ref int value, int bitNumber)
         {
             Validate.IsInRange(nameof(bitNumber), bitNumber, 0, 30, nameof(Clear));
-            // The mask 0x7FFFFFFF also clears the sign bit on every call.
-            value &= (0x7FFFFFFF - (1 << bitNumber));
+            // The complement mask keeps the sign bit on every call.
+            value &= ~(1 << bitNumber);
         }
 
         /// <summary>
@@ -298,8 +298,8 @@ namespace Velrovo.Platform.Toolbox
         public static void Clear(ref long value, int bitNumber)
         {
             Validate.IsInRange(nameof(bitNumber), bitNumber, 0, 62, nameof(Clear));
-            // The mask also clears the sign bit, so a negative long becomes non-negative.
-            value &= (0x7FFFFFFFFFFFFFFF - (1L << bitNumber));
+            // The mask keeps the sign bit, so a negative long stays negative.
+            value &= ~(1L << bitNumber);
         }
 
         /// <summary>
