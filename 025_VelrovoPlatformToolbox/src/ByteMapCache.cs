@@ -59,7 +59,7 @@ internal static class ByteMapCache
     private static void BuildStreamMethodNames(MemberByteMapSettings settings, Type type)
     {
         string method = "";
-        string name = type.Name;
+        string name = (Nullable.GetUnderlyingType(type) ?? type).Name;
         // Arrays show "[" in the type name (Int32[]) and generic types show "`" (List`1).
         settings.IsCollection = name.Contains("[") || name.Contains("`");
 
@@ -117,7 +117,7 @@ internal static class ByteMapCache
         // from recursing.
         if (Attribute.IsDefined(et, cbType) && (type != parent))
         {
-            rv = et == type ? GetTypeMapping(type, parent) : new ClassByteMapSettings();
+            rv = new ClassByteMapSettings();
             rv.IsCollection = IsCollectionType(type);
             rv.ClassAttribute = (ByteMappedClassAttribute)Attribute.GetCustomAttribute(et, cbType);
             rv.MemberInfo = info;
