@@ -33,6 +33,14 @@ public class ByteStream : MemoryStream
     private readonly Cache<MethodInfo> mappingCache = new();
 
 /*--------------------------------------------------------------------------------------------*/
+    private int BufferOrigin()
+    {
+        // Start of this stream's content within the array returned by GetBuffer.
+        TryGetBuffer(out ArraySegment<byte> segment);
+        return segment.Offset;
+    }
+
+/*--------------------------------------------------------------------------------------------*/
     private MethodInfo GetGenericMethod(string methodName, Type elementType)
     {
         string cacheKey = methodName + "." + elementType.FullName;
@@ -71,7 +79,7 @@ public class ByteStream : MemoryStream
         byte[] rv = new byte[Length];
         // GetBuffer can be longer than Length because of spare capacity, so only Length bytes are
         // copied.
-        Array.Copy(GetBuffer(), rv, rv.Length);
+        Array.Copy(GetBuffer(), BufferOrigin(), rv, 0, rv.Length);
         return rv;
     }
 
@@ -101,7 +109,7 @@ public class ByteStream : MemoryStream
         // Appends at the end, then restores the caller's position, so reading continues where it
         // was.
         GotoEnd();
-        Write(streamToAppend.GetBuffer(), 0, (int)streamToAppend.Length);
+        Write(streamToAppend.GetBuffer(), streamToAppend.BufferOrigin(), (int)streamToAppend.Length);
         Position = orgPos;
         return this;
     }
@@ -113,7 +121,7 @@ public class ByteStream : MemoryStream
         // The new stream has default capacity, Intel byte order and UTF-8 strings, and its
         // position is left at its end.
         ByteStream rv = new ByteStream();
-        rv.Write(GetBuffer(), fromPosition, (int)Length - fromPosition);
+        rv.Write(GetBuffer(), BufferOrigin() + fromPosition, (int)Length - fromPosition);
         Cut(fromPosition);
         return rv;
     }
@@ -151,7 +159,7 @@ public class ByteStream : MemoryStream
             Position = fromPosition;
             // Moves the tail down over the removed range in the same buffer. Length 10 with Cut(2,
             // 3) moves bytes 5..9 to 2..6 and leaves Length 7.
-            Write(GetBuffer(), fromPosition + length, (int)Length - fromPosition - length);
+            Write(GetBuffer(), BufferOrigin() + fromPosition + length, (int)Length - fromPosition - length);
             SetLength(newLength);
             // The position keeps its numeric value and is only clamped to the new length, so it is
             // not shifted by the removed bytes.
@@ -174,7 +182,7 @@ public class ByteStream : MemoryStream
         long orgPos = Position;
         // The tail is saved first because writing the inserted bytes overwrites it.
         byte[] temp = new byte[Length - atPosition];
-        Array.Copy(GetBuffer(), atPosition, temp, 0, temp.Length);
+        Array.Copy(GetBuffer(), BufferOrigin() + atPosition, temp, 0, temp.Length);
         Position = atPosition;
         Write(buffer, fromPosition, length);
         Write(temp, 0, temp.Length);
@@ -826,7 +834,7 @@ public class ByteStream : MemoryStream
             // Rough line count, used only to size the builder.
             int lines = (int)Length / bytesPerRow + 1;
             int lineLength = addrLen + 2 + hexLen + 2 + bytesPerRow + 2;
-            byte[] buffer = GetBuffer();
+            byte[] buffer = GetUsedBuffer();
             StringBuilder characters = new StringBuilder(bytesPerRow);
             StringBuilder hex = new StringBuilder(hexLen);
             rv = new(lineLength * lines);
