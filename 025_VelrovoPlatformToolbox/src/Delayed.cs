@@ -31,6 +31,7 @@ namespace Velrovo.Platform.Toolbox
             private bool disposed;
 
             private readonly object countLocker = new object();
+            private long updates;
             private readonly AutoResetEvent waiter = new AutoResetEvent(initialState: false);
             private readonly ManualResetEvent threadPause = new ManualResetEvent(initialState: true);
 
@@ -112,9 +113,12 @@ namespace Velrovo.Platform.Toolbox
                 // runs the callback unless the sleep was cut short by waiter.
                 return new Thread(() =>
                 {
+                  do
+                  {
                     while (!quitNow)
                     {
                         var beforeRunCount = -1L;
+                        var beforeUpdates = -1L;
                         try
                         {
                             startedTicks = DateTime.Now.Ticks;
@@ -137,7 +141,10 @@ namespace Velrovo.Platform.Toolbox
 
                                 // remember count known before this run (important to know when finished)
                                 lock (countLocker)
+                                {
                                     beforeRunCount = RemainingRuns;
+                                    beforeUpdates = updates;
+                                }
 
                                 // invoke the callback method (this will inform the action code with how much delay the run actually was interrupted
                                 Callback(State, (IntervalMillis > 0 ? (int)((DateTime.Now.Ticks - startedTicks) / TimeSpan.TicksPerMillisecond) : 0));
@@ -151,8 +158,8 @@ namespace Velrovo.Platform.Toolbox
                         {
                             lock (countLocker)
                             {
-                                // count down (but only a single time)
-                                if (!interrupted && !runInfinite && beforeRunCount == RemainingRuns)
+                                // count down (but only a single time, and not when an Update re-armed the job during the run)
+                                if (!interrupted && !runInfinite && beforeRunCount == RemainingRuns && beforeUpdates == updates)
                                     RemainingRuns--;
 
                                 interrupted = false;
@@ -162,12 +169,14 @@ namespace Velrovo.Platform.Toolbox
                         Executing = false;
                     }
 
-                    // all deallocation here (this is the last place the object instance is accessed)
+                    // all deallocation here; Remove keeps the job when an Update re-armed it, and the loop runs again
                     Delayed.Remove(Key, this);
+                  } while (!disposed);
                 })
                 {
                     // The key's ToString appears in the thread name, which helps when debugging.
-                    Name = $"Delayed{Key}"
+                    Name = $"Delayed{Key}",
+                    IsBackground = true
                 };
             }
 
@@ -195,6 +204,7 @@ namespace Velrovo.Platform.Toolbox
                 {
                     IntervalMillis = newMillis;
                     RemainingRuns = newRepeats;
+                    updates++;
                     // A null newCallback keeps the current callback.
                     Callback = newCallback ?? Callback;
                 }
@@ -338,7 +348,7 @@ namespace Velrovo.Platform.Toolbox
             locker.EnterWriteLock();
             try
             {
-                if (delayedThreads.ContainsKey(key) && delayedThreads[key] == expectedThread)
+                if (delayedThreads.ContainsKey(key) && delayedThreads[key] == expectedThread && expectedThread.RemainingRuns == 0)
                 {
                     delayedThreads[key].Dispose();
                     delayedThreads.Remove(key);
