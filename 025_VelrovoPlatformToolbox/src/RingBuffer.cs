@@ -48,9 +48,8 @@ namespace Velrovo.Platform.Toolbox
 				{
 					if (usedSize == 0)
 						throw new ArgumentOutOfRangeException($"this[{index}] not available. Ringbuffer is empty.");
-					// The check compares the physical slot with usedSize, so negative indices and,
-					// after a wrap, too-large ones are not caught here.
-					if (ArrayIndexOf(index) >= usedSize)
+					// The check compares the logical index with usedSize, before any wrap mapping.
+					if (index < 0 || index >= usedSize)
 						throw new ArgumentOutOfRangeException($"Index {index} out of range [0-{usedSize}].");
 					return buffer[ArrayIndexOf(index)];
 				}
