@@ -87,7 +87,8 @@ namespace Velrovo.Platform.Toolbox
                 sb.AppendLine($"Session report for \"{Name}\":");
 
                 // Report lines follow capture time, not name order.
-                var ordered = checkPoints.OrderBy(kvp => kvp.Value);
+                List<KeyValuePair<string, long>> ordered;
+                lock (sessionLock) ordered = checkPoints.OrderBy(kvp => kvp.Value).ToList();
 
                 if (ordered.Any())
                 {
