@@ -40,7 +40,10 @@ namespace Velrovo.Platform.Web
         /// </summary>
         protected override System.Drawing.Image ReadResponseStream(Stream stream)
         {
-            return new System.Drawing.Bitmap(stream);
+            var memoryStream = new MemoryStream();
+            stream.CopyTo(memoryStream);
+            memoryStream.Position = 0;
+            return new System.Drawing.Bitmap(memoryStream);
         }
 
         protected override System.Drawing.Image ReadPostResponse(byte[] response)
