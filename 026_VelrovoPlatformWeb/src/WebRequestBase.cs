@@ -194,6 +194,7 @@ namespace Velrovo.Platform.Web
                 // failure, timeout), HttpResultCode stays -1. Content stays unset either way.
                 if (webException.Response != null)
                 {
+                    response = webException.Response;
                     Result.HttpResultCode = (int)((HttpWebResponse)webException.Response).StatusCode;
                     Result.HttpResultMessage = ((HttpWebResponse)webException.Response).StatusDescription;
                     Result.ContentLength = webException.Response.ContentLength;
@@ -256,6 +257,7 @@ namespace Velrovo.Platform.Web
                     Result.HttpResultMessage = ((HttpWebResponse)webException.Response).StatusDescription;
                     Result.ContentLength = webException.Response.ContentLength;
                     Result.ContentType = webException.Response.ContentType;
+                    try { webException.Response.Close(); } catch { }
                 }
                 else
                 {
