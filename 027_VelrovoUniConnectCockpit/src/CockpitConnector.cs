@@ -132,11 +132,20 @@ namespace Velrovo.UniConnect.Cockpit
          // The number is URL-encoded because a leading '+' would otherwise be read as a space in
          // the query.
          var request = XmlWebRequest.Get($"{cockpitCredentials.RequestUrl}/api/data/rest/softphone/search?number={HttpUtility.UrlEncode(number)}&callid={callId}", "", "", "", $"Bearer {this.accessToken}");
+         var answered = new ManualResetEvent(false);
          request.Finished += ( s, e ) =>
          {
             if( request.Result.HttpResultCode == 200 )
             {
-               var cockpitSearchResult = JsonConvert.DeserializeObject<JsonObjects.SearchResult>(e.Item.Content);
+               JsonObjects.SearchResult cockpitSearchResult = null;
+               try
+               {
+                  cockpitSearchResult = JsonConvert.DeserializeObject<JsonObjects.SearchResult>(e.Item.Content);
+               }
+               catch( JsonException ex )
+               {
+                  Log.Error( "Error reading contact from NV-Api.", null, Tag.CockpitCore, exception: ex );
+               }
                if( cockpitSearchResult != null )
                {
                   if( result == null )
@@ -166,13 +175,13 @@ namespace Velrovo.UniConnect.Cockpit
                result = null;
                Log.Error( "Error getting contact from NV-Api.", null, Tag.CockpitCore, exception: request.Result.Exception );
             }
-            waitForAnswer.Set();
+            answered.Set();
          };
 
          // wait for http-request
          request.Enqueue();
          // This wait has no timeout. Only the Finished handler or Shutdown releases it.
-         waitForAnswer.WaitOne();
+         WaitHandle.WaitAny(new WaitHandle[] { answered, waitForAnswer });
 
          if( !string.IsNullOrEmpty(nvTag) )
             specialTags.Add(nvTag);
@@ -211,7 +220,10 @@ namespace Velrovo.UniConnect.Cockpit
                   waitForToken.Set();
                }
                else
+               {
                   Log.Error($"Could not create refreshToken. HttpResult={request.Result.HttpResultCode};", null, Tag.CockpitCore);
+                  OnLoginRequired(EventArgs.Empty);
+               }
             };
             request.Enqueue();
          }
