@@ -418,11 +418,15 @@ namespace Velrovo.UniConnect.Crm
                     }
                 }
                 else
+                {
                     Log.Error($"Error getting companies. StatusCode={response.Result.StatusCode};", null, Tag.Crm);
+                    nextLink = null;
+                }
             }
             catch (Exception ex)
             {
                 Log.Error("Exception caught getting companies.", null, Tag.Crm, null, ex);
+                nextLink = null;
             }
             // gotCompanies is also set after a failed or refused request, so FinishedReading and
             // OnCacheCreated still run when the company read did not succeed.
@@ -525,11 +529,15 @@ namespace Velrovo.UniConnect.Crm
                     }
                 }
                 else
+                {
                     Log.Error($"Error getting contacts. StatusCode={response.Result.StatusCode};", null, Tag.Crm);
+                    nextLink = null;
+                }
             }
             catch (Exception ex)
             {
                 Log.Error("Exception caught getting contacts.", null, Tag.Crm, null, ex);
+                nextLink = null;
             }
             if (!string.IsNullOrWhiteSpace(nextLink))
                 ReadContacts(client, nextLink);
