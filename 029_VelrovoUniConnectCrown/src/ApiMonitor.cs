@@ -283,11 +283,12 @@ namespace Velrovo.UniConnect.Crown
 
         /// <summary>
         /// Reads the last completed second, since the current slot is still filling. internalSec is
-        /// read outside the lock, so the slot can shift by one.
+        /// read once outside the lock, so the slot can shift by one.
         /// </summary>
         public ChannelSnapshot GetActivitySnapshot()
         {
-            int sec = this.internalSec == 0 ? 59 : this.internalSec - 1;
+            int current = this.internalSec;
+            int sec = current == 0 ? 59 : current - 1;
             return this.GetActivitySnapshot(sec);
         }
 
@@ -348,11 +349,7 @@ namespace Velrovo.UniConnect.Crown
                 return;
             }
 
-            this.internalSec++;
-            if (this.internalSec > 59)
-            {
-                this.internalSec = 0;
-            }
+            this.internalSec = this.internalSec >= 59 ? 0 : this.internalSec + 1;
             // Previous slot wraps: at internalSec 0 it is 59.
             int previousInternalSec = this.internalSec == 0 ? 59 : this.internalSec - 1;
 
