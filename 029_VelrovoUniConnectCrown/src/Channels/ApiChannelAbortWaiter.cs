@@ -50,18 +50,17 @@ namespace Velrovo.UniConnect.Crown.Channels
             }
         }
         /// <summary>
-        /// The 500 ms wait in BlockUntilAborted happens inside this lock, so calls for other
-        /// channels are held back for that time.
+        /// The 500 ms wait in BlockUntilAborted happens outside this lock, so calls for other
+        /// channels are not held back for that time.
         /// </summary>
         public void BlockUntilAborted(IApiChannel apiChannel)
         {
+            ApiChannel? channel;
             lock (knownChannels)
             {
-                if (knownChannels.ContainsKey(apiChannel))
-                {
-                    knownChannels[apiChannel].BlockUntilAborted();
-                }
+                knownChannels.TryGetValue(apiChannel, out channel);
             }
+            channel?.BlockUntilAborted();
         }
     }
 }
