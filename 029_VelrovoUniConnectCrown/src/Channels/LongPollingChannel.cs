@@ -227,8 +227,7 @@ namespace Velrovo.UniConnect.Crown.Channels
             return this;
         }
         /// <summary>
-        /// Clears only the request's parameters, not the registered list, so the next poll adds
-        /// them back.
+        /// Clears the registered parameters and the request's parameters, so later polls omit them.
         /// </summary>
         public void ClearParams(bool abortRunningRequest = false)
         {
@@ -239,6 +238,7 @@ namespace Velrovo.UniConnect.Crown.Channels
                     return;
                 }
 
+                parameters.Clear();
                 RunningRequest.ClearParams();
                 if (abortRunningRequest)
                 {
