@@ -51,7 +51,7 @@ namespace Velrovo.UniConnect.Crown {
       // PrivateKey; existing keys are never replaced.
       if (clientRsa == null) {
         Log.Debug("Generating client keys.", null, Tag.DEBUG);
-        clientRsa = new RSACryptoServiceProvider();
+        clientRsa = new RSACryptoServiceProvider(2048);
         // Both strings are exported from the same provider, so PrivateKey and PublicKey always
         // form one pair.
         PrivateKey = PEM.ExportPrivateKey(clientRsa);
