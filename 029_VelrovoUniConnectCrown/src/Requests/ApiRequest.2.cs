@@ -391,6 +391,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 			if (Result.State != RequestState.Aborted)
 			{
 				Result.SetHttpResponseCode((int?)(ex.Response as HttpWebResponse)?.StatusCode ?? 0);
+				ex.Response?.Close();
 				Result.SetException(ex, RequestState.FailedHttp);
 
 				if (ex.Status == WebExceptionStatus.RequestCanceled)
@@ -523,8 +524,9 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 			// Failure in variable state (shutting down client...). Stop.
 			Log.Warn("Cannot process ReAuthCompleted. Result or ApiCore is null. Returning.");
 			// With no result or no ApiCore nothing can continue, so pending retries are dropped.
-			// The waiter is not signalled here.
+			// The waiter is signalled so the blocked thread is released.
 			Delayed.Kill(this);
+			SafeSignalReAuthWaither();
 			return;
 		}
 
@@ -616,7 +618,8 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 						// ReSharper disable once CatchAllClause
 						catch
 						{
-							// Silence
+							// Silence, but release the thread blocked in StartReAuthentication.
+							SafeSignalReAuthWaither();
 						}
 					});
 			}
