@@ -1,5 +1,6 @@
 namespace Velrovo.UniConnect.Crown.Requests;
 
+using System.Security;
 using System.Xml;
 using Velrovo.Platform.Logging;
 using Velrovo.UniConnect.Crown.ApiObjects;
@@ -35,7 +36,7 @@ public class AuthenticationChallengeRequest : ApiRequest<AuthenticationNonce>
 
 	public override string BuildXml()
 	{
-		return string.Format(request, Channel.ApiCore.LoginName).AsApiRequestXml(method);
+		return string.Format(request, SecurityElement.Escape(Channel.ApiCore.LoginName)).AsApiRequestXml(method);
 	}
 
 	public override AuthenticationNonce ParseResult(XmlNode rootNode)

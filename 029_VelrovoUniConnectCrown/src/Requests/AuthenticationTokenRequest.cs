@@ -2,6 +2,7 @@ namespace Velrovo.UniConnect.Crown.Requests;
 
 using System.Xml;
 using Velrovo.UniConnect.Crown.ApiObjects;
+using System.Security;
 
 /// <summary>
 /// Sends the key computed from the challenge and reads the token from the "authentication" element
@@ -30,7 +31,7 @@ public class AuthenticationTokenRequest : ApiRequest<AuthenticationToken>
 
 	public override string BuildXml()
 	{
-		return string.Format(request, Channel.ApiCore.LoginName, authKey).AsApiRequestXml(method);
+		return string.Format(request, SecurityElement.Escape(Channel.ApiCore.LoginName), authKey).AsApiRequestXml(method);
 	}
 
 	public override AuthenticationToken ParseResult(XmlNode rootNode)
