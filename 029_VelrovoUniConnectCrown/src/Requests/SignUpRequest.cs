@@ -84,7 +84,7 @@ namespace Velrovo.UniConnect.Crown.Requests
         /// <param name="finishedCallback">The callback to invoke when the request has finished.</param>
         protected internal SignUpRequest(string username, string password, ApiConfiguration configuration, string hotdeskingId = "", string platform = "WIN", string principalName = "", FinishedCallback<SignUpLoginname> finishedCallback = null) : base(SIGNUP_REQUEST_TIMEOUT, finishedCallback, null)
         {
-            // The values are stored as given and inserted into the XML template unescaped when
+            // The values are stored as given and inserted into the XML template, escaped, when
             // BuildXml runs.
             this.username = username;
             this.password = password;
@@ -121,7 +121,7 @@ namespace Velrovo.UniConnect.Crown.Requests
             var principalNameTag = string.Empty;
             if (!string.IsNullOrEmpty(this.principalName))
             {
-                principalNameTag = string.Format(principalString, this.principalName);
+                principalNameTag = string.Format(principalString, System.Security.SecurityElement.Escape(this.principalName));
             }
 
             // The server's public key from the configuration must already be present here. The
@@ -130,11 +130,11 @@ namespace Velrovo.UniConnect.Crown.Requests
             // desking id.
             return string.Format(
                 request,
-                this.username,
+                System.Security.SecurityElement.Escape(this.username),
                 ApiConfiguration.ServerPublicKey.EncryptBase64(this.password),
                 ApiConfiguration.ServerPublicKey.SequenceNumber,
                 ApiConfiguration.ClientKeyPair.PublicKey,
-                $@"{this.username}@{ApiConfiguration.Server}#{this.hotdeskingid}-{this.platform}",
+                System.Security.SecurityElement.Escape($@"{this.username}@{ApiConfiguration.Server}#{this.hotdeskingid}-{this.platform}"),
                 principalNameTag)
                 .AsApiRequestXml(method, string.Empty);
         }
