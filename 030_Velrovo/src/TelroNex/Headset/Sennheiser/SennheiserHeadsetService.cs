@@ -163,6 +163,12 @@ namespace Velrovo.TelroNex.Headset.Sennheiser
                         return;
                     }
 
+                    // Headsets hold the old softphone id; the helper reports them again after the
+                    // new handshake.
+                    headsets.ForEach(pair => pair.Value.Dispose());
+                    headsets.Clear();
+                    currentHeadset = null;
+
                     // Restart SenncomSDK
                     EnsureSennheiserProcessStarted();
 
