@@ -1,3 +1,4 @@
+using System.Xml;
 using System.Xml.Serialization;
 
 namespace Velrovo.UniConnect.Headset.Sennheiser.Messages;
@@ -23,8 +24,18 @@ public class SennheiserAckMessage
     /// <summary>
     /// Gets or sets the numerical result of the operation, if applicable.
     /// </summary>
-    [XmlAttribute(AttributeName = "NumResult")]
+    [XmlIgnore]
     public int? NumResult { get; set; }
+
+    /// <summary>
+    /// Gets or sets the XML attribute form of <see cref="NumResult"/>.
+    /// </summary>
+    [XmlAttribute(AttributeName = "NumResult")]
+    public string? NumResultText
+    {
+        get => NumResult.HasValue ? XmlConvert.ToString(NumResult.Value) : null;
+        set => NumResult = string.IsNullOrEmpty(value) ? null : XmlConvert.ToInt32(value);
+    }
 
     /// <summary>
     /// Gets or sets the string result of the operation, if applicable.
