@@ -95,13 +95,22 @@ namespace Velrovo.UniConnect.Mobimed
             // string.
             XmlWebRequest request = XmlWebRequest.Get(_baseUrl + _phoneEndpoint + HttpUtility.UrlEncode(number), "", "", "", "Bearer " + _bearerToken);
 
+            ManualResetEvent answered = new ManualResetEvent(false);
             // Runs when the request completes. It may only write the captured locals and must
             // always end by setting the event, or the caller stays blocked.
             request.Finished += (object s, Platform.Toolbox.ItemEventArgs<XmlResult> e) =>
             {
                 if(request.Result.HttpResultCode == 200)
                 {
-                    Contact contact = JsonConvert.DeserializeObject<Contact>(e.Item.Content);
+                    Contact contact = null;
+                    try
+                    {
+                        contact = JsonConvert.DeserializeObject<Contact>(e.Item.Content);
+                    }
+                    catch (JsonException ex)
+                    {
+                        Log.Error("Error reading contact from Mobimed-Api.", tag: Tag.SearchEngine, exception: ex);
+                    }
                     if (contact != null)
                     {
                         result ??= new SearchResult();
@@ -129,12 +138,12 @@ namespace Velrovo.UniConnect.Mobimed
                     result = null;
                     Log.Error("Error getting contact from Mobimed-Api.", tag: Tag.SearchEngine, exception: request.Result.Exception);
                 }
-                _waitForAnswer.Set();
+                answered.Set();
             };
             request.Enqueue(-1);
-                // Blocks with no timeout until the Finished handler or Shutdown signals the event.
+                // Blocks with no timeout until the Finished handler or Shutdown signals its event.
                 // The captured locals are read only after this returns.
-                _waitForAnswer.WaitOne();
+                WaitHandle.WaitAny(new WaitHandle[] { answered, _waitForAnswer });
 
             if (!string.IsNullOrEmpty(MobimedTag))
             {
