@@ -1176,7 +1176,7 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
                     CitrixChannel.CitrixEvent     -= Channel_CitrixEvent;
                     CitrixChannel.CommandReceived -= Channel_CommandReceived;
 
-                    messageHandlerQueue.Dispose();
+                    messageHandlerQueue?.Dispose();
                 }
 
                 disposedValue = true;
