@@ -22,7 +22,7 @@ namespace Velrovo.UniConnect.Pjsip.Windows
             Validate.IsNotNullOrEmpty(nameof(realm), realm, ".ctor");
             Validate.IsNotNullOrEmpty(nameof(host), host, ".ctor");
             Validate.IsNotNull(nameof(password), password, ".ctor");
-            // Case is ignored. "UDP" passes validation but matches no transport case below.
+            // Case is ignored. Each accepted value matches a transport case below.
             Validate.IsAnyOf(nameof(transport), transport.ToUpper(), new string[] { "TCP", "UDP", "TLS" }, ".ctor");
 
             // Thread-safety check
@@ -64,7 +64,13 @@ namespace Velrovo.UniConnect.Pjsip.Windows
                     // disables SRTP entirely.
                     AccountConfig.mediaConfig.srtpUse = pjmedia_srtp_use.PJMEDIA_SRTP_OPTIONAL;
                     break;
-                // UDP falls through here: Port keeps its 5060 initializer, TransportSipString
+                case "UDP":
+                    Port = 5060;
+                    TransportSipString = @";transport=udp";
+                    AccountConfig.sipConfig.proxies.Add("sip:" + realm + ";hide" + TransportSipString);
+                    AccountConfig.regConfig.registrarUri = $"sip:{Realm}:{Port}{TransportSipString}";
+                    break;
+                // Other values fall through here: Port keeps its 5060 initializer, TransportSipString
                 // stays null, and proxy, registrar and SRTP are left at library defaults.
                 default:
                     break;
