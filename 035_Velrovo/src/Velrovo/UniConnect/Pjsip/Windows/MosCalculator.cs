@@ -204,6 +204,7 @@ class MosCalculator
                         {
                             UpdatePacketCountsTx(streamStat, TxData);
                             float tR = ComputeR(streamStat, streamStat.rtcp.txStat, TxData);
+                            TxData.PushR(tR);
                             TxData.SetMos(ComputeMos(tR));
                         }
                     }
