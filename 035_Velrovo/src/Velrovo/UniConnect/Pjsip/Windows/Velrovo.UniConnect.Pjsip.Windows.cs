@@ -710,8 +710,8 @@ namespace Velrovo.UniConnect.Pjsip.Windows
         }
 
         /// <summary>
-        /// The format fields are read for every media event, not only FMT_CHANGED. That means width
-        /// and height may hold values from other event types.
+        /// The format fields are read only for FMT_CHANGED events, so width and height keep the
+        /// last reported video size.
         /// </summary>
         public override void onCallMediaEvent(pjsua2.OnCallMediaEventParam prm)
         {
@@ -726,8 +726,11 @@ namespace Velrovo.UniConnect.Pjsip.Windows
 
                 try
                 {
-                    width = prm.ev.data.fmtChanged.newWidth;
-                    height = prm.ev.data.fmtChanged.newHeight;
+                    if (prm.ev.type == pjsua2.pjmedia_event_type.PJMEDIA_EVENT_FMT_CHANGED)
+                    {
+                        width = prm.ev.data.fmtChanged.newWidth;
+                        height = prm.ev.data.fmtChanged.newHeight;
+                    }
 
                     var evType = prm.ev.type;
 
@@ -903,9 +906,10 @@ namespace Velrovo.UniConnect.Pjsip.Windows
                             if (newDisplayName != string.Empty && newDisplayNumber != string.Empty)
                             {
                                 // This re-reads the name bytes as UTF-8, the same correction that
-                                // is applied to the route name. It uses Encoding.Default, which is
-                                // UTF-8 on .NET 8.
-                                byte[] bytes = Encoding.Default.GetBytes(newDisplayName);
+                                // is applied to the route name. It uses Windows-1252, like the
+                                // route name.
+                                Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+                                byte[] bytes = Encoding.GetEncoding(1252).GetBytes(newDisplayName);
                                 newDisplayName = Encoding.UTF8.GetString(bytes);
                                 Platform.Logging.Log.Info($"Call redirected: accountId=\"{((PjsipAccount)parent.Account!).internalSipAccount!.IdUri}\"; callId={crownCallId}; newDisplayName=\"{newDisplayName}\"; newDisplayNumber=\"{newDisplayNumber}\";");
 
