@@ -62,7 +62,7 @@ namespace Velrovo.UniConnect.Salesforce
             var scope = HttpUtility.UrlEncode("refresh_token");
             var redirect = HttpUtility.UrlEncode(REDIRECTURI);
 
-            AuthenticateUri = $"https://crm-tenant.example/services/oauth2/authorize?response_type=token&client_id={salesforceCredentials.ClientId}&response_mode=query&scope={scope}&redirect_uri={redirect}";
+            AuthenticateUri = $"https://crm-tenant.example/services/oauth2/authorize?response_type=code&client_id={salesforceCredentials.ClientId}&response_mode=query&scope={scope}&redirect_uri={redirect}";
 
             // Runs during construction, so with no stored renewal token LoginRequired fires before
             // any caller could have subscribed; Initialize repeats the attempt for handlers
@@ -145,9 +145,10 @@ namespace Velrovo.UniConnect.Salesforce
             if (request.Result.HttpResultCode == 200)
             {
                 var accessResponse = JsonConvert.DeserializeObject<AccessTokenResponse>(request.Result.Content);
-                // Replaced by whatever the response carries; if it has no renewal token this
-                // becomes null, and the next renewal attempt asks for a login instead.
-                refreshToken = accessResponse.RefreshToken;
+                // Replaced when the response carries a renewal token; otherwise the stored one is
+                // kept.
+                if (!string.IsNullOrEmpty(accessResponse.RefreshToken))
+                    refreshToken = accessResponse.RefreshToken;
                 accessToken = accessResponse.AccessToken;
 
                 // Raised on every successful response so the host can persist the newest renewal
