@@ -90,7 +90,7 @@ public class ActiveDirectorySearcher
             // treats as its default filter rather than "no results".
             searcher.Filter = CreateFilter(searchText);
             Log.Debug($"Initiating Search in AD. filter=\"{searcher.Filter}\";", tag: Tag.SearchEngine);
-            var searchResult = searcher.FindAll();
+            using var searchResult = searcher.FindAll();
             Log.Debug($"AD search finished. searchResult.Count={searchResult.Count};", tag: Tag.SearchEngine);
             foreach (System.DirectoryServices.SearchResult result in searchResult)
             {
