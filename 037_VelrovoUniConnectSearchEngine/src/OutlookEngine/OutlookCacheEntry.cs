@@ -10,7 +10,8 @@ using Velrovo.UniConnect.SearchEngine.Data;
 namespace Velrovo.UniConnect.SearchEngine.OutlookEngine;
 
 /// <summary>
-/// One cached Outlook contact: a master row plus one number row per phone label that has a value.
+/// One cached Outlook contact: a master row plus one number row per phone label that has a value
+/// or was stored with one (a label emptied in Outlook keeps its row with an empty number).
 /// Built either from database rows or from a live ContactItem.
 /// </summary>
 internal class OutlookCacheEntry
@@ -47,13 +48,21 @@ internal class OutlookCacheEntry
 
     /// <summary>
     /// Reuses the existing detail row with the same label so an update keeps its
-    /// OUTLOOKCACHE_NUMBERID. A blank number returns an empty row whose NUMBER stays empty, and
-    /// UpdateWith filters it out.
+    /// OUTLOOKCACHE_NUMBERID. A blank number clears an existing row with that label so the update
+    /// overwrites the stored number; otherwise it returns an empty row that UpdateWith filters out.
     /// </summary>
     private OUTLOOKCACHE_NUMBER ApplyDetailNumber(string resourceName, string number)
     {
         if (string.IsNullOrWhiteSpace(number))
         {
+            OUTLOOKCACHE_NUMBER? stored = details?.FirstOrDefault(d => d.DISPLAYNAME == resourceName);
+            if (stored != null)
+            {
+                stored.NUMBER = "";
+                stored.DISPLAYNUMBER = "";
+                return stored;
+            }
+
             return new OUTLOOKCACHE_NUMBER();
         }
 
@@ -115,9 +124,9 @@ internal class OutlookCacheEntry
             ApplyDetailNumber(Properties.Resources.PhoneNumberLabelOtherFax, item.OtherFaxNumber ?? ""),
             ApplyDetailNumber(Properties.Resources.PhoneNumberLabelHomeFax, item.HomeFaxNumber ?? "")
         ];
-        // Rows for labels that are now empty are dropped from the list but not deleted from the
-        // database, so old number rows for this contact remain stored.
-        this.details = details.Where(d => !string.IsNullOrEmpty(d.NUMBER)).ToList();
+        // Rows for labels that are now empty are dropped from the list unless already stored; stored
+        // ones are kept with an empty number so the update clears them in the database.
+        this.details = details.Where(d => !string.IsNullOrEmpty(d.NUMBER) || d.OUTLOOKCACHE_NUMBERID != 0).ToList();
     }
 
     /// <summary>
