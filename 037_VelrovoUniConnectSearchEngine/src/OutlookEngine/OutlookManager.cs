@@ -278,10 +278,10 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                 Log.Error("Error getting Outlook namespace.",
                     logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
 
-                // The event is raised before rethrowing so listeners waiting for a refresh are not
+                // The event is raised before returning so listeners waiting for a refresh are not
                 // left hanging when Outlook cannot be reached.
                 OnCacheRefreshCompleted(EventArgs.Empty);
-                throw;
+                return false;
             }
             finally
             {
@@ -309,6 +309,8 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                             // the default contacts folder's own items are read here first.
                             newCache.AddRange(ReadContactsFromFolder(folder));
                             newCache.AddRange(ReadSubfolder(folder));
+                            if (!outlookManagerRunning)
+                                return success;
                         }
                         catch (Exception ex)
                         {
