@@ -26,8 +26,16 @@ namespace Velrovo.UniConnect.SearchEngine
         private PhoneNumberConverter()
         {
             // The region comes from the current culture when the singleton is first used; a
-            // neutral culture name such as "de" makes RegionInfo throw.
-            RegionInfo region = new RegionInfo(CultureInfo.CurrentCulture.Name);
+            // neutral or invariant culture name makes RegionInfo throw, so the current region is used then.
+            RegionInfo region;
+            try
+            {
+                region = new RegionInfo(CultureInfo.CurrentCulture.Name);
+            }
+            catch (ArgumentException)
+            {
+                region = RegionInfo.CurrentRegion;
+            }
             RegionCode = region.TwoLetterISORegionName;
         }
 
