@@ -134,9 +134,9 @@ namespace Velrovo.UniConnect.SearchEngine
                 return;
             }
 
-            // Splitting on single spaces means two spaces in a row give an empty part, and an
-            // empty part is contained in every non-empty name.
-            var nameparts = searchString.ToLower().Split(' ').ToList();
+            // Empty parts from repeated or trailing spaces are dropped, since an empty part is
+            // contained in every non-empty name.
+            var nameparts = searchString.ToLower().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
             // The whole search text matching one field exactly counts as a full-name hit. It is
             // the only place isFirstName and isLastName become true.
