@@ -54,7 +54,14 @@ namespace Velrovo.IXNERO.Skype
                 // The try covers only starting the publish; the callback ends it asynchronously.
                 lyncClient.Self.BeginPublishContactInformation(phone, (ar) =>
                 {
-                    lyncClient.Self.EndPublishContactInformation(ar);
+                    try
+                    {
+                        lyncClient.Self.EndPublishContactInformation(ar);
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Error($"Error setting skype presence.", tag: Tag.Feature, exception: ex);
+                    }
                 }, null);
             }
             catch (Exception ex)
