@@ -94,7 +94,7 @@ namespace Velrovo.UniConnect.Teams
         /// <summary>
         /// Indicates if this instance is running.
         /// </summary>
-        private bool running;
+        private volatile bool running;
 
         /// <summary>
         /// The thread that reads the presence every second.
@@ -320,7 +320,14 @@ namespace Velrovo.UniConnect.Teams
                 {
                     // Waits up to one second between polls. Dispose sets the waiter so the loop
                     // wakes early and sees running as false.
-                    this.waiter.WaitOne(1000);
+                    try
+                    {
+                        this.waiter.WaitOne(1000);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        return;
+                    }
                 }
             }
         }
@@ -411,6 +418,10 @@ namespace Velrovo.UniConnect.Teams
                 // then fails and logs this text.
                 return ex.ToString();
             }
+            finally
+            {
+                httpClient.Dispose();
+            }
         }
 
         /// <summary>
@@ -438,6 +449,10 @@ namespace Velrovo.UniConnect.Teams
                 // Failures are only logged. Callers of SetPresence and SetStatusMessage are not
                 // told about them.
                 Log.Error($"Error in Http-post to url: [{url}]; content=\"{content}\";", tag: Tag.BRIRENIX_SDK, ex: ex);
+            }
+            finally
+            {
+                httpClient.Dispose();
             }
         }
         #endregion
