@@ -47,8 +47,9 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
     private readonly object meetingsLock = new();
 
     /// <summary>
-    /// Released by HandleTokenResponse after a token request, or by Dispose. It is not released on
-    /// a 400 or 401 response, so a waiting retry blocks until a later token response or disposal.
+    /// Released by HandleTokenResponse after a token request, by SetAccessCode when the login window
+    /// is closed, or by Dispose. It is not released on a 400 or 401 response, so a waiting retry
+    /// blocks until a later token response, a closed login window or disposal.
     /// </summary>
     private AutoResetEvent waitForToken = new(false);
     private AutoResetEvent waitForNextCheck = new(false);
@@ -129,6 +130,12 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
         {
             Platform.Logging.Log.Warn("ZoomConnector: Got empty access-code. User has not logged in to zoom (closed login window). Ending check-thread.", tag: Tag.OAuthClient);
             StopCheckThread();
+
+            // Waiting retries are released with an empty token so they end their request.
+            accessToken = "";
+            lock (disposeLock)
+                if (!disposedValue)
+                    waitForToken.Set();
         }
     }
 
@@ -203,7 +210,7 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
             else
             {
                 // Waiting requests are released to finish with the empty token; on 400 or 401 they
-                // stay blocked until the user logs in.
+                // stay blocked until the user logs in or closes the login window.
                 ReleaseTokenWaits();
             }
         }
@@ -228,13 +235,13 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
             request = XmlWebRequest.Get(endpoint, "", "", "", "Bearer " + accessToken);
             request.Finished += (s, ev) =>
             {
-                // Any non-200 status counts as an expired token: one refresh is attempted, then
-                // the request repeats with the new token.
+                // A 401 status counts as an expired token: one refresh is attempted, then the
+                // request repeats with the new token. Other statuses go straight to the callback.
                 if (request.Result.HttpResultCode == 200)
                 {
                     finishCallback(request.Result);
                 }
-                else
+                else if (request.Result.HttpResultCode == 401)
                 {
                     Task.Run(() =>
                     {
@@ -254,6 +261,10 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
                         else
                             finishCallback(request.Result);
                     });  
+                }
+                else
+                {
+                    finishCallback(request.Result);
                 }
             };
 
@@ -428,7 +439,14 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
 
         PerformJsonRequest("https://zoom.us/v2/users/me/meetings", JsonConvert.SerializeObject(newMeeting), (result) =>
         {
-            var meeting = JsonConvert.DeserializeObject<Meeting>(result);
+            Meeting? meeting = null;
+            try
+            {
+                meeting = JsonConvert.DeserializeObject<Meeting>(result);
+            }
+            catch (JsonException)
+            {
+            }
             if (meeting != null)
             {
                 var info = new ProcessStartInfo
@@ -467,7 +485,7 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
         {
             // meetingsLock is held across the blocking create call, so a poll result cannot
             // replace the list until the new meeting is made.
-            if (currentMeetings.Length == 0 || !currentMeetings.Any(m => m.Type == 1))
+            if (currentMeetings == null || currentMeetings.Length == 0 || !currentMeetings.Any(m => m.Type == 1))
             {
                 // Start a new instant meeting is none is running.
                 InitiateZoomCall();
