@@ -78,9 +78,17 @@ namespace Velrovo.UniConnect.Crm
         {
             this.crmCredentials = crmCredentials;
             refreshToken = crmCredentials.RefreshToken;
-            // The region comes from the current culture's name, so a neutral culture without a
-            // region makes RegionInfo throw here.
-            var region = new RegionInfo(CultureInfo.CurrentCulture.Name);
+            // The region comes from the current culture's name; a neutral or invariant culture
+            // makes RegionInfo throw, so the current region is used then.
+            RegionInfo region;
+            try
+            {
+                region = new RegionInfo(CultureInfo.CurrentCulture.Name);
+            }
+            catch (ArgumentException)
+            {
+                region = RegionInfo.CurrentRegion;
+            }
             regionCode = region.TwoLetterISORegionName;
         }
 

@@ -81,7 +81,10 @@ public class UserSettings : BindableBase, IUserSettings
         get
         {
             var region = Store.GetString(SettingNames.DEFAULT_CULTURE_INFO, "");
-            return region != "" ? region : new RegionInfo(CultureInfo.CurrentCulture.Name).TwoLetterISORegionName;
+            if (region != "") return region;
+            // A neutral or invariant culture makes RegionInfo throw, so the current region is used then.
+            try { return new RegionInfo(CultureInfo.CurrentCulture.Name).TwoLetterISORegionName; }
+            catch (ArgumentException) { return RegionInfo.CurrentRegion.TwoLetterISORegionName; }
         }
     }
 }
