@@ -57,5 +57,13 @@ public class CalendarTests
         Assert.Null(calendar.GetActiveEntry(wednesday.AddDays(7).AddHours(10.5)));
         Assert.NotNull(calendar.GetActiveEntry(wednesday.AddDays(6).AddHours(14.5)));
         Assert.Null(calendar.GetActiveEntry(wednesday.AddDays(7).AddHours(14.5)));
+
+        // Instance 5 of a monthly series is the last such weekday, also in a month with four.
+        var lastFriday = new DateTime(2031, 1, 31);
+        var monthly = Appointment(lastFriday.AddHours(10), lastFriday.AddHours(11)).GetRecurrencePattern();
+        monthly.RecurrenceType = Outlook.OlRecurrenceType.olRecursMonthNth;
+        monthly.Instance = 5;
+        Assert.NotNull(calendar.GetActiveEntry(new DateTime(2031, 2, 28, 10, 30, 0)));
+        Assert.Null(calendar.GetActiveEntry(new DateTime(2031, 2, 21, 10, 30, 0)));
     }
 }

@@ -137,6 +137,11 @@ public class CrmTests
         Assert.True(loginRequired.IsSet);
         Assert.Contains("client_id=cockpit-app&response_type=code", cockpit.AuthenticateUri);
 
+        // A code the server refuses asks for login again.
+        loginRequired.Reset();
+        cockpit.SetAccessCode("code-unknown");
+        Assert.True(loginRequired.Wait(10000));
+
         cockpit.SetAccessCode("code-cockpit");
         Assert.True(ready.Wait(10000));
         Assert.StartsWith("rt-", refreshToken);
@@ -170,5 +175,28 @@ public class CrmTests
         refused.LoginRequired += (s, e) => loginRequired.Set();
         refused.Initialize();
         Assert.True(loginRequired.Wait(10000));
+    }
+
+    [Fact]
+    public void A_mobimed_answer_that_is_not_json_ends_the_lookup_without_a_contact()
+    {
+        var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        using var api = new System.Net.HttpListener();
+        api.Prefixes.Add($"http://127.0.0.1:{port}/");
+        api.Start();
+        _ = Task.Run(() =>
+        {
+            var context = api.GetContext();
+            context.Response.OutputStream.Write("<html>Wartung</html>"u8);
+            context.Response.Close();
+        });
+        using var mobimed = new MobimedConnector(new MobimedCredentials { BearerToken = "mobimed-key", Url = $"http://127.0.0.1:{port}" });
+        var tags = new List<string>();
+        var lookup = Task.Run(() => mobimed.ResolveNumber("+49405550300", "call-1", null, ref tags));
+        Assert.True(lookup.Wait(10000));
+        Assert.Null(lookup.Result);
     }
 }

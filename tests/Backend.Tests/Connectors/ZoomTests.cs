@@ -86,5 +86,14 @@ public class ZoomTests
         Assert.True(Wait.For(() => refreshToken != null));
         Assert.StartsWith("rt-", refreshToken);
         Assert.True(Wait.For(() => { if (joinUrl == null) { zoom.StartZoomCall(); Thread.Sleep(200); } return joinUrl != null; }));
+
+        // A sign-in window closed without a code ends the waiting poll, so the next call asks again.
+        using var closed = new ZoomConnector(new ZoomCredentials("zoom-app", "secret", "rt-revoked"));
+        int logins = 0;
+        closed.LoginRequired += (s, e) => Interlocked.Increment(ref logins);
+        closed.StartCheckThread();
+        Assert.True(Wait.For(() => logins == 1));
+        closed.SetAccessCode("");
+        Assert.True(Wait.For(() => { closed.StartZoomCall(); Thread.Sleep(200); return logins >= 2; }));
     }
 }

@@ -28,6 +28,10 @@ public class CrownJobsTests(CrownTrust trust)
         Assert.Equal(RequestState.FailedHttp, refused.State);
         Assert.Equal(401, refused.HttpResponseCode);
         Assert.Equal("", other.Core.LoginName);
+
+        using var desk = new CrownSession(trust);
+        Assert.True(desk.Await(cb => desk.Core.SignUp("anna", "anna-secret", "R&D-7", "Linux", cb)).Success);
+        Assert.True(desk.Login().Success);
     }
 
     [Fact]

@@ -126,6 +126,16 @@ public class SipCallTests : IClassFixture<LocalEngine>
         Assert.Equal("PJSIP_SC_FORBIDDEN", states.First().StatusCode);
         Assert.Contains("Authorization: Digest username=\"alice\", realm=\"127.0.0.1\"", session.Sipp.Trace);
         SIP.DestroyAccount(bob);
+
+        // A UDP account registers at the realm too.
+        using var registrar = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 5060));
+        var udp = Params("ulla", "secret");
+        udp[AccountConfigParamName.Transport] = "udp";
+        var ulla = SIP.CreateAccount(udp, 0);
+        var register = registrar.ReceiveAsync();
+        Assert.True(register.Wait(5000));
+        Assert.StartsWith("REGISTER sip:127.0.0.1:5060;transport=udp", System.Text.Encoding.Latin1.GetString(register.Result.Buffer));
+        SIP.DestroyAccount(ulla);
     }
 
     [Fact]

@@ -49,6 +49,11 @@ namespace Platform.Tests.Launcher
             Assert.Contains("Failed files  : 1", check);
 
             Assert.Contains("Specify only either -i or -o", Run(exe, $"-dir \"{dir}\" -i app.hash -o x.hash"));
+            Assert.Contains("Usage", Run(exe, $"-dir \"{dir}\" -o"));
+
+            // Generated again, the hash file leaves itself out, so the next check still passes.
+            Assert.Contains("2 files checked", Run(exe, $"-dir \"{dir}\" -o app.hash"));
+            Assert.Contains("Failed files  : 0", Run(exe, $"-dir \"{dir}\" -i app.hash"));
         }
 
         [Fact]
