@@ -27,7 +27,7 @@ namespace Velrovo.IXNERO.UI
             var recentTexts = new List<RecentTextViewModel>();
             // The query returns all valid saved texts, which are shown with the most recent
             // entry first.
-            DNDMESSAGE.SelectBy(AppDb.Instance.DB, top: 1)
+            DNDMESSAGE.SelectBy(AppDb.Instance.DB, valid: 1)
                       .OrderByDescending(m => m.MODIFIED)
                       .ForEach(m =>
                       {
@@ -57,7 +57,7 @@ namespace Velrovo.IXNERO.UI
 
         private void ViewModel_DeleteItem(object sender, Platform.Toolbox.ItemEventArgs<int> e)
         {
-            var result = DNDMESSAGE.SelectBy(AppDb.Instance.DB, dndMessageId: e.Item, top: 1)
+            var result = DNDMESSAGE.SelectBy(AppDb.Instance.DB, dndMessageId: e.Item, valid: 1)
                                    .FirstOrDefault()
                                    .Erase(AppDb.Instance.DB);
 
@@ -87,7 +87,7 @@ namespace Velrovo.IXNERO.UI
             var db = AppDb.Instance.DB;
 
             // look for a dnd message with the same text. Only insert a new one if there is none
-            var prevMessage = DNDMESSAGE.SelectBy(db, text: StatusTextBox.Text, top: 1)
+            var prevMessage = DNDMESSAGE.SelectBy(db, text: StatusTextBox.Text, valid: 1)
                                         .FirstOrDefault();
 
             // Reusing an existing text only refreshes MODIFIED, which makes it the most recent

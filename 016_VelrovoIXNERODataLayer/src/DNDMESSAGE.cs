@@ -18,7 +18,7 @@ namespace Velrovo.IXNERO.DataLayer
       /// Filters on the arguments that are not null. Valid defaults to 1, so soft-deleted messages
       /// are hidden unless null is passed.
       /// </summary>
-      public static IEnumerable<DNDMESSAGE> SelectBy (IDatabase database, int? dndMessageId = null, string text = null, int? top = 1, IDbTransaction transaction = null)
+      public static IEnumerable<DNDMESSAGE> SelectBy (IDatabase database, int? dndMessageId = null, string text = null, int? valid = 1, IDbTransaction transaction = null)
       {
          Validate.IsNotNull("database", database, "SelectBy");
          
@@ -31,12 +31,12 @@ namespace Velrovo.IXNERO.DataLayer
          {
             whereClause.Append("TEXT = @TEXT AND ");
          }
-         if (top.HasValue)
+         if (valid.HasValue)
          {
             whereClause.Append("VALID = @VALID");
          }
          
-         // Cuts a trailing " AND " left when top is null, so the text never ends in a bare AND.
+         // Cuts a trailing " AND " left when valid is null, so the text never ends in a bare AND.
          if (whereClause.ToString().EndsWith(" AND "))
          {
             whereClause.Length -= 5;
@@ -44,7 +44,7 @@ namespace Velrovo.IXNERO.DataLayer
 
          // Every parameter is bound whether or not its test was used; names must match the
          // placeholders.
-         var parameters = database.GetParameters("@DNDMESSAGEID", DbType.Int32, dndMessageId, "@TEXT", DbType.String, text, "@VALID", DbType.Int32, top);
+         var parameters = database.GetParameters("@DNDMESSAGEID", DbType.Int32, dndMessageId, "@TEXT", DbType.String, text, "@VALID", DbType.Int32, valid);
          
          return database.SqlSelect<DNDMESSAGE>(Where.NoneOrCustom, whereClause.ToString(), parameters).Execute(null, transaction).SuccessOrThrow().MappedData<DNDMESSAGE>();
       }
