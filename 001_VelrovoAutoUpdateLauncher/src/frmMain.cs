@@ -237,9 +237,9 @@ namespace Velrovo.AutoUpdate.Launcher
             switch (e.State)
             {
                 case UpdateProgressState.DownloadingUpdate:
-                    var text1 = GetTextForStatus(e.State);
-                    var text2 = !noPercentage ? $"{e.PercentComplete} %" : "";
-                    this.ApplyStatusText(text1, text2, ((int) e.State + 1), e.PercentComplete, e.CanBeCancelled);
+                    var downloadStatusText = GetTextForStatus(e.State);
+                    var downloadPercentText = !noPercentage ? $"{e.PercentComplete} %" : "";
+                    this.ApplyStatusText(downloadStatusText, downloadPercentText, ((int) e.State + 1), e.PercentComplete, e.CanBeCancelled);
                     this.ShowMe();
 					break;
 
@@ -271,9 +271,9 @@ namespace Velrovo.AutoUpdate.Launcher
                 case UpdateProgressState.ContactingUpdateServer:
                 case UpdateProgressState.PerformingVersionCompare:
                 default:
-                    var text3 = GetTextForStatus(e.State);
-					var text4 = !noPercentage ? $"{e.PercentComplete} %" : "";
-					this.ApplyStatusText(text3, text4, ((int) e.State + 1), e.PercentComplete, e.CanBeCancelled);
+                    var statusText = GetTextForStatus(e.State);
+					var percentText = !noPercentage ? $"{e.PercentComplete} %" : "";
+					this.ApplyStatusText(statusText, percentText, ((int) e.State + 1), e.PercentComplete, e.CanBeCancelled);
 					break;
 			}
         }

@@ -24,7 +24,7 @@ namespace IxnoTec
                     string reqDir = args[0];
                     // Two arguments are expected, the folder and the token. With only one, the
                     // exception is caught by the outer handler.
-                    string procId = args[1];
+                    string token = args[1];
 
                     if (!Directory.Exists(reqDir))
                     {
@@ -37,26 +37,26 @@ namespace IxnoTec
                     if (!currentDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
                         currentDir += Path.DirectorySeparatorChar;
 
-                    string tmpFile = "";
-                    string tmpFile_2 = "";
-                    string copyFile = Path.Combine(reqDir, checkFile);
-                    string copyFile_2 = Path.Combine(tempPath, checkFile);
+                    string productDirToken = "";
+                    string tempDirToken = "";
+                    string productDirCheckFile = Path.Combine(reqDir, checkFile);
+                    string tempDirCheckFile = Path.Combine(tempPath, checkFile);
 
-                    if (File.Exists(copyFile))
+                    if (File.Exists(productDirCheckFile))
                     {
-                        tmpFile = File.ReadAllText(copyFile, Encoding.UTF8);
-                        File.Delete(copyFile);
+                        productDirToken = File.ReadAllText(productDirCheckFile, Encoding.UTF8);
+                        File.Delete(productDirCheckFile);
                     }
-                    if (File.Exists(copyFile_2))
+                    if (File.Exists(tempDirCheckFile))
                     {
-                        tmpFile_2 = File.ReadAllText(copyFile_2, Encoding.UTF8);
-                        File.Delete(copyFile_2);
+                        tempDirToken = File.ReadAllText(tempDirCheckFile, Encoding.UTF8);
+                        File.Delete(tempDirCheckFile);
                     }
 
                     // The copy runs only from the temporary directory and only when the token
                     // matches both files. Both files are deleted before this check, so a token
                     // works once even when it does not match.
-                    if (currentDir == tempPath && procId == tmpFile && procId == tmpFile_2)
+                    if (currentDir == tempPath && token == productDirToken && token == tempDirToken)
                     {
                         int counter = 0;
                         bool isDeleted = false;
@@ -91,11 +91,11 @@ namespace IxnoTec
                     // No dir specified. Copy exe to temp and launch it
                     if (currentDir.TrimEnd(Path.DirectorySeparatorChar) != tempPath.TrimEnd(Path.DirectorySeparatorChar))
                     {
-                        string source_file = Assembly.GetEntryAssembly().Location;
-                        string fileName = Path.GetFileName(source_file);
+                        string sourceFile = Assembly.GetEntryAssembly().Location;
+                        string fileName = Path.GetFileName(sourceFile);
                         string copyPath = Path.Combine(tempPath, fileName);
 
-                        Console.WriteLine($"loca: {source_file}");
+                        Console.WriteLine($"loca: {sourceFile}");
                         Console.WriteLine($"file: {fileName}");
                         try
                         {
@@ -104,16 +104,16 @@ namespace IxnoTec
                                 File.Delete(copyPath);
 
                             // Create a copy to be launched
-                            File.Copy(source_file, copyPath);
+                            File.Copy(sourceFile, copyPath);
                             // A new token is made on every launch.
-                            string rnd = Guid.NewGuid().ToString();
+                            string token = Guid.NewGuid().ToString();
                             // The same token goes into the product folder and the temporary
                             // directory, and the copy must find it in both.
-                            File.WriteAllText(Path.Combine(currentDir, checkFile), rnd, Encoding.UTF8);
-                            File.WriteAllText(Path.Combine(tempPath, checkFile), rnd, Encoding.UTF8);
+                            File.WriteAllText(Path.Combine(currentDir, checkFile), token, Encoding.UTF8);
+                            File.WriteAllText(Path.Combine(tempPath, checkFile), token, Encoding.UTF8);
 
                             // Launch it with current dir as first argument
-                            Process p = Process.Start(new ProcessStartInfo(copyPath, $"\"{currentDir}\" \"{rnd}\"")
+                            Process p = Process.Start(new ProcessStartInfo(copyPath, $"\"{currentDir}\" \"{token}\"")
                             {
                                 WindowStyle = ProcessWindowStyle.Hidden,
                                 CreateNoWindow = true

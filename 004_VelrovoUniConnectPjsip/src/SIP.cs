@@ -64,7 +64,7 @@ namespace Velrovo.UniConnect.Pjsip
         /// x64Name covers libraries whose 64-bit file name differs; an empty x64Name falls back to
         /// name.
         /// </summary>
-        private static void LoadPlatformDlls(string name, string x64Name = null)
+        private static void LoadPlatformDll(string name, string x64Name = null)
         {
             if (string.IsNullOrEmpty(name))
             {
@@ -101,10 +101,10 @@ namespace Velrovo.UniConnect.Pjsip
                 // an already loaded module of the same name, so later imports resolve to these
                 // files rather than to a search-path copy. Any failure is caught below and
                 // reported as false.
-                LoadPlatformDlls("libcrypto-3", "libcrypto-3-x64");
-                LoadPlatformDlls("libssl-3", "libssl-3-x64");
-                LoadPlatformDlls("opus");
-                LoadPlatformDlls("pjsua2");
+                LoadPlatformDll("libcrypto-3", "libcrypto-3-x64");
+                LoadPlatformDll("libssl-3", "libssl-3-x64");
+                LoadPlatformDll("opus");
+                LoadPlatformDll("pjsua2");
 
                 RuntimeMode = RuntimeMode.Unknown;
                 Log.Info("Trying to instanciate windows library.", null, Tag.UniviewSip0001);

@@ -24,34 +24,34 @@ namespace HashChecker
             bool generateHashFile = false;
             bool gotInput = false, gotOutput = false;
 
-            // Each option that takes a value advances argv once more to skip past that value.
-            for (int argv = 1; argv < arguments.Length; argv++)
+            // Each option that takes a value advances argIndex once more to skip past that value.
+            for (int argIndex = 1; argIndex < arguments.Length; argIndex++)
             {
-                if ((arguments[argv] == "-dir" || arguments[argv] == "-o" || arguments[argv] == "-i") && argv + 1 >= arguments.Length)
+                if ((arguments[argIndex] == "-dir" || arguments[argIndex] == "-o" || arguments[argIndex] == "-i") && argIndex + 1 >= arguments.Length)
                 {
                     Usage();
                     return;
                 }
-                if (arguments[argv] == "-dir")
+                if (arguments[argIndex] == "-dir")
                 {
-                    directory = arguments[argv + 1];
-                    argv++;
+                    directory = arguments[argIndex + 1];
+                    argIndex++;
                     continue;
                 }
-                if (arguments[argv] == "-o")
+                if (arguments[argIndex] == "-o")
                 {
-                    outputfile = arguments[argv + 1];
-                    argv++;
+                    outputfile = arguments[argIndex + 1];
+                    argIndex++;
                     // -o switches from checking to generating; -i and -o together are rejected
                     // below.
                     checkHashes = false;
                     generateHashFile = true;
                     gotOutput = true;
                 }
-                else if (arguments[argv] == "-i")
+                else if (arguments[argIndex] == "-i")
                 {
-                    inputfile = arguments[argv + 1];
-                    argv++;
+                    inputfile = arguments[argIndex + 1];
+                    argIndex++;
                     checkHashes = true;
                     gotInput = true;
                 }
@@ -165,7 +165,7 @@ namespace HashChecker
 
         private static void CheckHashes(string inputfile, string directory)
         {
-            string line; string[] arr;
+            string line; string[] fields;
             string filepath = "";
             string expectedFileHash = "";
             int success = 0; int error = 0; int missing = 0;
@@ -174,19 +174,19 @@ namespace HashChecker
             {
                 // Read the hash file line by line. For each line, split the line on ';', which will get the path of the file and its hash.
                 // Check if the hash of the current file matches the expected hash of that file.
-                using (StreamReader file = new StreamReader(Path.Combine(directory, inputfile)))
+                using (StreamReader reader = new StreamReader(Path.Combine(directory, inputfile)))
                 {
                     // One MD5 instance is reused for every file; ComputeHash returns a complete
                     // hash on each call.
                     using (var md5 = MD5.Create())
                     {
-                        while ((line = file.ReadLine()) != null)
+                        while ((line = reader.ReadLine()) != null)
                         {
-                            arr = line.Split(';');
+                            fields = line.Split(';');
                             // The stored relative path is resolved against the scan folder, so the
                             // list can be checked after the folder is moved.
-                            filepath = Path.Combine(directory, arr[0]);
-                            expectedFileHash = arr[1];
+                            filepath = Path.Combine(directory, fields[0]);
+                            expectedFileHash = fields[1];
 
                             if (File.Exists(filepath))
                             {

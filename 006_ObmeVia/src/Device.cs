@@ -1276,11 +1276,8 @@ namespace ObmeVia
                         elementCs = new CAssetElement[cTypedAsset.ElementCount];
                         nAsset.AssetElement = new Dictionary<string, string>();
                     }
-                    // Despite their names, metadataCount and elementCount hold the marshalled byte
-                    // size of one record. They are used below as the stride between array entries,
-                    // not as entry counts.
-                    int metadataCount = Marshal.SizeOf<CAssetMetadata>();
-                    int elementCount = Marshal.SizeOf<CAssetElement>();
+                    int metadataSize = Marshal.SizeOf<CAssetMetadata>();
+                    int elementSize = Marshal.SizeOf<CAssetElement>();
 
                     for (int count = 0; count < cTypedAsset.MetadataCount; count++)
                     {
@@ -1296,13 +1293,13 @@ namespace ObmeVia
                         // entry starts 32 bytes past the first.
                         if (Environment.Is64BitProcess)
                         {
-                            cTypedAsset.Metadata = new IntPtr(cTypedAsset.Metadata.ToInt64() + metadataCount);
+                            cTypedAsset.Metadata = new IntPtr(cTypedAsset.Metadata.ToInt64() + metadataSize);
                         }
                         else
                         {
                             // In a 32-bit process an address fits in Int32, so the int sum
                             // converts back to IntPtr implicitly with the same stride.
-                            cTypedAsset.Metadata = cTypedAsset.Metadata.ToInt32() + metadataCount;
+                            cTypedAsset.Metadata = cTypedAsset.Metadata.ToInt32() + metadataSize;
                         }
                     }
 
@@ -1318,11 +1315,11 @@ namespace ObmeVia
                         // array.
                         if (Environment.Is64BitProcess)
                         {
-                            cTypedAsset.Elements = new IntPtr(cTypedAsset.Elements.ToInt64() + elementCount);
+                            cTypedAsset.Elements = new IntPtr(cTypedAsset.Elements.ToInt64() + elementSize);
                         }
                         else
                         {
-                            cTypedAsset.Elements = cTypedAsset.Elements.ToInt32() + elementCount;
+                            cTypedAsset.Elements = cTypedAsset.Elements.ToInt32() + elementSize;
                         }
                     }
                     _NamedAsset = nAsset;

@@ -398,13 +398,13 @@ namespace ObmeVia
         internal static List<IBluetoothDevice> GetPairingList(ushort deviceId)
         {
             List<IBluetoothDevice> bluetoothDevices = new List<IBluetoothDevice>();
-            var pnrt = IntPtr.Zero;
+            var pairingListPtr = IntPtr.Zero;
             try
             {
-                pnrt = Helpers.NativeProvider.GetPairingList(deviceId);
-                if (pnrt != IntPtr.Zero)
+                pairingListPtr = Helpers.NativeProvider.GetPairingList(deviceId);
+                if (pairingListPtr != IntPtr.Zero)
                 {
-                    var fenlarioPairingList = Marshal.PtrToStructure<FenlarioPairingList>(pnrt);
+                    var fenlarioPairingList = Marshal.PtrToStructure<FenlarioPairingList>(pairingListPtr);
                     FenlarioPairedDevice[] pairedDevices = new FenlarioPairedDevice[fenlarioPairingList.PairedDeviceCount];
                     var pairedDeviceSize = Marshal.SizeOf<FenlarioPairedDevice>();
                     // Each FenlarioPairedDevice is read, then the cursor moves one struct forward
@@ -433,7 +433,7 @@ namespace ObmeVia
             }
             finally
             {
-                Helpers.NativeProvider.FreePairingList(pnrt);
+                Helpers.NativeProvider.FreePairingList(pairingListPtr);
             }
             return bluetoothDevices;
         }
@@ -445,10 +445,10 @@ namespace ObmeVia
         internal static List<IBluetoothDevice> GetAllDevicesInPairingMode(ushort deviceId)
         {
             List<IBluetoothDevice> bluetoothDevices = new List<IBluetoothDevice>();
-            var pnrt = Helpers.NativeProvider.GetSearchDeviceList(deviceId);
-            if (pnrt != IntPtr.Zero)
+            var searchListPtr = Helpers.NativeProvider.GetSearchDeviceList(deviceId);
+            if (searchListPtr != IntPtr.Zero)
             {
-                var fenlarioPairingList = Marshal.PtrToStructure<FenlarioPairingList>(pnrt);
+                var fenlarioPairingList = Marshal.PtrToStructure<FenlarioPairingList>(searchListPtr);
                 FenlarioPairedDevice[] pairedDevices = new FenlarioPairedDevice[fenlarioPairingList.PairedDeviceCount];
                 var pairedDeviceSize = Marshal.SizeOf<FenlarioPairedDevice>();
                 for (int i = 0; i < fenlarioPairingList.PairedDeviceCount; i++)
@@ -566,36 +566,36 @@ namespace ObmeVia
         internal static List<IFailedSetting> GetFailedSettingNames(ushort deviceId)
         {
             List<IFailedSetting> failedSettings = new List<IFailedSetting>();
-            var pnrt = Helpers.NativeProvider.GetFailedSettingNames(deviceId);
-            if (pnrt != IntPtr.Zero)
+            var failedSettingsPtr = Helpers.NativeProvider.GetFailedSettingNames(deviceId);
+            if (failedSettingsPtr != IntPtr.Zero)
             {
-                var getFailedSettings = Marshal.PtrToStructure<FailedSettings>(pnrt);
+                var failedSettingsList = Marshal.PtrToStructure<FailedSettings>(failedSettingsPtr);
                 // Names is an array of string pointers, so the step is the pointer size: 8 bytes
                 // in a 64-bit process and 4 bytes in a 32-bit one.
                 var size = Marshal.SizeOf<IntPtr>();
-                for (var i = 0; i < getFailedSettings.Count; i++)
+                for (var i = 0; i < failedSettingsList.Count; i++)
                 {
                     // This reads the string address stored at the current slot, not the string
                     // itself.
-                    var tempFailedSettings = Marshal.ReadIntPtr(getFailedSettings.Names);
+                    var namePtr = Marshal.ReadIntPtr(failedSettingsList.Names);
                     try
                     {
-                        failedSettings.Add(new FailedSetting { Name = Marshal.PtrToStringAnsi(tempFailedSettings) });
+                        failedSettings.Add(new FailedSetting { Name = Marshal.PtrToStringAnsi(namePtr) });
                     }
                     catch
                     { }
                     if (Environment.Is64BitProcess)
                     {
                         // Need Int64() for 64 bit build
-                        getFailedSettings.Names = (IntPtr)(getFailedSettings.Names.ToInt64() + size);
+                        failedSettingsList.Names = (IntPtr)(failedSettingsList.Names.ToInt64() + size);
                     }
                     else
                     {
-                        getFailedSettings.Names = getFailedSettings.Names.ToInt32() + size;
+                        failedSettingsList.Names = failedSettingsList.Names.ToInt32() + size;
                     }
                 }
             }
-            Helpers.NativeProvider.FreeFailedSettings(pnrt);
+            Helpers.NativeProvider.FreeFailedSettings(failedSettingsPtr);
             // This returns a copy of the collected list.
             return failedSettings.ToList();
         }
@@ -621,13 +621,13 @@ namespace ObmeVia
         {
             List<IElectronicSerialNumber> eSNs = new List<IElectronicSerialNumber>();
 
-            var pnrt = Helpers.NativeProvider.GetMultiESN(deviceId);
+            var esnMapPtr = Helpers.NativeProvider.GetMultiESN(deviceId);
 
-            if (pnrt != IntPtr.Zero)
+            if (esnMapPtr != IntPtr.Zero)
             {
                 // The native map holds length entries of key/value pairs, stored contiguously from
                 // the entries pointer.
-                var esn = Marshal.PtrToStructure<MapIntString>(pnrt);
+                var esn = Marshal.PtrToStructure<MapIntString>(esnMapPtr);
                 var size = Marshal.SizeOf<MapEntryIntString>();
 
                 for (var i = 0; i < esn.length; i++)
@@ -648,7 +648,7 @@ namespace ObmeVia
 
             // The map is released on every path that returns normally, including when the native
             // call returned zero.
-            Helpers.NativeProvider.FreeMap(pnrt);
+            Helpers.NativeProvider.FreeMap(esnMapPtr);
             return eSNs;
         }
 
@@ -714,17 +714,17 @@ namespace ObmeVia
             // If the native call throws, the status stays DeviceUnknown. That value is then
             // checked after the catch, which swallows all exceptions.
             DeviceStatus deviceStatus = DeviceStatus.DeviceUnknown;
-            IntPtr pnrt = IntPtr.Zero;
+            IntPtr typesPtr = IntPtr.Zero;
             List<IRemoteMmiv2Configuration> remoteMmiv2Configurations = new List<IRemoteMmiv2Configuration>();
 
             try
             {
-                deviceStatus = Helpers.NativeProvider.GetRemoteMmiv2Types(deviceId, out pnrt, out int numberRemoteMmiTypesAvailable);
-                // The walking cursor is a separate copy, so pnrt still holds the start address
+                deviceStatus = Helpers.NativeProvider.GetRemoteMmiv2Types(deviceId, out typesPtr, out int numberRemoteMmiTypesAvailable);
+                // The walking cursor is a separate copy, so typesPtr still holds the start address
                 // needed by FreeRemoteMmiTypes.
-                var pntr = pnrt;
+                var cursor = typesPtr;
 
-                if (pnrt != IntPtr.Zero && deviceStatus == DeviceStatus.OK)
+                if (typesPtr != IntPtr.Zero && deviceStatus == DeviceStatus.OK)
                 {
                     var size = Marshal.SizeOf<RemoteMmiDefinition>();
                     for (int i = 0; i < numberRemoteMmiTypesAvailable; i++)
@@ -732,7 +732,7 @@ namespace ObmeVia
 
                         RemoteMmiv2Configuration remoteMmiv2 = new RemoteMmiv2Configuration();
 
-                        var remotMmiDefinition = Marshal.PtrToStructure<RemoteMmiDefinition>(pntr);
+                        var remotMmiDefinition = Marshal.PtrToStructure<RemoteMmiDefinition>(cursor);
 
                         remoteMmiv2.Type = Convert.ToInt32(remotMmiDefinition.Type);
                         remoteMmiv2.Name = remotMmiDefinition.Type.ToString();
@@ -826,7 +826,7 @@ namespace ObmeVia
                         remoteMmiv2Configurations.Add(remoteMmiv2);
                         // The cursor moves one RemoteMmiDefinition per entry. With a 16-byte
                         // definition, entry 3 is read at the start address plus 48.
-                        pntr = Environment.Is64BitProcess ? (nint)((long)pntr + size) : pntr.ToInt32() + size;
+                        cursor = Environment.Is64BitProcess ? (nint)((long)cursor + size) : cursor.ToInt32() + size;
                     }
                 }
             }
@@ -837,7 +837,7 @@ namespace ObmeVia
             {
                 // The buffer from the native call is released even when an exception was swallowed
                 // or the status was not OK.
-                Helpers.NativeProvider.FreeRemoteMmiTypes(pnrt);
+                Helpers.NativeProvider.FreeRemoteMmiTypes(typesPtr);
             }
             // The status check runs after cleanup. A failing status surfaces as an exception only
             // after the native buffer has been freed.

@@ -90,8 +90,8 @@ namespace Velrovo.IXNERO.UI
 
             var clArgs = ToolboxApp.ParseCommandline(e.Args, "/-+", "=");
 
-            bool hasS = clArgs.Exists("s");
-            bool hasD = clArgs.Exists("d");
+            bool silent = clArgs.Exists("s");
+            bool deleteData = clArgs.Exists("d");
 
             // Temporary appender so startup failures are written to the Windows application event
             // log.
@@ -119,13 +119,13 @@ namespace Velrovo.IXNERO.UI
                     ParsedHotdeskingId = clickedURLPrefix.Substring(clickedURLPrefix.LastIndexOf("/") + 1, clickedURLPrefix.IndexOf("?") - clickedURLPrefix.LastIndexOf("/") - 1);
 
                     ParsedUserName = HttpUtility.UrlDecode(clArgs[0].Value.Substring(0, clArgs[0].Value.IndexOf("&")));
-                    var tmpAllPrams = clArgs[0].Value.Split('&').ToList();
+                    var urlParams = clArgs[0].Value.Split('&').ToList();
                     // UrlDecode turns '+' into a space, so spaces are turned back into '+' to
                     // restore the token as sent. If the token or device-type parameter is missing,
                     // FirstOrDefault gives null, and the outer catch shows the generic startup
                     // error.
-                    ParsedToken = HttpUtility.UrlDecode(tmpAllPrams.FirstOrDefault(p => p.StartsWith(Const.Strings.AppParams.URL_TOKEN)).Substring(Const.Strings.AppParams.URL_TOKEN.Length)).Replace(" ", "+");
-                    var devType = HttpUtility.UrlDecode(tmpAllPrams.FirstOrDefault(p => p.StartsWith(Const.Strings.AppParams.URL_DEVICETYPE)).Substring(Const.Strings.AppParams.URL_DEVICETYPE.Length));
+                    ParsedToken = HttpUtility.UrlDecode(urlParams.FirstOrDefault(p => p.StartsWith(Const.Strings.AppParams.URL_TOKEN)).Substring(Const.Strings.AppParams.URL_TOKEN.Length)).Replace(" ", "+");
+                    var devType = HttpUtility.UrlDecode(urlParams.FirstOrDefault(p => p.StartsWith(Const.Strings.AppParams.URL_DEVICETYPE)).Substring(Const.Strings.AppParams.URL_DEVICETYPE.Length));
                     if (devType != Const.Strings.AppParams.URL_DEVICETYPE_IXNERO)
                     {
                         var dWnd = OpenDummyWindow();
@@ -213,7 +213,7 @@ namespace Velrovo.IXNERO.UI
 
                     // With /s and /d together, data is deleted without asking. With /s alone
                     // nothing is deleted. Without /s the user is asked.
-                    if (((hasS && hasD)) || ((!hasS && MessageBox.Show(Velrovo.IXNERO.UI.Properties.Resources.DeleteSettings, Brandings.ProductName, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)))
+                    if (((silent && deleteData)) || ((!silent && MessageBox.Show(Velrovo.IXNERO.UI.Properties.Resources.DeleteSettings, Brandings.ProductName, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)))
                     {
                         DeleteAppData();
                     }
@@ -369,16 +369,16 @@ namespace Velrovo.IXNERO.UI
                         {
                             
                             var tmpMessageResult = System.Windows.MessageBox.Show(Velrovo.IXNERO.UI.Properties.Resources.InvalidLink, Brandings.ProductName, MessageBoxButton.OKCancel);
-                            bool isRunning = false;
+                            bool returnedToOldProvisioning = false;
                             // Only OK with a previous identity reopens that account. Cancel, or
                             // having no previous identity, leaves the new login window open.
                             if (tmpMessageResult == MessageBoxResult.OK && tmpOldIdentity != null)
                             {
-                                isRunning = true;
+                                returnedToOldProvisioning = true;
                                 new IdentityWindow(tmpOldIdentity).Show();
                             }
 
-                            if (isRunning)
+                            if (returnedToOldProvisioning)
                             {
                                 Log.Debug("Started with invalid link. Closing application and restarting with last known provisioning.", tag: Tag.Connection);
                                 tmpWindow.Close();
@@ -414,10 +414,10 @@ namespace Velrovo.IXNERO.UI
             if (identity.IsOperatorMode)
             {
                 // Open client window in operator mode
-                var tmpVMod = new OperatorViewModel(identity, identity, identity.EnvironmentManager, identity.TeamService, identity.PresenceService, identity, identity, identity.CallHistory, identity, identity.ActiveCallManager, identity.DndHandling, identity.DndHandling, identity.RoutesManager, SearchManager.Instance, identity.CallCenterTeams, identity, identity, identity.UserSettings, identity, identity, identity, identity.SetForward);
-                var tmpScren = new OperatorScreen(identity.EnvironmentManager, mainSystray);
-                tmpScren.DataContext = tmpVMod;
-                tmpScren.Show();
+                var operatorViewModel = new OperatorViewModel(identity, identity, identity.EnvironmentManager, identity.TeamService, identity.PresenceService, identity, identity, identity.CallHistory, identity, identity.ActiveCallManager, identity.DndHandling, identity.DndHandling, identity.RoutesManager, SearchManager.Instance, identity.CallCenterTeams, identity, identity, identity.UserSettings, identity, identity, identity, identity.SetForward);
+                var operatorScreen = new OperatorScreen(identity.EnvironmentManager, mainSystray);
+                operatorScreen.DataContext = operatorViewModel;
+                operatorScreen.Show();
             }
             else
             {

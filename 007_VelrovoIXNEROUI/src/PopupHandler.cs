@@ -5,7 +5,6 @@ using System.Windows;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
 using Velrovo.IXNERO.BusinessLayer.Crown;
-using Velrovo.IXNERO.UI.Converters;
 using Velrovo.IXNERO.UI.ViewModels;
 using Velrovo.Net.Services.TeamServices;
 
@@ -49,8 +48,7 @@ namespace Velrovo.IXNERO.UI
 			// dispatcher.
 			Application.Current.Dispatcher.Invoke((Action)(() =>
 			{
-				_ = SystemParameters.WorkArea;
-				var myTemMemberFavourites = teamService.GetFavoriteStates();
+				var favoriteStates = teamService.GetFavoriteStates();
 
 				lock (this.classLock)
 				{
@@ -71,15 +69,14 @@ namespace Velrovo.IXNERO.UI
 						{
 							var teamMember = teamService.GetCurrentTeam().FindByPersonId(pickupableCall.CalleePersonId);
 							// Members absent from the favourites map count as not favourite.
-							myTemMemberFavourites.TryGetValue(teamMember.TeamMemberId, out bool isFavourite);
+							favoriteStates.TryGetValue(teamMember.TeamMemberId, out bool isFavourite);
 
 							if (CallCausesPopup(teamMember, isFavourite, pickupableCall.CallerPhoneNumber))
 							{
-								var cpvm = new CallPickupPopupViewModel(new TeamMemberViewModel(teamMember, isFavourite, null, null, null, null, null, null, null, null, null, this.avatarCache, this.userSettings, null, null), pickupableCall.CallerPhoneNumber, pickupableCall.CallId, activeCallManager);
-                                new ImageToBitmapImageConverter();
-                                cpvm.Callee.Avatar = this.avatarCache.Get(teamMember.RemoteAvatarId);
+								var popupViewModel = new CallPickupPopupViewModel(new TeamMemberViewModel(teamMember, isFavourite, null, null, null, null, null, null, null, null, null, this.avatarCache, this.userSettings, null, null), pickupableCall.CallerPhoneNumber, pickupableCall.CallId, activeCallManager);
+                                popupViewModel.Callee.Avatar = this.avatarCache.Get(teamMember.RemoteAvatarId);
 
-								var callPickupPopup = new CallPickupPopup { DataContext = cpvm };
+								var callPickupPopup = new CallPickupPopup { DataContext = popupViewModel };
 								callPickupPopup.Closed += Popup_Closed;
 								callPickupPopup.Topmost = true;
 								callPickupPopup.Show();
@@ -149,7 +146,6 @@ namespace Velrovo.IXNERO.UI
 				lock (this.classLock)
 				{
 					var screenBounds = SystemParameters.WorkArea;
-					var popups = this.callPickupPopups.Values.ToArray();
 
 					int col = 1;
 					int row = 1;

@@ -273,7 +273,7 @@ public partial class Identity : IIdentity, ICallService, IChatService, IScreenSh
     /// Forwards the call with the phone-system server's call id: an own answered call through the
     /// engine, a ringing one (an operator's) through the server.
     /// </summary>
-    public bool AutoCallFowrward(string callId, string phoneNumber)
+    public bool AutoCallForward(string callId, string phoneNumber)
     {
         var number = PhoneNumberConverter.FormatNumberForCalling(phoneNumber ?? "");
         try

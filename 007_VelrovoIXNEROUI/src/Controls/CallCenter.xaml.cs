@@ -23,7 +23,7 @@ namespace Velrovo.IXNERO.UI.Controls
         private DateTime timerRunningTill;
         private int nbzTime = 30;
         private Identity identity;
-        private string setTime = "30";
+        private string setTime = DEFAULTTIME;
         private bool timerRunning;
         private Thread timerDisplay;
 

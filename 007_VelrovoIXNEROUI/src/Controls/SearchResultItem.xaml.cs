@@ -410,13 +410,13 @@ namespace Velrovo.IXNERO.UI.Controls
 				throw new InvalidCastException("DataContext is not a SearchResult");
 			}
 
-			string ret_Internumber = "";
+			string internalNumber = "";
 			var number = new Dictionary<string, string>();
 			var fax = new List<string>();
 			var email = new List<string>();
 			string jid = "";
 			string domain = "";
-			string crm_tag = "";
+			string crmTag = "";
 
 			// Splits at '@' into user part and domain, e.g. "x@y" gives jid "x" and domain "y".
 			if (!string.IsNullOrEmpty(result.JID) && result.JID.Contains('@'))
@@ -430,34 +430,34 @@ namespace Velrovo.IXNERO.UI.Controls
 			{
 				// Placeholders are replaced before splitting so the label can be compared with the
 				// resource text; every contact source must contain ':'.
-				var tempSplit = adr.Replace("<fax>", IXNERO.Resources.Properties.Resources.FaxNumber)
+				var parts = adr.Replace("<fax>", IXNERO.Resources.Properties.Resources.FaxNumber)
 							.Replace("<mail>", IXNERO.Resources.Properties.Resources.EmailAddress)
 							.Split(':');
 
-				if (tempSplit[0] == IXNERO.Resources.Properties.Resources.FaxNumber)
+				if (parts[0] == IXNERO.Resources.Properties.Resources.FaxNumber)
 				{
-					fax.Add(tempSplit[1]);
+					fax.Add(parts[1]);
 				}
-				else if (tempSplit[0] == IXNERO.Resources.Properties.Resources.EmailAddress)
+				else if (parts[0] == IXNERO.Resources.Properties.Resources.EmailAddress)
 				{
-					email.Add(tempSplit[1]);
+					email.Add(parts[1]);
 				}
-				else if (tempSplit[0] == IXNERO.Resources.Const.Strings.Crm.CRM_TAG)
+				else if (parts[0] == IXNERO.Resources.Const.Strings.Crm.CRM_TAG)
 				{
-					crm_tag = tempSplit[1].Trim();
+					crmTag = parts[1].Trim();
 				}
 				else
 				{
 					// Keyed by the trimmed number, so a repeated number keeps the label of its
 					// last entry, e.g. "Mobile: 123" stores number["123"] = "Mobile".
-					number[tempSplit[1].Trim()] = tempSplit[0];
+					number[parts[1].Trim()] = parts[0];
 				}
 
 				// Not part of the chain above, so an internal number is also kept in the number
 				// dictionary, untrimmed here.
-				if (tempSplit[0] == IXNERO.Resources.Properties.Resources.InternalNumber)
+				if (parts[0] == IXNERO.Resources.Properties.Resources.InternalNumber)
 				{
-					ret_Internumber = tempSplit[1];
+					internalNumber = parts[1];
 				}
 			}
 
@@ -472,11 +472,11 @@ namespace Velrovo.IXNERO.UI.Controls
 				result.FirstName,
 				result.LastName,
 				"",
-				ret_Internumber,
+				internalNumber,
 				number,
 				fax,
 				email,
-				crm_tag,
+				crmTag,
 				null,
 				"",
 				jid,

@@ -227,7 +227,7 @@ public class OperatorContactViewModel : PersonDisplayViewModel, IActionButtons, 
     {
         // A ringing call is forwarded through the call service by call id, to this contact's
         // chosen number.
-        _ = this.callService.AutoCallFowrward(ringingCall.CallId, this.phoneNumber);
+        _ = this.callService.AutoCallForward(ringingCall.CallId, this.phoneNumber);
     }
 
      internal void ForwardCall(OperatorActiveCallViewModel activeCall)

@@ -655,7 +655,7 @@ public class OperatorTeamViewModel : BindableBase
         lock (teamMembersLock)
         {
             // Filter and page
-            tempTeamMembers.AddRange(teamMembers.Where(t => AplyFilter(t)));
+            tempTeamMembers.AddRange(teamMembers.Where(t => ApplyFilter(t)));
             // Same rule as in Search: Pages is Count / 30, so with 75 filtered members Pages is 2
             // and pages 0, 1 and 2 can be shown.
             Pages = tempTeamMembers.Count() / 30;
@@ -723,7 +723,7 @@ public class OperatorTeamViewModel : BindableBase
     /// only the group decides. Otherwise the operator's own entry is hidden and the name must
     /// contain the filter, ignoring case, and match the group.
     /// </summary>
-    private bool AplyFilter(OperatorContactViewModel member)
+    private bool ApplyFilter(OperatorContactViewModel member)
     {
         // A member outside the selected group falls through here to the name check below; with a
         // short filter that check still decides.

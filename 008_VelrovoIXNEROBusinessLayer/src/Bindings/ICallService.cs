@@ -10,7 +10,7 @@ public interface ICallService
     /// <summary>
     /// Forwards the ringing call with the given call id; returns whether it was handed on.
     /// </summary>
-    bool AutoCallFowrward(string callId, string phoneNumber);
+    bool AutoCallForward(string callId, string phoneNumber);
     void DialDtmf(string digit);
     bool HasCallReminder(long personId);
     void SetCallReminder(long personId);

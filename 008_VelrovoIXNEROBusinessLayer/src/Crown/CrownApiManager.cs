@@ -145,9 +145,9 @@ namespace Velrovo.IXNERO.BusinessLayer.Crown
         /// Sends the given number of list requests at once, so the monitor's frequency warning can
         /// be seen.
         /// </summary>
-        public void SimulateSpam(int repeation)
+        public void SimulateSpam(int repetitions)
         {
-            for (int i = 0; i < repeation; i++)
+            for (int i = 0; i < repetitions; i++)
             {
                 ApiCore?.ImmediateChannel.Enqueue(new ObjectListRequest().AddParam(new PersonParam { PageSize = 1 }));
             }

@@ -24,7 +24,7 @@ namespace Velrovo.IXNERO.BusinessLayer.Crown
         /// text.
         /// </summary>
         void SendProblemReport(string callId, string comment);
-        void SimulateSpam(int repeation);
+        void SimulateSpam(int repetitions);
         /// <summary>
         /// Credentials and hot-desking id default to empty, so a call may pass the server alone.
         /// </summary>
