@@ -22,11 +22,11 @@ public interface IChatRepository : IDisposable
     /// Gibt alle Nachrichten aus einem bestimmten Chat zurück.
     /// </summary>
     /// <param name="chatId">The chat identifier</param>
-    /// <param name="resetTimestamp">Sort descending (newest first)</param>
+    /// <param name="descending">Sort descending (newest first)</param>
     /// <param name="count">Anzahl der Datensätze</param>
     /// <param name="offset">Versatz</param>
     /// <returns>Die Nachrichten aus dem Chat.</returns>
-    IEnumerable<IChatMessageDataHolder> GetChatMessages(string chatId, bool resetTimestamp = false, int? count = null,
+    IEnumerable<IChatMessageDataHolder> GetChatMessages(string chatId, bool descending = false, int? count = null,
         int? offset = null);
 
     /// <summary>

@@ -31,7 +31,7 @@ public class XmppMessageManager : IMessageManager
   public string GetControlMessage()
   {
     // This fixed string is the only text IsControlMessage matches, by exact ordinal comparison.
-    return "{D46C32F4-4851-4620-9CE6-4683198BAECF}";
+    return Constants.CONTROL_MESSAGE;
   }
 
   public virtual void SendMessage(Abstractions.Models.IMessage message)

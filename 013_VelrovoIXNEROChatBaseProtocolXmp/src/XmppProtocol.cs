@@ -21,7 +21,6 @@ using Sharp.Xmpp.Im;
 using UniConnect.Logging;
 
 using ErrorEventArgs = Sharp.Xmpp.Core.ErrorEventArgs;
-using IMessage = Abstractions.Models.IMessage;
 
 /// <summary>
 /// All access to the client goes through _xmppClient; the managers read it lazily, so they see the
@@ -290,7 +289,7 @@ public class XmppProtocol : IProtocol
     _eventAggregator.GetEvent<MessageReceivedByProtocol>().Publish(new MessageReceivedByProtocolEventArgs
     {
       Id = e.Jid.ToString(),
-      Message = (IMessage)XmppMessageMapper.MapToXmppMessage(e.Message),
+      Message = XmppMessageMapper.MapToXmppMessage(e.Message),
       IsForwarded = e.IsForwarded
     });
   }
@@ -356,17 +355,17 @@ public class XmppProtocol : IProtocol
 
   private void XmppClient_ChatStateChanged(object? sender, ChatStateChangedEventArgs e)
   {
-    var externalExternalId = e.Jid.ToString().ToLower();
+    var externalId = e.Jid.ToString().ToLower();
     // Keeps only the bare JID: "a@b/desk" becomes "a@b".
-    externalExternalId = externalExternalId.Contains(
+    externalId = externalId.Contains(
       '/')
-      ? externalExternalId.Substring(0, externalExternalId.IndexOf('/', StringComparison.Ordinal))
-      : externalExternalId;
+      ? externalId.Substring(0, externalId.IndexOf('/', StringComparison.Ordinal))
+      : externalId;
 
 
     _eventAggregator.GetEvent<ChatStateChangedByProtocol>().Publish(new ChatStateChangedByProtocolEventArgs
     {
-      ExternalId = externalExternalId,
+      ExternalId = externalId,
       State = e.ChatState.MapToGenericState()
     });
   }

@@ -63,7 +63,7 @@ namespace Velrovo.IXNERO.ChatBase.UI
         public static string CreatePartnersTitle(
         IExternalDelegates infoFetcher,
         IEnumerable<ChatPartnerModel> userList,
-        bool includeSelfIndicator)
+        bool excludeSelfIndicator)
         {
             // the info fetcher is external and fetches all the names
             infoFetcher = infoFetcher ?? throw new ArgumentNullException(nameof(infoFetcher));
@@ -78,9 +78,9 @@ namespace Velrovo.IXNERO.ChatBase.UI
             var userName = userStrings.Aggregate(string.Empty,
                 (current, partnerName) => current + (", " + partnerName));
 
-            if (!includeSelfIndicator)
+            if (!excludeSelfIndicator)
             {
-                // The "You" entry is added when includeSelfIndicator is false.
+                // Unless excludeSelfIndicator is set, the localized "You" entry is appended.
                 userName = userName + ", " + Velrovo.IXNERO.ChatBase.UI.Properties.Resources.You;
             }
 

@@ -135,7 +135,7 @@ namespace Velrovo.IXNERO.ChatBase.UI
                 // The manager subscribes to the chat events when it is built.
                 _container.GetInstance<GuiManager>();
 
-                //4. all done
+                // all done
                 _isBootstrapped = true;
             }
             catch (Exception e)

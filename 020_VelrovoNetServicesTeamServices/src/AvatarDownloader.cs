@@ -20,7 +20,7 @@ public class AvatarDownloader : IAvatarDownloader
     {
         var done = new TaskCompletionSource<AvatarRequestResult>();
         var request = BinaryWebRequest.Get(data.AvatarRequestKey);
-        request.Finished += (s, e) => done.TrySetResult(new AvatarRequestResult(e.Item.Success, data.PersonId, e.Item.Content, e.Item.Exception));
+        request.Finished += (s, e) => done.TrySetResult(new AvatarRequestResult(e.Item.Success, data.TeamMemberId, e.Item.Content, e.Item.Exception));
         request.Enqueue();
         return done.Task;
     }

@@ -21,7 +21,7 @@ namespace Velrovo.Net.Services.TeamServices
         private bool disposedValue;
 
         private Dictionary<long, string> lastRemoteAvatarIds = new Dictionary<long, string>();
-        private Dictionary<long, long> TeamMemberPersonId = new Dictionary<long, long>();
+        private Dictionary<long, long> teamMemberIdByPersonId = new Dictionary<long, long>();
         /// <summary>
         /// The field is volatile so that GetCurrentTeam, which reads without the lock, sees the
         /// latest team assigned under the lock.
@@ -85,7 +85,7 @@ namespace Velrovo.Net.Services.TeamServices
                 this.team = new Team(dbTeamMembers.Select(m => this.FromDbTeamMember(m)));
                 // ToDictionary throws if two rows share a PersonId. SaveTeamMembers keys by
                 // PersonId, so it does not insert duplicates.
-                this.TeamMemberPersonId = dbTeamMembers
+                this.teamMemberIdByPersonId = dbTeamMembers
                     .Where(m => m.PersonId != null)
                     .ToDictionary(m => m.PersonId!.Value, m => m.TeamMemberId);
                 return team;
@@ -159,7 +159,7 @@ namespace Velrovo.Net.Services.TeamServices
 
                 this.SaveTeamMembers(rawMembers);
 
-                // The reload must come after the save, because it refreshes TeamMemberPersonId
+                // The reload must come after the save, because it refreshes teamMemberIdByPersonId
                 // with the ids of newly inserted rows. The avatar requests built below depend on
                 // those ids.
                 newTeam = LoadTeam();
@@ -172,7 +172,7 @@ namespace Velrovo.Net.Services.TeamServices
                 if (changedRawMembers.Count > 0)
                 {
                     var downloadData = changedRawMembers
-                        .Select(m => new AvatarRequestData(this.TeamMemberPersonId.FirstOrDefault(t => t.Key == m.PersonId).Value, m.AvatarRequestKey));
+                        .Select(m => new AvatarRequestData(this.teamMemberIdByPersonId.FirstOrDefault(t => t.Key == m.PersonId).Value, m.AvatarRequestKey));
                     // The download is not awaited, so the lock is released before it finishes.
                     // SaveAvatars takes the lock again when the results arrive. If the task
                     // faults, t.Result throws inside the continuation, and nothing observes that
@@ -262,7 +262,7 @@ namespace Velrovo.Net.Services.TeamServices
         {
             // If the member is unknown locally, or has no stored picture, this counts as a change,
             // so the avatar gets downloaded.
-            if (!this.TeamMemberPersonId.TryGetValue(newRawTeamMember.PersonId, out var teamMemberId) ||
+            if (!this.teamMemberIdByPersonId.TryGetValue(newRawTeamMember.PersonId, out var teamMemberId) ||
                 !this.lastRemoteAvatarIds.TryGetValue(teamMemberId, out var lastRemoteAvatarId))
             {
                 return true;
@@ -282,7 +282,7 @@ namespace Velrovo.Net.Services.TeamServices
 
             // Failed downloads are skipped and keep whatever image they had before. The key is
             // TeamMemberId, so duplicate ids in the results would throw.
-            var personIdResults = results
+            var resultsByTeamMemberId = results
                 .Where(r => r.Success)
                 .ToDictionary(r => r.TeamMemberId, r => r);
 
@@ -294,7 +294,7 @@ namespace Velrovo.Net.Services.TeamServices
 
                 using (var context = contextBuilder())
                 {
-                    var members = context.TeamMembers.Include(m => m.Avatar).Where(m => personIdResults.Keys.Contains(m.TeamMemberId)).ToList();
+                    var members = context.TeamMembers.Include(m => m.Avatar).Where(m => resultsByTeamMemberId.Keys.Contains(m.TeamMemberId)).ToList();
                     foreach (var member in members)
                     {
                         if (member.Avatar == null)
@@ -302,7 +302,7 @@ namespace Velrovo.Net.Services.TeamServices
                             member.Avatar = new DbTeamMemberAvatar(member);
                         }
 
-                        member.Avatar.Image = personIdResults[member.TeamMemberId].Image;
+                        member.Avatar.Image = resultsByTeamMemberId[member.TeamMemberId].Image;
                     }
 
                     context.SaveChanges();

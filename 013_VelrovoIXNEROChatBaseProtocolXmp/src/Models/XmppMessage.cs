@@ -124,7 +124,7 @@ public class XmppMessage : IMessage
     {
         // Control messages are recognised only by this exact fixed body text; any other body,
         // including null, is a normal message.
-        return Body == "{D46C32F4-4851-4620-9CE6-4683198BAECF}";
+        return Body == Constants.CONTROL_MESSAGE;
     }
 
     /// <summary> Sets the chat ID in the message </summary>

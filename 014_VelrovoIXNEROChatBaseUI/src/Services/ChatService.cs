@@ -163,7 +163,7 @@ namespace Velrovo.IXNERO.ChatBase.UI.Services
         public Velrovo.IXNERO.ChatBase.Abstractions.Models.ChatMessage GetLastMessage(string chatId)
         {
             // Fetches only the newest message; a null result or an empty list both give null.
-            var msg = _chatRepository.GetChatMessages(chatId, resetTimestamp: true, count: 1)
+            var msg = _chatRepository.GetChatMessages(chatId, descending: true, count: 1)
                                      ?.FirstOrDefault();
 
             if (msg is null)

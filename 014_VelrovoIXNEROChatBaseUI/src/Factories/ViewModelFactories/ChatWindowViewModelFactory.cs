@@ -50,7 +50,7 @@ IPartnerAvatarStatusViewModelFactory partnerAvatarFactory)
 
         // A single color picker is shared by the partner list, history and window so each sender
         // gets the same color everywhere in this window.
-        var colorPicker = new ChatMessageColorPickerMock();
+        var colorPicker = new ChatMessageColorPicker();
 
         var partnersDataContexts = CreatePartnersViewModel(chatId, colorPicker);
         var chatInfo = _chatService.GetChatInfo(chatId);
@@ -121,7 +121,7 @@ IPartnerAvatarStatusViewModelFactory partnerAvatarFactory)
         ArgumentException.ThrowIfNullOrWhiteSpace(chatId);
 
         var chatPartners = _chatService.GetChatPartners(chatId);
-        return chatPartners.Select(x => MapToChatPartnerViewModelV2(x, colorPicker));
+        return chatPartners.Select(x => MapToChatPartnerViewModel(x, colorPicker));
     }
 
     protected virtual IMessageBubbleDataContext CreateMessageBubbleDataContext(string messageId, IChatMessageColorPicker colorPicker)
@@ -165,7 +165,7 @@ IPartnerAvatarStatusViewModelFactory partnerAvatarFactory)
 
     #region Mapping
 
-    protected virtual IChatPartnerDataContext MapToChatPartnerViewModelV2(ChatPartnerModel entity, IChatMessageColorPicker colorPicker)
+    protected virtual IChatPartnerDataContext MapToChatPartnerViewModel(ChatPartnerModel entity, IChatMessageColorPicker colorPicker)
     {
         _presenceService.GetPresenceState(entity.ExternalId);
 

@@ -77,7 +77,7 @@ namespace Velrovo.IXNERO.ChatBase.UI.Screens.Windows
             _createPartnerDataContext =
                 createPartnerDataContext ?? throw new ArgumentNullException(nameof(createPartnerDataContext));
             _chatService = chatService ?? throw new ArgumentNullException(nameof(chatService));
-            var sessionService1 = sessionService ?? throw new ArgumentNullException(nameof(sessionService));
+            var checkedSessionService = sessionService ?? throw new ArgumentNullException(nameof(sessionService));
 
             ChatHistoryViewModel = chatHistoryViewModel ?? throw new ArgumentNullException(nameof(chatHistoryViewModel));
             IsReadonly = isReadOnly;
@@ -100,13 +100,13 @@ namespace Velrovo.IXNERO.ChatBase.UI.Screens.Windows
             // Dialog, leave and send commands depend on the session connection;
             // OnConnectionChanged re-queries them on the UI thread. LeaveGroup also requires a
             // writable group chat.
-            OpenAddChatPartnerDialog = new RelayCommand(OpenAddChatPartnerDialogHandler, () => sessionService1.IsConnected);
-            LeaveGroup = new RelayCommand(LeaveGroupHandler, () => sessionService1.IsConnected && IsGroupChat && !isReadOnly);
+            OpenAddChatPartnerDialog = new RelayCommand(OpenAddChatPartnerDialogHandler, () => checkedSessionService.IsConnected);
+            LeaveGroup = new RelayCommand(LeaveGroupHandler, () => checkedSessionService.IsConnected && IsGroupChat && !isReadOnly);
             OnCurrentlyTypingCommand = new RelayCommand(OnCurrentlyTypingCommandExecuting);
             PartnerControlClickCommand = new RelayCommand<string>(ScrollToLatestMessage);
             EmojiToggleCommand = new RelayCommand(EmojiToggleCommandHandler);
             EmojiSelectionCommand = new RelayCommand<string>(AddEmojiToMessageInputField);
-            SendMessageCommand = new RelayCommand(SendMessageCommandHandler, () => sessionService1.IsConnected);
+            SendMessageCommand = new RelayCommand(SendMessageCommandHandler, () => checkedSessionService.IsConnected);
             ChatHistoryViewModel.BottomReached += OnChatHistoryViewModelOnBottomReached;
             ChatPartnerSectionItems.CollectionChanged += ChatPartnerSectionItemsOnCollectionChanged;
             _inactivityTimer.Elapsed += InactivityTimerOnElapsed;

@@ -12,7 +12,7 @@ namespace Velrovo.IXNERO.ChatBase.UI.Services
     /// Gives each sender a color that stays the same for this instance, cycling through the theme
     /// colors or a fixed fallback list.
     /// </summary>
-    public class ChatMessageColorPickerMock : IChatMessageColorPicker
+    public class ChatMessageColorPicker : IChatMessageColorPicker
 
     {
         private static readonly List<Color> _fallbackColors = new()

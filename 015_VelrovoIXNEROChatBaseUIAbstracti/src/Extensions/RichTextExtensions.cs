@@ -20,7 +20,7 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
         /// </summary>
         public static void RemoveNonSendable(this FlowDocument doc)
         {
-            var nS = new List<Block>();
+            var sanitizedBlocks = new List<Block>();
             // ToList takes a snapshot, because the inlines moved below are removed from their
             // original paragraphs while the block collection is still being read.
             foreach (var originalParagraph in doc.Blocks.Where(x => x is Paragraph).ToList())
@@ -28,19 +28,19 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
                 // Keeps runs, line breaks, hyperlinks and spans, plus any other inline that
                 // carries a Tag, such as the emoji containers this class creates.
                 var saneBlock = new Paragraph();
-                ((Paragraph)saneBlock).Inlines.AddRange(((Paragraph)originalParagraph).Inlines.Where(x =>
+                saneBlock.Inlines.AddRange(((Paragraph)originalParagraph).Inlines.Where(x =>
                     x is Run || x is LineBreak || x is Hyperlink || x is Span || x.Tag != null)
                     .ToList());
                 // Spans are flattened before smileys are inserted, because AddSmileys only turns
                 // top-level runs into icons.
                 saneBlock = saneBlock.ResolveSpans().AddSmileys();
-                nS.Add(saneBlock);
+                sanitizedBlocks.Add(saneBlock);
             }
 
             // Clearing happens after all paragraphs are built, since the new paragraphs take
             // inlines out of the old ones.
             doc.Blocks.Clear();
-            doc.Blocks.AddRange(nS);
+            doc.Blocks.AddRange(sanitizedBlocks);
         }
 
         /// <summary>
@@ -49,12 +49,12 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
         /// </summary>
         public static FlowDocument AddSmileys(this FlowDocument doc)
         {
-            var newRichTextBox = new FlowDocument();
+            var newDocument = new FlowDocument();
 
             var inlines =
                 ((Paragraph)doc.Blocks.First(x => x is Paragraph)).Inlines.ToList();
             var paragraph = new Paragraph();
-            newRichTextBox.Blocks.Add(paragraph);
+            newDocument.Blocks.Add(paragraph);
 
             foreach (var inline in inlines)
             {
@@ -62,7 +62,7 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
                 {
                     // Runs are rebuilt as text and icons by AddString, which appends to the last
                     // paragraph of the new document, here the one just added.
-                    newRichTextBox.AddString(run);
+                    newDocument.AddString(run);
                 }
                 else
                 {
@@ -72,7 +72,7 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
                 }
             }
 
-            return newRichTextBox;
+            return newDocument;
         }
 
         /// <summary>
@@ -81,9 +81,9 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
         /// </summary>
         public static string PrepareTelephoneNumbers(this string text)
         {
-            string nText = string.Empty;
+            string decodedText = string.Empty;
             // Loops only while both "tel:" and "%20" remain anywhere in the text; each pass moves
-            // one decoded number into nText and cuts the processed part off the front of text.
+            // one decoded number into decodedText and cuts the processed part off the front of text.
             while (text.Contains("tel:") && text.Contains("%20"))
             {
                 try
@@ -99,20 +99,20 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
                     // For " tel:%2B49%2012%20rest", begin is 0 and end is 17, so "%2B49%2012" is
                     // decoded to "+49 12".
                     var toDecode = HttpUtility.UrlDecode(text.Substring(begin + 5, end - begin - 5));
-                    nText += text.Substring(0, begin) + toDecode;
+                    decodedText += text.Substring(0, begin) + toDecode;
                     // Skips the "%20" marker, so the text right after it is kept.
                     text = text[(end + 3)..];
                 }
                 catch
                 {
-                    nText += text.Substring(0, text.IndexOf(" tel:", StringComparison.Ordinal) + 5);
+                    decodedText += text.Substring(0, text.IndexOf(" tel:", StringComparison.Ordinal) + 5);
                     text = text[(text.IndexOf(" tel:", StringComparison.Ordinal) + 5)..];
                 }
             }
 
             // Whatever remains after the last handled link is appended without decoding.
-            nText += text;
-            return nText;
+            decodedText += text;
+            return decodedText;
         }
 
         /// <summary>
@@ -129,9 +129,9 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
         /// </summary>
         public static Paragraph ResolveSpans(this Paragraph paragraph)
         {
-            var newRichTextBox = new FlowDocument();
+            var newDocument = new FlowDocument();
             var newParagraph = new Paragraph();
-            newRichTextBox.Blocks.Add(newParagraph);
+            newDocument.Blocks.Add(newParagraph);
             var inline = paragraph.Inlines.FirstInline;
             while (inline != null)
             {
@@ -152,7 +152,7 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
 
             // The new paragraph sits in its own FlowDocument, so the TextRange used by AddString
             // can find it.
-            return (Paragraph)newRichTextBox.Blocks.FirstBlock;
+            return (Paragraph)newDocument.Blocks.FirstBlock;
         }
 
         /// <summary>
@@ -161,9 +161,9 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
         /// </summary>
         public static Paragraph AddSmileys(this Paragraph paragraph)
         {
-            var newRichTextBox = new FlowDocument();
+            var newDocument = new FlowDocument();
             var newParagraph = new Paragraph();
-            newRichTextBox.Blocks.Add(newParagraph);
+            newDocument.Blocks.Add(newParagraph);
             var inline = paragraph.Inlines.FirstInline;
             while (inline != null)
             {
@@ -184,7 +184,7 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
                     var nextInline = inline.NextInline;
                     if (inline is Run run)
                     {
-                        newRichTextBox.AddString(run);
+                        newDocument.AddString(run);
                     }
                     else
                     {
@@ -195,7 +195,7 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
                 }
             }
 
-            return (Paragraph)newRichTextBox.Blocks.FirstBlock;
+            return (Paragraph)newDocument.Blocks.FirstBlock;
         }
 
 
@@ -257,24 +257,24 @@ namespace Velrovo.IXNERO.ChatBase.UI.Abstractions.Extensions
         /// </summary>
         private static IEnumerable<Inline> SpansToRuns(Span s)
         {
-            var nIL = new List<Inline>();
+            var flattened = new List<Inline>();
             var inline = s.Inlines.FirstInline;
             while (inline != null)
             {
                 var nextInline = inline.NextInline;
                 if (inline is Span span)
                 {
-                    nIL.AddRange(SpansToRuns(span));
+                    flattened.AddRange(SpansToRuns(span));
                 }
                 else
                 {
-                    nIL.Add(inline);
+                    flattened.Add(inline);
                 }
 
                 inline = nextInline;
             }
 
-            return nIL;
+            return flattened;
         }
 
         /// <summary>
