@@ -214,7 +214,7 @@ namespace Velrovo.Platform.Logging
             // file rather than the original log call.
             int queueLength = workerQueue.Length;
 
-            Level newLogLevel = Level.Fatal;
+            Level raisedLevel = Level.Fatal;
 
             // Scanning downward leaves the lowest level whose upper limit exceeds the queue
             // length, or Fatal if none does. For example, upper limits 10, 20, 30, 40 and a length
@@ -223,11 +223,11 @@ namespace Velrovo.Platform.Logging
             {
                 if (upperBoundQueueLengthLimits[i] > queueLength)
                 {
-                    newLogLevel = (Level)i;
+                    raisedLevel = (Level)i;
                 }
             }
 
-            Level oldLogLevel = Level.Fatal;
+            Level loweredLevel = Level.Fatal;
 
             // The same scan runs on the lower limits, using >=. Raising uses the upper limits and
             // lowering uses the lower ones, so when the lower limits lie below the upper ones the
@@ -236,24 +236,24 @@ namespace Velrovo.Platform.Logging
             {
                 if (lowerBoundQueueLengthLimits[i] >= queueLength)
                 {
-                    oldLogLevel = (Level)i;
+                    loweredLevel = (Level)i;
                 }
             }
 
             LoggingEvent logEvent = null;
             // Raising is checked first, so each call makes at most one change and produces at most
             // one notice.
-            if (newLogLevel > internalLevel)
+            if (raisedLevel > internalLevel)
             {
-                string msg = $"Internal logging level in AsyncAppender increased from {internalLevel} to {newLogLevel}.";
+                string msg = $"Internal logging level in AsyncAppender increased from {internalLevel} to {raisedLevel}.";
                 logEvent = new LoggingEvent(Level.Warn, msg, sourceMemberName, sourceFilePath, sourceLineNumber);
-                internalLevel = newLogLevel;
+                internalLevel = raisedLevel;
             }
-            else if (oldLogLevel < internalLevel)
+            else if (loweredLevel < internalLevel)
             {
-                string msg = $"Internal logging level in AsyncAppender reduced from {internalLevel} to {oldLogLevel}.";
+                string msg = $"Internal logging level in AsyncAppender reduced from {internalLevel} to {loweredLevel}.";
                 logEvent = new LoggingEvent(Level.Warn, msg, sourceMemberName, sourceFilePath, sourceLineNumber);
-                internalLevel = oldLogLevel;
+                internalLevel = loweredLevel;
             }
 
             return logEvent;

@@ -88,24 +88,24 @@ namespace Velrovo.Platform.SelfUpdate
             }
 
 
-            string s2 = "";
+            string modeSuffix = "";
             if (IsInstallMode)
             {
-                s2 = " in install mode";
+                modeSuffix = " in install mode";
             }
             else if (IsApplyUpdateMode)
             {
-                s2 = " in apply update mode";
+                modeSuffix = " in apply update mode";
             }
             else if (IsUninstallMode)
             {
-                s2 = " in uninstall mode";
+                modeSuffix = " in uninstall mode";
             }
-            if (s2 != "" && IsSilentMode)
+            if (modeSuffix != "" && IsSilentMode)
             {
-                s2 += " (silent)";
+                modeSuffix += " (silent)";
             }
-            Log.Info(GetType().Name + " starting" + s2 + ".");
+            Log.Info(GetType().Name + " starting" + modeSuffix + ".");
             this.launcherConfig = launcherConfig;
         }
 
@@ -483,10 +483,10 @@ namespace Velrovo.Platform.SelfUpdate
             Log.Info("Downloading remote version file.");
             download.LoadRemoteVersionFile(remote =>
             {
-                bool dispose = false;
+                bool disposalHandedOff = false;
                 try
                 {
-                    dispose = ProcessRemoteFile(download, remote);
+                    disposalHandedOff = ProcessRemoteFile(download, remote);
                 }
                 catch (Exception e)
                 {
@@ -495,14 +495,14 @@ namespace Velrovo.Platform.SelfUpdate
                 }
                 finally
                 {
-                    if (!dispose) download.Dispose();
+                    if (!disposalHandedOff) download.Dispose();
                 }
             });
         }
 
         private bool ProcessRemoteFile(IDownloadManager download, RemoteVersionFile? remote)
         {
-            bool dispose = false;
+            bool disposalHandedOff = false;
             if (remote != null)
             {
                 Log.Info("Performing version compare.");
@@ -533,7 +533,7 @@ namespace Velrovo.Platform.SelfUpdate
                     this.LookupPatchNotes(vc.LatestVersion);
 
                     Log.Info($"Downloading \"{vc.PatchFilename}\".");
-                    dispose = true;
+                    disposalHandedOff = true;
                     download.DownloadRemotePatch(vc.PatchFilename, localFile =>
                     {
                         bool wasCancelled = download.LongRunningProcessWasCancelled;
@@ -572,7 +572,7 @@ namespace Velrovo.Platform.SelfUpdate
                     this.LaunchCurrentVersion();
                 }
             }
-            return dispose;
+            return disposalHandedOff;
         }
 
         private void UnzipLocalFile(string localZip)
@@ -691,20 +691,20 @@ namespace Velrovo.Platform.SelfUpdate
                 return;
             }
             Log.Info("Starting lookup for patch notes at " + this.remoteConfig.PatchNotesSource + ".");
-            var pgr = new WhatsNewReader(this.remoteConfig.PatchNotesSource, serverVersion);
-            pgr.WhatsNewCheckDone += (se, ev) =>
+            var reader = new WhatsNewReader(this.remoteConfig.PatchNotesSource, serverVersion);
+            reader.WhatsNewCheckDone += (se, ev) =>
             {
                 Log.Info($"Patch notes information received: available={ev.PatchNotesInfo.PatchNotesAvailable}; welcomeAvailable={ev.PatchNotesInfo.WelcomePageAvailable};");
                 this.patchNotes = ev.PatchNotesInfo;
             };
-            pgr.LookupPatchnotes();
+            reader.LookupPatchnotes();
         }
 
         private readonly static int PATCHNOTES_WAIT_TIMEOUT_MILLIS = 5000;
         private void WaitForPatchNotes()
         {
-            DateTime b4 = DateTime.Now;
-            while (this.patchNotes == null && (DateTime.Now - b4).TotalMilliseconds <= PATCHNOTES_WAIT_TIMEOUT_MILLIS)
+            DateTime waitStart = DateTime.Now;
+            while (this.patchNotes == null && (DateTime.Now - waitStart).TotalMilliseconds <= PATCHNOTES_WAIT_TIMEOUT_MILLIS)
             {
                 Thread.Sleep(10);
             }
@@ -839,22 +839,22 @@ namespace Velrovo.Platform.SelfUpdate
 
         private string FlattenCommandlineArgs()
         {
-            var s2 = "";
+            var result = "";
             if (this.args != null && this.args.Length > 0)
             {
-                var s3 = new StringBuilder();
+                var joined = new StringBuilder();
                 foreach (var s in this.ArgsToForward)
                 {
-                    if (s3.Length > 0)
+                    if (joined.Length > 0)
                     {
-                        s3.Append(' ');
+                        joined.Append(' ');
                     }
                     var escaped = Regex.Replace(Regex.Replace(s, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1");
-                    s3.Append($"\"{escaped}\"");
+                    joined.Append($"\"{escaped}\"");
                 }
-                s2 = s3.ToString();
+                result = joined.ToString();
             }
-            return s2;
+            return result;
         }
 
         private void InitializeProcessManager()

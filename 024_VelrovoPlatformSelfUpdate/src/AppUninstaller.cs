@@ -64,9 +64,9 @@ namespace Velrovo.Platform.SelfUpdate
             }
             else
             {
-                foreach (string var in profileNames)
+                foreach (string profileName in profileNames)
                 {
-                    result &= fsm.CleanupLocalFolders(silentMode, processManager, true, true, deleteRoamingFolder, var);
+                    result &= fsm.CleanupLocalFolders(silentMode, processManager, true, true, deleteRoamingFolder, profileName);
                 }
             }
 

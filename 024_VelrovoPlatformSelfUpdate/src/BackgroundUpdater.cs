@@ -145,13 +145,13 @@ namespace Velrovo.Platform.SelfUpdate
         {
             try
             {
-                var now = Exe.Folder; // current location
+                var exeFolder = Exe.Folder; // current location
                 // The number of separators caps how many parent levels are tried, so the search
                 // cannot climb past the drive root.
-                var separatorCount = now.Count(c => c == Path.DirectorySeparatorChar);
+                var separatorCount = exeFolder.Count(c => c == Path.DirectorySeparatorChar);
                 // The search starts one level above the exe folder, never in the exe folder
                 // itself.
-                var searchFolder = Path.Combine(now, "..");
+                var searchFolder = Path.Combine(exeFolder, "..");
                 var found = false;
                 var zaehler = 0;
                 while (!found && ++zaehler < separatorCount && Directory.Exists(searchFolder))
@@ -164,8 +164,8 @@ namespace Velrovo.Platform.SelfUpdate
                             // The file name part before the first underscore must appear as a
                             // whole folder name in the search path, so a config belonging to
                             // another product in the same parent folder is skipped.
-                            var fnnoext = Path.GetFileName(file).Split('_')[0];
-                            if (searchFolder.Contains(Path.DirectorySeparatorChar + fnnoext + Path.DirectorySeparatorChar))
+                            var productPrefix = Path.GetFileName(file).Split('_')[0];
+                            if (searchFolder.Contains(Path.DirectorySeparatorChar + productPrefix + Path.DirectorySeparatorChar))
                             {
                                 localConfigFilename = file;
                                 local = XmlHelper.DeserializeFromFile<LocalConfigFile>(localConfigFilename);
@@ -565,23 +565,23 @@ namespace Velrovo.Platform.SelfUpdate
                 local.BackgroundUpdateCheckTimeHour = hour.ToString().PadLeft(2, '0');
 
                 // calculate wakeup time and prepare
-                Int32 rnd = new Random().Next(3600);
+                Int32 delaySeconds = new Random().Next(3600);
                 Int32 currentHour = DateTime.Now.Hour;
                 // The delay counts from the current hour and ignores minutes, so the wake-up can
                 // fall up to about an hour after the chosen hour starts.
                 if (hour > currentHour)
                 {
-                    rnd += (hour - currentHour) * 3600;
+                    delaySeconds += (hour - currentHour) * 3600;
                 }
                 else
                 {
                     // The same or an earlier hour rolls over to the next day. At 14:xx with hour 9
                     // the wait is (24 - 5) * 3600 = 68,400 s plus the random part; hour 14 gives a
                     // full 86,400 s.
-                    rnd += (24 - (currentHour - hour)) * 3600;
+                    delaySeconds += (24 - (currentHour - hour)) * 3600;
                 }
 
-                this.backgroundSleepDuration = rnd * 1000;
+                this.backgroundSleepDuration = delaySeconds * 1000;
 
                 // start background sleeping thread
 

@@ -374,26 +374,26 @@ namespace Velrovo.Platform.SelfUpdate
             {
                 // A non-empty userProfile redirects every path to that user's folders in place of
                 // the current user's.
-                string actualLocalAppFolder = AdaptPathForUserProfile(RoamingAppFolder, userProfile);
+                string targetPath = AdaptPathForUserProfile(RoamingAppFolder, userProfile);
 
-                if (deleteRoamingFolder && Directory.Exists(actualLocalAppFolder))
+                if (deleteRoamingFolder && Directory.Exists(targetPath))
                 {
                     Log.Info("Deleting user roaming folder.");
                     try
                     {
-                        Directory.Delete(actualLocalAppFolder, true);
+                        Directory.Delete(targetPath, true);
                     }
                     catch
                     {
-                        Log.Warn("Failed to delete \"" + actualLocalAppFolder + "\".");
+                        Log.Warn("Failed to delete \"" + targetPath + "\".");
                         purgeWasIncomplete = true;
                     }
                 }
 
-                actualLocalAppFolder = AdaptPathForUserProfile(LocalAppFolder, userProfile);
+                targetPath = AdaptPathForUserProfile(LocalAppFolder, userProfile);
 
                 //Delete *.zip
-                string[] zipFilesToDelete = Directory.GetFiles(actualLocalAppFolder, "*.zip");
+                string[] zipFilesToDelete = Directory.GetFiles(targetPath, "*.zip");
 
                 // Logged once, and only when there is something to delete.
                 if (zipFilesToDelete.Length > 0)
@@ -415,46 +415,46 @@ namespace Velrovo.Platform.SelfUpdate
                 }
 
                 // The update folder is removed whatever the flags say.
-                actualLocalAppFolder = AdaptPathForUserProfile(LocalAppUpdateFolder, userProfile);
+                targetPath = AdaptPathForUserProfile(LocalAppUpdateFolder, userProfile);
 
                 //Delete update folder (should have been deleted already after patching. This is a failsave in case patching or clean up after patching did not work.)
-                if (Directory.Exists(actualLocalAppFolder))
+                if (Directory.Exists(targetPath))
                 {
                     Log.Info("Deleting orphaned patch update folder.");
                     try
                     {
-                        Directory.Delete(actualLocalAppFolder, true);
+                        Directory.Delete(targetPath, true);
                     }
                     catch
                     {
-                        Log.Warn("Failed to delete \"" + actualLocalAppFolder + "\".");
+                        Log.Warn("Failed to delete \"" + targetPath + "\".");
                         purgeWasIncomplete = true;
                     }
                 }
 
                 // The variable now holds a file path, not a folder.
-                actualLocalAppFolder = AdaptPathForUserProfile(LocalConfigFilename, userProfile);
+                targetPath = AdaptPathForUserProfile(LocalConfigFilename, userProfile);
 
                 //Delete local config
-                if (deleteLocalConfig && File.Exists(actualLocalAppFolder))
+                if (deleteLocalConfig && File.Exists(targetPath))
                 {
                     try
                     {
                         Log.Info("Deleting local configuration.");
-                        File.Delete(actualLocalAppFolder);
+                        File.Delete(targetPath);
                     }
                     catch
                     {
-                        Log.Warn("Failed to delete \"" + actualLocalAppFolder + "\".");
+                        Log.Warn("Failed to delete \"" + targetPath + "\".");
                         purgeWasIncomplete = true;
                     }
                 }
 
-                actualLocalAppFolder = AdaptPathForUserProfile(LocalAppBinFolder, userProfile);
+                targetPath = AdaptPathForUserProfile(LocalAppBinFolder, userProfile);
 
                 // The bin folder holds executables that may still be running, so it is deleted
                 // only after the process manager reports they have quit.
-                if (deleteBinFolder && Directory.Exists(actualLocalAppFolder))
+                if (deleteBinFolder && Directory.Exists(targetPath))
                 {
                     //Delete local bin folder (contains executables that may be running)
                     if (processManager?.WaitForProcessQuit(silentMode) != false)
@@ -462,11 +462,11 @@ namespace Velrovo.Platform.SelfUpdate
                         try
                         {
                             Log.Info("Deleting app bin folder.");
-                            Directory.Delete(actualLocalAppFolder, true);
+                            Directory.Delete(targetPath, true);
                         }
                         catch
                         {
-                            Log.Warn("Failed to delete \"" + actualLocalAppFolder + "\".");
+                            Log.Warn("Failed to delete \"" + targetPath + "\".");
                             purgeWasIncomplete = true;
                         }
                     }

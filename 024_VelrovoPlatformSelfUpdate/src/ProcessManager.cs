@@ -71,7 +71,7 @@ namespace Velrovo.Platform.SelfUpdate
 		/// <returns>True, if process has been quit. False, if user aborted.</returns>
 		public bool WaitForProcessQuit(bool silent)
         {
-			int procs = GetAppProcesses();
+			int runningCount = CountAppProcesses();
 
 			if (silent)
 			{
@@ -80,29 +80,29 @@ namespace Velrovo.Platform.SelfUpdate
                 while ((numTries++ < 5) && !couldBeKilled)
                 {
                     Thread.Sleep(1000);
-					couldBeKilled = (GetAppProcesses() == 0);
+					couldBeKilled = (CountAppProcesses() == 0);
                 }
 				return couldBeKilled;
 			}
 
-			if (procs > 0)
+			if (runningCount > 0)
 			{
 				OnEnterWaitLoop(EventArgs.Empty);
 			}
 
 			// Windows eat messages of other processes: So we have to loop
-			while(!quitWaiting && (procs > 0))
+			while(!quitWaiting && (runningCount > 0))
 			{
                 sleeper.WaitOne(1000);
-                procs = GetAppProcesses();
+                runningCount = CountAppProcesses();
 			}
-			return (procs == 0);
+			return (runningCount == 0);
 		}
 
 		/// <summary>
 		/// Counts the running instances.
 		/// </summary>
-		private int GetAppProcesses()
+		private int CountAppProcesses()
 		{
 			if (exeName.Trim() == "")
 			{
@@ -148,7 +148,7 @@ namespace Velrovo.Platform.SelfUpdate
 					return false;
 				}
 			}
-			return (GetAppProcesses() == 0);
+			return (CountAppProcesses() == 0);
 		}
 
 

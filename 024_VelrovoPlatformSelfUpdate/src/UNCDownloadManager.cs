@@ -1,7 +1,7 @@
 using System.IO;
 using Velrovo.Platform.Toolbox;
 using Velrovo.Platform.SelfUpdate.ConfigFiles;
-using Logg = Velrovo.Platform.Logging.Log;
+using Log = Velrovo.Platform.Logging.Log;
 
 namespace Velrovo.Platform.SelfUpdate
 {
@@ -32,7 +32,7 @@ namespace Velrovo.Platform.SelfUpdate
             }
             catch (Exception ex)
             {
-                Logg.Error("Exception caught on reading remote version file.", null, null, null, ex);
+                Log.Error("Exception caught on reading remote version file.", null, null, null, ex);
             }
             finally
             {
@@ -58,7 +58,7 @@ namespace Velrovo.Platform.SelfUpdate
                     {
                         FileInfo fi = new FileInfo(address);
                         // Logging size here
-                        Logg.Info($"Patch size to download is {(fi.Length / 1024.0 / 1024.0):n2} MB.");
+                        Log.Info($"Patch size to download is {(fi.Length / 1024.0 / 1024.0):n2} MB.");
                         downloadedFilename = Path.Combine(fileSystemManager.LocalAppFolder, fi.Name);
                         if (!CopyFileBuffered(address, downloadedFilename))
                         {
@@ -71,7 +71,7 @@ namespace Velrovo.Platform.SelfUpdate
             {
                 downloadedFilename = "";
 
-                Logg.Error("Exception caught on downloading remote patch file.", null, null, null, ex);
+                Log.Error("Exception caught on downloading remote patch file.", null, null, null, ex);
             }
             finally
             {
@@ -99,7 +99,7 @@ namespace Velrovo.Platform.SelfUpdate
             {
                 downloadedFilename = "";
 
-                Logg.Error("Exception caught on downloading remote patch file.", null, null, null, ex);
+                Log.Error("Exception caught on downloading remote patch file.", null, null, null, ex);
             }
             finally
             {
@@ -112,28 +112,28 @@ namespace Velrovo.Platform.SelfUpdate
             byte[] buffer = new byte[1024 * 1024]; // 1MB buffer
             DeleteDestinationFile(destinationFile, false);
 
-            Logg.Info($"Accessing remote file.");
+            Log.Info($"Accessing remote file.");
             bool doCancel = false;
             double percent = 0;
             using (FileStream sourceFileStream = new FileStream(sourceFile, FileMode.Open, FileAccess.Read))
             {
-                Logg.Info($"Creating local file.");
+                Log.Info($"Creating local file.");
                 double bytesCount = sourceFileStream.Length;
 
                 using(FileStream destinationFileStream = new FileStream(destinationFile, FileMode.CreateNew, FileAccess.Write))
                 {
-                    double byesRead = 0;
+                    double bytesRead = 0;
                     int bytes = 0;
                     while ((bytes = sourceFileStream.Read(buffer, 0, buffer.Length)) > 0)
                     {
-                        byesRead += bytes;
-                        percent = byesRead * 100 / bytesCount;
+                        bytesRead += bytes;
+                        percent = bytesRead * 100 / bytesCount;
                         destinationFileStream.Write(buffer, 0, bytes);
                         ProgressEventArgs e = new ProgressEventArgs((int)percent);
                         OnLongRunningProgress(e);
                         if (e.Cancel)
                         {
-                            Logg.Warn("User cancelled file copy.");
+                            Log.Warn("User cancelled file copy.");
                             doCancel = true;
                             break;
                         }
@@ -147,7 +147,7 @@ namespace Velrovo.Platform.SelfUpdate
                     }
                     catch (Exception ex)
                     {
-                        Logg.Error("Exception caught during cancellation of file copy.", null, null, null, ex);
+                        Log.Error("Exception caught during cancellation of file copy.", null, null, null, ex);
                     }
                 }
             }

@@ -148,7 +148,7 @@ namespace Velrovo.Platform.SelfUpdate
         string FindLatestUsableVersion(bool releaseChannel)
         {
 
-            string taskbarVersion = this.launcherConfig.LauncherVersion;
+            string launcherVersion = this.launcherConfig.LauncherVersion;
 
             bool currentVersionFound = false;
             string latestUsableVersion = this.LocalVersion;
@@ -170,7 +170,7 @@ namespace Velrovo.Platform.SelfUpdate
                     else
                     {
 
-                        if (v.IsLessThanOrEqualTo(taskbarVersion))
+                        if (v.IsLessThanOrEqualTo(launcherVersion))
                         {
                             // if we do need an msi update, we can only take this version if its msi version is also installed.
                             latestUsableVersion = v.Version;

@@ -69,7 +69,7 @@ internal partial class frmWhatsNew : Form
         NavigateHome();
 
         // Start watching the mouse position once the window is up and running
-        Delayed.RunSoonest(this, 50, (_, _) => MouseWatcher(), null, -1);
+        Delayed.RunSoonest(this, 50, (_, _) => MouseWatcher(), null, Delayed.THREAD_LOOP_INFINITE);
     }
 
     /// <summary>

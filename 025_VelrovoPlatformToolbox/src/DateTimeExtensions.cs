@@ -77,10 +77,10 @@ namespace Velrovo.Platform.Toolbox
 		/// </summary>
 		public static DateTime LastDayOfYear(this DateTime t)
 		{
-			var firstDayOfMonth = t.FirstDayOfYear();
-			firstDayOfMonth = firstDayOfMonth.AddYears(1);
+			var firstDayOfYear = t.FirstDayOfYear();
+			firstDayOfYear = firstDayOfYear.AddYears(1);
 			// One millisecond before next Jan 1 is Dec 31, which is then truncated to 00:00.
-			return firstDayOfMonth.AddMilliseconds(-1).Midnight();
+			return firstDayOfYear.AddMilliseconds(-1).Midnight();
 		}
 	}
 }

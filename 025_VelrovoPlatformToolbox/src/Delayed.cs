@@ -9,7 +9,7 @@ namespace Velrovo.Platform.Toolbox
     /// <summary>
     /// Used to schedule events, by running simple threads. Any non-null object can serve as an identification key.
     /// </summary>
-    public delegate void DelayedCallback(object state, int ticksMillis);
+    public delegate void DelayedCallback(object state, int elapsedMillis);
 
 
     /// <summary>

@@ -94,13 +94,13 @@ namespace Velrovo.Platform.Toolbox
                 {
                     // The column width is the digit count of the largest tick offset, used to
                     // right-align the millisecond column.
-                    var maxval = ordered.Max(kvp => kvp.Value - Started).ToString().Length;
+                    var columnWidth = ordered.Max(kvp => kvp.Value - Started).ToString().Length;
 
-                    ordered.ForEach(kvp => sb.AppendFormat("{0, " + maxval + "}ms | {1}\r\n", (kvp.Value - Started) / 10000, kvp.Key));
+                    ordered.ForEach(kvp => sb.AppendFormat("{0, " + columnWidth + "}ms | {1}\r\n", (kvp.Value - Started) / 10000, kvp.Key));
 
                     // Finished is set only by CloseSession. While it is zero the closing "*" line
                     // is left out.
-                    if (Finished > 0) sb.AppendFormat("{0, " + maxval + "}ms | *\r\n", (Finished - Started) / 10000);
+                    if (Finished > 0) sb.AppendFormat("{0, " + columnWidth + "}ms | *\r\n", (Finished - Started) / 10000);
                 }
 
                 sb.AppendLine("--- End of Report ---\r\n");
@@ -166,12 +166,12 @@ namespace Velrovo.Platform.Toolbox
 
             try
             {
-                var ticks = -1L;
+                var elapsedMillis = -1L;
 
                 // -1 tells the caller that no session has this name.
-                if (sessions.ContainsKey(sessionName)) ticks = sessions[sessionName].AddCheckpoint(checkpointName);
+                if (sessions.ContainsKey(sessionName)) elapsedMillis = sessions[sessionName].AddCheckpoint(checkpointName);
 
-                return ticks;
+                return elapsedMillis;
             }
             finally
             {

@@ -204,7 +204,7 @@ namespace Velrovo.Platform.Web
             }
             catch (Exception exception)
             {
-                Result.HttpResultCode = -1;
+                Result.HttpResultCode = WebResult<T>.HTTP_REQUEST_BROKEN;
                 Result.HttpResultMessage = exception.GetType().Name;
                 Result.Exception = exception;
             }
@@ -244,7 +244,7 @@ namespace Velrovo.Platform.Web
                 var response = webClient.UploadValues(Url, data);
                 // UploadValues throws on error statuses and exposes no status, so reaching this
                 // point is recorded as 200 "OK". ContentType stays empty.
-                Result.HttpResultCode = 200;
+                Result.HttpResultCode = WebResult<T>.HTTP_RESULT_OK;
                 Result.HttpResultMessage = "OK";
                 Result.ContentLength = response.Length;
                 Result.Content = ReadPostResponse(response);
@@ -269,7 +269,7 @@ namespace Velrovo.Platform.Web
             }
             catch (Exception exception)
             {
-                Result.HttpResultCode = -1;
+                Result.HttpResultCode = WebResult<T>.HTTP_REQUEST_BROKEN;
                 Result.HttpResultMessage = exception.GetType().Name;
                 Result.Exception = exception;
             }

@@ -24,7 +24,7 @@ namespace Velrovo.UniConnect.Cockpit
 
       private bool engineReportedReady = false;
 
-      private AutoResetEvent waitForAnswer = new AutoResetEvent(false);
+      private AutoResetEvent shutdownSignal = new AutoResetEvent(false);
       private AutoResetEvent waitForToken = new AutoResetEvent(false);
 
       private string refreshToken;
@@ -181,7 +181,7 @@ namespace Velrovo.UniConnect.Cockpit
          // wait for http-request
          request.Enqueue();
          // This wait has no timeout. Only the Finished handler or Shutdown releases it.
-         WaitHandle.WaitAny(new WaitHandle[] { answered, waitForAnswer });
+         WaitHandle.WaitAny(new WaitHandle[] { answered, shutdownSignal });
 
          if( !string.IsNullOrEmpty(nvTag) )
             specialTags.Add(nvTag);
@@ -316,7 +316,7 @@ namespace Velrovo.UniConnect.Cockpit
          Log.Debug("Shutting down NV-cockpit.", null, Tag.CockpitCore);
          // Releases any thread blocked in ResolveNumber so it can return.
          this.waitForToken.Set();
-         this.waitForAnswer.Set();
+         this.shutdownSignal.Set();
       }
 
       protected virtual void Dispose( bool disposing )
@@ -333,7 +333,7 @@ namespace Velrovo.UniConnect.Cockpit
                   Shutdown();
 
                   waitForToken.Dispose();
-                  waitForAnswer.Dispose();
+                  shutdownSignal.Dispose();
                }
 
                disposedValue = true;

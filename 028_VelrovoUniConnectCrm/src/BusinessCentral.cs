@@ -234,11 +234,11 @@ namespace Velrovo.UniConnect.Crm
 
                 // Raised after every pass, including failed passes and passes without a client.
                 OnCacheCreated(EventArgs.Empty);
-                // Waits up to CACHE_REFRESH_FREQUENCY. Signalling refreshWatiter starts the next
-                // pass early. Checked under DisposeLock so a disposed refreshWatiter is not waited on.
+                // Waits up to CACHE_REFRESH_FREQUENCY. Signalling refreshWaiter starts the next
+                // pass early. Checked under DisposeLock so a disposed refreshWaiter is not waited on.
                 lock (DisposeLock)
                     if (!disposedValue)
-                        refreshWatiter.WaitOne(CACHE_REFRESH_FREQUENCY);
+                        refreshWaiter.WaitOne(CACHE_REFRESH_FREQUENCY);
             }
         }
 
@@ -327,9 +327,9 @@ namespace Velrovo.UniConnect.Crm
                 {
                     if (disposing)
                     {
-                        if (refreshWatiter != null)
+                        if (refreshWaiter != null)
                         {
-                            refreshWatiter.Dispose();
+                            refreshWaiter.Dispose();
                         }
                         if (waitForResponse != null)
                         {

@@ -14,7 +14,7 @@ namespace Velrovo.UniConnect.Crm
     public class CrmConnector : ISearchEngine, IDisposable, ISsoAuthenticated
     {
         private IIndex index = null;
-        private bool CacheCreated = false;
+        private bool engineReadyRaised = false;
 
         #region ISearchEngine Members
         public string EngineName => index.IndexName;
@@ -110,16 +110,16 @@ namespace Velrovo.UniConnect.Crm
         {
             index.StopIndex();
             index.Dispose();
-            CacheCreated = false;
+            engineReadyRaised = false;
         }
 
 
         private void Index_CacheCreated(object sender, EventArgs e)
         {
             // EngineReady fires only once, on the first refresh pass. Shutdown resets the flag.
-            if (!CacheCreated)
+            if (!engineReadyRaised)
             {
-                CacheCreated = true;
+                engineReadyRaised = true;
                 OnEngineReady(EventArgs.Empty);
             }
         }

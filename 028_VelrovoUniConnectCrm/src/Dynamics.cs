@@ -7,7 +7,6 @@ using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Velrovo.Platform.Logging;
 using Velrovo.UniConnect.Logging;
-using LogTags =  Velrovo.UniConnect.Logging.Tag;
 using SR = Velrovo.UniConnect.SearchEngine.SearchResult;
 using ER = Velrovo.UniConnect.SearchEngine.ExtensionMethods;
 using Velrovo.UniConnect.SearchEngine;
@@ -56,18 +55,18 @@ namespace Velrovo.UniConnect.Crm
 
         List<SR> GetCompaniesByName(string term, Type resultType)
         {
-            var contacts = new List<CompanyDyn>();
+            var companies = new List<CompanyDyn>();
             List<SR> results = new List<SR>();
 
             lock (CompanyCacheLock)
             {
-                contacts = CompanyCache.Where(c => c.Name.FindParts(term)).ToList();
+                companies = CompanyCache.Where(c => c.Name.FindParts(term)).ToList();
             }
 
             try
             {
 
-                foreach (var company in contacts)
+                foreach (var company in companies)
                 {
                     // resultType, when given, must be SR or derived from it and have a
                     // parameterless constructor. Otherwise the exception is caught below, and only
@@ -78,7 +77,7 @@ namespace Velrovo.UniConnect.Crm
                     result.CompanyName = company.Name;
                     result.PhoneNumber = GetFirstNumber(company);
                     result.Avatar = null;
-                    result.ContactSources = GetAllScources(company);
+                    result.ContactSources = GetAllSources(company);
                     result.ContactSources.Add(CreateCompanyUrl(company));
                     result.SearchEngineName = IndexName;
                     results.Add(result);
@@ -86,7 +85,7 @@ namespace Velrovo.UniConnect.Crm
             }
             catch (Exception ex)
             {
-                Log.Error("Error searching companies by name.", null, LogTags.Crm, null, ex);
+                Log.Error("Error searching companies by name.", null, Tag.Crm, null, ex);
             }
             return results;
         }
@@ -123,9 +122,9 @@ namespace Velrovo.UniConnect.Crm
                     result.CompanyName = value.CompanyName;
                     result.PhoneNumber = GetFirstNumber(value);
                     result.Avatar = null;
-                    result.ContactSources = GetAllScources(value);
+                    result.ContactSources = GetAllSources(value);
                     if (company != null)
-                        result.ContactSources.AddRange(GetAllScources(company));
+                        result.ContactSources.AddRange(GetAllSources(company));
 
                     result.ContactSources.Add(CreateContactUrl(value));
                     result.SearchEngineName = IndexName;
@@ -134,7 +133,7 @@ namespace Velrovo.UniConnect.Crm
             }
             catch (Exception ex)
             {
-                Log.Error("Error searching in CRM.", null, LogTags.Crm, null, ex);
+                Log.Error("Error searching in CRM.", null, Tag.Crm, null, ex);
             }
             return results;
         }
@@ -143,7 +142,7 @@ namespace Velrovo.UniConnect.Crm
         /// Lists every non-blank number and e-mail with its label, in a fixed order. Contacts get
         /// their company's entries appended after their own.
         /// </summary>
-        private List<string> GetAllScources(IDynamicsNumbers value)
+        private List<string> GetAllSources(IDynamicsNumbers value)
         {
             var result = new List<string>();
             if (!string.IsNullOrWhiteSpace(value.Telephone1))
@@ -243,7 +242,7 @@ namespace Velrovo.UniConnect.Crm
                 // fields overwritten, and the CRM link is passed to AddContactSources.
                 if (result == null)
                 {
-                    var lResult = new SR
+                    return new SR
                     {
                         FirstName = name,
                         LastName = contact.LastName ?? "",
@@ -253,7 +252,6 @@ namespace Velrovo.UniConnect.Crm
                         SearchEngineName = IndexName,
                         ContactSources = new List<string> { CreateContactUrl(contact) }
                     };
-                    return lResult;
                 }
                 result.FirstName = name;
                 result.LastName = contact.LastName ?? "";
@@ -283,7 +281,7 @@ namespace Velrovo.UniConnect.Crm
                 Log.Debug("Number found in dynamics companies.", null, Tag.Cache);
                 if (result == null)
                 {
-                    var lResult = new SR
+                    return new SR
                     {
                         FirstName = "",
                         LastName = "",
@@ -293,7 +291,6 @@ namespace Velrovo.UniConnect.Crm
                         SearchEngineName = IndexName,
                         ContactSources = new List<string> { CreateCompanyUrl(company) }
                     };
-                    return lResult;
                 }
                 result.FirstName = "";
                 result.LastName = "";
@@ -353,10 +350,10 @@ namespace Velrovo.UniConnect.Crm
                     }
                 }
                 // The check and the wait share DisposeLock so that Dispose cannot dispose
-                // refreshWatiter between the disposedValue check and WaitOne.
+                // refreshWaiter between the disposedValue check and WaitOne.
                 lock (DisposeLock)
                     if (!disposedValue)
-                        refreshWatiter.WaitOne(CACHE_REFRESH_FREQUENCY);
+                        refreshWaiter.WaitOne(CACHE_REFRESH_FREQUENCY);
             }
         }
 
@@ -582,15 +579,15 @@ namespace Velrovo.UniConnect.Crm
         string GetFields(Type modelType)
         {
             var props = modelType.GetProperties();
-            var isProps = props.Select(p => p.GetCustomAttribute<JsonPropertyAttribute>());
-            var validProps = isProps.Where(jp => jp != null);
+            var jsonAttributes = props.Select(p => p.GetCustomAttribute<JsonPropertyAttribute>());
+            var validProps = jsonAttributes.Where(jp => jp != null);
             var names = validProps.Select(jp => jp.PropertyName);
             return string.Join(",", names);
         }
 
         /// <summary>
         /// Sets disposedValue under DisposeLock, so CacheRefreshThread stops waiting on the
-        /// disposed refreshWatiter.
+        /// disposed refreshWaiter.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -600,8 +597,8 @@ namespace Velrovo.UniConnect.Crm
                     if (disposing)
                     {
                         // dispose managed state (managed objects)
-                        if (refreshWatiter != null)
-                            refreshWatiter.Dispose();
+                        if (refreshWaiter != null)
+                            refreshWaiter.Dispose();
                         if (waitForResponse != null)
                             waitForResponse.Dispose();
                     }

@@ -48,7 +48,7 @@ namespace Velrovo.UniConnect.Crm
         /// Signalled to wake the refresh thread early, after a new refresh token arrives or on
         /// stop.
         /// </summary>
-        protected AutoResetEvent refreshWatiter = new AutoResetEvent(false);
+        protected AutoResetEvent refreshWaiter = new AutoResetEvent(false);
         /// <summary>
         /// Signalled by the token callback in GetClient so the calling thread can stop waiting.
         /// </summary>
@@ -122,7 +122,7 @@ namespace Velrovo.UniConnect.Crm
             lock (refreshLock)
             {
                 refreshThreadRunning = false;
-                refreshWatiter.Set();
+                refreshWaiter.Set();
                 waitForResponse.Set();
             }
         }
@@ -163,7 +163,7 @@ namespace Velrovo.UniConnect.Crm
                     // persists it and the refresh thread woken next both see the same value.
                     refreshToken = tokenResponse.RefreshToken;
                     OnRefreshTokenChanged(tokenResponse.RefreshToken);
-                    refreshWatiter.Set();
+                    refreshWaiter.Set();
                 }
                 else
                 {
@@ -239,12 +239,12 @@ namespace Velrovo.UniConnect.Crm
             try
             {
 #pragma warning disable CA1416 // Diese Aufrufmethode wird möglicherweise nur auf bestimmten Plattformen aufgerufen.
-                PhoneNumber number2 = phoneNumberUtil.Parse(number, regionCode);
+                PhoneNumber parsedNumber = phoneNumberUtil.Parse(number, regionCode);
 #pragma warning restore CA1416 // Diese Aufrufmethode wird möglicherweise nur auf bestimmten Plattformen aufgerufen.
 #pragma warning disable CA1416 // Diese Aufrufmethode wird möglicherweise nur auf bestimmten Plattformen aufgerufen.
                 // Numbers of unknown type keep their own digits with only spaces removed, so "0800
                 // 123" becomes "0800123".
-                if (phoneNumberUtil.GetNumberType(number2) == PhoneNumberType.UNKNOWN)
+                if (phoneNumberUtil.GetNumberType(parsedNumber) == PhoneNumberType.UNKNOWN)
 #pragma warning restore CA1416 // Diese Aufrufmethode wird möglicherweise nur auf bestimmten Plattformen aufgerufen.
                 {
                     return number.Replace(" ", "");
@@ -253,7 +253,7 @@ namespace Velrovo.UniConnect.Crm
 #pragma warning disable CA1416 // Diese Aufrufmethode wird möglicherweise nur auf bestimmten Plattformen aufgerufen.
                 // E.164 gives one key for many ways of writing a number: with region DE, "030
                 // 1234567" becomes "+49301234567".
-                return phoneNumberUtil.Format(number2, PhoneNumberFormat.E164);
+                return phoneNumberUtil.Format(parsedNumber, PhoneNumberFormat.E164);
 #pragma warning restore CA1416 // Diese Aufrufmethode wird möglicherweise nur auf bestimmten Plattformen aufgerufen.
             }
             catch (NumberParseException)

@@ -198,13 +198,13 @@ namespace Velrovo.UniConnect.Crown
             Func<int[], int[]> aggregateArray = (int[] array) =>
             {
                 int[] output = new int[6];
-                for (int outy = 0; outy < 6; outy++)
+                for (int bucket = 0; bucket < 6; bucket++)
                 {
-                    output[outy] = 0;
-                    for (int tennis = 0; tennis < 10; tennis++)
+                    output[bucket] = 0;
+                    for (int second = 0; second < 10; second++)
                     {
-                        // Example: outy=2, tennis=0..9 sums indexes 20 to 29.
-                        output[outy] += array[(outy * 10) + tennis];
+                        // Example: bucket=2, second=0..9 sums indexes 20 to 29.
+                        output[bucket] += array[(bucket * 10) + second];
                     }
                 }
                 return output;
@@ -218,32 +218,32 @@ namespace Velrovo.UniConnect.Crown
 
             lock (this.lockObject)
             {
-                var outy = aggregateArray(ExceptionsPerMinute);
-                sb.AppendLine($"Exceptions    {outy[0].ToString().PadLeft(3, ' ')} {outy[1].ToString().PadLeft(3, ' ')} {outy[2].ToString().PadLeft(3, ' ')} {outy[3].ToString().PadLeft(3, ' ')} {outy[4].ToString().PadLeft(3, ' ')} {outy[5].ToString().PadLeft(3, ' ')}");
+                var sums = aggregateArray(ExceptionsPerMinute);
+                sb.AppendLine($"Exceptions    {sums[0].ToString().PadLeft(3, ' ')} {sums[1].ToString().PadLeft(3, ' ')} {sums[2].ToString().PadLeft(3, ' ')} {sums[3].ToString().PadLeft(3, ' ')} {sums[4].ToString().PadLeft(3, ' ')} {sums[5].ToString().PadLeft(3, ' ')}");
 
                 sb.AppendLine("Request frequency:");
                 sb.AppendLine("Channel   sec>  0  10  20  30  40  50");
 
-                outy = aggregateArray(this.channelRequestsPerMinute[this.core.LongPollingChannel]);
-                sb.AppendLine($"LongPolling   {outy[0].ToString().PadLeft(3, ' ')} {outy[1].ToString().PadLeft(3, ' ')} {outy[2].ToString().PadLeft(3, ' ')} {outy[3].ToString().PadLeft(3, ' ')} {outy[4].ToString().PadLeft(3, ' ')} {outy[5].ToString().PadLeft(3, ' ')}");
-                outy = aggregateArray(this.channelRequestsPerMinute[this.core.ImmediateChannel]);
-                sb.AppendLine($"Immediate     {outy[0].ToString().PadLeft(3, ' ')} {outy[1].ToString().PadLeft(3, ' ')} {outy[2].ToString().PadLeft(3, ' ')} {outy[3].ToString().PadLeft(3, ' ')} {outy[4].ToString().PadLeft(3, ' ')} {outy[5].ToString().PadLeft(3, ' ')}");
-                outy = aggregateArray(this.channelRequestsPerMinute[this.core.CommandChannel]);
-                sb.AppendLine($"Command       {outy[0].ToString().PadLeft(3, ' ')} {outy[1].ToString().PadLeft(3, ' ')} {outy[2].ToString().PadLeft(3, ' ')} {outy[3].ToString().PadLeft(3, ' ')} {outy[4].ToString().PadLeft(3, ' ')} {outy[5].ToString().PadLeft(3, ' ')}");
-                outy = aggregateArray(this.channelRequestsPerMinute[privateFakeChannel]);
-                sb.AppendLine($"Others        {outy[0].ToString().PadLeft(3, ' ')} {outy[1].ToString().PadLeft(3, ' ')} {outy[2].ToString().PadLeft(3, ' ')} {outy[3].ToString().PadLeft(3, ' ')} {outy[4].ToString().PadLeft(3, ' ')} {outy[5].ToString().PadLeft(3, ' ')}");
+                sums = aggregateArray(this.channelRequestsPerMinute[this.core.LongPollingChannel]);
+                sb.AppendLine($"LongPolling   {sums[0].ToString().PadLeft(3, ' ')} {sums[1].ToString().PadLeft(3, ' ')} {sums[2].ToString().PadLeft(3, ' ')} {sums[3].ToString().PadLeft(3, ' ')} {sums[4].ToString().PadLeft(3, ' ')} {sums[5].ToString().PadLeft(3, ' ')}");
+                sums = aggregateArray(this.channelRequestsPerMinute[this.core.ImmediateChannel]);
+                sb.AppendLine($"Immediate     {sums[0].ToString().PadLeft(3, ' ')} {sums[1].ToString().PadLeft(3, ' ')} {sums[2].ToString().PadLeft(3, ' ')} {sums[3].ToString().PadLeft(3, ' ')} {sums[4].ToString().PadLeft(3, ' ')} {sums[5].ToString().PadLeft(3, ' ')}");
+                sums = aggregateArray(this.channelRequestsPerMinute[this.core.CommandChannel]);
+                sb.AppendLine($"Command       {sums[0].ToString().PadLeft(3, ' ')} {sums[1].ToString().PadLeft(3, ' ')} {sums[2].ToString().PadLeft(3, ' ')} {sums[3].ToString().PadLeft(3, ' ')} {sums[4].ToString().PadLeft(3, ' ')} {sums[5].ToString().PadLeft(3, ' ')}");
+                sums = aggregateArray(this.channelRequestsPerMinute[privateFakeChannel]);
+                sb.AppendLine($"Others        {sums[0].ToString().PadLeft(3, ' ')} {sums[1].ToString().PadLeft(3, ' ')} {sums[2].ToString().PadLeft(3, ' ')} {sums[3].ToString().PadLeft(3, ' ')} {sums[4].ToString().PadLeft(3, ' ')} {sums[5].ToString().PadLeft(3, ' ')}");
 
                 sb.AppendLine("Request fails:");
                 sb.AppendLine("Channel   sec>  0  10  20  30  40  50");
 
-                outy = aggregateArray(this.channelFailedRequestsPerMinute[this.core.LongPollingChannel]);
-                sb.AppendLine($"LongPolling   {outy[0].ToString().PadLeft(3, ' ')} {outy[1].ToString().PadLeft(3, ' ')} {outy[2].ToString().PadLeft(3, ' ')} {outy[3].ToString().PadLeft(3, ' ')} {outy[4].ToString().PadLeft(3, ' ')} {outy[5].ToString().PadLeft(3, ' ')}");
-                outy = aggregateArray(this.channelFailedRequestsPerMinute[this.core.ImmediateChannel]);
-                sb.AppendLine($"Immediate     {outy[0].ToString().PadLeft(3, ' ')} {outy[1].ToString().PadLeft(3, ' ')} {outy[2].ToString().PadLeft(3, ' ')} {outy[3].ToString().PadLeft(3, ' ')} {outy[4].ToString().PadLeft(3, ' ')} {outy[5].ToString().PadLeft(3, ' ')}");
-                outy = aggregateArray(this.channelFailedRequestsPerMinute[this.core.CommandChannel]);
-                sb.AppendLine($"Command       {outy[0].ToString().PadLeft(3, ' ')} {outy[1].ToString().PadLeft(3, ' ')} {outy[2].ToString().PadLeft(3, ' ')} {outy[3].ToString().PadLeft(3, ' ')} {outy[4].ToString().PadLeft(3, ' ')} {outy[5].ToString().PadLeft(3, ' ')}");
-                outy = aggregateArray(this.channelFailedRequestsPerMinute[privateFakeChannel]);
-                sb.AppendLine($"Others        {outy[0].ToString().PadLeft(3, ' ')} {outy[1].ToString().PadLeft(3, ' ')} {outy[2].ToString().PadLeft(3, ' ')} {outy[3].ToString().PadLeft(3, ' ')} {outy[4].ToString().PadLeft(3, ' ')} {outy[5].ToString().PadLeft(3, ' ')}");
+                sums = aggregateArray(this.channelFailedRequestsPerMinute[this.core.LongPollingChannel]);
+                sb.AppendLine($"LongPolling   {sums[0].ToString().PadLeft(3, ' ')} {sums[1].ToString().PadLeft(3, ' ')} {sums[2].ToString().PadLeft(3, ' ')} {sums[3].ToString().PadLeft(3, ' ')} {sums[4].ToString().PadLeft(3, ' ')} {sums[5].ToString().PadLeft(3, ' ')}");
+                sums = aggregateArray(this.channelFailedRequestsPerMinute[this.core.ImmediateChannel]);
+                sb.AppendLine($"Immediate     {sums[0].ToString().PadLeft(3, ' ')} {sums[1].ToString().PadLeft(3, ' ')} {sums[2].ToString().PadLeft(3, ' ')} {sums[3].ToString().PadLeft(3, ' ')} {sums[4].ToString().PadLeft(3, ' ')} {sums[5].ToString().PadLeft(3, ' ')}");
+                sums = aggregateArray(this.channelFailedRequestsPerMinute[this.core.CommandChannel]);
+                sb.AppendLine($"Command       {sums[0].ToString().PadLeft(3, ' ')} {sums[1].ToString().PadLeft(3, ' ')} {sums[2].ToString().PadLeft(3, ' ')} {sums[3].ToString().PadLeft(3, ' ')} {sums[4].ToString().PadLeft(3, ' ')} {sums[5].ToString().PadLeft(3, ' ')}");
+                sums = aggregateArray(this.channelFailedRequestsPerMinute[privateFakeChannel]);
+                sb.AppendLine($"Others        {sums[0].ToString().PadLeft(3, ' ')} {sums[1].ToString().PadLeft(3, ' ')} {sums[2].ToString().PadLeft(3, ' ')} {sums[3].ToString().PadLeft(3, ' ')} {sums[4].ToString().PadLeft(3, ' ')} {sums[5].ToString().PadLeft(3, ' ')}");
             }
 
             return sb.ToString();
@@ -355,8 +355,8 @@ namespace Velrovo.UniConnect.Crown
 
             int countSec = 0;
             int countMin = 0;
-            int immediateSec = 0;
-            int immediateMin = 0;
+            int exceptionsLastSecond = 0;
+            int exceptionsLastMinute = 0;
             lock (this.lockObject)
             {
                 foreach (Channels.IApiChannel channel in this.channelRequestsPerMinute.Keys)
@@ -374,8 +374,8 @@ namespace Velrovo.UniConnect.Crown
                 }
 
                 this.ExceptionsPerMinute[this.internalSec] = 0;
-                immediateSec = this.ExceptionsPerMinute[previousInternalSec];
-                immediateMin = this.ExceptionsPerMinute.Sum(i => { return i; });
+                exceptionsLastSecond = this.ExceptionsPerMinute[previousInternalSec];
+                exceptionsLastMinute = this.ExceptionsPerMinute.Sum(i => { return i; });
             }
 
             if (this.AutoDumpEnabled)
@@ -412,20 +412,20 @@ namespace Velrovo.UniConnect.Crown
                 }
                 this.OnFrequencyWarning(new ApiMonitorEventArgs(MonitorEventType.RequestFrequency, countMin, countSec, this.GetActivitySnapshot(previousInternalSec)));
             }
-            else if (immediateSec >= this.tresholdErrorsPerSecond || (immediateMin >= this.tresholdErrorsPerMinute && this.lastMinuteErrorsWarningLockedFor == 0))
+            else if (exceptionsLastSecond >= this.tresholdErrorsPerSecond || (exceptionsLastMinute >= this.tresholdErrorsPerMinute && this.lastMinuteErrorsWarningLockedFor == 0))
             {
-                if (immediateMin >= this.tresholdErrorsPerMinute)
+                if (exceptionsLastMinute >= this.tresholdErrorsPerMinute)
                 {
                     this.lastMinuteErrorsWarningLockedFor = 60;
                 }
-                this.OnFrequencyWarning(new ApiMonitorEventArgs(MonitorEventType.Errors, immediateMin, immediateSec, this.GetActivitySnapshot(previousInternalSec)));
+                this.OnFrequencyWarning(new ApiMonitorEventArgs(MonitorEventType.Errors, exceptionsLastMinute, exceptionsLastSecond, this.GetActivitySnapshot(previousInternalSec)));
             }
 
             // Elapsed time is capped at 900 ms, so the next tick is always at least 100 ms away.
             // Example: 150 ms of work gives a 850 ms delay.
-            long stop = (DateTime.Now.Ticks - start) / TimeSpan.TicksPerMillisecond;
-            if (stop > 900) { stop = 900; }
-            Delayed.RunSoonest(this, 1000 - (int)stop, SecondsTick);
+            long elapsedMillis = (DateTime.Now.Ticks - start) / TimeSpan.TicksPerMillisecond;
+            if (elapsedMillis > 900) { elapsedMillis = 900; }
+            Delayed.RunSoonest(this, 1000 - (int)elapsedMillis, SecondsTick);
         }
 
         /// <summary>

@@ -124,10 +124,10 @@ public abstract class ApiObject
             }
         }
         
-        List<ParsingInfo>? casted;
-        if (!parserCache.TryGet(this.GetType(), out casted))
+        List<ParsingInfo>? parsingInfos;
+        if (!parserCache.TryGet(this.GetType(), out parsingInfos))
         {
-            casted = new();
+            parsingInfos = new();
             foreach (var prop in GetType().GetProperties())
             {
                 var attribute = prop.GetCustomAttribute(typeof(ParsingTagAttribute), false);
@@ -138,17 +138,17 @@ public abstract class ApiObject
                         Property = prop,
                         ParsingAttribute = (ParsingTagAttribute)attribute
                     };
-                    casted.Add(info);
+                    parsingInfos.Add(info);
                 }
             }
-            parserCache.AddOrUpdate(GetType(), casted);
+            parserCache.AddOrUpdate(GetType(), parsingInfos);
         }
 
-        foreach (var inf in casted)
+        foreach (var inf in parsingInfos)
         {
             try
             {
-                bool parseComplexIfFail = true;
+                bool handled = true;
                 // The indexer returns only the first child with this name; later repeats are
                 // handled solely through the leftover pass or Repeatable.
                 var node = xmlNode[inf.ParsingAttribute.TagName];
@@ -191,11 +191,11 @@ public abstract class ApiObject
                     {
                         // If no class matches the tag, the node stays in remaining and is retried
                         // in the leftover pass, where it fails again silently.
-                        parseComplexIfFail = TryParseComplexObject(node, pi);
+                        handled = TryParseComplexObject(node, pi);
                     }
 
                     // when we even know how to parse this, remove it from the remaining list
-                    if (parseComplexIfFail && remaining.Contains(node))
+                    if (handled && remaining.Contains(node))
                     {
                         if (inf.ParsingAttribute.Repeatable)
                         {

@@ -56,8 +56,7 @@ namespace Velrovo.UniConnect.Crown.ApiParams
         /// </summary>
         private string ValueTypeString<T>(T value)
         {
-            bool b = value is bool;
-            if (b)
+            if (value is bool)
                 return value.ToString().ToLower();
 
             return value.ToString();

@@ -164,7 +164,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 		{
 			// In non-XML mode the raw UTF-8 text of the received bytes is parsed without any error
 			// or challenge check.
-			Result.Response = ParseResult(Encoding.UTF8.GetString(requestState.RequestData.ToArray()));
+			Result.Response = ParseResult(Encoding.UTF8.GetString(requestState.ResponseData.ToArray()));
 		}
 	}
 
@@ -264,9 +264,9 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 				}
 				else
 				{
-					ProcessResponse(requestState.RequestData);
+					ProcessResponse(requestState.ResponseData);
 
-					requestState.RequestData.Clear();
+					requestState.ResponseData.Clear();
 					requestState = null;
 				}
 			}
@@ -376,7 +376,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 				{
 					for (var i = 0; i < read; i++)
 					{
-						state.RequestData.Add(state.BufferRead[i]);
+						state.ResponseData.Add(state.BufferRead[i]);
 					}
 				}
 
@@ -503,7 +503,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 	/// The wait handle may already be disposed by the time a login callback arrives, so errors are
 	/// logged and not thrown.
 	/// </summary>
-	private void SafeSignalReAuthWaither([CallerMemberName] string caller = null)
+	private void SafeSignalReAuthWaiter([CallerMemberName] string caller = null)
 	{
 		try
 		{
@@ -526,7 +526,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 			// With no result or no ApiCore nothing can continue, so pending retries are dropped.
 			// The waiter is signalled so the blocked thread is released.
 			Delayed.Kill(this);
-			SafeSignalReAuthWaither();
+			SafeSignalReAuthWaiter();
 			return;
 		}
 
@@ -553,23 +553,23 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 			finally
 			{
 				Delayed.Kill(this);
-				SafeSignalReAuthWaither();
+				SafeSignalReAuthWaiter();
 			}
 		}
 		else
 		{
 			try
 			{
-				string m;
+				string message;
 				var state = CoreState.FailedTemp;
 
 				if (result.State == RequestState.FailedHttp)
 				{
-					m = $"ReAuthentication error {result.HttpResponseCode} ({result.ResponseText}) occurred.";
+					message = $"ReAuthentication error {result.HttpResponseCode} ({result.ResponseText}) occurred.";
 				}
 				else
 				{
-					m = $"ReAuthentication error of type \"{result.State}\" occurred.";
+					message = $"ReAuthentication error of type \"{result.State}\" occurred.";
 				}
 
 				// A 401 means the credentials are refused, so the failure is marked permanent and
@@ -581,11 +581,11 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 				}
 				else
 				{
-					m += $" Retrying in {REAUTH_RETRY_WAIT_TIMEOUT_MILLIS}ms.";
+					message += $" Retrying in {REAUTH_RETRY_WAIT_TIMEOUT_MILLIS}ms.";
 				}
 
 				// ReSharper disable once ExceptionNotDocumentedOptional
-				ApiErrorReporter.Instance.RaiseError(Channel.ApiCore, GetType(), m, result.Exception, newCoreState: state);
+				ApiErrorReporter.Instance.RaiseError(Channel.ApiCore, GetType(), message, result.Exception, newCoreState: state);
 			}
 			// ReSharper disable once CatchAllClause
 			catch (Exception ex)
@@ -599,7 +599,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 			{
 				// If password is wrong, (401), we stop authentication.
 				Delayed.Kill(this);
-				SafeSignalReAuthWaither();
+				SafeSignalReAuthWaiter();
 			}
 			else
 			{
@@ -619,7 +619,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 						catch
 						{
 							// Silence, but release the thread blocked in StartReAuthentication.
-							SafeSignalReAuthWaither();
+							SafeSignalReAuthWaiter();
 						}
 					});
 			}
@@ -652,7 +652,7 @@ public abstract partial class ApiRequest<T> : ApiRequest where T : ApiObject
 		}
 		else
 		{
-			SafeSignalReAuthWaither();
+			SafeSignalReAuthWaiter();
 		}
 	}
 

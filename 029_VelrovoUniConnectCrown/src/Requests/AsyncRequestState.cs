@@ -11,9 +11,9 @@ internal class AsyncRequestState
 	public const int BufferSize = 1024;
 
 	/// <summary>
-	/// Received response bytes are collected here, in spite of the name.
+	/// Received response bytes are collected here.
 	/// </summary>
-	public List<byte> RequestData;
+	public List<byte> ResponseData;
 
 	/// <summary>
 	/// Scratch buffer reused for each read; only the first count of bytes returned by a read are
@@ -25,12 +25,12 @@ internal class AsyncRequestState
 
 	public Stream StreamResponse;
 
-	public string FullResponse => Encoding.UTF8.GetString(RequestData.ToArray());
+	public string FullResponse => Encoding.UTF8.GetString(ResponseData.ToArray());
 
 	public AsyncRequestState()
 	{
 		BufferRead = new byte[BufferSize];
-		RequestData = new List<byte>();
+		ResponseData = new List<byte>();
 		StreamResponse = null;
 	}
 }

@@ -144,7 +144,7 @@ namespace Velrovo.UniConnect.Crown.Requests
         public override ObjectList ParseResult(XmlNode rootNode)
         {
             // ParentRequest lets the parsed list reach this request and its params.
-            return (ObjectList)(object)new ObjectList() { ParentRequest = this } .ParseXml(rootNode[response]);
+            return (ObjectList)new ObjectList() { ParentRequest = this } .ParseXml(rootNode[response]);
         }
 
         /// <summary>

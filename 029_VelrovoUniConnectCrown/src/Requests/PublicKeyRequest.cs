@@ -59,7 +59,7 @@ namespace Velrovo.UniConnect.Crown.Requests
         /// </summary>
         public override ServerPublicKey ParseResult(XmlNode rootNode)
         {
-            return (ServerPublicKey)(object)new ServerPublicKey().ParseXml(rootNode[response]);
+            return (ServerPublicKey)new ServerPublicKey().ParseXml(rootNode[response]);
         }
     }
 }

@@ -144,7 +144,7 @@ namespace Velrovo.UniConnect.Crown.Requests
         /// </summary>
         public override SignUpLoginname ParseResult(XmlNode rootNode)
         {
-            return (SignUpLoginname)(object)new SignUpLoginname().ParseXml(rootNode[response]);
+            return (SignUpLoginname)new SignUpLoginname().ParseXml(rootNode[response]);
         }
     }
 }
