@@ -32,7 +32,7 @@ internal static class CitrixChannel
 
                 // Handlers are attached only when the instance is first created, because a reused
                 // channel already carries them.
-                virtualChannel = new VirtualChannel("MFME");
+                virtualChannel = new VirtualChannel(Sip.VIRTUAL_CHANNEL_NAME);
                 virtualChannel.CommandReceived += Channel_CommandReceived;
                 virtualChannel.AnswerReceived += Channel_AnswerReceived;
                 virtualChannel.CitrixEvent += Channel_CitrixEvent;

@@ -95,7 +95,7 @@ namespace Velrovo.UniConnect.Pjsip.Citrix
         /// until NotifyConfirmed has run.
         /// </summary>
         public int DurationSeconds =>
-            connectTimeStamp > 0 ? (int)((DateTime.Now.Ticks - connectTimeStamp) / 10000000L) : 0;
+            connectTimeStamp > 0 ? (int)((DateTime.Now.Ticks - connectTimeStamp) / TimeSpan.TicksPerSecond) : 0;
 
         public bool HasIncomingMosAlert { get; private set; }
 

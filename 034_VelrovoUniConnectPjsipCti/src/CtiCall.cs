@@ -95,7 +95,7 @@ namespace Velrovo.UniConnect.Pjsip.Cti
         /// Ticks are 100 ns units, so dividing by 10,000,000 gives whole seconds; for example
         /// 25,000,000 ticks after connect gives 2. Stays 0 until the call has been established.
         /// </summary>
-        public int DurationSeconds => (connectTimeStamp <= 0L) ? 0 : (int)((DateTime.Now.Ticks - connectTimeStamp) / 10000000L);
+        public int DurationSeconds => (connectTimeStamp <= 0L) ? 0 : (int)((DateTime.Now.Ticks - connectTimeStamp) / TimeSpan.TicksPerSecond);
         public int Id { get; private set; }
         public bool IsActive => callData.CallState != CallState.Terminated;
         public bool IsEstablished => callData.CallState == CallState.Established;

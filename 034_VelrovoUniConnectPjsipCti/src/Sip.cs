@@ -13,7 +13,7 @@ namespace Velrovo.UniConnect.Pjsip.Cti
 
         LogContext logContext = new LogContext();
         private object lockObject = new object();
-        private CtiAccount CtiAccount;
+        private CtiAccount ctiAccount;
 
         /// <summary>
         /// Lazy creates the instance once, on first access, and is thread-safe by default.
@@ -92,13 +92,13 @@ namespace Velrovo.UniConnect.Pjsip.Cti
             {
                 // Only one account exists at a time: creating a new one disposes the previous
                 // account first.
-                if (this.CtiAccount != null)
+                if (this.ctiAccount != null)
                 {
-                    this.CtiAccount.Dispose();
+                    this.ctiAccount.Dispose();
                 }
 
-                this.CtiAccount = new CtiAccount(ctiManager);
-                return CtiAccount;
+                this.ctiAccount = new CtiAccount(ctiManager);
+                return ctiAccount;
             }
         }
 

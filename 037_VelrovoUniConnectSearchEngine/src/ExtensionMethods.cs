@@ -26,11 +26,11 @@ namespace Velrovo.UniConnect.SearchEngine
             }
 
             // Get the parts of the search string, longest first
-            List<string> restDescription = SearchString.ToLower().Split(' ').OrderByDescending(x => x.Length).ToList();
+            List<string> searchWords = SearchString.ToLower().Split(' ').OrderByDescending(x => x.Length).ToList();
 
             Source = Source.ToLower();
 
-            foreach (string item in restDescription)
+            foreach (string item in searchWords)
             {
                 // Check if the search string(~description) is contained in the string to search
                 if (Source.Contains(item))

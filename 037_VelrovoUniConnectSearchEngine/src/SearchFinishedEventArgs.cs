@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Velrovo.UniConnect.SearchEngine
 {
     /// <summary>
-    /// Eventargs for the <see cref="IDataProvider.SearchFinished"/> event
+    /// Eventargs for the <see cref="ISearchManager.SearchFinished"/> event
     /// </summary>
     public class SearchFinishedEventArgs : EventArgs
     {

@@ -381,7 +381,7 @@ namespace Velrovo.UniConnect.SearchEngine
         /// </summary>
         private bool CheckResult(SearchResult res, List<string> nameparts)
         {
-            var nameparts2 = new List<string>(nameparts);
+            var unmatchedParts = new List<string>(nameparts);
             var firstname = res.FirstName?.ToLower() ?? "";
             var lastname = res.LastName?.ToLower() ?? "";
             var companyname = res.CompanyName?.ToLower() ?? "";
@@ -392,23 +392,23 @@ namespace Velrovo.UniConnect.SearchEngine
                 {
                     firstname = RemoveString(firstname, name);
                     // List.Remove drops one occurrence, so a repeated part has to be found twice.
-                    nameparts2.Remove(name);
+                    unmatchedParts.Remove(name);
                 }
                 else if (lastname.Contains(name))
                 {
                     lastname = RemoveString(lastname, name);
 
-                    nameparts2.Remove(name);
+                    unmatchedParts.Remove(name);
                 }
                 else if (companyname.Contains(name))
                 {
                     companyname = RemoveString(companyname, name);
-                    nameparts2.Remove(name);
+                    unmatchedParts.Remove(name);
                 }
             }
 
 
-            return nameparts2.Count == 0;
+            return unmatchedParts.Count == 0;
         }
 
         /// <summary>
@@ -460,23 +460,23 @@ namespace Velrovo.UniConnect.SearchEngine
                             // Engines are asked in turn, and the first non-null result wins;
                             // contactSources collects entries across all engines asked, including
                             // those that found nothing.
-                            var result2 = engine.ResolveNumber(rawNumber, callId, result, ref contactSources);
-                            if (result2 != null)
+                            var resolved = engine.ResolveNumber(rawNumber, callId, result, ref contactSources);
+                            if (resolved != null)
                             {
                                 Log.Debug($"Number resolved. number=\"{rawNumber}\"; callId=\"{callId}\"; engine=\"{engine.EngineName}\";");
 
                                 if (contactSources.Any())
                                 {
-                                    result2.AddContactSources(contactSources);
+                                    resolved.AddContactSources(contactSources);
                                 }
 
                                 // The picture is fetched in the background, and only from the
                                 // engine that resolved the number.
-                                new Task(() => GetAvatar(rawNumber, result2, engine.GetType())).Start();
+                                new Task(() => GetAvatar(rawNumber, resolved, engine.GetType())).Start();
 
-                                result2.PersistContact?.Invoke();
+                                resolved.PersistContact?.Invoke();
 
-                                return result2;
+                                return resolved;
                             }
                         }
                         catch (Exception ex)
@@ -520,13 +520,13 @@ namespace Velrovo.UniConnect.SearchEngine
                         {
                             try
                             {
-                                var result2 = engine.GetAvatar(number, result);
-                                if (result2 != null)
+                                var avatar = engine.GetAvatar(number, result);
+                                if (avatar != null)
                                 {
 
                                     result?.PersistContact?.Invoke();
 
-                                    return result2;
+                                    return avatar;
                                 }
                             }
                             catch (Exception ex)

@@ -43,7 +43,7 @@ namespace Velrovo.IXNERO.Skype
             }
 
             Log.Debug($"Setting skype presence. presence=\"{presence.ToString()}\".", tag: Tag.Feature);
-            var phone = new Dictionary<PublishableContactInformationType, object>
+            var contactInformation = new Dictionary<PublishableContactInformationType, object>
             {
                 { PublishableContactInformationType.Availability, presence },
                 { PublishableContactInformationType.PersonalNote, message }
@@ -52,7 +52,7 @@ namespace Velrovo.IXNERO.Skype
             try
             {
                 // The try covers only starting the publish; the callback ends it asynchronously.
-                lyncClient.Self.BeginPublishContactInformation(phone, (ar) =>
+                lyncClient.Self.BeginPublishContactInformation(contactInformation, (ar) =>
                 {
                     try
                     {

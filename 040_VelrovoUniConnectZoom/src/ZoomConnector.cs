@@ -29,7 +29,7 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
     /// Pause between live-meeting polls. StopCheckThread signals waitForNextCheck so the loop wakes
     /// at once rather than after up to 10 seconds.
     /// </summary>
-    private readonly TimeSpan CHECK_FREQUENCY = new(0, 0, 10);
+    private readonly TimeSpan CHECK_INTERVAL = new(0, 0, 10);
 
     // Get access token
     private ZoomCredentials zoomCredentials;
@@ -139,7 +139,7 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
         }
     }
 
-    private void GetRefreshToken(string xsCode)
+    private void GetRefreshToken(string authorizationCode)
     {
         string authString = zoomCredentials.ClientId + ":" + zoomCredentials.ClientSecret;
         // Client credentials are sent as HTTP Basic auth: Base64 of the UTF-8 text "id:secret",
@@ -149,7 +149,7 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
         Dictionary<string, string> args = new()
         {
             { "grant_type", "authorization_code" },
-            { "code", xsCode },
+            { "code", authorizationCode },
             { "redirect_uri", redirectUri }
         };
 
@@ -280,7 +280,7 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
         }
     }
 
-    private void PerformPutRequest(string endpoint, Dictionary<string, string> args, Action<XmlResult> finishCallback)
+    private void PerformPostRequest(string endpoint, Dictionary<string, string> args, Action<XmlResult> finishCallback)
     {
         try
         {
@@ -305,7 +305,7 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
                                 return;
 
                         if (!string.IsNullOrEmpty(accessToken))
-                            PerformPutRequest(endpoint, args, finishCallback);
+                            PerformPostRequest(endpoint, args, finishCallback);
                     });  
                 }
             };
@@ -577,7 +577,7 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
 
             if (checkThreadRunning)
             {
-                waitForNextCheck.WaitOne(CHECK_FREQUENCY);
+                waitForNextCheck.WaitOne(CHECK_INTERVAL);
             }
         }
     }

@@ -108,7 +108,7 @@ internal class OutlookCacheEntry
 
         // Order matters: FirstNonEmptyNumber returns the first of these, so the primary number
         // wins over mobile and business.
-        List<OUTLOOKCACHE_NUMBER> details =
+        List<OUTLOOKCACHE_NUMBER> numberRows =
         [
             ApplyDetailNumber(Properties.Resources.PhoneNumberLabelPrimary, item.PrimaryTelephoneNumber ?? ""),
             ApplyDetailNumber(Properties.Resources.PhoneNumberLabelMobile, item.MobileTelephoneNumber ?? ""),
@@ -126,7 +126,7 @@ internal class OutlookCacheEntry
         ];
         // Rows for labels that are now empty are dropped from the list unless already stored; stored
         // ones are kept with an empty number so the update clears them in the database.
-        this.details = details.Where(d => !string.IsNullOrEmpty(d.NUMBER) || d.OUTLOOKCACHE_NUMBERID != 0).ToList();
+        this.details = numberRows.Where(d => !string.IsNullOrEmpty(d.NUMBER) || d.OUTLOOKCACHE_NUMBERID != 0).ToList();
     }
 
     /// <summary>

@@ -90,8 +90,8 @@ public class OutlookEngine : ISearchEngine, IDisposable
     {
         if (outlookManager?.IsOutlookManagerRunning ?? false)
         {
-            OutlookCacheEntry? c = outlookManager.GetCachedContact(number);
-            if (c != null)
+            OutlookCacheEntry? cachedContact = outlookManager.GetCachedContact(number);
+            if (cachedContact != null)
             {
                 // Short numbers, up to 6 characters, such as internal extensions, are shown
                 // unchanged.
@@ -106,20 +106,20 @@ public class OutlookEngine : ISearchEngine, IDisposable
                 {
                     return new SearchResult
                     {
-                        FirstName = c.FirstName ?? "",
-                        LastName = c.LastName ?? "",
-                        CompanyName = c.CompanyName ?? "",
+                        FirstName = cachedContact.FirstName ?? "",
+                        LastName = cachedContact.LastName ?? "",
+                        CompanyName = cachedContact.CompanyName ?? "",
                         PhoneNumber = number,
-                        Avatar = c.Avatar,
+                        Avatar = cachedContact.Avatar,
                         SearchEngineName = EngineName
                     };
                 }
 
-                result.FirstName = c.FirstName ?? "";
-                result.LastName = c.LastName ?? "";
-                result.CompanyName = c.CompanyName ?? "";
+                result.FirstName = cachedContact.FirstName ?? "";
+                result.LastName = cachedContact.LastName ?? "";
+                result.CompanyName = cachedContact.CompanyName ?? "";
                 result.PhoneNumber = number;
-                result.Avatar = c.Avatar;
+                result.Avatar = cachedContact.Avatar;
                 result.SearchEngineName = EngineName;
                 return result;
             }

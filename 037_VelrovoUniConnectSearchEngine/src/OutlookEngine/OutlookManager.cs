@@ -59,7 +59,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
         protected virtual void OnCacheRefreshCompleted(EventArgs e)
         {
             Log.Debug("Raising event \"CacheRefreshCompleted\".", 
-                logTag: (Logging.Tag)Tag.EngOutlook);
+                logTag: Tag.EngOutlook);
 
             CacheRefreshCompleted?.Invoke(this, e);
         }
@@ -78,7 +78,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                     if (isInitialized)
                     {
                         Log.Debug("OutlookManager already initialized. Aborting initialize.", 
-                            logTag: (Logging.Tag)Tag.EngOutlook);
+                            logTag: Tag.EngOutlook);
 
                         return;
                     }
@@ -87,7 +87,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                 }
 
                 Log.Debug("SearchOutlook entering Initialize.", 
-                    logTag: (Logging.Tag)Tag.EngOutlook);
+                    logTag: Tag.EngOutlook);
 
                 try
                 {
@@ -106,7 +106,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                             catch(Exception ex)
                             {
                                 Log.Error("Error deleting file. Filename=" + file + ";", 
-                                    logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                                    logTag: Tag.EngOutlook, exception: ex);
                             }
                         }
                     }
@@ -141,7 +141,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                     if (hasCachedEntries)
                     {
                         Log.Debug("Using existing outlook cache until new cache finished.", 
-                            logTag: (Logging.Tag)Tag.EngOutlook);
+                            logTag: Tag.EngOutlook);
 
                         // Raised early so callers can start using the stored cache. Another
                         // completion follows when the background refresh ends.
@@ -155,7 +155,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                 catch (Exception ex)
                 {
                     Log.Error("Error initializing Outlook resolver.", 
-                        logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                        logTag: Tag.EngOutlook, exception: ex);
                     // Resetting the flag lets a later Initialize() call try again after a failure.
                     isInitialized = false;
 
@@ -172,7 +172,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
         /// </summary>
         public void Stop()
         {
-            Log.Debug("Stopping OutlookManager.", logTag: (Logging.Tag)Tag.EngOutlook);
+            Log.Debug("Stopping OutlookManager.", logTag: Tag.EngOutlook);
             // The refresh thread and the folder walkers poll this flag. Clearing it makes them
             // stop at their next check.
             outlookManagerRunning = false;
@@ -211,7 +211,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
             {
                 // The return value means "last refresh succeeded". It decides both the wait length
                 // and whether the 12-hour gate applies.
-                var overdued = RefreshCache();
+                var lastRefreshSucceeded = RefreshCache();
 
                 while (outlookManagerRunning)
                 {
@@ -219,7 +219,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                     if (disposedValue)
                         return; // abort regular refresh
 
-                    if (overdued)
+                    if (lastRefreshSucceeded)
                         refreshTimer.WaitOne(new TimeSpan(0, 10, 0)); // 10 minutes after a successful refresh
                     else
                         refreshTimer.WaitOne(new TimeSpan(0, 0, 10)); // 10 seconds after a failed refresh
@@ -228,15 +228,15 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                     // After a successful refresh the loop wakes every 10 minutes but only reloads
                     // once that component reaches 12. For example, 11h50m gives Hours 11, so it
                     // skips; 12h00m gives Hours 12, so it reloads. After a failed refresh,
-                    // overdued is false, so every wake-up reloads.
+                    // lastRefreshSucceeded is false, so every wake-up reloads.
                     if (!outlookManagerRunning || (DateTime.Now - lastRefresh).Hours <= 11)
                     {
-                        if (overdued)
+                        if (lastRefreshSucceeded)
                             continue;
                     }
 
                     lastRefresh = DateTime.Now;
-                    overdued = RefreshCache();
+                    lastRefreshSucceeded = RefreshCache();
                 }
             }
             catch
@@ -248,7 +248,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                 outlookManagerRunning = false;
             }
 
-            Log.Debug("OutlookManager RefreshThread stopped.", logTag: (Logging.Tag)Tag.EngOutlook);
+            Log.Debug("OutlookManager RefreshThread stopped.", logTag: Tag.EngOutlook);
         }
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
         private bool RefreshCache()
         {
             Log.Debug("SearchOutlook entering RefreshCache.",
-                logTag: (Logging.Tag)Tag.EngOutlook);
+                logTag: Tag.EngOutlook);
 
             folderCount = 0;
             totalContactCount = 0;
@@ -276,7 +276,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
             catch (Exception ex)
             {
                 Log.Error("Error getting Outlook namespace.",
-                    logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                    logTag: Tag.EngOutlook, exception: ex);
 
                 // The event is raised before returning so listeners waiting for a refresh are not
                 // left hanging when Outlook cannot be reached.
@@ -296,7 +296,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                 if (SearchOnlyLocal)
                 {
                     Log.Debug("SearchOutlook - only search in default contacts folder and its subfolders",
-                        logTag: (Logging.Tag)Tag.EngOutlook);
+                        logTag: Tag.EngOutlook);
 
                     var folder =
                         session.GetDefaultFolder(OlDefaultFolders.olFolderContacts);
@@ -315,7 +315,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                         catch (Exception ex)
                         {
                             Log.Error("RefreshCache/Local: Exception caught looping through Outlook folders.",
-                                logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                                logTag: Tag.EngOutlook, exception: ex);
                             success = false;
                         }
                     }
@@ -330,14 +330,14 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                         catch (Exception ex)
                         {
                             Log.Error("RefreshCache/Local: Error releasing outlook object.",
-                                logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                                logTag: Tag.EngOutlook, exception: ex);
                         }
                     }
                 }
                 else
                 {
                     Log.Debug("SearchOutlook - search every folder recursively",
-                            logTag: (Logging.Tag)Tag.EngOutlook);
+                            logTag: Tag.EngOutlook);
 
                     foreach (Microsoft.Office.Interop.Outlook.MAPIFolder childFolder in session!.Folders)
                     {
@@ -352,7 +352,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                             catch (Exception ex)
                             {
                                 Log.Error("RefreshCache/Recursive: Exception caught looping through Outlook folders.",
-                                    logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                                    logTag: Tag.EngOutlook, exception: ex);
                                 success = false;
                             }
                         }
@@ -367,7 +367,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                             catch (Exception ex)
                             {
                                 Log.Error("RefreshCache/Recursive: Error releasing outlook object.",
-                                    logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                                    logTag: Tag.EngOutlook, exception: ex);
                             }
                         }
 
@@ -380,7 +380,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                 }
 
                 Log.Debug("Updating outlook-chache-db.",
-                    logTag: (Logging.Tag)Tag.EngOutlook);
+                    logTag: Tag.EngOutlook);
 
                 // store new cached contacts in database
                 using (var connection = db.CreateConnection())
@@ -394,7 +394,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                 }
 
                 Log.Debug($"Switching to new cache: totalContacts={newCache.Count};",
-                    logTag: (Logging.Tag)Tag.EngOutlook);
+                    logTag: Tag.EngOutlook);
 
                 // switch to new cached contacts
                 lock (cacheLock)
@@ -415,7 +415,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
             catch (Exception ex)
             {
                 Log.Error("RefreshCache/Outer: Error refreshing cache.",
-                    logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                    logTag: Tag.EngOutlook, exception: ex);
             }
             finally
             {
@@ -431,14 +431,14 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                 catch (Exception ex)
                 {
                     Log.Error("RefreshCache/Outer: Error logging off Outlook-Session.",
-                        logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                        logTag: Tag.EngOutlook, exception: ex);
                 }
 
                 var regEnd = DateTime.Now;
                 var refreshTime = regEnd - regStart;
 
                 Log.Debug($"SearchOutlook leaving RefreshCache: Found [{totalContactCount}] contacts in [{folderCount}] folders. elapsedTime={refreshTime.TotalSeconds:n2}s;",
-                    logTag: (Logging.Tag)Tag.EngOutlook);
+                    logTag: Tag.EngOutlook);
 
                 // This runs on every path, including failures and aborted refreshes, so a listener
                 // receives one completion per RefreshCache call.
@@ -471,7 +471,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
             if (item == null)
             {
                 Log.Debug($"Trying to match a null-item. returning",
-                    logTag: (Logging.Tag) Tag.EngOutlook);
+                    logTag: Tag.EngOutlook);
                 return null;
             }
 
@@ -512,13 +512,13 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
             var regList = new List<OutlookCacheEntry>();
 
             Log.Debug("Processing folder. folder.Name = " + folder.Name + ";",
-                logTag: (Logging.Tag)Tag.EngOutlook);            
+                logTag: Tag.EngOutlook);            
 
             // Enumerate the Contacts folder
             var filteredList = folder.Items.OfType<ContactItem>();
 
             Log.Debug($"Found [{filteredList.Count()}] entries. folder.Name=\"{folder.Name}\";",
-                 logTag: (Logging.Tag)Tag.EngOutlook);
+                 logTag: Tag.EngOutlook);
             totalContactCount += filteredList.Count();
 
             // iterate list of contact items
@@ -532,7 +532,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                     {
                         Log.Debug("Shutting down OutlookManager. Aborting ReadContactsFromFolder. folder = \""
                             + folder.FolderPath +"\"; ", 
-                            logTag: (Logging.Tag) Tag.EngOutlook);
+                            logTag: Tag.EngOutlook);
                         return regList;
                     }
 
@@ -542,7 +542,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                 catch (Exception ex)
                 {
                     Log.Error("ReadContactsFromFolder: Exception caught looping through Outlook contacts.",
-                        logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                        logTag: Tag.EngOutlook, exception: ex);
                 }
                 finally
                 {
@@ -558,7 +558,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                     catch (Exception ex)
                     {
                         Log.Error("ReadContactsFromFolder: Error releasing outlook object.",
-                            logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                            logTag: Tag.EngOutlook, exception: ex);
                     }
                 }
             }
@@ -589,12 +589,12 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                         if (!outlookManagerRunning)
                         {
                             Log.Debug("Shutting down OutlookManager before reading subfolders.",
-                                logTag: (Logging.Tag)Tag.EngOutlook);
+                                logTag: Tag.EngOutlook);
                             return regList;
                         }
 
                         // Recursively walk through each sub folder to find contact entries
-                        if (((MAPIFolder)subFolder).Name == "Recipient Cache")
+                        if (subFolder.Name == "Recipient Cache")
                         {
                             continue;
                         }
@@ -605,13 +605,13 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                         if (!outlookManagerRunning)
                         {
                             Log.Debug("Shutting down OutlookManager after reading subfolders",
-                                logTag: (Logging.Tag)Tag.EngOutlook);
+                                logTag: Tag.EngOutlook);
                             return regList;
                         }
 
                         Log.Debug("Processing Outlook folder [\""
-                                  + (((MAPIFolder) subFolder).Name) + "\"].", 
-                                  logTag: (Logging.Tag) Tag.EngOutlook);
+                                  + (subFolder.Name) + "\"].", 
+                                  logTag: Tag.EngOutlook);
 
                         // Only folders whose default item type is contacts are read. Other folders
                         // are still recursed into above.
@@ -622,7 +622,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                             var filteredList = subFolder.Items.OfType<ContactItem>();
 
                             Log.Debug($"Found [{filteredList.Count()}] entries in folder [\"{subFolder.Name}\"].",
-                                logTag: (Logging.Tag)Tag.EngOutlook);
+                                logTag: Tag.EngOutlook);
                             totalContactCount += filteredList.Count();
 
                             // iterate list of contact items
@@ -634,7 +634,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                                     {
                                         Log.Debug("Shutting down OutlookManager. Aborting refreshCache. folder = \"" +
                                                   folder.FolderPath + "\"; ",
-                                            logTag: (Logging.Tag)Tag.EngOutlook);
+                                            logTag: Tag.EngOutlook);
                                         return regList;
                                     }
 
@@ -643,7 +643,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                                 catch (Exception ex)
                                 {
                                     Log.Error("ReadsubFolder/Inner: Exception caught looping through Outlook contacts.",
-                                        logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                                        logTag: Tag.EngOutlook, exception: ex);
                                 }
                                 finally
                                 {
@@ -657,7 +657,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                                     catch (Exception ex)
                                     {
                                         Log.Error("ReadsubFolder/Inner: Error releasing outlook object.",
-                                            logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                                            logTag: Tag.EngOutlook, exception: ex);
                                     }
                                 }
                             }
@@ -667,7 +667,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                     catch (Exception ex)
                     {
                         Log.Error("ReadsubFolder/Outer: Exception caught looping through Outlook folders.",
-                            logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                            logTag: Tag.EngOutlook, exception: ex);
                     }
                     finally
                     {
@@ -682,7 +682,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                         catch (Exception ex)
                         {
                             Log.Error("ReadsubFolder/Outer: Error releasing outlook object.",
-                                logTag: (Logging.Tag) Tag.EngOutlook, exception: ex);
+                                logTag: Tag.EngOutlook, exception: ex);
                         }
                     }
                 }
@@ -696,7 +696,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
             }
 
             Log.Debug("Outlook folder processing finished.",
-                logTag: (Logging.Tag)Tag.EngOutlook);
+                logTag: Tag.EngOutlook);
 
             return regList;
         }
@@ -776,7 +776,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                 lastFolderName = startFolder.FolderPath;
 
                 Log.Debug($"GetFolderByName running: startFolder=\"{lastFolderName}\"; folderName=\"{folderName}\";",
-                    logTag: (Logging.Tag)Tag.EngOutlook);
+                    logTag: Tag.EngOutlook);
             
                 // The match is on the full folder path, not just the display name.
                 if (startFolder.FolderPath == folderName)
@@ -807,7 +807,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                         catch (Exception ex)
                         {
                             Log.Error("GetFolderByName/Inner: Exception caught looping through Outlook folders.",
-                                logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                                logTag: Tag.EngOutlook, exception: ex);
                         }
                     }
                     finally
@@ -821,7 +821,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                         catch (Exception ex)
                         {
                             Log.Error("GetFolderByName/Inner: Error releasing outlook object.",
-                                logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                                logTag: Tag.EngOutlook, exception: ex);
                         }
                     }
                 }
@@ -829,7 +829,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
             catch (Exception ex)
             {
                 Log.Error("GetFolderByName/Outer: Error reading Subfolders of folder \"" + lastFolderName + "\".",
-                    logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                    logTag: Tag.EngOutlook, exception: ex);
             }
 
             return null;
@@ -888,7 +888,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
             catch (Exception ex)
             {
                 Log.Error("Error saving contact.",
-                    logTag: (Logging.Tag)Tag.EngOutlook, exception: ex);
+                    logTag: Tag.EngOutlook, exception: ex);
                 // Rethrown after logging so the caller learns that the contact was not created.
                 throw;
             }
@@ -912,7 +912,7 @@ namespace Velrovo.UniConnect.SearchEngine.OutlookEngine
                 if (disposing)
                 {
                     Log.Debug("Disposing OutlookManager.",
-                        logTag: (Logging.Tag) Tag.MetaData);
+                        logTag: Tag.MetaData);
                     // Stop ends the refresh loop and empties the cache before the instance is
                     // marked disposed.
                     Stop();

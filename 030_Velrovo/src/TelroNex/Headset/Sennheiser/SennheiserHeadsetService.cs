@@ -71,7 +71,7 @@ namespace Velrovo.TelroNex.Headset.Sennheiser
                 EnsureSennheiserProcessStarted();
                 // Gives the freshly started helper time before its port is read and the connection
                 // opened.
-                Thread.Sleep(1000); //40361 & 40422
+                Thread.Sleep(1000);
                 connection = new SennheiserConnection(ReadSennheiserPort());
                 connection.MessageReceived += Connection_MessageReceived;
                 connection.ConnectionClosed += Connection_ConnectionClosed;

@@ -189,10 +189,10 @@ class MosCalculator
                     RxData.SetMos(ComputeMos(avgR));
 
                     // TX / outgoing part: The other party's listener is complaining about our voice.
-                    long lossCount = streamStat.rtcp.txStat.updateCount;
+                    long txReportCount = streamStat.rtcp.txStat.updateCount;
                     // With updateCount at zero, no remote report exists yet, so TX is treated as
                     // perfect rather than computed from empty counters.
-                    if (lossCount == 0)
+                    if (txReportCount == 0)
                     {
                         // No TX report received at all.
                         TxData.SetMos(PERFECT_MOS);
@@ -200,7 +200,7 @@ class MosCalculator
                     else
                     {
                         // MOS computation may run TX tasks only after the remote reported what the host is sending...
-                        if (lossCount > TxData.lossUpdateCount)
+                        if (txReportCount > TxData.lossUpdateCount)
                         {
                             UpdatePacketCountsTx(streamStat, TxData);
                             float tR = ComputeR(streamStat, streamStat.rtcp.txStat, TxData);
@@ -210,7 +210,7 @@ class MosCalculator
                     }
                     // The count and timestamp are stored after the comparison and the TX
                     // computation, so the next tick measures against this report.
-                    TxData.lossUpdateCount = lossCount;
+                    TxData.lossUpdateCount = txReportCount;
                     TimeVal receivedLastUpdate = streamStat.rtcp.txStat.update;
                     TxData.lastLossUpdateMsec = (receivedLastUpdate.sec * 1000) + receivedLastUpdate.msec;
                 }
@@ -290,34 +290,34 @@ class MosCalculator
     private float ComputeDelay(StreamStat streamStat, RtcpStreamStat rtcpStreamStat)
     {
         // https://www.pjsip.org/pjsip/docs/html/structpj__stun__sock__info.htm#class_member_rtt
-        int d = streamStat.rtcp.rttUsec.last / 2000;
+        int roundTripDelayMs = streamStat.rtcp.rttUsec.last / 2000;
 
         // https://www.pjsip.org/pjsip/docs/html/structpj__rtcp__stream__stat.htm#class_member_jitterusec
-        int d2 = (rtcpStreamStat.jitterUsec.last * 2) / 1000;
+        int jitterDelayMs = (rtcpStreamStat.jitterUsec.last * 2) / 1000;
 
-        int d1 = d + d2;
+        int totalDelayMs = roundTripDelayMs + jitterDelayMs;
 
         // The pieces meet at each boundary, so the penalty has no jumps: 100 gives 2, 200 gives 8,
         // 300 gives 20, 400 gives 36. Example: 150 ms gives 0.06 × 150 - 4 = 5.
-        if (d1 < 100)
+        if (totalDelayMs < 100)
         {
-            return 0.02f * d1;
+            return 0.02f * totalDelayMs;
         }
-        else if (d1 < 200)
+        else if (totalDelayMs < 200)
         {
-            return (0.06f * d1) - 4;
+            return (0.06f * totalDelayMs) - 4;
         }
-        else if (d1 < 300)
+        else if (totalDelayMs < 300)
         {
-            return (0.12f * d1) - 16;
+            return (0.12f * totalDelayMs) - 16;
         }
-        else if (d1 < 400)
+        else if (totalDelayMs < 400)
         {
-            return (0.16f * d1) - 28;
+            return (0.16f * totalDelayMs) - 28;
         }
         else
         {
-            return (0.06f * d1) + 12;
+            return (0.06f * totalDelayMs) + 12;
         }
     }
 
@@ -445,7 +445,7 @@ class MosCalculator
                 mosSum = 0;
                 logLevel = Level.Info;
                 // One tick is 100 ns, so ticks / 10000 gives milliseconds.
-                message = $"Call statistics for the last {deltaTime / 10000:0000}ms: callId={callId}; tx={statTxPackets} ({deltaStatTxPackets}); rx={statRxPackets} ({deltaStatRxPackets}); txBytes={statTxBytes} ({deltaStatTxBytes}); rxBytes={statRxBytes} ({deltaStatRxBytes}); duration={call.DurationMillis / 1000}s; codec=\"{call.CodecName}\"; mosTx={TxData.GetMos():n2}; mosRx={RxData.GetMos():n2}; avgMos={mosSumAvg:n2};";
+                message = $"Call statistics for the last {deltaTime / TimeSpan.TicksPerMillisecond:0000}ms: callId={callId}; tx={statTxPackets} ({deltaStatTxPackets}); rx={statRxPackets} ({deltaStatRxPackets}); txBytes={statTxBytes} ({deltaStatTxBytes}); rxBytes={statRxBytes} ({deltaStatRxBytes}); duration={call.DurationMillis / 1000}s; codec=\"{call.CodecName}\"; mosTx={TxData.GetMos():n2}; mosRx={RxData.GetMos():n2}; avgMos={mosSumAvg:n2};";
 
                 // The period start moves only when a summary is logged, matching the accumulated
                 // deltas.

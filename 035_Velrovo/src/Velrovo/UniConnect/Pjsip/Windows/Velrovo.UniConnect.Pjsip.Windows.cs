@@ -126,9 +126,7 @@ namespace Velrovo.UniConnect.Pjsip.Windows
             {
                 if (connectTimeStamp > 0)
                 {
-#pragma warning disable ChordelBildung // DateTime now calculation of duration of a call needed
                     return (DateTime.Now.Ticks - connectTimeStamp) / TimeSpan.TicksPerMillisecond;
-#pragma warning restore ChordelBildung // DateTime now calculation of duration of a call needed
                 }
 
                 return 0;
@@ -448,8 +446,8 @@ namespace Velrovo.UniConnect.Pjsip.Windows
                     // The local URI is turned back into its Windows-1252 bytes and then read again
                     // as UTF-8. A display name whose UTF-8 bytes were taken as single-byte
                     // characters comes out as the intended text.
-                    var numbersBytes = encoderCp1252.GetBytes(callInfo.localUri);
-                    var outputStr = encoderUTF8.GetString(numbersBytes);
+                    var localUriBytes = encoderCp1252.GetBytes(callInfo.localUri);
+                    var outputStr = encoderUTF8.GetString(localUriBytes);
 
                     if (outputStr.Contains("\""))
                     {
@@ -775,7 +773,7 @@ namespace Velrovo.UniConnect.Pjsip.Windows
                 }
                 base.onCallTsxState(prm);
 
-                int crownCallId = -1;
+                int pjsuaCallId = -1;
                 pjsua2.TsxStateEvent? tsxState = null;
                 string? method = null;
                 string? rdata = null;
@@ -785,9 +783,10 @@ namespace Velrovo.UniConnect.Pjsip.Windows
                 try
                 {
                     callInfo = getInfo();
-                    // callInfo.id is pjsua's numeric call index and is used only for logging here.
-                    // It is not the CrownCallId taken from the SIP message.
-                    crownCallId = callInfo.id; //pj2 call information
+                    // callInfo.id is pjsua's numeric call index. It is used in the log lines and
+                    // passed as the pjsipCallId of the contact-updated event; it is not the
+                    // CrownCallId taken from the SIP message.
+                    pjsuaCallId = callInfo.id; //pj2 call information
                     tsxState = prm.e.body.tsxState;
                     method = tsxState.tsx.method;
                     rdata = tsxState.src.rdata.wholeMsg; //complete body object
@@ -816,7 +815,7 @@ namespace Velrovo.UniConnect.Pjsip.Windows
 
                     if (Sip.Instance.SipMessageTraceEnabled)
                     {
-                        Platform.Logging.Log.Debug($"SIP TSX Dump: WaitForSdpOffer={this.WaitForSdpOffer}; callId={crownCallId}; method=\"{method}\"; message=\"{rdata}\"; remoteUri=\"{callInfo.remoteUri}\";");
+                        Platform.Logging.Log.Debug($"SIP TSX Dump: WaitForSdpOffer={this.WaitForSdpOffer}; callId={pjsuaCallId}; method=\"{method}\"; message=\"{rdata}\"; remoteUri=\"{callInfo.remoteUri}\";");
                     }
 
                     if (method == SIP_INVITE)
@@ -843,7 +842,7 @@ namespace Velrovo.UniConnect.Pjsip.Windows
                             // NONE.
                             if ((code == 180 || code == 183) && rdata.Contains("Content-Type: application/sdp") && this.sdpOfferState == SDP_OFFER_STATE_NONE)
                             {
-                                Platform.Logging.Log.Debug($"Got sdp offer: callID=\"{crownCallId}\";");
+                                Platform.Logging.Log.Debug($"Got sdp offer: callID=\"{pjsuaCallId}\";");
                                 this.sdpOfferState = SDP_OFFER_STATE_OK;
 
                                 this.OnInternalSdpOfferStateChanged(true);
@@ -911,9 +910,9 @@ namespace Velrovo.UniConnect.Pjsip.Windows
                                 Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
                                 byte[] bytes = Encoding.GetEncoding(1252).GetBytes(newDisplayName);
                                 newDisplayName = Encoding.UTF8.GetString(bytes);
-                                Platform.Logging.Log.Info($"Call redirected: accountId=\"{((PjsipAccount)parent.Account!).internalSipAccount!.IdUri}\"; callId={crownCallId}; newDisplayName=\"{newDisplayName}\"; newDisplayNumber=\"{newDisplayNumber}\";");
+                                Platform.Logging.Log.Info($"Call redirected: accountId=\"{((PjsipAccount)parent.Account!).internalSipAccount!.IdUri}\"; callId={pjsuaCallId}; newDisplayName=\"{newDisplayName}\"; newDisplayNumber=\"{newDisplayNumber}\";");
 
-                                OnInternalContactUpdated(new Common.CallStateEventArgs(this.parent.Account!, crownCallId, Common.CallState.CONTACT_UPDATED, newDisplayName, newDisplayNumber));
+                                OnInternalContactUpdated(new Common.CallStateEventArgs(this.parent.Account!, pjsuaCallId, Common.CallState.CONTACT_UPDATED, newDisplayName, newDisplayNumber));
                             }
                         }
                     }
@@ -1123,8 +1122,7 @@ namespace Velrovo.UniConnect.Pjsip.Windows
             else
             {
 
-                // This sets bit 1 in the call option flags before the resume re-INVITE.
-                prm.opt.flag |= 1U;
+                prm.opt.flag |= (uint)pjsua2.pjsua_call_flag.PJSUA_CALL_UNHOLD;
                 reinvite(prm);
 
                 this.MosCalculator.ResetAfterHold(); // Ab hier läuft wieder media durch den call, daher MOS-Kalkulation wieder aktivieren
