@@ -290,12 +290,12 @@ class MosCalculator
     private float ComputeDelay(StreamStat streamStat, RtcpStreamStat rtcpStreamStat)
     {
         // https://www.pjsip.org/pjsip/docs/html/structpj__stun__sock__info.htm#class_member_rtt
-        int roundTripDelayMs = streamStat.rtcp.rttUsec.last / 2000;
+        int oneWayDelayMs = streamStat.rtcp.rttUsec.last / 2000;
 
         // https://www.pjsip.org/pjsip/docs/html/structpj__rtcp__stream__stat.htm#class_member_jitterusec
         int jitterDelayMs = (rtcpStreamStat.jitterUsec.last * 2) / 1000;
 
-        int totalDelayMs = roundTripDelayMs + jitterDelayMs;
+        int totalDelayMs = oneWayDelayMs + jitterDelayMs;
 
         // The pieces meet at each boundary, so the penalty has no jumps: 100 gives 2, 200 gives 8,
         // 300 gives 20, 400 gives 36. Example: 150 ms gives 0.06 × 150 - 4 = 5.
