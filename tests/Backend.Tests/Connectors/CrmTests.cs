@@ -187,16 +187,17 @@ public class CrmTests
         using var api = new System.Net.HttpListener();
         api.Prefixes.Add($"http://127.0.0.1:{port}/");
         api.Start();
-        _ = Task.Run(() =>
+        _ = api.GetContextAsync().ContinueWith(t =>
         {
-            var context = api.GetContext();
-            context.Response.OutputStream.Write("<html>Wartung</html>"u8);
-            context.Response.Close();
+            t.Result.Response.OutputStream.Write("<html>Wartung</html>"u8);
+            t.Result.Response.Close();
         });
         using var mobimed = new MobimedConnector(new MobimedCredentials { BearerToken = "mobimed-key", Url = $"http://127.0.0.1:{port}" });
         var tags = new List<string>();
-        var lookup = Task.Run(() => mobimed.ResolveNumber("+49405550300", "call-1", null, ref tags));
-        Assert.True(lookup.Wait(10000));
-        Assert.Null(lookup.Result);
+        SearchResult found = new();
+        var lookup = new Thread(() => found = mobimed.ResolveNumber("+49405550300", "call-1", null, ref tags));
+        lookup.Start();
+        Assert.True(lookup.Join(10000));
+        Assert.Null(found);
     }
 }
