@@ -288,10 +288,11 @@ namespace Velrovo.IXNERO.UI
                                     mailGen.GenerateCrashMail(Identity.ProvisionedIdentity);
                                 }
                                 // The dummy window is not closed here but only when
-                                // CloseDummyWindow fires.
+                                // CloseDummyWindow fires, and then through the dispatcher, so the
+                                // first real window is open before it closes.
                                 CommunicationControl.CloseDummyWindow += (s, ev) =>
                                 {
-                                    dWnd.Close();
+                                    dWnd.Dispatcher.BeginInvoke(new Action(dWnd.Close));
                                 };
                             }
                         }

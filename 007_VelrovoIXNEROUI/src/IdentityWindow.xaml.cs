@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Velrovo.IXNERO.BusinessLayer;
 using Velrovo.IXNERO.BusinessLayer.Bindings;
-using Velrovo.IXNERO.BusinessLayer.SearchEngine;
 using Velrovo.IXNERO.Resources;
 using Velrovo.IXNERO.UI.Controls;
 using Velrovo.IXNERO.UI.ViewModels;

@@ -35,9 +35,8 @@ public static partial class CommunicationControl
     public static DateTime StartingTimeStamp { get; private set; } = DateTime.Now;
 
     /// <summary>
-    /// Raised once the start has gone on to open the client's first window (through the starting
-    /// thread's queue), so a window kept for a message before the start can close without ending
-    /// the app.
+    /// Raised when the business layer has started, so a window kept for a message before the start
+    /// can close.
     /// </summary>
     public static event EventHandler CloseDummyWindow;
 
@@ -61,7 +60,7 @@ public static partial class CommunicationControl
         AddEnabledSearchEngines();
         StartCallToPipe();
         ReportStartToLauncher();
-        (SynchronizationContext.Current ?? new SynchronizationContext()).Post(_ => CloseDummyWindow?.Invoke(null, EventArgs.Empty), null);
+        CloseDummyWindow?.Invoke(null, EventArgs.Empty);
     }
 
     public static void StopBusinessLayer()

@@ -44,11 +44,9 @@ internal sealed class PhoneStateSink : IPresenceSink, IDisposable
             return;
         }
         last = presenceStates;
-        var (skypePresence, availability, activity) = presenceStates switch
-        {
-            _ when presenceStates.HasFlag(PresenceStates.OnThePhone) || presenceStates.HasFlag(PresenceStates.Ringing) => (SkypePresence.Busy, "Busy", "InACall"),
-            _ => (SkypePresence.Free, "Available", "Available"),
-        };
+        var (skypePresence, availability, activity) = presenceStates.HasFlag(PresenceStates.OnThePhone) || presenceStates.HasFlag(PresenceStates.Ringing)
+            ? (SkypePresence.Busy, "Busy", "InACall")
+            : (SkypePresence.Free, "Available", "Available");
         if (skype)
         {
             SkypeIntegration.Instance.SetSkypePresence(skypePresence);

@@ -111,7 +111,6 @@ namespace Velrovo.IXNERO.ChatBase.UI
                     }
                     else if (DateTime.Now.Date != lastUpdate.Date)
                     {
-                        _suspendNextCall = false;
                         lastUpdate = DateTime.Now;
                         try
                         {

@@ -159,6 +159,7 @@ namespace Velrovo.IXNERO.DataLayer
 					// Any failure during the copy is swallowed. dbsqlite is then pointed back at
 					// the protected file, and the partly filled "ne" file is removed so it does not
 					// replace the original on the next start.
+					var protectedDb = dbsqlite;
 					try
 					{
 						// A separate keyed connection reads the old file, because dbsqlite is
@@ -188,8 +189,7 @@ namespace Velrovo.IXNERO.DataLayer
 					}
 					catch
 					{
-						dbsqlite = new SqliteDb(path, true, 30, 0,
-							Platform.Toolbox.App.User.SidString);
+						dbsqlite = protectedDb;
 						try
 						{
 							if (File.Exists(newDBPath))

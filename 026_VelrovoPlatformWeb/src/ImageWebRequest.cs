@@ -35,7 +35,8 @@ namespace Velrovo.Platform.Web
         #region Private and protected methods
 
         /// <summary>
-        /// GDI+ needs the source stream to stay open for the Bitmap's lifetime. Data that is not a
+        /// GDI+ needs the source stream to stay open for the Bitmap's lifetime, so the response is
+        /// copied into a MemoryStream that the Bitmap keeps. Data that is not a
         /// decodable image throws ArgumentException, which is recorded as a failed request.
         /// </summary>
         protected override System.Drawing.Image ReadResponseStream(Stream stream)
@@ -49,7 +50,7 @@ namespace Velrovo.Platform.Web
         protected override System.Drawing.Image ReadPostResponse(byte[] response)
         {
             // The MemoryStream is not disposed because the Bitmap may keep reading from it.
-            return ReadResponseStream(new MemoryStream(response));
+            return new System.Drawing.Bitmap(new MemoryStream(response));
         }
 
         #endregion

@@ -49,7 +49,7 @@ namespace Velrovo.UniConnect.Mobimed
                         // Shutdown signals the event before it is disposed, so a caller blocked in
                         // ResolveNumber is released first.
                         Shutdown();
-                        _waitForAnswer.Dispose();
+                        _shutdownSignal.Dispose();
                     }
                     _disposedValue = true;
                 }
@@ -76,7 +76,7 @@ namespace Velrovo.UniConnect.Mobimed
 
         #region Members
 
-        private AutoResetEvent _waitForAnswer = new AutoResetEvent(false);
+        private AutoResetEvent _shutdownSignal = new AutoResetEvent(false);
 
         public void Initialize()
         {
@@ -143,7 +143,7 @@ namespace Velrovo.UniConnect.Mobimed
             request.Enqueue(-1);
                 // Blocks with no timeout until the Finished handler or Shutdown signals its event.
                 // The captured locals are read only after this returns.
-                WaitHandle.WaitAny(new WaitHandle[] { answered, _waitForAnswer });
+                WaitHandle.WaitAny(new WaitHandle[] { answered, _shutdownSignal });
 
             if (!string.IsNullOrEmpty(MobimedTag))
             {
@@ -182,7 +182,7 @@ namespace Velrovo.UniConnect.Mobimed
         public void Shutdown()
         {
             Log.Debug("Shutting down Mobimed.", tag: Tag.SearchEngine);
-            _waitForAnswer.Set();
+            _shutdownSignal.Set();
         }
 
         #endregion

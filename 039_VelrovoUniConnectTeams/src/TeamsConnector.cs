@@ -399,7 +399,7 @@ namespace Velrovo.UniConnect.Teams
         /// <returns>A Task.</returns>
         private async Task<string> GetHttpContentWithToken(string url, string token)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             try
             {
                 var message = new HttpRequestMessage(HttpMethod.Get, url);
@@ -418,10 +418,6 @@ namespace Velrovo.UniConnect.Teams
                 // then fails and logs this text.
                 return ex.ToString();
             }
-            finally
-            {
-                httpClient.Dispose();
-            }
         }
 
         /// <summary>
@@ -433,7 +429,7 @@ namespace Velrovo.UniConnect.Teams
         /// <returns>A Task.</returns>
         private async Task PostHttpContentWithToken(string url, string token, string content)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             try
             {
                 var message = new HttpRequestMessage(HttpMethod.Post, url);
@@ -449,10 +445,6 @@ namespace Velrovo.UniConnect.Teams
                 // Failures are only logged. Callers of SetPresence and SetStatusMessage are not
                 // told about them.
                 Log.Error($"Error in Http-post to url: [{url}]; content=\"{content}\";", tag: Tag.BRIRENIX_SDK, ex: ex);
-            }
-            finally
-            {
-                httpClient.Dispose();
             }
         }
         #endregion

@@ -133,9 +133,7 @@ public class ZoomConnector : ISsoAuthenticated, IDisposable
 
             // Waiting retries are released with an empty token so they end their request.
             accessToken = "";
-            lock (disposeLock)
-                if (!disposedValue)
-                    waitForToken.Set();
+            ReleaseTokenWaits();
         }
     }
 

@@ -29,11 +29,6 @@ namespace Velrovo.IXNERO.UI.ViewModels
 
         bool ShowRouteDnd { get; }
 
-        /// <summary>
-        /// Only HasTeams is settable here.
-        /// </summary>
-        bool HasTeams { get; set; }
-
         Command.RelayCommand OpenDndSelection { get;  }
         Command.RelayCommand OpenRouteDndSelection { get;  }
         Command.RelayCommand OpenDialoutSelection { get;  }

@@ -83,8 +83,6 @@ public class MyStateViewModel : BindableBase, IMyStateViewModel
     public bool HasRoutes => Routes().Count > 0;
     public bool ShowRouteDnd => Routes().Count > 1;
 
-    public bool HasTeams { get; set; }
-
     public RelayCommand OpenDndSelection { get; }
     public RelayCommand OpenRouteDndSelection { get; }
     public RelayCommand OpenDialoutSelection { get; }

@@ -99,8 +99,8 @@ public class TeamViewResolver : ISearchEngine
     }
 
     /// <summary>
-    /// The strongest state of a colleague's presence flags, in the windows' order: a call before
-    /// away before do-not-disturb.
+    /// The strongest state of a colleague's presence flags, in the windows' order: a call (here
+    /// also a ringing phone) before away before do-not-disturb.
     /// </summary>
     private static PresenceState ToPresence(PresenceStates states)
     {

@@ -78,8 +78,7 @@ public class RosterService : IRosterService {
             return;
         }
 
-        // A removed contact loses its merged availability, so later lookups fall back to the
-        // roster.
+        // A removed contact leaves the roster and loses its merged availability.
         if (obj.IsRemoved) {
             _rosterItems.TryRemove(obj.Item.GetId(), out _);
             _contactService.RemoveContactAvailabilityIfExists(obj.Item.GetId());

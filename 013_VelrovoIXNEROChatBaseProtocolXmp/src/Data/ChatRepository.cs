@@ -127,7 +127,7 @@ namespace Velrovo.IXNERO.ChatBase.Protocol.Xmpp.Data
 
 
       Context.SqlInsert<ChatMessageDataHolder>().Execute(row);
-      UpdateChat(chatId, message.Body == Constants.CONTROL_MESSAGE ? new DateTime() : timeStamp, isReadonly, true);
+      UpdateChat(chatId, message.IsControlMessage() ? new DateTime() : timeStamp, isReadonly, true);
     }
 
     /// <summary>
