@@ -265,8 +265,7 @@ namespace Velrovo.UniConnect.SearchEngine
         }
 
         /// <summary>
-        /// Full-name hits return 1 here, so in an ascending sort through this method they come
-        /// after the other results, while ResultComparer puts them first. Ties then fall back to
+        /// Full-name hits sort first, as ResultComparer puts them. Ties then fall back to
         /// ordinal-free string.Compare on first, last and company name, which is case-sensitive in
         /// the current culture.
         /// </summary>
@@ -274,11 +273,11 @@ namespace Velrovo.UniConnect.SearchEngine
         {
             if (this.isFullNameHit && !other.isFullNameHit)
             {
-                return 1;
+                return -1;
             }
             else if (other.isFullNameHit && !this.isFullNameHit)
             {
-                return -1;
+                return 1;
             }
             int firstNameComparison = string.Compare(this.FirstName, other.FirstName);
             if (firstNameComparison != 0)
