@@ -81,7 +81,7 @@ namespace Velrovo.UniConnect.Zoom.JsonObjects
         /// real zero look the same.
         /// </summary>
         [JsonProperty("pmi")]
-        public int Pmi { set; get; }
+        public long Pmi { set; get; }
 
         [JsonProperty("tracking_fields")]
         public TrackingField[] TrackingFields { set; get; }

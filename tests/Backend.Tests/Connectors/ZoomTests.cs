@@ -41,7 +41,7 @@ public class ZoomTests
     [Fact]
     public void Zoom_call_joins_the_live_instant_meeting_instead_of_creating_one()
     {
-        var live = Cloud.Call(HttpMethod.Post, Meetings, "{\"type\":1,\"topic\":\"Daily\"}");
+        var live = Cloud.Call(HttpMethod.Post, Meetings, "{\"type\":1,\"topic\":\"Daily\",\"pmi\":4155550123}");
         using (var client = new HttpClient()) client.GetAsync((string)live["start_url"]).Result.EnsureSuccessStatusCode();
         try
         {
