@@ -427,9 +427,9 @@ namespace Velrovo.IXNERO.UI
                 tmpIdentityWindow.Show();
             }
 
-            identity.AutoLogin();
-
             var mainWindow = Current?.MainWindow;
+            // The handler is attached before AutoLogin so a result raised during the call is not
+            // missed.
             identity.LoginFinished += (s, e) =>
             {
                 // The tray is created only once, and only when not in visible mode. Because
@@ -454,6 +454,8 @@ namespace Velrovo.IXNERO.UI
                     }, mainWindow);
                 }
             };
+
+            identity.AutoLogin();
         }
 
         private void CallNumberInRunningApp()

@@ -157,10 +157,8 @@ namespace Velrovo.IXNERO.UI
                 iw.Show();
             }
 
-            // The LoginFinished handler is attached after AutoLogin, so a result raised during
-            // that call does not create the tray.
-            identity.AutoLogin();
-
+            // The handler is attached before AutoLogin so a result raised during the call is not
+            // missed.
             identity.LoginFinished += (s, e) =>
             {
                 // Only hidden-mode accounts get a tray icon, and only one is created however often
@@ -186,6 +184,8 @@ namespace Velrovo.IXNERO.UI
                     }, this);
                 }
             };
+
+            identity.AutoLogin();
         }
     }
 }
