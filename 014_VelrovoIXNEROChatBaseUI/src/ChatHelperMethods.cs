@@ -84,9 +84,8 @@ namespace Velrovo.IXNERO.ChatBase.UI
                 userName = userName + ", " + Velrovo.IXNERO.ChatBase.UI.Properties.Resources.You;
             }
 
-            // Drops the leading ", ". With no partners and no self entry the string is empty and
-            // this range throws.
-            userName = userName[2..];
+            // Drops the leading ", "; with no partners and no self entry the title stays empty.
+            userName = userName.Length > 0 ? userName[2..] : userName;
             return userName;
         }
    }

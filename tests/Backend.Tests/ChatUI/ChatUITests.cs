@@ -49,6 +49,7 @@ public class ChatUITests
         var entries = overview.ChatOverviews.ToList();
         Assert.Equal(["Team (3 Participants)", "Carl"], entries.Select(x => x.ChatDisplayName));
         Assert.Equal("A. Berg, Ben, You", entries[0].LastEntry);
+        Assert.Equal("", ChatHelperMethods.CreatePartnersTitle(_externals, [], excludeSelfIndicator: true));
         Assert.Equal([0, 3], entries.Select(x => x.UnreadMessagesCount));
 
         OpenChatWindowRequestedArgs opened = null;
