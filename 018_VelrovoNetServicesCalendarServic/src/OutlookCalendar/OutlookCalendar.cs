@@ -51,8 +51,8 @@ public class OutlookCalendar : ICalendarProvider
         {
             calendarFolder = outlookNamespace.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderCalendar);
             calendarItems = calendarFolder.Items;
-            // IncludeRecurrences must be set before Sort so the collection expands recurring
-            // series into individual occurrences ordered by end time.
+            // IncludeRecurrences takes effect only on a collection sorted by Start, so after the
+            // sort by end a recurring series stays one item, which CheckRecurrent matches.
             calendarItems.IncludeRecurrences = true;
 
             // Sorting by end lets the loop stop at the first qualifying entry, since later entries
@@ -96,11 +96,11 @@ public class OutlookCalendar : ICalendarProvider
                         break;
                     }
 
-                    // Because items are sorted by end, an item starting after the query time ends
-                    // the search and no later item is examined.
+                    // An item starting after the query time is skipped; a longer one that started
+                    // earlier can still end later and cover the query time.
                     if (appointment.Start > dateTime)
                     {
-                        break;
+                        continue;
                     }
 
                     if (appointment.End < dateTime)

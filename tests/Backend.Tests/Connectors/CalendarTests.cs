@@ -65,5 +65,12 @@ public class CalendarTests
         monthly.Instance = 5;
         Assert.NotNull(calendar.GetActiveEntry(new DateTime(2031, 2, 28, 10, 30, 0)));
         Assert.Null(calendar.GetActiveEntry(new DateTime(2031, 2, 21, 10, 30, 0)));
+
+        // A long meeting is found past a shorter one that starts later and ends first.
+        var tuesday = new DateTime(2032, 3, 2);
+        Appointment(tuesday.AddHours(9), tuesday.AddHours(12));
+        Appointment(tuesday.AddHours(10.5), tuesday.AddHours(11));
+        hit = calendar.GetActiveEntry(tuesday.AddHours(10));
+        Assert.Equal((tuesday.AddHours(9), tuesday.AddHours(12)), (hit.From, hit.To));
     }
 }
