@@ -34,6 +34,7 @@ namespace Velrovo.IXNERO.UI.Controls
 		private ManualFavourite manualFavourite;
 		private MenuItem chatItem;
 		private MenuItem desktopSharingItem;
+		private EventHandler<FavoriteStatesEventArgs> favoriteStatesUpdated;
 
 		#endregion
 
@@ -98,6 +99,11 @@ namespace Velrovo.IXNERO.UI.Controls
 			Person.AvatarClicked += (s, e) => OpenInfo();
 
 			Person.OpenContextMenu += Person_OpenContextMenu;
+
+			// The star follows the team's favourites only while the item is shown; shown again,
+			// it reads them afresh.
+			Loaded += (s, e) => SetFavoriteStates();
+			Unloaded += (s, e) => identity.TeamService.FavoriteStatesUpdated -= favoriteStatesUpdated;
 		}
 
 		#endregion
@@ -125,9 +131,10 @@ namespace Velrovo.IXNERO.UI.Controls
 				identity.TeamService.GetFavoriteStates().TryGetValue(result.Id, out isFavorite);
 				Person.FavoriteStar.Visibility = isFavorite ? Visibility.Visible : Visibility.Collapsed;
 
-				// Each call adds another handler; the star update is passed through SafeInvoke
-				// with this control because the event may come from another thread.
-				identity.TeamService.FavoriteStatesUpdated += (s, e) =>
+				// Each call replaces the item's handler; the star update is passed through
+				// SafeInvoke with this control because the event may come from another thread.
+				identity.TeamService.FavoriteStatesUpdated -= favoriteStatesUpdated;
+				favoriteStatesUpdated = (s, e) =>
 				{
 					e.FavoriteStates.TryGetValue(result.Id, out isFavorite);
 					SafeInvoke.InvokeMethod(() =>
@@ -135,6 +142,7 @@ namespace Velrovo.IXNERO.UI.Controls
 						Person.FavoriteStar.Visibility = isFavorite ? Visibility.Visible : Visibility.Collapsed;
 					}, this);
 				};
+				identity.TeamService.FavoriteStatesUpdated += favoriteStatesUpdated;
 			}
 		}
 
