@@ -209,12 +209,16 @@ namespace ObmeVia
                     }
                     if (setting.SettingDataType == DataType.Bool)
                     {
-                        // Marshal.SizeOf<int> ignores the string-length argument and returns 4.
-                        // Every Bool value therefore gets a 4-byte buffer.
-                        settingInfos[i].CurrentValue = Marshal.AllocHGlobal(Marshal.SizeOf<int>(setting.CurrentValue.Length));
-                        // The text is converted to a number and written as a 32-bit value. For
-                        // example, "1" is written as the value 1.
-                        Marshal.WriteInt32(settingInfos[i].CurrentValue, Convert.ToInt16(setting.CurrentValue + '\0'));
+                        // A Bool read without a value (a zero pointer) is sent back without one.
+                        if (setting.CurrentValue.Length > 0)
+                        {
+                            // Marshal.SizeOf<int> ignores the string-length argument and returns 4.
+                            // Every Bool value therefore gets a 4-byte buffer.
+                            settingInfos[i].CurrentValue = Marshal.AllocHGlobal(Marshal.SizeOf<int>(setting.CurrentValue.Length));
+                            // The text is converted to a number and written as a 32-bit value. For
+                            // example, "1" is written as the value 1.
+                            Marshal.WriteInt32(settingInfos[i].CurrentValue, Convert.ToInt16(setting.CurrentValue + '\0'));
+                        }
                     }
                     else
                     {

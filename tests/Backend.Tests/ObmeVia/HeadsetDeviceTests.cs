@@ -8,6 +8,27 @@ public class HeadsetDeviceTests
 {
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(5);
 
+    private sealed class BoolWithoutValue : ISetting
+    {
+        public string Guid => "setting-1";
+        public string SettingName => "Busylight";
+        public string HelpText => "";
+        public ControlType ControlType => default;
+        public DataType SettingDataType => DataType.Bool;
+        public string GroupName => "";
+        public string GroupHelpText => "";
+        public bool IsDeviceRestartRequired => false;
+        public bool IsWirelessConnected => false;
+        public bool IsPcSetting => false;
+        public bool IsDepedentSettingSupported => false;
+        public List<ISettingValues> SettingValues => [];
+        public string CurrentValue { get; set; }
+        public bool IsValidationSupported => false;
+        public IValidations ValidationRules => null;
+        public bool IsSettingProtected => false;
+        public bool IsSettingProtectionEnabled => false;
+    }
+
     private static (StandInNativeProvider device, IDeviceService service) Start()
     {
         var device = new StandInNativeProvider();
@@ -32,6 +53,8 @@ public class HeadsetDeviceTests
             Assert.Equal(7, headset.DeviceId);
             Assert.Equal("Stand-in headset", headset.Name);
             Assert.Equal("backend-tests", device.AppId);
+            // a Bool setting the headset gave no value for goes back without one
+            Assert.Equal(DeviceStatus.NotSupported, headset.SetSettings([new BoolWithoutValue()]));
 
             device.PressButton(7, ButtonId.OffHook, true);
             var e = await button.Task.WaitAsync(Wait);
