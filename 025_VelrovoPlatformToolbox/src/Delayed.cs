@@ -512,7 +512,7 @@ namespace Velrovo.Platform.Toolbox
 		/// <summary>
 		/// Runs the specified callback method after an interval (in milliseconds) for a certain number of runs.
 		/// <para>
-		/// If a thread with the same key is running, the updated one will dismiss its current sleep phase and be scheduled based on the last incoming call.
+		/// If a thread with the same key is running, the updated one keeps its current sleep phase unless the interval changed; then it is scheduled based on the last incoming call.
 		/// </para>
 		/// </summary>
 		/// <param name="key">Any key object that uniquely identifies the thread.</param>
