@@ -266,7 +266,6 @@ namespace Velrovo.UniConnect.SearchEngine
                                     // Each engine adds at most 20 matching results, both to its
                                     // own grouped event and to the overall list.
                                     partialResult = partialResult.Take(20).ToList();
-                                    result.AddRange(partialResult);
                                     if (groupedByEngine)
                                     {
                                         if (sorted)
@@ -283,6 +282,7 @@ namespace Velrovo.UniConnect.SearchEngine
                                         // flag is checked again once it runs.
                                         Delayed.RunParallel(() => handleSortingAndInformListener(partialResult));
                                     }
+                                    result.AddRange(partialResult);
                                 }
                             }
                         }

@@ -29,9 +29,9 @@ namespace Backend.Tests.Search
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             var contacts = Path.Combine(TestConfigHome.Folder, "contacts.json");
             File.WriteAllText(contacts, @"[
+                {""id"":""3"",""externalId"":"""",""origin"":""Local"",""firstName"":""Annabel"",""lastName"":""Roth"",""phone"":""+49 89 1111111"",""customer"":""Roth""},
                 {""id"":""1"",""externalId"":""Z-17"",""origin"":""Zoho"",""firstName"":""Anna"",""lastName"":""Meier"",""email"":""anna@example.test"",""phone"":""+49 30 1234567"",""phone2"":""+49 171 2345678"",""customer"":""ACME""},
-                {""id"":""2"",""externalId"":"""",""origin"":""Local"",""firstName"":""Bernd"",""lastName"":""Schulz"",""phone"":""+49 40 7654321"",""customer"":""Other""},
-                {""id"":""3"",""externalId"":"""",""origin"":""Local"",""firstName"":""Annabel"",""lastName"":""Roth"",""phone"":""+49 89 1111111"",""customer"":""Roth""}]");
+                {""id"":""2"",""externalId"":"""",""origin"":""Local"",""firstName"":""Bernd"",""lastName"":""Schulz"",""phone"":""+49 40 7654321"",""customer"":""Other""}]");
             // no token is known at start: the engine's own token request must fetch one; the fixed
             // token host (auth.backend.example) reaches the same stand-in through the default proxy
             using var server = new BackendContactServer(contacts);
@@ -77,10 +77,12 @@ namespace Backend.Tests.Search
                 Assert.Equal(3, manager.Search("er").Count());
                 // each name part must be found on its own: "an an" needs two "an"s
                 Assert.Empty(manager.Search("an an"));
-                // the default order, like the search's own, puts the exact name before a partial one
-                var byDefault = manager.Search("anna").Cast<SearchResult>().ToList();
-                byDefault.Sort();
-                Assert.Equal(new[] { "Anna", "Anna", "Annabel" }, byDefault.Select(r => r.FirstName));
+                // the exact name comes before a partial one: grouped by engine, and in the default order
+                var byEngine = manager.Search("anna", groupedByEngine: true).Cast<SearchResult>().ToList();
+                Assert.Equal(new[] { "Anna", "Anna", "Annabel" }, byEngine.Select(r => r.FirstName));
+                byEngine.Reverse();
+                byEngine.Sort();
+                Assert.Equal(new[] { "Anna", "Anna", "Annabel" }, byEngine.Select(r => r.FirstName));
 
                 var caller = manager.ResolveNumber("030 1234567", "call-1");
                 Assert.Equal(("Anna", "Meier", "BackendEngine"), (caller.FirstName, caller.LastName, caller.SearchEngineName));
