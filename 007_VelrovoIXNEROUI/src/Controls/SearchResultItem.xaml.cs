@@ -136,7 +136,12 @@ namespace Velrovo.IXNERO.UI.Controls
 				identity.TeamService.FavoriteStatesUpdated -= favoriteStatesUpdated;
 				favoriteStatesUpdated = (s, e) =>
 				{
-					e.FavoriteStates.TryGetValue(result.Id, out isFavorite);
+					// The event is keyed by person id (members without one are not in it), the
+					// stored states above by team member id.
+					if (teamViewMember?.PersonId is long personId)
+					{
+						e.FavoriteStates.TryGetValue(personId, out isFavorite);
+					}
 					SafeInvoke.InvokeMethod(() =>
 					{
 						Person.FavoriteStar.Visibility = isFavorite ? Visibility.Visible : Visibility.Collapsed;
@@ -452,7 +457,8 @@ namespace Velrovo.IXNERO.UI.Controls
 				}
 				else if (parts[0] == IXNERO.Resources.Const.Strings.Crm.CRM_TAG)
 				{
-					crmTag = parts[1].Trim();
+					// The whole source, as OpenCrm picks the connector by its tag.
+					crmTag = adr;
 				}
 				else
 				{
