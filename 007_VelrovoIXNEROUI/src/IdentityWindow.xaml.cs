@@ -293,8 +293,8 @@ public partial class IdentityWindow : PositionSaverWindow
             groupControl.Header.Text = group.Key;
             foreach (var result in group)
             {
+                // The item reads its favourite state when it is loaded.
                 var item = new SearchResultItem(identity, windowControl) { DataContext = result };
-                item.SetFavoriteStates();
                 groupControl.Items.Children.Add(item);
             }
             SearchResults.Children.Add(groupControl);
